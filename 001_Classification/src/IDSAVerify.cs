@@ -1,0 +1,7 @@
+namespace Classification
+{
+    public interface IDSAVerify
+    {
+        bool VerifyData(byte[] publickey, byte[] message, byte[] signature);
+    }
+}

@@ -1,0 +1,15 @@
+using JalvaRel.Data;
+
+namespace JalvaRel.Data.PDSingnalHandlers
+{
+    /// <summary>
+    /// Общий класс для взаимодействия с сигналами устройств ТДМ-8М
+    /// </summary>
+    class FILTERPDSignalHandler : CDMV2SignalHandler
+    {
+        /// <summary>
+        /// Тип(название) производимого устройства, для которого предназначен данный SignalHandler
+        /// </summary>
+        public override string Type => "FILTERPD";
+    }
+}

@@ -1,0 +1,16 @@
+using JalvaRel.Data;
+
+namespace JalvaRel.Data.PDSingnalHandlers
+{
+    /// <summary>
+    /// Общий класс для взаимодействия с сигналами устройств: ИДР-1ч/6/15/30/45,
+    /// ТДМ-8М, ТДМ-М4PD v2.XX и прочими на их основе.
+    /// </summary>
+    class PD72SignalHandler : PDAnalyzerSignalHandler
+    {
+        /// <summary>
+        /// Тип(название) производимого устройства, для которого предназначен данный SignalHandler
+        /// </summary>
+        public override string Type => "PD72";
+    }
+}

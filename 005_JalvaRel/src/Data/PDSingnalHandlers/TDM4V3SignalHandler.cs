@@ -1,0 +1,17 @@
+using System;
+
+using JalvaRel.Data;
+
+namespace JalvaRel.Data.PDSingnalHandlers
+{
+    /// <summary>
+    /// Общий класс для взаимодействия с сигналами устройств ТДМ-8М, ТДМ-М4PD v2.XX
+    /// </summary>
+    class TDM4V3SignalHandler : CDMV2SignalHandler
+    {
+        /// <summary>
+        /// Тип(название) производимого устройства, для которого предназначен данный SignalHandler
+        /// </summary>
+        public override string Type => "TDMM4PDv3";
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaRel.Data
+{
+    /// <summary>
+    /// Raised with waveform controller data.
+    /// </summary>
+    public delegate void SPDSWaveformEventHandler(object sender, WaveformControllerEventArgs e);
+}

@@ -1,0 +1,14 @@
+using System.Runtime.InteropServices;
+using JalvaRel.Data.TDM.Config;
+
+namespace JalvaRel.Setup.Standard
+{
+    /// <summary>
+    /// A wrapper that gives the shared config stSetup the IDeviceSetup contract.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct SetPdAnalizer3Struct : IDeviceSetup
+    {
+        public stSetup Setup;
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvaRel.Vibration.Data
+{
+    /// <summary>
+    /// Handler type used for server log events.
+    /// </summary>
+    public delegate void ServerLogServiceEventHandler(object sender, ServerLogServiceEventArgs e);
+}

@@ -1,0 +1,11 @@
+namespace JalvaRel.Wdm.DataModel
+{
+    /// <summary>
+    /// Selects the transport used to reach the host device.
+    /// </summary>
+    public enum HostConnectionProtocol
+    {
+        ModbusTCP,
+        ModbusRTU
+    }
+}

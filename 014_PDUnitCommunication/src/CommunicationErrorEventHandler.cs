@@ -1,0 +1,7 @@
+namespace PDUnit.Communication
+{
+    /// <summary>
+    /// Signature for handlers of errors reported with CommunicationErrorEventArgs.
+    /// </summary>
+    public delegate void CommunicationErrorEventHandler(object sender, CommunicationErrorEventArgs e);
+}

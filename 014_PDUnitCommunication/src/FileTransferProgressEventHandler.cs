@@ -1,0 +1,7 @@
+namespace PDUnit.Communication
+{
+    /// <summary>
+    /// Delegate for <see cref="FileTransferProgressEventArgs"/> signature.
+    /// </summary>
+    public delegate void FileTransferProgressEventHandler(object state, FileTransferProgressEventArgs e);
+}

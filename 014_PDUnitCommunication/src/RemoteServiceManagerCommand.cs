@@ -1,0 +1,23 @@
+namespace PDUnit.Communication
+{
+    public enum RemoteServiceManagerCommandType
+    {
+        Restart = 0,
+        ConfigUpdate = 1,
+        ConfigRequest = 2,
+        Log = 3,
+        ServerMsg = 4,
+        /// <summary>
+        /// Ok and CommandError sit apart from the request codes 0 to 4.
+        /// </summary>
+        Ok = 200,
+        CommandError = 255
+    }
+
+    public enum RemoteServiceManagerLogEntryType
+    {
+        Info = 0,
+        Warning = 1,
+        Alarm = 2
+    }
+}

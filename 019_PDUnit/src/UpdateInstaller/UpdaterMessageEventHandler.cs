@@ -1,0 +1,4 @@
+namespace UpdateInstaller
+{
+    public delegate void UpdaterMessageEventHandler(object sender, UpdaterMessageEventArgs e);
+}

@@ -1,0 +1,45 @@
+#pragma warning disable 1591
+
+namespace YaseaPlugin.Android {
+	
+	
+	/// <summary>AUTO-GENERATED Resource class. DO NOT EDIT!</summary>
+	public partial class Resource {
+		
+		
+		public partial class Styleable {
+			
+			private Styleable() {
+			}
+		}
+		
+		public partial class Xml {
+			
+			// aapt resource value: 0x7F110000
+			public static int image_share_filepaths = 2131820544;
+			
+			// aapt resource value: 0x7F110001
+			public static int standalone_badge = 2131820545;
+			
+			// aapt resource value: 0x7F110002
+			public static int standalone_badge_gravity_bottom_end = 2131820546;
+			
+			// aapt resource value: 0x7F110003
+			public static int standalone_badge_gravity_bottom_start = 2131820547;
+			
+			// aapt resource value: 0x7F110004
+			public static int standalone_badge_gravity_top_start = 2131820548;
+			
+			// aapt resource value: 0x7F110005
+			public static int standalone_badge_offset = 2131820549;
+			
+			static Xml() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Xml() {
+			}
+		}
+	}
+}
+#pragma warning restore 1591
