@@ -9,9 +9,8 @@ namespace JalvaRel.Engine.Algorithms
 	{
 		public float Specular(Vector3 normal, Vector3 observerDir, Vector3 light, float power = 200)
 		{
-			// Reflection is built as 2*normal - light without scaling by the normal-light dot
-			// product.
-			var ref_light = (normal * 2 - light).GetNormalized();
+			// Light reflected about the normal: 2*(normal·light)*normal - light.
+			var ref_light = (normal * (2 * Vector3.Dot(normal, light)) - light).GetNormalized();
 			var specular = (float)System.Math.Pow(Vector3.Dot(observerDir, ref_light).Saturate(), power);
 			return specular;
 		}
