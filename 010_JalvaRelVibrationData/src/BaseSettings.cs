@@ -5,12 +5,6 @@ using netExtensionLib.Xml;
 
 namespace JalvaRel.Vibration.Data
 {
-        public interface IBaseSettings
-        {
-                List<KVParam> Items { get; set; }
-
-                string ToXml();
-        }
         /// <summary>
         /// These attributes let derived settings types be serialized where a BaseSettings is
         /// declared.

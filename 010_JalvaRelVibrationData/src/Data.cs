@@ -4,6 +4,7 @@ using System.Text;
 using System.Collections.Concurrent;
 using System.IO;
 using netExtensionLib.Xml;
+using netExtensionLib.Dataset;
 
 namespace JalvaRel.Vibration.Data
 {

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
-using netExtensionLib.Common;
 using netExtensionLib.Xml;
 
 namespace JalvaRel.Vibration.Data

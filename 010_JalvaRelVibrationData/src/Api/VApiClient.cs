@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Net.Http.Json;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
@@ -177,7 +178,8 @@ namespace JalvaRel.Vibration.Data.Api
         {
             using (var client = GetClient())
             {
-                var response = await client.PostAsJsonAsync(action, parameter);
+                // Sent as object so the request's own type is written, not only the base's auth.
+                var response = await client.PostAsJsonAsync(action, (object)parameter);
                 response.EnsureSuccessStatusCode();
 
                 var content = await response.Content.ReadAsStringAsync();

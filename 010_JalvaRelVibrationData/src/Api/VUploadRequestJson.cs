@@ -1,4 +1,3 @@
-using JalvaRel.Vibration.Data.Domain.Tasks;
 using System;
 using System.Collections.Generic;
 using System.Text.Json;

@@ -1,5 +1,3 @@
-using JalvaRel.Vibration.Data.Domain.Tasks;
-using JalvaRel.Vibration.Data.Domain.Tasks.Model;
 using System;
 using System.Collections.Generic;
 using System.Text.Json;

@@ -2,9 +2,9 @@ using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 
-namespace netExtensionLib.Dataset
+namespace netExtensionLib.Std
 {
-    internal static class Extensions
+    public static class Extensions
     {
 
         public static T Deserialize<T>(this System.Collections.Generic.IEnumerable<byte> data)

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using netExtensionLib.BitStreams;
+using netExtensionLib.Std;
 
 namespace netExtensionLib.Dataset
 {

@@ -18,7 +18,7 @@ namespace UpdateInstaller
 
         static Updater()
         {
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
         }
       
 
@@ -135,7 +135,7 @@ namespace UpdateInstaller
 
                     byte[] data = client.DownloadData(uri);
 
-                    file = XmlHelper.FileDeserializeAs<T>(data); 
+                    file = netExtensionLib.Xml.SerializationExtension.FileDeserializeAs<T>(data); 
 
                     return true;
                 }
