@@ -18,7 +18,7 @@ namespace JalvaRel.Vibration.Client
     /// </summary>
     public class ViMeasurementInterface
     {
-        public VDirection DirectionRequest { get; private set; } = VDirection.UNDEFINED;
+        public VDirection DirectionRequest { get; private set; } = VDirection.Undefined;
         public ViMeasurementInterface(Page page, IEnumerable<string> capableOf)
         {
             Page = page;

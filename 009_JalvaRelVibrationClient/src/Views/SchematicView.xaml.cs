@@ -1,4 +1,3 @@
-using JalvaRel.Vibration.Client.Helpers;
 using JalvaRel.Vibration.Data;
 using System;
 using JalvaRel.Vibration.Data.Api;
