@@ -273,7 +273,7 @@ namespace TCPChannel.IO
                         catch (SocketException ex)
                         {
                             // 10004 is the interrupt caused by Stop and means a normal shutdown.
-                            if (ex.ErrorCode == 10004)
+                            if (ex.SocketErrorCode == SocketError.Interrupted)
                             {
                                 StateConnect = ServerConnectionState.None;
                                 tConnect = null;
@@ -361,7 +361,7 @@ namespace TCPChannel.IO
         {
             SetStatistics(buffer);
 
-            OnReadData(this, buffer);
+            OnReadData(client, buffer);
         }
 
         protected void OnReadData(IPort sender, byte[] buffer)
