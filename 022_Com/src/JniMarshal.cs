@@ -9,6 +9,9 @@ using Android.Runtime;
 /// the return type.
 /// </summary>
 internal delegate IntPtr _JniMarshal_PPI_L (IntPtr jnienv, IntPtr klass, int p0);
+internal delegate void _JniMarshal_PPD_V (IntPtr jnienv, IntPtr klass, double p0);
+internal delegate void _JniMarshal_PPII_V (IntPtr jnienv, IntPtr klass, int p0, int p1);
+internal delegate void _JniMarshal_PPILL_V (IntPtr jnienv, IntPtr klass, int p0, IntPtr p1, IntPtr p2);
 internal delegate void _JniMarshal_PPI_V (IntPtr jnienv, IntPtr klass, int p0);
 /// <summary>
 /// For example, PPJIL_V takes a long, an int and an object reference and returns nothing; the order

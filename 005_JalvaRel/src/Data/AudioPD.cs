@@ -4,7 +4,7 @@ namespace JalvaRel.Data
     /// AudioPD is an ordinary class, not a marshalled struct, so field order here has no effect on
     /// any binary layout.
     /// </summary>
-    public class AudioPD
+    public partial class AudioPD
     {
         /// <summary>
         /// Аудиосигнал

@@ -15,5 +15,7 @@ namespace JalvaRel.Data
         AC = 4,
         BC = 5,
         UNDEFINED = 65535,
+        ABC = 6,
+        NotDefined = UNDEFINED,
     }
 }

@@ -1,4 +1,3 @@
-using JalvaRel.Data.PD;
 
 namespace JalvaRel.Data
 {

@@ -23,5 +23,11 @@ namespace JalvaRel.Data
         Type15 = 15,
         Type16 = 16,
         Undefined = 255,
+        All = 0,
+        Hf = HF,
+        Uhf = UHF,
+        Laboratory = 17,
+        Corona = 18,
+        Ie = 19,
     }
 }

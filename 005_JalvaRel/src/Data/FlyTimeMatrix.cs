@@ -391,7 +391,7 @@ namespace JalvaRel.Data
     /// Weighted running mean. The stored value's weight stops growing at CountLimit, so after that
     /// each new value moves the mean by about 1/(CountLimit + 1) of the difference.
     /// </summary>
-    class RollingAverage
+    public class RollingAverage
     {
         public RollingAverage(double countLimit, double defaultValue)
         {

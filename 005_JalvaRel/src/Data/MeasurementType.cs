@@ -16,6 +16,10 @@ namespace JalvaRel.Data
         ACO_mV = 5,
         dBmV = 6,
         Percent = 7,
+        HFCT = 8,
+        Millivolt = 9,
+        None = 10,
+        LaboratoryHF = 11,
         Undefined = 254,
         DEFAULT = 255,
     }

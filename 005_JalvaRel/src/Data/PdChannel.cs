@@ -234,7 +234,7 @@ namespace JalvaRel.Data
         public AudioPD Audio { get; set; }
     }
 
-    public class AudioPD
+    public partial class AudioPD
     {
         public short[] Samples { get; set; }
         public int Freq { get; set; }

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 
-using JalvaRel.Data.Models.Pulses;
-using JalvaRel.Data.Models.Pulses.Common;
 
 namespace JalvaRel.Data
 {

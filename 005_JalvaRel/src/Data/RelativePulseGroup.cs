@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using JalvaRel.Data.Models.Pulses;
-using JalvaRel.Data.Models.Pulses.Common;
 
 namespace JalvaRel.Data
 {

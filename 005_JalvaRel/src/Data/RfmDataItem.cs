@@ -24,7 +24,7 @@ public class RfmDataItem
 
     public DateTime? TriggerTime { get; set; }
 
-    public RfmTriggerType Trigger { get; set; } = RfmTriggerType.Normal;
+    public RfmTriggerType Trigger { get; set; } = RfmTriggerType.Default;
     #endregion
 
 

@@ -103,7 +103,7 @@ namespace JalvaRel.Data
         {
             // Only series whose UnitKey is kilovolts count as phase voltages, and the first match
             // wins.
-            return Children.FirstOrDefault(i => i.UnitKey == (int) CommonUnits.kilovolts && i.Phase == phase);
+            return Children.FirstOrDefault(i => i.UnitKey == (int) CommonUnits.Kilovolts && i.Phase == phase);
         }
         
         public AbstractValueList GetList(int id)

@@ -1,4 +1,3 @@
-using JalvaRel.Data.Common;
 using System.Runtime.InteropServices;
 
 namespace JalvaRel.Data.CDMv2

@@ -595,10 +595,10 @@ namespace JalvaRel.Data.PDSingnalHandlers
 
         public FilterState FilterState
         {
-            // Unknown is never reported: the first read turns it into Native.
+            // Undefined is never reported: the first read turns it into Native.
             get
             {
-                if (_filterState == FilterState.Unknown)
+                if (_filterState == FilterState.Undefined)
                     _filterState = FilterState.Native;
                 return _filterState;
             }

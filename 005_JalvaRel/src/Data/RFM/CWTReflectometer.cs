@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using JalvaRel.Data.RFM;
-using netExtensionLib.Math;
 using netExtensionLib.Plotting;
-using netExtensionLib.Wavelet;
 using netExtensionLib.Wavelet.Utils;
 
 namespace JalvaRel.Data.RFM

@@ -39,6 +39,9 @@ namespace JalvaRel.Data.RFM
         /// а с правой кабель.
         /// </summary>
         AirToCable,
+        Middle,
+        Termination,
+        Useful,
     }
 
     /// <summary>

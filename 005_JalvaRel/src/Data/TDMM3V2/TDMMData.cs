@@ -2,6 +2,9 @@ namespace JalvaRel.Data.TDMM3V2
 {
     using System;
     using System.Runtime.InteropServices;
+    using stDeviceSetupInfo = JalvaRel.Setup.Standard.InfoTdmm3v2Struct;
+    using stMeasurementSetupInfo = JalvaRel.Setup.Standard.MeasurementTdmm3v2Struct;
+    using stCalibrationSetupInfo = JalvaRel.Setup.Standard.CalibrationTdmm3v2Struct;
 
     /// <summary>
     /// Field order, array lengths and Pack=4 fix the byte layout. Private fields without accessors,

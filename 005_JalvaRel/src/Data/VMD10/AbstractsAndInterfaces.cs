@@ -216,7 +216,7 @@ namespace JalvaRel.Data.VMD10
         /// <summary>
         /// Byte size of one marshaled pulse record, used as the stride through full.Pulses.
         /// </summary>
-        private static int pulseSize = Marshal.SizeOf(typeof(TDM.stPDPulseInfo));
+        private static int pulseSize = Marshal.SizeOf(typeof(stPDPulseInfo));
 
         public static IPdDevice<IComplexPulse> GetPdChannelCollection(
             this stPDMeasurementFull full)
@@ -261,7 +261,7 @@ namespace JalvaRel.Data.VMD10
             {
                 for (var j = 0; j < channels.MaxChannels; j++)
                 {
-                    var tickPulse = new VmdPulseWrapper(Extensions.Deserialize<TDM.stPDPulseInfo>(full.Pulses.GetRange(startPulseFrom, pulseSize)), full, channels[j]);
+                    var tickPulse = new VmdPulseWrapper(Extensions.Deserialize<stPDPulseInfo>(full.Pulses.GetRange(startPulseFrom, pulseSize)), full, channels[j]);
                     channels[j].Add(tickPulse);
                     startPulseFrom += pulseSize;
                 }
@@ -328,14 +328,14 @@ namespace JalvaRel.Data.VMD10
         private const double Base = 0;
         private const double Factor = 1;
         private static readonly double msFactor = Math.Pow(10, -5);
-        private readonly TDM.stPDPulseInfo _pulse;
+        private readonly stPDPulseInfo _pulse;
         private double _additionalShift;
         private double _phase;
         private double _actualTimeOfArrival;
         private double _actualAmplitude;
         private FilterState _filterState;
 
-        public VmdPulseWrapper(TDM.stPDPulseInfo pulse, stPDMeasurementFull full, PdChannel<IComplexPulse> channel)
+        public VmdPulseWrapper(stPDPulseInfo pulse, stPDMeasurementFull full, PdChannel<IComplexPulse> channel)
         {
             // _pulse must be set before the next line, which reads it through TimeOfArrival.
             Owner = channel;

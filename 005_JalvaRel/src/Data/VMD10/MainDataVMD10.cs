@@ -58,7 +58,7 @@ namespace JalvaRel.Data.VMD10
 	/// </summary>
 	[Serializable]
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
-	public struct stPDPulseInfo
+	public partial struct stPDPulseInfo
 	{
 		private short _posAmpl;
 

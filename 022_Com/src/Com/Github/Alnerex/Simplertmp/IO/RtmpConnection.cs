@@ -9,7 +9,7 @@ using Com.Github.Alnerex.Simplertmp;
 namespace Com.Github.Alnerex.Simplertmp.IO
 {
     [global::Android.Runtime.Register("com/github/alnerex/simplertmp/io/RtmpConnection", DoNotGenerateAcw=true)]
-    public class RtmpConnection : global::Java.Lang.Object, global::Com.Github.Alnerex.Simplertmp.IO.IRtmpPublisher
+    public class RtmpConnection : global::Java.Lang.Object, global::Com.Github.Alnerex.Simplertmp.IRtmpPublisher
     {
 
 
