@@ -1,0 +1,14 @@
+// Stands in for Mono.Android's Java.Lang.IllegalStateException (java.lang.IllegalStateException).
+using System;
+using Android.Runtime;
+
+namespace Java.Lang
+{
+	[Register ("java/lang/IllegalStateException", DoNotGenerateAcw = true)]
+	public class IllegalStateException : RuntimeException
+	{
+		protected IllegalStateException (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
+		{
+		}
+	}
+}
