@@ -1,0 +1,13 @@
+namespace JalvaRel.Data
+{
+    /// <summary>
+    /// The name 007 calls; the work is done by BlockCompressor.
+    /// </summary>
+    public static class CompressionUtils
+    {
+        public static byte[] DecompressDeflateStream(byte[] input)
+        {
+            return BlockCompressor.DecompressDeflateStream(input);
+        }
+    }
+}

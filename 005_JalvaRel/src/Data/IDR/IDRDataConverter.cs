@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using JalvaRel.Data.TDM;
+
+namespace JalvaRel.Data.IDR
+{
+    /// <summary>
+    /// Device model of an IDR-10 measurement: one channel per Param entry, pulses from every pulse
+    /// block (PulsePackReader format). The extra blocks carry nothing this model holds.
+    /// </summary>
+    public static class IDRDataConverter
+    {
+        public static IPdDevice<IComplexPulse> GetPdChannelCollection(this stParameters parameters, List<byte[]> pulseBlocks, List<SignalHandlerDataBlock> otherBlocks)
+        {
+            var pd = parameters.PDParameters;
+            var device = PdDeviceBuilder.Create(pd.Param.Length, pd.Frequency, i => pd[i], (i, channel) =>
+            {
+                channel.Sens = pd.Param[i].ChannelSensitivity;
+            });
+            foreach (var block in pulseBlocks)
+                PulsePackReader.AddPulses(device, block, pd.Frequency);
+            return device;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace JalvaRel.Data.RFM
+{
+    /// <summary>
+    /// CWT processing progress (CWTProgressEventHandler).
+    /// </summary>
+    public class CWTProgressEventArgs : EventArgs
+    {
+    }
+}
