@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using JalvaRel.BLE.Mapping;
 using PDUnit.Communication;
-using JalvaRel.Extensions;
+using JalvaRel.Data;
 
 namespace JalvaRel.BLE
 {

@@ -242,7 +242,7 @@ namespace JalvaRel.IO
                                 var adapter = new WeltaRel.USBAdapter();
                                 try
                                 {
-                                    if (Protocol == Protocol.ModbusRTU)
+                                    if (Protocol == Protocol.RTU)
                                     {
                                         master = ModbusSerialMaster.CreateRtu(adapter);
                                     }
@@ -289,9 +289,9 @@ namespace JalvaRel.IO
                         {
                             client.Connect(_host, _port);
 
-                            // ModbusRTU selects RTU framing over the TCP stream; any other
+                            // RTU selects RTU framing over the TCP stream; any other
                             // protocol uses Modbus TCP framing.
-                            if (Protocol == Protocol.ModbusRTU)
+                            if (Protocol == Protocol.RTU)
                             {
                                 master = ModbusSerialMaster.CreateRtu(client);
                             }
@@ -327,7 +327,7 @@ namespace JalvaRel.IO
                             // nothing, so an unreachable host shows up only on the first request.
                             udpClient.Connect(_host, _port);
                             udpClient.Client.ReceiveBufferSize = 100000;
-                            if (Protocol == Protocol.ModbusRTU)
+                            if (Protocol == Protocol.RTU)
                             {
                                 master = ModbusSerialMaster.CreateRtu(udpClient);
                             }
@@ -349,7 +349,7 @@ namespace JalvaRel.IO
                         SerialPort port = new SerialPort(_com, _baudRate, _parity, _dataBits, _stopBits);
                         try
                         {
-                            if (Protocol == Protocol.ModbusRTU)
+                            if (Protocol == Protocol.RTU)
                             {
                                 master = ModbusSerialMaster.CreateRtu(port);
                             }

@@ -42,7 +42,7 @@ namespace JalvaRel.PdExpert
 				}
 				// Reached when first.Owner is null too, which throws here and falls to the catch
 				// returning 0.
-				if (first.Owner.Owner.Attributes.CalculationMode == PdDeviceAttributes.PDCalculationMode.MatricCounting)
+				if (first.Owner.Owner.Attributes.CalculationMode == PdDeviceAttributes.PDCalculationMode.Window)
 				{
 					var noiseLevel = first.Owner.NoiseLevelWindow;
 					// A noise window of 0 means no noise cut: all 32 windows count.

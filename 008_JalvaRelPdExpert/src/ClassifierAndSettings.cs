@@ -6,7 +6,7 @@ namespace JalvaRel.PdExpert
     /// Pairs a classifier with its settings, its pattern type mappings and its threshold usage, so
     /// they travel together as one unit.
     /// </summary>
-    class ClassifierAndSettings
+    public class ClassifierAndSettings
     {
         public IPdClassifier Classifier { get; set; }
         public ClassifierSettings Settings { get; set; }

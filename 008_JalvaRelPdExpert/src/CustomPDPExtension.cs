@@ -410,9 +410,10 @@ namespace JalvaRel.PdExpert
 	public enum ThresholdUsage : byte
 	{
 		/// <summary>
-		/// Members are explicit and start at 1, not 0, so a default-initialised value of 0 matches
-		/// no member; Undefined sits at 255, the top of the byte range.
+		/// Members are explicit; Default (0) is the usage of a classifier that serves any source;
+		/// Undefined sits at 255, the top of the byte range.
 		/// </summary>
+		Default = 0,
 		UHF = 1,
 		HF = 2,
 		AA = 3,

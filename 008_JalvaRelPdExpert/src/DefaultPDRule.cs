@@ -4,7 +4,6 @@ namespace JalvaRel.PdExpert
 	using System.Collections.Generic;
 	using System.Linq;
 
-	using JalvaRel.PdExpert.Extensions;
 
 	public static class DefaultPDRule
 	{
@@ -243,7 +242,7 @@ namespace JalvaRel.PdExpert
 				return false;
 
 			// Cluster checks apply only to linear-scale source matrices.
-			if (source != null && source.ScaleType == MatricScaleType.Linear)
+			if (source != null && source.ScaleType == PDMatrixScaleType.Linear)
 			{
 				var clusters = DefaultPDRule.GetClusters(matrix, mx, my);
 				if(clusters is null || clusters.Length < 2)

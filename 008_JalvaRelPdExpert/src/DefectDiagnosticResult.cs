@@ -101,8 +101,8 @@ namespace JalvaRel.PdExpert
                 get
                 {
                     // Without a defect description any flagged result counts as major; otherwise
-                    // only non-NonCritical severities do.
-                    return Defect == null ? _isDefect : _isDefect && Defect.Severity != PdDefectSeverity.NonCritical;
+                    // only non-NonDangerous severities do.
+                    return Defect == null ? _isDefect : _isDefect && Defect.Severity != PdDefectSeverity.NonDangerous;
                 }
             }
 

@@ -25,9 +25,9 @@ namespace JalvaRel.PdExpert
 			{
 				switch (Component)
 				{
-					case SpectrumComponent.Frequency50Hz:
-					case SpectrumComponent.Frequency50And100Hz:
-					case SpectrumComponent.Frequency100Hz:
+					case SpectrumComponent.Component50Hz:
+					case SpectrumComponent.AnyOf50Or100Hz:
+					case SpectrumComponent.Component100Hz:
 						return true;
 					default:
 						return false;

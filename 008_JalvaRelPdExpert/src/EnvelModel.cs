@@ -1000,7 +1000,7 @@ namespace JalvaRel.PdExpert
 
         private static PDDomain GetPdDomain(TransferMatrix tm, int channel, IPdChannel<IComplexPulse> source, EnvelPattern pattern)
         {
-            var matrix = PDMatrix.Convert(tm);
+            var matrix = PDMatrix.Convert(tm, null);
             var PDDomain = new PDDomain(channel, source, matrix) { SourcePattern = pattern };
 
             return PDDomain;
@@ -1040,11 +1040,11 @@ namespace JalvaRel.PdExpert
                     {
                         switch (location.Type)
                         {
-                            case MotorLocationResultType.Surface:
+                            case MotorLocationResultType.Winding:
                                 source.Defect = GetDefect(ID_SURF, settings, PdDefectSeverity.Dangerous);
                                 break;
 
-                            case MotorLocationResultType.Internal:
+                            case MotorLocationResultType.Inside:
                                 source.Defect = GetDefect(ID_INT, settings, PdDefectSeverity.Dangerous);
                                 break;
                             

@@ -25,7 +25,7 @@ namespace JalvaRel.PdExpert
     public class EnvelRuleGroup
     {
         public ObservableCollection<EnvelRule> Rules { get; set; } = new ObservableCollection<EnvelRule>();
-        public GeneralEquipmentType Equipment { get; set; } = GeneralEquipmentType.None;
+        public GeneralEquipmentType Equipment { get; set; } = GeneralEquipmentType.Any;
         public int Id { get; set; }
         public string Name { get; set; }
         public string Description { get; set; }
@@ -49,9 +49,9 @@ namespace JalvaRel.PdExpert
         /// <returns>True, если эту группу правил можно применить к оборудованию указанного типа; иначе - False</returns>
         public bool CanBeApplied(GeneralEquipmentType type)
         {
-            // A group whose Equipment is None is generic and applies to every type, including
-            // None.
-            return Equipment == GeneralEquipmentType.None || type == Equipment;
+            // A group whose Equipment is Any is generic and applies to every type, including
+            // Any.
+            return Equipment == GeneralEquipmentType.Any || type == Equipment;
         }
     }
 }

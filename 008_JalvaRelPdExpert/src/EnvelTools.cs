@@ -1,6 +1,4 @@
 using JalvaRel.Data;
-using JalvaRel.Data.PdFormats;
-using JalvaRel.NetExtensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -745,8 +745,8 @@ namespace JalvaRel.PdExpert
             {
                 RearrangePrpdAtDisplay = source.Source.RearrangePrpdAtDisplay,
                 Reconstructed = true,
-                ChannelPhase = ChannelPhase.One,
-                ChannelPhaseUser = ChannelPhase.One,
+                ChannelPhase = ChannelPhase.A,
+                ChannelPhaseUser = ChannelPhase.A,
                 MeasurementType = source.Source.MeasurementType,
                 AdditionalShift = null,
                 Amplitude = source.Source.Amplitude,

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Generic.Extensions;
 using System.Linq;
 using System.Threading.Tasks;
 using JalvaRel.Data;

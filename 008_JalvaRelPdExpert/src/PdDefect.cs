@@ -45,19 +45,19 @@ namespace JalvaRel.PdExpert
     }
 
     /// <summary>
-    /// Order of preference: an exact equipment-type match (skipped for Other), then a generic
-    /// defect (no types or Other), then the first defect. Returns null for an empty array.
+    /// Order of preference: an exact equipment-type match (skipped for Any), then a generic
+    /// defect (no types or Any), then the first defect. Returns null for an empty array.
     /// </summary>
     public static PdDefect SelectOne(Data.GeneralEquipmentType equipmentType, params PdDefect[] defects)
     {
-      if (equipmentType != Data.GeneralEquipmentType.Other)
+      if (equipmentType != Data.GeneralEquipmentType.Any)
       {
         var f = defects.FirstOrDefault(d => d.EquipmentTypes.Contains(equipmentType));
         if (f != null)
           return f;
       }
 
-      var d0 = defects.FirstOrDefault(d => d.EquipmentTypes.Count == 0 || d.EquipmentTypes.Contains(Data.GeneralEquipmentType.Other));
+      var d0 = defects.FirstOrDefault(d => d.EquipmentTypes.Count == 0 || d.EquipmentTypes.Contains(Data.GeneralEquipmentType.Any));
       if (d0 == null)
         return defects.FirstOrDefault();
       return d0;

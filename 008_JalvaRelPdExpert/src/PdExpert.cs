@@ -1,7 +1,5 @@
-using DataUtils;
 using JalvaRel.Data;
 using JalvaRel.PdExpert.Properties;
-using NetExtLib.Text;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -92,7 +90,7 @@ namespace JalvaRel.PdExpert
 
 			if (channel.Count > 0)
 			{
-				var filtered = useFilters ? channel.UseDedviceFilters() : channel.Where(p => p.FilterState != FilterState.NotApply).ToArray();
+				var filtered = useFilters ? channel.UseDedviceFilters() : channel.Where(p => p.FilterState != FilterState.Void).ToArray();
 
 				filtered = SubdevideIntoDomains(channel, settings, result, filtered);
 			}
@@ -254,7 +252,7 @@ namespace JalvaRel.PdExpert
 							}
 							else
 							{
-								var newGroup = new PDDomain(channel.Number, channel, UseFilters ? channel.Where(p => p.CanUsePulse()) : channel.Where(p => p.FilterState != FilterState.NotApply));
+								var newGroup = new PDDomain(channel.Number, channel, UseFilters ? channel.Where(p => p.CanUsePulse()) : channel.Where(p => p.FilterState != FilterState.Void));
 
 								AnalyseSingleDomain(settings, deviceType, groups, result, channel, newGroup);
 
@@ -694,12 +692,12 @@ namespace JalvaRel.PdExpert
 				}
 
 				// A rule restricted to equipment types is dropped unless it lists the current type
-				// or Unknown. An Unknown current type accepts every rule.
-				if (equipmentType != GeneralEquipmentType.Unknown)
+				// or Any. An Any current type accepts every rule.
+				if (equipmentType != GeneralEquipmentType.Any)
 				{
 					if (pair.Description.EquipmentTypes != null && pair.Description.EquipmentTypes.Count > 0)
 					{
-						if (pair.Description.EquipmentTypes.Contains(GeneralEquipmentType.Unknown) == false)
+						if (pair.Description.EquipmentTypes.Contains(GeneralEquipmentType.Any) == false)
 						{
 							if (pair.Description.EquipmentTypes.Contains(equipmentType) == false)
 							{

@@ -383,7 +383,7 @@ namespace JalvaRel.PdExpert
             if (complexPulse != null && complexPulse.Owner is PdChannel<IComplexPulse> owner)
             {
                 if (((IPdDevice) owner.Owner).Attributes.CalculationMode ==
-                    PdDeviceAttributes.PDCalculationMode.MODE_WINDOW)
+                    PdDeviceAttributes.PDCalculationMode.Window)
                 {
                     return AmpWindowCalculator.CalculateQ02WindowMv(
                                owner.MeasureLength / ((IPdDevice) owner.Owner).Period * 0.2, data) /
@@ -521,7 +521,7 @@ namespace JalvaRel.PdExpert
             if (complexPulse != null && complexPulse.Owner is PdChannel<IComplexPulse> owner)
             {
                 if (((IPdDevice) owner.Owner).Attributes.CalculationMode ==
-                    PdDeviceAttributes.PDCalculationMode.MODE_WINDOW)
+                    PdDeviceAttributes.PDCalculationMode.Window)
                 {
                     double num = AmpWindowCalculator.CalculateQ02WindowMv(
                                     owner.MeasureLength / ((IPdDevice) owner.Owner).Period * 0.2,
@@ -577,7 +577,7 @@ namespace JalvaRel.PdExpert
             }
 
             if (((IPdDevice) owner.Owner).Attributes.CalculationMode ==
-                PdDeviceAttributes.PDCalculationMode.MODE_WINDOW)
+                PdDeviceAttributes.PDCalculationMode.Window)
             {
                 return AmpWindowCalculator.Power(owner, pulses);
             }

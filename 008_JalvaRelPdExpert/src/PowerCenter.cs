@@ -1,6 +1,5 @@
 using System.Linq;
 using JalvaRel.Data;
-using System.Collections.Generic.Extensions;
 using JalvaRel.PdExpert.Properties;
 
 namespace JalvaRel.PdExpert

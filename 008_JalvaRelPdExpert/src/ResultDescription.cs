@@ -29,7 +29,7 @@ namespace JalvaRel.PdExpert
             var phase = Domain.Phase;
             // A shift of 120 moves the phase forward one step (A to B to C to A), 240 moves it
             // forward two.
-            if (AddedShift != CommonDomainShift.Shift0)
+            if (AddedShift != CommonDomainShift.None)
             {
                 switch (Domain.Phase)
                 {
@@ -103,7 +103,7 @@ namespace JalvaRel.PdExpert
             {
                 // Without a converted matrix, power is recomputed from pulses; otherwise the
                 // matrix totals are used.
-                if (Domain.Matrix == null || Domain.Matrix.ConversionType == MatrixConversionType.None)
+                if (Domain.Matrix == null || Domain.Matrix.ConversionType == MatricConversionType.Pulse)
                 {
                     var pulses = Domain.Owner.AsEnumerable();
                     if (useFilters) {

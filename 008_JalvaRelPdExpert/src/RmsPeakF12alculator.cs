@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using JalvaRel.Data;
-using System.Collections.Generic.Extensions;
 
 namespace JalvaRel.PdExpert
 {

@@ -20,4 +20,14 @@ namespace PDUnit.Communication
         Warning = 1,
         Alarm = 2
     }
+
+    /// <summary>
+    /// A command to a remote service, or its answer (Ok, CommandError), with its text.
+    /// </summary>
+    public class RemoteServiceManagerCommand
+    {
+        public RemoteServiceManagerCommandType Type { get; set; }
+
+        public string Data { get; set; }
+    }
 }

@@ -52,6 +52,7 @@ namespace PDUnit.Communication
         ServerInfoResponse = 1030,
         SetStreamLink = 1031,
         RemoveStreamLink = 1032,
+        MethodInvoke = 1033,
         /// <summary>
         /// Highest UInt16 value, kept apart from all other codes.
         /// </summary>

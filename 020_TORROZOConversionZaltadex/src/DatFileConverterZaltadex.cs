@@ -148,9 +148,9 @@ namespace TORROZO.Conversion.Zaltadex
             float tem = 25f,
             FlyTimeMatrix flyMatrix = null)
         {
-            // Picks the UHF waveform with the largest ActualAmpMax. If there is no appendix or no
-            // UHF waveform, this is null and only three patterns are written.
-            var uhfData = acDEvice?.Waveform?.Where(i => i.Header.Source == WaveformSource.UHF)?.OrderByDescending(i => i.Header.ActualAmpMax)?.FirstOrDefault();
+            // Picks the high-frequency acoustic waveform with the largest ActualAmpMax. If there is
+            // no appendix or no such waveform, this is null and only three patterns are written.
+            var uhfData = acDEvice?.Waveform?.Where(i => i.Header.Source == WaveformSource.AcousticHighFreq)?.OrderByDescending(i => i.Header.ActualAmpMax)?.FirstOrDefault();
 
             DatfileHeader h = DatFileUtils.Create<DatfileHeader>();
             h.deviceFirmwareVersion = DatFileUtils.Get4DigitVersion(sys.DeviceFirmwareVersion);
@@ -421,8 +421,8 @@ namespace TORROZO.Conversion.Zaltadex
             if (prpd is null) return ConvertPRPD(data, channel, sys, time, pdexpert, weather, hum, tem);
             switch (prpd.MeasurementType)
             {
-                case MeasurementType.Acoustic:
-                case MeasurementType.ACE_B_Ultrasonic:
+                case MeasurementType.ACO_dBmkV:
+                case MeasurementType.ACO_mV:
                     {
                         // The acoustic feature layout needs both the transport matrix, for peak,
                         // RMS, P50 and P100, and the appendix, for waveforms. Without them, the
@@ -451,7 +451,7 @@ namespace TORROZO.Conversion.Zaltadex
                         }
                         return ConvertPRPD(data, channel, sys, time, pdexpert, weather, hum, tem, forcePrps, prpdOnly);
                     }
-                case MeasurementType.TEV:
+                case MeasurementType.dBmV:
                     {
                         return ConvertTEV(data, channel, sys, time, pdexpert, weather, hum, tem);
                     }
@@ -541,7 +541,7 @@ namespace TORROZO.Conversion.Zaltadex
                         }
                         break;
                     }
-                case MeasurementType.ACE_B_Ultrasonic:
+                case MeasurementType.ACO_mV:
                     {
                         unit = AmplitudeUnit.mV;
                         prpdType = PatternType.AC_PRPD;
@@ -552,7 +552,7 @@ namespace TORROZO.Conversion.Zaltadex
                         minLimits = (float)prpd.MinAmp;
                         break;
                     }
-                case MeasurementType.Acoustic:
+                case MeasurementType.ACO_dBmkV:
                     {
                         unit = AmplitudeUnit.dBuV;
                         prpdType = PatternType.AC_PRPD;
@@ -561,7 +561,7 @@ namespace TORROZO.Conversion.Zaltadex
                         minLimits = 0f;
                         break;
                     }
-                case MeasurementType.TEV:
+                case MeasurementType.dBmV:
                     {
                         unit = AmplitudeUnit.dBuV;
                         prpdType = PatternType.AC_PRPD;
@@ -729,7 +729,7 @@ namespace TORROZO.Conversion.Zaltadex
             USER_DATA userData = new USER_DATA();
             byte[] userDataArr = null;
 
-            var wf = data?.Appendix?.Items.FirstOrDefault(i => i.Type == AppendixType.WaveformSync);
+            var wf = data?.Appendix?.Items.FirstOrDefault(i => i.Type == AppendixType.SyncWaveform);
             // Only a synchronised waveform appendix produces the user data block. The patternCount
             // increment must stay paired with the write that is guarded by userDataArr below.
             if (wf is WaveformAppendixSync app)

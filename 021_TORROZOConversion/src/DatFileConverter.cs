@@ -368,7 +368,7 @@ namespace TORROZO.Conversion
                         top = 5.0f;
                         floor = -5.0f;
                         break;
-                    case MeasurementType.Current:
+                    case MeasurementType.ACO_mV:
                         unit = AmplitudeUnit.mV;
                         prpd = PatternType.AC_PRPD;
                         prps = PatternType.AC_PRPS;
@@ -382,7 +382,7 @@ namespace TORROZO.Conversion
                         top = 0.0f;
                         floor = 200.0f;
                         break;
-                    case MeasurementType.Voltage:
+                    case MeasurementType.dBmV:
                         unit = AmplitudeUnit.dBuV;
                         prpd = PatternType.AC_PRPD;
                         prps = PatternType.AC_PRPS;
@@ -543,7 +543,7 @@ namespace TORROZO.Conversion
 
             USER_DATA floatingWaveformDataHeader = new USER_DATA();
             byte[] floatingWaveformData = null;
-            var waveformAppendix = data?.Appendix?.Items.FirstOrDefault(i => i.Type == JalvaRel.Data.CommonDataModel.AppendixType.WaveformAppendixSync) as WaveformAppendixSync;
+            var waveformAppendix = data?.Appendix?.Items.FirstOrDefault(i => i.Type == JalvaRel.Data.CommonDataModel.AppendixType.SyncWaveform) as WaveformAppendixSync;
             if (waveformAppendix != null)
             {
                 // The compressed waveform is an extra pattern, so the header count must be raised

@@ -1,4 +1,3 @@
-using netExtensionLib.Standard;
 
 namespace JalvaRel.BLE.Mapping {
     /// <summary>

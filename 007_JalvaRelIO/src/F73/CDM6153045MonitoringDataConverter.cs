@@ -169,7 +169,7 @@ namespace JalvaRel.IO.F73 {
                 return null;
             }
 
-            if (state != RegisterReader.State.OK) {
+            if (state != RegisterReader.State.Sucess) {
                 return null;
             }
             
@@ -305,12 +305,12 @@ namespace JalvaRel.IO.F73 {
                                 if (channelData.TdrReady[i]) {
                                     // This reads the fixed-size header first. Its RealTDRSize
                                     // gives the number of samples that follow it.
-                                    byte[] tdrSizeSerialized = Function73Reader.CustomCommand(slaveAddress, master, (uint)(i + 1), 0, (uint)stSingleTDRData.Size, 0x8082, () => !reader.IsDisposed);
+                                    byte[] tdrSizeSerialized = Function73Reader.CustomCommand(slaveAddress, master, (uint)(i + 1), 0, (uint)JalvaRel.Data.TDMM4PDv3.stSingleTDRData.Size, 0x8082, () => !reader.IsDisposed);
                                     if (reader.IsDisposed) {
                                         return null;
                                     }
 
-                                    var tdrSize = tdrSizeSerialized.Deserialize<stSingleTDRData>();
+                                    var tdrSize = tdrSizeSerialized.Deserialize<JalvaRel.Data.TDMM4PDv3.stSingleTDRData>();
                                     // The payload starts right after the header bytes and holds
                                     // RealTDRSize 16-bit samples, so 1000 samples means 2000
                                     // bytes.

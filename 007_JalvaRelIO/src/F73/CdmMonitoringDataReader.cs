@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using JalvaRel.Data.TDM;
 using Modbus.Device;
-using Utils = JalvaRel.IO.F73.Utils;
+using Utils = JalvaRel.IO.Utils;
 using JalvaRel.Data;
 using System.IO;
 using JalvaRel.Data.Online;

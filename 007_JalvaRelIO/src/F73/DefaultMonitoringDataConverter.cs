@@ -36,7 +36,7 @@ namespace JalvaRel.IO.F73
             // has data ready.
             map = RegisterReader.ReadHoldingConditionally(slaveAddress, this.GetTdmRegisterMap(readDevider, reader), master, 3944, p => p > 0, out state);
 
-            if(state != RegisterReader.State.Succeed) return null;
+            if(state != RegisterReader.State.Sucess) return null;
             
             // Only registers whose cache entry is still null are filled in, so a cached value is
             // never overwritten by a later read.
@@ -71,13 +71,13 @@ namespace JalvaRel.IO.F73
                 Time = new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second, dt.Millisecond),
                 Freq = map.ValueOrDefault<double>(3961, 0, v => v * 0.01),
                 Temperature = map.ValueOrDefault<int>(3956, -70, v => (short)v),
-                Humidity = (int)map.ValueOrDefault<ushort>(3957, 0),
-                PhShift = (double) map.ValueOrDefault<ushort>(133, 0)
+                Humidity = (int)map.ValueOrDefault(3957, 0),
+                PhShift = (double) map.ValueOrDefault(133, 0)
             };
             if (readDevider)
             {
-                desc.Divider = (byte)map.ValueOrDefault<ushort>(3962, 0);
-                desc.NumOfPart = (byte)map.ValueOrDefault<ushort>(3963, 0);
+                desc.Divider = (byte)map.ValueOrDefault(3962, 0);
+                desc.NumOfPart = (byte)map.ValueOrDefault(3963, 0);
                 // Divider values above 10 are rejected and both fields are reset together.
                 if (desc.Divider > 10)
                 {

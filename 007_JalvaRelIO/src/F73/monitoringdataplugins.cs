@@ -1,6 +1,5 @@
 using JalvaRel.Data;
 using JalvaRel.IO.F73;
-using netExtensionLib.Extensions;
 using Modbus.Custom;
 using Modbus.Device;
 using System;

@@ -3,7 +3,6 @@ using JalvaRel.IO.F73;
 using JalvaRel.Data;
 using JalvaRel.IO.Core;
 using Modbus.Device;
-using JalvaRel.IO.F73.COM;
 using System.Diagnostics;
 using WeltaRel;
 using System.Collections.Concurrent;

@@ -9,7 +9,13 @@ namespace JalvaRel.IO.Switch
         : BaseViewModel
     {
         private int _port = 502;
-        private string _host = "192.168.15.240";
+        private string _host = DefaultHost;
+
+        /// <summary>
+        /// Host a new connection starts with: the SWITCH_HOST environment variable when set (runs
+        /// and tests point it at 127.0.0.1), otherwise the device's factory address.
+        /// </summary>
+        public static string DefaultHost { get; set; } = System.Environment.GetEnvironmentVariable("SWITCH_HOST") ?? "192.168.15.240";
         private bool _isUsb;
         private byte _deviceAddress = 1;
 

@@ -1,4 +1,3 @@
-using JalvaRel.Ble.DataModel;
 using Modbus.Device;
 using Modbus.IO;
 using System;
@@ -102,7 +101,7 @@ namespace JalvaRel.Wdm.DataModel
         }
 
         /// <summary>
-        /// Any type other than UsbHid and Tcp is treated as a serial port. On failure the transport
+        /// Any type other than Usb and Tcp is treated as a serial port. On failure the transport
         /// is closed and the master is disposed before the exception propagates.
         /// </summary>
         public ModbusMaster CreateMorbusMaster()
@@ -110,7 +109,7 @@ namespace JalvaRel.Wdm.DataModel
             ModbusMaster master = null;
             try
             {
-                if (Type == HostConnectionType.UsbHid)
+                if (Type == HostConnectionType.Usb)
                 {
                     var resource = new USBAdapter();
                     try
@@ -159,7 +158,7 @@ namespace JalvaRel.Wdm.DataModel
                 }
                 else
                 {
-                    var resource = new SerialPort(Serial, Baudrate, Parity, DataBits, StopBits);
+                    var resource = new SerialPort(Serial, Baudrate, (Parity)Parity, DataBits, (StopBits)StopBits);
                     try
                     {
                         master = ModbusSerialMaster.CreateRtu(resource);

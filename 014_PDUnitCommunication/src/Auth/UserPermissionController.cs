@@ -391,7 +391,7 @@ namespace PDUnit.Communication.Auth
         {
             try
             {
-                if (File.Exists(path))
+                if (System.IO.File.Exists(path))
                 {
                     var l = path.FileDeserializeAs<List<T>>();
                     if (l != null)

@@ -1,4 +1,3 @@
-using PDUnit.Communication.DataHandling;
 
 namespace PDUnit.Communication.Controller
 {

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using PDUnit.Communication.Auth;
 using JalvaRel.Data;
-using JalvaRel.Data.Xml;
 using netExtensionLib.Xml;
 
 #endregion
@@ -119,7 +118,7 @@ namespace PDUnit.Communication.Data
             var watch = new Stopwatch();
             watch.Start();
             Write(Frame.Wrap(DefaultEncoding.GetBytes(list.ToXml()), StackCommand.FilePushPrepare));
-            Write(Frame.Wrap(File.ReadAllBytes(path), StackCommand.FilePush));
+            Write(Frame.Wrap(System.IO.File.ReadAllBytes(path), StackCommand.FilePush));
             while (watch.Elapsed < span)
             {
                 if (!_communicationInterface.Connected)
@@ -609,8 +608,8 @@ namespace PDUnit.Communication.Data
                                 if (_communicationInterface.UserInfo == null)
                                     throw new AuthException(AuthError.WrongPassword);
                                 var file = Path.Combine(DataSource.UserRoot(_communicationInterface.UserInfo), PENDINGTASKFILE);
-                                if (File.Exists(file))
-                                    Write(Frame.Wrap(File.ReadAllBytes(file), StackCommand.TaskResponse));
+                                if (System.IO.File.Exists(file))
+                                    Write(Frame.Wrap(System.IO.File.ReadAllBytes(file), StackCommand.TaskResponse));
                                 else
                                     Write(Frame.Wrap(DefaultEncoding.GetBytes(string.Empty), StackCommand.TaskResponse));
                                 break;

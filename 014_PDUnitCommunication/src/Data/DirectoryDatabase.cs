@@ -40,7 +40,7 @@ public class DirectoryDatabase : IServerDataSource {
 	}
 
 	private static string MakeRelative(string absolute, string root) => absolute.Replace(root, string.Empty)
-			.TrimStart('\\')
+			.TrimStart('\\', '/')
 			.TrimEnd('/');
 
 	private static string CombineWithinRoot(string root, string path) {

@@ -74,7 +74,7 @@ namespace PDUnit.Communication.Data {
 			var stopwatch = new Stopwatch();
 			stopwatch.Start();
 			Write(Frame.Wrap(DefaultEncoding.GetBytes(list.ToXml()), StackCommand.FilePushPrepare));
-			Write(Frame.Wrap(File.ReadAllBytes(path), StackCommand.FilePush));
+			Write(Frame.Wrap(System.IO.File.ReadAllBytes(path), StackCommand.FilePush));
 			while (stopwatch.Elapsed < span) {
 				if (_communicationInterface.Connected == false) {
 					return false;
@@ -381,8 +381,8 @@ namespace PDUnit.Communication.Data {
 									throw new AuthException(AuthError.WrongPassword);
 								}
 								var taskFile = Path.Combine(DataSource.UserRoot(_communicationInterface.UserInfo), PENDINGTASKFILE);
-								if (File.Exists(taskFile)) {
-									Write(Frame.Wrap(File.ReadAllBytes(taskFile),StackCommand.TaskResponse));
+								if (System.IO.File.Exists(taskFile)) {
+									Write(Frame.Wrap(System.IO.File.ReadAllBytes(taskFile),StackCommand.TaskResponse));
 								}					
 								else {
 									Write(Frame.Wrap(DefaultEncoding.GetBytes(string.Empty), StackCommand.TaskResponse));
@@ -423,7 +423,7 @@ namespace PDUnit.Communication.Data {
 								var requestedPath = FileList.FromXml(DefaultEncoding.GetString(frame.Payload));
 								FileList fileStructure = null;
 								try {
-									fileStructure = DataSource.GetFileStructure(requestedPath, _communicationInterface.UserInfo);
+									fileStructure = await DataSource.GetFileStructure(requestedPath, _communicationInterface.UserInfo);
 								}
 								catch (Exception) {
 									throw new ErrorResponseException();

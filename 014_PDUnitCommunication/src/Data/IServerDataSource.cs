@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using PDUnit.Communication.Auth;
-using PDUnit.Communication.DataHandling;
 
 namespace PDUnit.Communication.Data
 {

@@ -128,7 +128,7 @@ public class UserDirectoryDatabase : IServerDataSource {
 		}
 
 		return absolute.Replace(root, string.Empty)
-			.TrimStart('\\')
+			.TrimStart('\\', '/')
 			.TrimEnd('/');
 	}
 

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace TORROZO.Conversion.Caldario
+namespace TORROZO.Conversion
 {
     /// <summary>
     /// Pack = 1 leaves no padding, so the fields add up to exactly 512 bytes (reserved pads the

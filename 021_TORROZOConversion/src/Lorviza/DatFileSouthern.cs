@@ -179,13 +179,13 @@ namespace  TORROZO.Conversion.Lorviza
             switch (Header.AmpUnit)
             {
                 case DataContentUnits.dBm:
-                    return MeasurementType.Db;
+                    return MeasurementType.UHF;
                 case DataContentUnits.mV:
-                    return MeasurementType.MV;
+                    return MeasurementType.HF;
                 case DataContentUnits.Percent:
                     return MeasurementType.Percent;
                 default:
-                    return MeasurementType.Db;
+                    return MeasurementType.UHF;
             }
         }
 

@@ -297,10 +297,10 @@ namespace TORROZO.Conversion.Shandong
                                 switch ((AmplitudeUnit)acPhase.amplitudeUnit)
                                 {
                                     case AmplitudeUnit.dBuV:
-                                        pdMatrix.MeasurementType = MeasurementType.DbMicroV;
+                                        pdMatrix.MeasurementType = MeasurementType.ACO_dBmkV;
                                         break;
                                     case AmplitudeUnit.mV:
-                                        pdMatrix.MeasurementType = MeasurementType.MilliV;
+                                        pdMatrix.MeasurementType = MeasurementType.ACO_mV;
                                         break;
                                 }
                                 if (setting != null)

@@ -1,8 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using JalvaRel.Data;
-using netExtensionLib.Collections;
-using netExtensionLib.Mathematics;
 
 namespace TORROZO.Conversion.Shandong
 {

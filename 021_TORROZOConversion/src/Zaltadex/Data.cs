@@ -1,12 +1,16 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace TORROZO.Conversion.Zaltadex
+namespace TORROZO.Conversion
 {
     public enum SignalSource : int
     {
         equipment = 1,
-        noise = 2
+        noise = 2,
+        Current = equipment,
+        Noise = noise,
+        Device = equipment,
+        BackgroundNoise = noise
     }
 
     /// <summary>
@@ -70,15 +74,21 @@ namespace TORROZO.Conversion.Zaltadex
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
         public byte[] maxAmplitude;
         /// <summary>
-        /// Size check: 338 + 4 × 4 limits/amplitudes = 354, + n = 358, + 154 reserved = 512.
+        /// Size check: 338 + 4 × 4 limits/amplitudes = 354, + n = 358, + 54 linked noise = 412,
+        /// + 24 GPS = 436, + 76 reserved = 512.
         /// </summary>
         public Int32 n;
+
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 54)]
+        public byte[] linkedNoiseData;
+
+        public ZaltadexGpsInfo GpsCoordinates;
 
         /// <summary>
         /// Reserved padding fills the record out to 512 bytes. Changing any field above means
         /// shrinking or growing this by the same amount.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 154)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 76)]
         public byte[] reserved;
     }
 
@@ -217,7 +227,8 @@ namespace TORROZO.Conversion.Zaltadex
         public byte sensorType;
         /// <summary>
         /// 338 + 8 limits + sensorType = 347, + n = 351, + frequency = 355, + 8 probabilities =
-        /// 363, + four signal values = 379, + 133 reserved = 512.
+        /// 363, + four signal values = 379, + bandwidth and two frequencies = 388, + 54 linked
+        /// noise = 442, + 24 GPS = 466, + 46 reserved = 512.
         /// </summary>
         public Int32 n;
 
@@ -239,7 +250,20 @@ namespace TORROZO.Conversion.Zaltadex
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
         public byte[] signalF2;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 133)]
+        public byte bandwidth;
+
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
+        public byte[] lowerFrequency;
+
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
+        public byte[] higherFrequency;
+
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 54)]
+        public byte[] linkedNoiseData;
+
+        public ZaltadexGpsInfo GpsCoordinates;
+
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 46)]
         public byte[] reserved;
     }
 
@@ -276,14 +300,17 @@ namespace TORROZO.Conversion.Zaltadex
         public byte sensorType;
         public Int32 n;
         /// <summary>
-        /// 338 + 8 + 1 + n = 351, + sampleRate = 359, + 8 = 367, + 145 reserved = 512.
+        /// 338 + 8 + 1 + n = 351, + sampleRate = 359, + 8 = 367, + 24 GPS = 391, + 121 reserved =
+        /// 512.
         /// </summary>
         public Int64 sampleRate;
 
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
         public byte[] PDTypeProbability;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 145)]
+        public ZaltadexGpsInfo GpsCoordinates;
+
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 121)]
         public byte[] reserved;
     }
 
@@ -321,14 +348,16 @@ namespace TORROZO.Conversion.Zaltadex
         [MarshalAs(UnmanagedType.U1)]
         public byte sensorType;
         /// <summary>
-        /// 338 + 8 + 1 + n = 351, + 8 = 359, + 153 reserved = 512.
+        /// 338 + 8 + 1 + n = 351, + 8 = 359, + 24 GPS = 383, + 129 reserved = 512.
         /// </summary>
         public Int32 n;
 
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
         public byte[] PDTypeProbability;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 153)]
+        public ZaltadexGpsInfo GpsCoordinates;
+
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 129)]
         public byte[] reserved;
     }
 
@@ -365,8 +394,8 @@ namespace TORROZO.Conversion.Zaltadex
         [MarshalAs(UnmanagedType.U1)]
         public byte sensorType;
         /// <summary>
-        /// The extra intervalUnit byte is why reserved is 152 here rather than the 153 of
-        /// ACPhasePattern. Total: 348 + n = 352, + 8 = 360, + 152 = 512.
+        /// The extra intervalUnit byte is why reserved is 128 here rather than the 129 of
+        /// ACPhasePattern. Total: 348 + n = 352, + 8 = 360, + 24 GPS = 384, + 128 = 512.
         /// </summary>
         public byte intervalUnit;
         public Int32 n;
@@ -374,7 +403,9 @@ namespace TORROZO.Conversion.Zaltadex
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
         public byte[] PDTypeProbability;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 152)]
+        public ZaltadexGpsInfo GpsCoordinates;
+
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 128)]
         public byte[] reserved;
     }
 
@@ -417,7 +448,8 @@ namespace TORROZO.Conversion.Zaltadex
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
         public byte[] higherFrequency;
         /// <summary>
-        /// 338 + 8 + 1 + 8 = 355, + m, n, p = 367, + 8 = 375, + 137 reserved = 512.
+        /// 338 + 8 + 1 + 8 = 355, + m, n, p = 367, + 8 = 375, + 54 linked noise = 429, + 24 GPS =
+        /// 453, + 59 reserved = 512.
         /// </summary>
         public Int32 m;
         public Int32 n;
@@ -426,7 +458,12 @@ namespace TORROZO.Conversion.Zaltadex
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
         public byte[] PDTypeProbability;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 137)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 54)]
+        public byte[] linkedNoiseData;
+
+        public ZaltadexGpsInfo GpsCoordinates;
+
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 59)]
         public byte[] reserved;
     }
 
@@ -465,9 +502,33 @@ namespace TORROZO.Conversion.Zaltadex
         AC_Phase = 0x32,
         AC_Pulse = 0x33,
         AC_Waveform = 0x34,
+        AC_PRPD = 0x35,
+        AC_PRPS = 0x36,
 
         TEV_Multi = 0x40,
-        TEV_Amp = 0x41
+        TEV_Amp = 0x41,
+        TEV_PRPD = 0x42,
+        TEV_PRPS = 0x43,
+
+        // Names other converters use for the same codes
+        TEV_AMPLITUDE = TEV_Amp,
+        AC_FEATURE = AC_Feature,
+        simpleACPRPD = AC_Phase,
+        simpleACFlyTime = AC_Pulse,
+        acWaveformInternal = AC_Waveform,
+        PRPD_Phase = UHF_PRPD,
+        PRPD_Waveform = UHF_PRPS,
+        PRPS_Phase = HF_PRPD,
+        PRPS_Waveform = HF_PRPS,
+        PRPDList = UHF_PRPD,
+        PRPBList = UHF_PRPS,
+        RadioPRPDList = HF_PRPD,
+        RadioPRPBList = HF_PRPS,
+        TEVList = TEV_Amp,
+        ACList = AC_Feature,
+        ACShape = AC_Phase,
+        ACFly = AC_Pulse,
+        ACWave = AC_Waveform
     }
 
     /// <summary>
@@ -483,6 +544,11 @@ namespace TORROZO.Conversion.Zaltadex
         type_int64 = 5,
         type_float = 6,
         type_double = 7,
+        BYTE = type_uint8,
+        INT32 = type_int32,
+        FLOAT32 = type_float,
+        Integer = type_int32,
+        Float = type_float,
     }
 
     public enum AmplitudeUnit : byte
@@ -510,7 +576,8 @@ namespace TORROZO.Conversion.Zaltadex
         mC = 21,
         uC = 22,
         nC = 23,
-        pC = 24
+        pC = 24,
+        PC = pC
     }
 
     /// <summary>
@@ -526,7 +593,9 @@ namespace TORROZO.Conversion.Zaltadex
         Snowy = 4,
         Fogy = 5,
         Thunder = 6,
-        Cloudy = 7
+        Cloudy = 7,
+        Undefind = Default,
+        Unknown = Default
     }
 
     /// <summary>
@@ -562,6 +631,19 @@ namespace TORROZO.Conversion.Zaltadex
         inter = 4,
         particle = 5,
         noise = 6,
-        unknown = 7
+        unknown = 7,
+        // The PDUnit app's names for the classes above
+        PD_TYPE_600 = corona,
+        PD_TYPE_602 = surface,
+        PD_TYPE_603 = inter,
+        PD_TYPE_604 = particle,
+        PD_TYPE_605 = noise,
+        PD_TYPE_606 = unknown,
+        BaoMianFangDian = PD_TYPE_600,
+        DaDianHe = PD_TYPE_602,
+        JiDianOrFuGuanYongLiuFangDian = PD_TYPE_603,
+        XiaoLeiDianFangDian = PD_TYPE_604,
+        DianJiDianXiFangDian = PD_TYPE_605,
+        BuZhi = PD_TYPE_606
     }
 }

@@ -11,7 +11,7 @@ using JalvaRel.Data.TDM;
 using JalvaRel.Setup.Standard;
 using Xunit;
 
-namespace EmbeddedRobotics.Tests.JalvaRel
+namespace EmbeddedRobotics.Tests.JalvaRelData
 {
     public class JalvaRelTests
     {

@@ -37,6 +37,13 @@ namespace JalvaRel.Data.TDM
         /// </summary>
         public bool[] TdrReady { get; set; }
 
+        /// <summary>
+        /// Positive and negative trigger levels of the channel, in ADC units.
+        /// </summary>
+        public short TriggerLevelP { get; set; }
+
+        public short TriggerLevelN { get; set; }
+
         public bool IsEnabled { get; set; }
 
         public bool IsReady { get; set; }
