@@ -4,7 +4,7 @@ using System;
 
 namespace YaseaPlugin
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [XamlCompilation(XamlCompilationOptions.Skip)]
     public partial class SRSStremingView : ContentView
     {
         public SRSStremingView()

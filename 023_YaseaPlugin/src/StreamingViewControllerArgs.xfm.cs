@@ -31,6 +31,7 @@ namespace YaseaPlugin
         RtmpStopped,
         RtmpConnecting,
         RtmpConnected,
-        Error
+        Error,
+        Starting, Started, Stopped, Stopping, Busy, NetworkResumed
     }
 }

@@ -11,6 +11,7 @@ namespace YaseaPlugin.Android
         public static void Init(FormsAppCompatActivity activity)
         {
             Instance = activity;
+            Xamarin.Forms.DependencyService.Register<IStreamingViewController, StreamingViewController>();
         }
     }
 }

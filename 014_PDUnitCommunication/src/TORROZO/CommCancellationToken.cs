@@ -20,5 +20,8 @@ namespace PDUnit.Communication.TORROZO
             get => _retry;
             set => _retry = value;
         }
+
+        /// <summary>Called by a running transfer once per item it processes (progress).</summary>
+        public System.Action ProcessCallback { get; set; }
     }
 }

@@ -6,7 +6,7 @@ using Android.Runtime;
 namespace Android.App
 {
 	[Register ("android/app/Activity", DoNotGenerateAcw = true)]
-	public partial class Activity : Java.Lang.Object
+	public partial class Activity : Android.Views.ContextThemeWrapper
 	{
 		public Activity ()
 		{

@@ -5,7 +5,7 @@ using Android.Runtime;
 namespace Android.OS
 {
 	[Register ("android/os/Handler", DoNotGenerateAcw = true)]
-	public class Handler : Java.Lang.Object
+	public partial class Handler : Java.Lang.Object
 	{
 		protected Handler (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
 		{

@@ -5,7 +5,7 @@ using Android.Runtime;
 namespace Java.IO
 {
 	[Register ("java/io/IOException", DoNotGenerateAcw = true)]
-	public class IOException : Java.Lang.Exception
+	public partial class IOException : Java.Lang.Exception
 	{
 		protected IOException (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
 		{

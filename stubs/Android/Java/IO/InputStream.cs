@@ -5,7 +5,7 @@ using Android.Runtime;
 namespace Java.IO
 {
 	[Register ("java/io/InputStream", DoNotGenerateAcw = true)]
-	public abstract class InputStream : Java.Lang.Object
+	public abstract partial class InputStream : Java.Lang.Object
 	{
 		protected InputStream (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
 		{

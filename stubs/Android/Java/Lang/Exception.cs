@@ -5,7 +5,7 @@ using Android.Runtime;
 namespace Java.Lang
 {
 	[Register ("java/lang/Exception", DoNotGenerateAcw = true)]
-	public class Exception : Throwable
+	public partial class Exception : Throwable
 	{
 		protected Exception (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
 		{

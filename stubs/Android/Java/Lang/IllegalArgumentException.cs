@@ -5,7 +5,7 @@ using Android.Runtime;
 namespace Java.Lang
 {
 	[Register ("java/lang/IllegalArgumentException", DoNotGenerateAcw = true)]
-	public class IllegalArgumentException : RuntimeException
+	public partial class IllegalArgumentException : RuntimeException
 	{
 		protected IllegalArgumentException (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
 		{

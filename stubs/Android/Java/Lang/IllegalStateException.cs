@@ -5,7 +5,7 @@ using Android.Runtime;
 namespace Java.Lang
 {
 	[Register ("java/lang/IllegalStateException", DoNotGenerateAcw = true)]
-	public class IllegalStateException : RuntimeException
+	public partial class IllegalStateException : RuntimeException
 	{
 		protected IllegalStateException (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
 		{

@@ -5,7 +5,7 @@ using Android.Runtime;
 namespace Java.Lang
 {
 	[Register ("java/lang/RuntimeException", DoNotGenerateAcw = true)]
-	public class RuntimeException : Exception
+	public partial class RuntimeException : Exception
 	{
 		protected RuntimeException (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
 		{

@@ -1,0 +1,339 @@
+// Part of the Android host stand-in: the commands read from stdin (tap, type, back, show, quit), done on the main
+// looper as a touch or key press would be.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.App;
+using Android.OS;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace AndroidHost
+{
+	sealed class Commands
+	{
+		readonly PageText printer;
+		int printVersion;
+
+		public Commands (PageText printer)
+		{
+			this.printer = printer;
+		}
+
+		/// <summary>Prints the page once the work the last command started has settled (400 ms without a newer command).</summary>
+		public void PrintSoon (Handler handler)
+		{
+			var version = ++printVersion;
+			handler.PostDelayed (() => {
+				if (version == printVersion)
+					printer.Print ();
+			}, 400);
+		}
+
+		/// <summary>Runs one command line; false when the host should stop.</summary>
+		public bool Execute (string line)
+		{
+			line = line.Trim ();
+			if (line.Length == 0)
+				return true;
+			var space = line.IndexOf (' ');
+			var verb = (space < 0 ? line : line.Substring (0, space)).ToLowerInvariant ();
+			var rest = space < 0 ? "" : line.Substring (space + 1).Trim ();
+			try {
+				switch (verb) {
+				case "quit":
+				case "exit":
+					return false;
+				case "show":
+					break;
+				case "back":
+					Back ();
+					break;
+				case "tap":
+					if (!Tap (Unquote (rest)))
+						Console.WriteLine ($"[host] nothing shows '{rest}'");
+					break;
+				case "broadcast":
+					var parts = rest.Split (' ', StringSplitOptions.RemoveEmptyEntries);
+					var intent = new Android.Content.Intent (parts.FirstOrDefault () ?? "");
+					foreach (var pair in parts.Skip (1).Select (p => p.Split ('=', 2)))
+						intent.PutExtra (pair[0], pair.Length > 1 ? pair[1] : "");
+					Android.App.Application.Context.SendBroadcast (intent);
+					break;
+				case "type":
+					var (field, text) = SplitField (rest);
+					if (!Type (field, text))
+						Console.WriteLine ($"[host] no entry '{field}'");
+					break;
+				default:
+					Console.WriteLine ("[host] commands: tap TEXT | type FIELD TEXT | back | broadcast ACTION [NAME=VALUE]... | show | quit");
+					break;
+				}
+			} catch (Exception e) {
+				Console.WriteLine ("[host] " + verb + " failed: " + e);
+			}
+			return ActivityManager.Top != null;
+		}
+
+		static string Unquote (string s) => s.Length >= 2 && s[0] == '"' && s[s.Length - 1] == '"' ? s.Substring (1, s.Length - 2) : s;
+
+		static (string field, string text) SplitField (string rest)
+		{
+			if (rest.StartsWith ("\"", StringComparison.Ordinal)) {
+				var end = rest.IndexOf ('"', 1);
+				if (end > 0)
+					return (rest.Substring (1, end - 1), Unquote (rest.Substring (end + 1).Trim ()));
+			}
+			var space = rest.IndexOf (' ');
+			return space < 0 ? (rest, "") : (rest.Substring (0, space), Unquote (rest.Substring (space + 1).Trim ()));
+		}
+
+		static void Back ()
+		{
+			var dialog = Forms.Dialogs.FirstOrDefault ();
+			if (dialog != null) {
+				dialog.Answer (null);
+				return;
+			}
+			var alert = AlertDialog.Showing.FirstOrDefault ();
+			if (alert != null) {
+				if (alert.Cancelable)
+					alert.Dismiss ();
+				return;
+			}
+			switch (PageText.VisiblePage ()) {
+			case FlyoutPage flyout when flyout.IsPresented:
+				flyout.IsPresented = false;
+				return;
+			}
+			ActivityManager.Top?.OnBackPressed ();
+		}
+
+		/// <summary>Presses what shows the text: exact match (ignoring case) first, else the first that contains it.</summary>
+		static bool Tap (string text)
+		{
+			var targets = Targets ().ToList ();
+			var target = targets.FirstOrDefault (t => string.Equals (t.text?.Trim (), text, StringComparison.OrdinalIgnoreCase)).press
+				?? targets.FirstOrDefault (t => t.text != null && t.text.IndexOf (text, StringComparison.OrdinalIgnoreCase) >= 0).press;
+			if (target == null)
+				return false;
+			target ();
+			return true;
+		}
+
+		static IEnumerable<(string text, Action press)> Targets ()
+		{
+			foreach (var dialog in Forms.Dialogs.ToArray ())
+				foreach (var button in dialog.Buttons)
+					yield return (button, () => dialog.Answer (button));
+			foreach (var alert in AlertDialog.Showing.ToArray ())
+				foreach (var button in alert.Buttons.ToArray ())
+					yield return (button, () => alert.Click (button));
+			var page = PageText.VisiblePage ();
+			if (page == null)
+				yield break;
+			foreach (var item in PageText.ToolbarItems (page))
+				yield return (item.Text, () => ((IMenuItemController) item).Activate ());
+			foreach (var target in PageTargets (page))
+				yield return target;
+			for (Element e = page; e != null; e = e.Parent) {
+				if (e is FlyoutPage flyout && !flyout.IsPresented)
+					yield return ("menu", () => flyout.IsPresented = true);
+			}
+		}
+
+		static IEnumerable<(string, Action)> PageTargets (Page page)
+		{
+			switch (page) {
+			case TabbedPage tabbed:
+				foreach (var child in tabbed.Children)
+					yield return (child.Title, () => tabbed.CurrentPage = child);
+				if (tabbed.CurrentPage is ContentPage current)
+					foreach (var t in ViewTargets (current.Content))
+						yield return t;
+				break;
+			case FlyoutPage flyout:
+				foreach (var t in PageTargets (flyout.Flyout))
+					yield return t;
+				break;
+			case ContentPage content:
+				foreach (var t in ViewTargets (content.Content))
+					yield return t;
+				break;
+			}
+		}
+
+		static IEnumerable<(string, Action)> ViewTargets (Element element)
+		{
+			if (element == null || element is VisualElement v && !v.IsVisible)
+				yield break;
+			switch (element) {
+			case Button button:
+				yield return (button.Text, () => ((IButtonController) button).SendClicked ());
+				yield break;
+			case ImageButton imageButton:
+				yield return (imageButton.AutomationId, () => ((IButtonController) imageButton).SendClicked ());
+				yield break;
+			case Switch toggle:
+				yield return (toggle.AutomationId, () => toggle.IsToggled = !toggle.IsToggled);
+				yield break;
+			case CheckBox check:
+				yield return (check.AutomationId, () => check.IsChecked = !check.IsChecked);
+				yield break;
+			case Label label:
+				var tap = Gesture (label);
+				if (tap.gesture != null)
+					yield return (label.FormattedText?.ToString () ?? label.Text, () => tap.gesture.SendTapped (tap.view));
+				yield break;
+			case ListView list:
+				int index = 0;
+				foreach (var cell in PageText.Cells (list)) {
+					var row = index++;
+					var tapped = cell;
+					foreach (var text in CellTexts (cell))
+						yield return (text, () => TapRow (list, tapped, row));
+					if (cell is ViewCell viewCell)
+						foreach (var inner in ViewTargets (viewCell.View))
+							yield return inner;
+				}
+				yield break;
+			case TableView table:
+				var model = ((ITableViewController) table).Model;
+				for (int s = 0; s < table.Root.Count; s++)
+					for (int r = 0; r < table.Root[s].Count; r++) {
+						var cell = table.Root[s][r];
+						int section = s, position = r;
+						foreach (var text in CellTexts (cell))
+							yield return (text, () => {
+								if (cell is SwitchCell toggle)
+									toggle.On = !toggle.On;
+								model.RowSelected (section, position);
+							});
+						if (cell is ViewCell viewCell)
+							foreach (var inner in ViewTargets (viewCell.View))
+								yield return inner;
+					}
+				yield break;
+			case ItemsView items:
+				foreach (var (item, view) in PageText.ItemViewsWithItems (items)) {
+					var inner = ViewTargets (view).ToList ();
+					foreach (var t in inner)
+						yield return t;
+					if (items is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None) {
+						var chosen = item;
+						foreach (var text in Texts (view))
+							yield return (text, () => selectable.SelectedItem = chosen);
+					}
+				}
+				yield break;
+			}
+			foreach (var child in ((IElementController) element).LogicalChildren)
+				foreach (var t in ViewTargets (child))
+					yield return t;
+		}
+
+		static void TapRow (ListView list, Cell cell, int row)
+		{
+			if (list.IsGroupingEnabled) {
+				var templated = ((ITemplatedItemsView<Cell>) list).TemplatedItems;
+				var path = templated.GetGroupAndIndexOfItem (cell.BindingContext);
+				list.NotifyRowTapped (path.Item1, path.Item2, cell);
+			} else
+				list.NotifyRowTapped (row, cell);
+		}
+
+		/// <summary>The nearest tap gesture on the view or the views holding it.</summary>
+		static (TapGestureRecognizer gesture, View view) Gesture (View view)
+		{
+			for (Element e = view; e is View v; e = e.Parent) {
+				var tap = v.GestureRecognizers.OfType<TapGestureRecognizer> ().FirstOrDefault ();
+				if (tap != null)
+					return (tap, v);
+			}
+			return (null, null);
+		}
+
+		static IEnumerable<string> CellTexts (Cell cell)
+		{
+			switch (cell) {
+			case TextCell text:
+				yield return text.Text;
+				if (!string.IsNullOrEmpty (text.Detail))
+					yield return text.Detail;
+				break;
+			case SwitchCell toggle:
+				yield return toggle.Text;
+				break;
+			case EntryCell entry:
+				yield return entry.Label;
+				break;
+			case ViewCell view:
+				foreach (var t in Texts (view.View))
+					yield return t;
+				break;
+			}
+		}
+
+		static IEnumerable<string> Texts (Element element)
+		{
+			if (element is Label label)
+				yield return label.FormattedText?.ToString () ?? label.Text;
+			if (element == null)
+				yield break;
+			foreach (var child in ((IElementController) element).LogicalChildren)
+				foreach (var t in Texts (child))
+					yield return t;
+		}
+
+		/// <summary>Types into the entry (or editor, search bar, entry cell, prompt) named by placeholder or AutomationId, then completes it.</summary>
+		static bool Type (string field, string text)
+		{
+			bool Named (string placeholder, string id) => string.Equals (placeholder, field, StringComparison.OrdinalIgnoreCase) || string.Equals (id, field, StringComparison.OrdinalIgnoreCase);
+			var prompt = Forms.Dialogs.FirstOrDefault (d => d.IsPrompt && (string.Equals (field, "prompt", StringComparison.OrdinalIgnoreCase) || Named (d.Placeholder, d.Title)));
+			if (prompt != null) {
+				prompt.Answer (prompt.Buttons.FirstOrDefault (), text);
+				return true;
+			}
+			var page = PageText.VisiblePage ();
+			if (page == null)
+				return false;
+			foreach (var element in All (page)) {
+				switch (element) {
+				case Entry entry when Named (entry.Placeholder, entry.AutomationId):
+					entry.Text = text;
+					entry.SendCompleted ();
+					return true;
+				case Editor editor when Named (editor.Placeholder, editor.AutomationId):
+					editor.Text = text;
+					editor.SendCompleted ();
+					return true;
+				case SearchBar search when Named (search.Placeholder, search.AutomationId):
+					search.Text = text;
+					((ISearchBarController) search).OnSearchButtonPressed ();
+					return true;
+				case EntryCell cell when Named (cell.Placeholder, cell.Label) || Named (cell.AutomationId, null):
+					cell.Text = text;
+					cell.SendCompleted ();
+					return true;
+				}
+			}
+			return false;
+		}
+
+		static IEnumerable<Element> All (Element element)
+		{
+			yield return element;
+			IEnumerable<Element> children = ((IElementController) element).LogicalChildren;
+			if (element is TableView table)
+				children = table.Root.SelectMany (s => s).Cast<Element> ();
+			if (element is ListView list)
+				children = PageText.Cells (list);
+			if (element is TabbedPage tabbed)
+				children = tabbed.CurrentPage == null ? Enumerable.Empty<Element> () : new[] { tabbed.CurrentPage };
+			foreach (var child in children)
+				foreach (var e in All (child))
+					yield return e;
+		}
+	}
+}
