@@ -75,11 +75,11 @@ namespace Classification
 			ProcessingMode actualMode, uint[] enabledChannels, bool useFilters)
 		{
 			PdExpertResult result = new PdExpertResult (settings);
-			if (actualMode == ProcessingMode.Matrix) {
+			if (actualMode == ProcessingMode.MatrixSum) {
 				// A missing or empty matrix set switches to the pulse path. Line 83 then
 				// dereferences pulses, so pulses itself must not be null.
 				if (pulses == null || pulses.Matrix == null || !pulses.Matrix.Any (m => m.Items.Count > 0)) {
-					actualMode = ProcessingMode.Pulses;
+					actualMode = ProcessingMode.Matrix;
 				}
 			}
 			if (pulses.Any (c => c.IsEnabled)) {
@@ -97,10 +97,10 @@ namespace Classification
 						if (canUse) {
 							ThresholdUsage usage = ThresholdUsage.Default;
 							double ampFactor = 1.0;
-							if (actualMode == ProcessingMode.Matrix) {
+							if (actualMode == ProcessingMode.MatrixSum) {
 								if (pulses.Matrix != null) {
 									// If no enabled matrix exists for the channel, it produces no
-									// result in Matrix mode.
+									// result in MatrixSum mode.
 									IPdMatrix matrix = pulses.Matrix.FirstOrDefault (m => m.Channel == channel.Number && m.IsEnabled);
 									if (matrix != null) {
 										if (matrix.IsHf) {
@@ -112,7 +112,7 @@ namespace Classification
 										// A usage stored on the matrix overrides the HF choice
 										// made from IsHf, unless it is 255.
 										if ((int)matrix.Usage != 255) {
-											usage = matrix.Usage;
+											usage = (ThresholdUsage)matrix.Usage;
 										}
 										TransferMatrix tm = TransferMatrix.Convert (matrix, 256, 128, true);
 										if (tm == null) {
@@ -167,7 +167,7 @@ namespace Classification
 								}
 								IPdMatrix matrix = channel.Owner?.Matrix?.FirstOrDefault (m => m.Channel == channel.Number && m.IsEnabled);
 								if (matrix != null && (int)matrix.Usage != 255) {
-									usage = matrix.Usage;
+									usage = (ThresholdUsage)matrix.Usage;
 								}
 								ClassifierAndSettings classifier = GetByUsage (usage);
 								if (classifier == null) {
@@ -192,7 +192,7 @@ namespace Classification
 									if (classificationResult.Mapping != null && classificationResult.AllClasses.Count == 0)
 										classificationResult.AllClasses.Add (classificationResult);
 									PDDomain domain = new PDDomain (channel.Number, channel,
-										useFilters ? channel.Where (p => ComplexPulseTools.CanUsePulse (p)) : channel.Where (p => p.FilterState != FilterState.Raw))
+										useFilters ? channel.Where (p => ComplexPulseTools.CanUsePulse (p)) : channel.Where (p => p.FilterState != FilterState.Void))
 									{ ClassificationResult = new PDDomainClassifierResult (classificationResult, settings, tm) };
 									if (Convert (usage, ampFactor, domain, classificationResult, classifier, tm, out PatternTypeMapping mapping)) {
 										domain.ClassificationResult.SelectedOrConverted = mapping;

@@ -51,7 +51,7 @@ namespace JalvaRel.PdExpert
 
 		/// <summary>
 		/// Rescales a device matrix onto mx × my cells. With useFilters the user noise level of
-		/// the matrix drops the cells below it.
+		/// the matrix drops the cells below it (by magnitude for HF, whose amplitude has a sign).
 		/// </summary>
 		public static TransferMatrix Convert(IPdMatrix source, int mx, int my, bool useFilters)
 		{
@@ -76,7 +76,7 @@ namespace JalvaRel.PdExpert
 				if (item.Count <= 0)
 					continue;
 				var amp = PDMatrix.Scale(item.Y, 0, source.My - 1, source.MinAmp, source.MaxAmp);
-				if (noise.HasValue && Math.Abs(amp) < noise.Value)
+				if (noise.HasValue && (source.IsHf ? Math.Abs(amp) : amp) < noise.Value)
 					continue;
 				var x = (int)Math.Round(PDMatrix.Scale(item.X, 0, source.Mx - 1, 0, mx - 1));
 				var y = (int)Math.Round(PDMatrix.Scale(item.Y, 0, source.My - 1, 0, my - 1));
