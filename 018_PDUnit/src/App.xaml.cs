@@ -21,8 +21,15 @@ namespace PDUnit
             MenuPage.SetView<AboutPage>(CustomVersionInfo.Current);
         }
 
+        /// <summary>
+        /// Back to the start page (TaskBroadcastReceiver, after a task file was handed in: the
+        /// tasks page takes it when shown next).
+        /// </summary>
         public void ResetMainPage()
         {
+            MainPage = new MainPage();
+
+            MenuPage.SetView<AboutPage>(CustomVersionInfo.Current);
         }
 
         /// <summary>

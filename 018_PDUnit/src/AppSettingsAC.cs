@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using JalvaRel.Engine.Fir;
-using JalvaRel.PdExpert.CommandLines;
 
 namespace PDUnit
 {

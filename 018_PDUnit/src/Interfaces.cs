@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using IDevice = JalvaRel.BLE.IDevice;
 
 namespace PDUnit
 {

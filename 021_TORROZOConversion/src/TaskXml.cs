@@ -49,9 +49,9 @@ namespace TORROZO.Conversion
             return XDocument.Parse(xml).Root.Elements("task").Select(e => FromElement(e, provider)).ToList();
         }
 
-        public static string Save(List<TaskXml> tasks)
+        public static XDocument Save(List<TaskXml> tasks)
         {
-            return new XDocument(new XElement("tasks", tasks.Select(ToElement))).ToString();
+            return new XDocument(new XElement("tasks", tasks.Select(ToElement)));
         }
 
         private static TaskXml FromElement(XElement e, TaskProviderXml provider)

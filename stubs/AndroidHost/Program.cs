@@ -27,7 +27,7 @@ namespace AndroidHost
 	{
 		/// <summary>The apps' short names and the assemblies of their Android heads.</summary>
 		static readonly Dictionary<string, string> heads = new Dictionary<string, string> (StringComparer.OrdinalIgnoreCase) {
-			["PDUnit"] = "PDUnit.Droid",
+			["PDUnit"] = "PDUnit.Android",
 			["BLE"] = "JalvaRel.BLE.Gui.Droid",
 		};
 

@@ -3,7 +3,7 @@ namespace JalvaRel.Data
     /// <summary>
     /// A sensor or source position in meters.
     /// </summary>
-    public class SensorPoint
+    public partial class SensorPoint
     {
         public SensorPoint(double x, double y, double z)
         {

@@ -8,5 +8,6 @@ namespace JalvaRel.Data
         mV = 0,
         dBmkV = 1,
         V = 2,
+        pC = 3,
     }
 }

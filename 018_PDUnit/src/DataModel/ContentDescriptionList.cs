@@ -1,4 +1,3 @@
-using PDUnit.Helpers;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 

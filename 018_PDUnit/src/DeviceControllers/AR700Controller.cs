@@ -4,13 +4,13 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using JalvaRel.BLE;
-using JalvaRel.Data.Extensions;
+using JalvaRel.Data;
 using JalvaRel.IO.F73;
 using PDUnit.Communication;
 using PDUnit.DataModel;
 using PDUnit.ViewModels;
 using PDUnit.Views;
-using TORROZO.Conversion.F73;
+using IDevice = JalvaRel.BLE.IDevice;
 using Xamarin.Forms;
 
 namespace PDUnit.DeviceControllers

@@ -4,7 +4,8 @@ using JalvaRel.Data.AR700Wireless;
 using JalvaRel.IO;
 using JalvaRel.IO.F73;
 using PDUnit.Communication;
-using PDUnit.Template.SelfTest;
+using PDUnit.DataModel;
+using IDevice = JalvaRel.BLE.IDevice;
 using PDUnit.ViewModels;
 using PDUnit.Views;
 using System;
@@ -84,7 +85,7 @@ namespace PDUnit.DeviceControllers {
                     Version = (Math.Round(adv.Ver / 100d, 2)).ToString(nfi) + "/" + adv.AlteraVer.ToString(nfi) + "/" + (Math.Round(adv.BluetoothVer / 100d, 2)).ToString(nfi) + "/" + (Math.Round(adv.PfrVer / 100d, 2)).ToString(nfi),
                     Serial = adv.DeviceNumber,
                     Sensor = (DeviceSensor)adv.Sensor,
-                    Battery = (int)Math.Min(adv.BatPercent, 100),
+                    Battery = (int)Math.Min(adv.BatPercent, (byte)100),
                     SoftVersion = adv.SoftVersion,
                 };
                 return res;

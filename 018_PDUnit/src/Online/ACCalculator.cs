@@ -266,17 +266,17 @@ namespace PDUnit.Online
         {
             switch (type)
             {
-                case MeasurementType.Voltage:
+                case MeasurementType.UHF:
                     convert = true;
                     min = -80;
                     break;
-                case MeasurementType.MRD:
-                case MeasurementType.Charge:
+                case MeasurementType.Millivolt:
+                case MeasurementType.HF:
                     convert = false;
                     min = 0;
                     break;
-                case MeasurementType.MRDLog:
-                case MeasurementType.ChargeLog:
+                case MeasurementType.dBmV:
+                case MeasurementType.ACO_dBmkV:
                     convert = true;
                     min = -10;
                     break;

@@ -4,18 +4,14 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using JalvaRel.Data;
-using JalvaRel.Data.F73;
 using JalvaRel.Data.TDM;
 using PDUnit.Communication;
 using System.Threading;
 using PDUnit.DataModel;
 using JalvaRel.Engine.Wrappers;
-using JalvaRel.Data.F73.Interfaces;
-using JalvaRel.SharedControls.Graphics.Curve;
 using PDUnit.ViewModels;
 using JalvaRel.IO.F73;
-using JalvaRel.Data.Extensions;
-using ACCalculator;
+using static PDUnit.Online.ACCalculator;
 using JalvaRel.SharedControls;
 using JalvaRel.PdExpert;
 using netExtensionLib;
@@ -181,9 +177,9 @@ namespace PDUnit.Online
 
                     return WaveformFile.ToByteArray(
 
-                        _last.MeasurementType == MeasurementType.RFCT ?
-                        WaveformUniys.Milivolts :
-                        WaveformUniys.Pikocoloumb,
+                        _last.MeasurementType == MeasurementType.HFCT ?
+                        WaveformUniys.mV :
+                        WaveformUniys.pC,
 
                         _last.Parent.Freq * 128,
                         amplitudes.ToArray());

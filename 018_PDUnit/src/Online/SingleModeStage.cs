@@ -20,5 +20,13 @@ namespace PDUnit.Online
         /// производится вывод результата с ожиданием следующего фронта.
         /// </summary>
         Completed,
+        /// <summary>
+        /// Single mode is not running.
+        /// </summary>
+        Idle,
+        /// <summary>
+        /// Single mode was stopped; the shown data is dropped.
+        /// </summary>
+        Stop,
     }
 }

@@ -9,6 +9,7 @@ using PDUnit.Communication.Auth;
 using PDUnit.Communication.Data;
 using PDUnit.Communication.IO;
 using PDUnit.Communication.TORROZO;
+using File = System.IO.File;
 using PDUnit.DataModel;
 using PDUnit.Views;
 using Xamarin.Forms;

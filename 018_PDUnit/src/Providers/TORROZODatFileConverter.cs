@@ -2,9 +2,7 @@ using JalvaRel.Data;
 using Newtonsoft.Json;
 using OxyPlot;
 using PDUnit.DataModel;
-using PDUnit.Device;
 using TORROZO.Conversion;
-using TORROZO.Conversion.TransferFunction;
 using TORROZO.Conversion.Utils;
 using System;
 using System.Collections.Generic;
@@ -121,9 +119,9 @@ namespace PDUnit.Providers
             {
                 var result = new Dictionary<TORROZO.Conversion.PDType, byte>();
 
-                // Expert probabilities are computed only for Width-type matrices; every other type
+                // Expert probabilities are computed only for UHF matrices; every other type
                 // gets an empty map, and the pattern probability arrays then keep their defaults.
-                if (source?.Matrix == null || source.Matrix.MeasurementType != MeasurementType.Width)
+                if (source?.Matrix == null || source.Matrix.MeasurementType != MeasurementType.UHF)
                     return new Dictionary<TORROZO.Conversion.PDType, byte>();
 
                 var device = new JalvaRel.Data.PdChannelCollection<JalvaRel.Data.IComplexPulse>();
@@ -225,13 +223,13 @@ namespace PDUnit.Providers
             var sn = task?.GetParam("SN");
 
             // For a noise recording the test position code and name are taken from the first
-            // finished UT sibling task, if one exists; the serial number has already been read
+            // finished measurement sibling task, if one exists; the serial number has already been read
             // from the original task.
             if (signalSource == SignalSource.Noise)
             {
                 if (task != null && task.Type == TaskType.Noise && task.Owner != null)
                 {
-                    var t = task.Owner.Subs.FirstOrDefault(s => s.Type == TaskType.UT && s.IsDone);
+                    var t = task.Owner.Subs.FirstOrDefault(s => s.Type == TaskType.Default && s.IsDone);
                     if (t != null) task = t;
                 }
             }
@@ -350,7 +348,7 @@ namespace PDUnit.Providers
             {
                 if (task != null && task.Type == TaskType.Noise && task.Owner != null)
                 {
-                    var t = task.Owner.Subs.FirstOrDefault(s => s.Type == TaskType.UT && s.IsDone);
+                    var t = task.Owner.Subs.FirstOrDefault(s => s.Type == TaskType.Default && s.IsDone);
                     if (t != null) task = t;
                 }
             }
@@ -688,7 +686,7 @@ namespace PDUnit.Providers
             {
                 if (task != null && task.Type == TaskType.Noise && task.Owner != null)
                 {
-                    var t = task.Owner.Subs.FirstOrDefault(s => s.Type == TaskType.UT && s.IsDone);
+                    var t = task.Owner.Subs.FirstOrDefault(s => s.Type == TaskType.Default && s.IsDone);
                     if (t != null) task = t;
                 }
             }
@@ -712,9 +710,9 @@ namespace PDUnit.Providers
             var max = 5000f;
             var min = 0f;
             Byte amplitudeUnit = 6;
-            // Non-RF sensors are marked as inductive (0x01) with unit 4 and range -20..100; RF
+            // Non-HFCT sensors are marked as inductive (0x01) with unit 4 and range -20..100; HFCT
             // keeps unit 6, range 0..5000, and sensor type 255.
-            if (source.Matrix.MeasurementType != MeasurementType.RF)
+            if (source.Matrix.MeasurementType != MeasurementType.HFCT)
             {
                 inductive = 0x01;
                 amplitudeUnit = 4;

@@ -2,6 +2,7 @@ using JalvaRel.Data;
 using JalvaRel.Data.TDM;
 using JalvaRel.IO;
 using PDUnit.Online;
+using TORROZO.Conversion;
 using TORROZO.Conversion.Zaltadex;
 using TORROZO.Conversion.Utils;
 using System;
@@ -90,9 +91,9 @@ namespace PDUnit.Providers
             try
             {
                 var result = new Dictionary<PDType, byte>();
-                // Only PRPD matrices get an expert result. Every other type, and any failure,
+                // Only UHF matrices get an expert result. Every other type, and any failure,
                 // gives an empty dictionary.
-                if (source?.Matrix == null || source.Matrix.MeasurementType != JalvaRel.Data.MeasurementType.PRPD)
+                if (source?.Matrix == null || source.Matrix.MeasurementType != JalvaRel.Data.MeasurementType.UHF)
                     return new Dictionary<PDType, byte>();
                 var channels = new PdChannelCollection<IComplexPulse>();
                 channels.Add(0, new PdChannel<IComplexPulse>(0, channels) { IsEnabled = true });
@@ -184,7 +185,7 @@ namespace PDUnit.Providers
             // itself.
             if (signalSource == SignalSource.BackgroundNoise && task != null && task.Type == DataModel.TaskType.Noise && task.Owner !=null)
             {
-                var subtask = task.Owner.Subs.FirstOrDefault(s => s.Type == DataModel.TaskType.Measure && s.IsDone);
+                var subtask = task.Owner.Subs.FirstOrDefault(s => s.Type == DataModel.TaskType.Default && s.IsDone);
                 if (subtask != null)
                     task = subtask;
             }
@@ -299,7 +300,7 @@ namespace PDUnit.Providers
 
             if (signalSource == SignalSource.BackgroundNoise && task != null && task.Type == DataModel.TaskType.Noise && task.Owner != null)
             {
-                var subtask = task.Owner.Subs.FirstOrDefault(s => s.Type == DataModel.TaskType.Measure && s.IsDone);
+                var subtask = task.Owner.Subs.FirstOrDefault(s => s.Type == DataModel.TaskType.Default && s.IsDone);
                 if (subtask != null)
                     task = subtask;
             }
@@ -611,7 +612,7 @@ namespace PDUnit.Providers
 
             if (signalSource == SignalSource.BackgroundNoise && task != null && task.Type == DataModel.TaskType.Noise && task.Owner != null)
             {
-                var subtask = task.Owner.Subs.FirstOrDefault(s => s.Type == DataModel.TaskType.Measure && s.IsDone);
+                var subtask = task.Owner.Subs.FirstOrDefault(s => s.Type == DataModel.TaskType.Default && s.IsDone);
                 if (subtask != null)
                     task = subtask;
             }
@@ -731,7 +732,7 @@ namespace PDUnit.Providers
             FlyTimeMatrix flyTimeMatrix = new FlyTimeMatrix();
             using (RuntimePlayer player = new RuntimePlayer(file, true))
             {
-                ACCalculator.ACResult result = null;
+                ACCalculator.ACResult res = null;
 
                 for (int i = 0; i < player.IndexKeys.Length; i++)
                 {
@@ -744,13 +745,13 @@ namespace PDUnit.Providers
                             flyTimeMatrix.Append(mdata.Data[0]);
                             // Only the first block that yields a result supplies the feature
                             // values. Later blocks only raise maxSignal through their pulse peaks.
-                            if (result == null)
+                            if (res == null)
                             {
-                                result = ACCalculator.TryCalculate(mdata.Data[0], null);
-                                if (result != null)
+                                res = ACCalculator.TryCalculate(mdata.Data[0], null);
+                                if (res != null)
                                 {
-                                    if (result.Peak > maxSignal)
-                                        maxSignal = result.Peak;
+                                    if (res.Peak > maxSignal)
+                                        maxSignal = res.Peak;
                                 }
                             }
                             else
@@ -768,12 +769,12 @@ namespace PDUnit.Providers
                 maxSignal = GetMaxLimit(maxSignal);
                 featurePattern.maxLimit = FloatMarshal.ToBytes((float)maxSignal);
 
-                if (result != null)
+                if (res != null)
                 {
-                    featurePattern.signalPeak = FloatMarshal.ToBytes((float)result.Peak);
-                    featurePattern.signalRMS = FloatMarshal.ToBytes((float)result.Rms);
-                    featurePattern.signalF1 = FloatMarshal.ToBytes((float)result.P50);
-                    featurePattern.signalF2 = FloatMarshal.ToBytes((float)result.P100);
+                    featurePattern.signalPeak = FloatMarshal.ToBytes((float)res.Peak);
+                    featurePattern.signalRMS = FloatMarshal.ToBytes((float)res.Rms);
+                    featurePattern.signalF1 = FloatMarshal.ToBytes((float)res.P50);
+                    featurePattern.signalF2 = FloatMarshal.ToBytes((float)res.P100);
                 }
             }
 

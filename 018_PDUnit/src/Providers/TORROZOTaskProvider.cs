@@ -6,7 +6,9 @@ namespace PDUnit.Providers
     using JalvaRel.BLE.Standard;
     using JalvaRel.Data.Standard;
     using PDUnit.DataModel;
+    using PDUnit.Communication;
     using PDUnit.Communication.TORROZO;
+    using TORROZO.Conversion;
     using System.Threading.Tasks;
     using System.IO.Compression;
     using System.IO;
@@ -842,7 +844,7 @@ namespace PDUnit.Providers
                             Group = TaskGroup.MainGrpup,
                             Id = tm.Id,
                             Name = tm.Name,
-                            Measurement = tm.Type,
+                            Measurement = (TaskMeasurement)(byte)tm.Type,
                             Order = order_main++
                         };
                         tasks.Tasks.Add(mt);
@@ -868,13 +870,13 @@ namespace PDUnit.Providers
                                 Name = Translate.Get("NoiseTask"),
                                 Priority = TaskPriority.Mandatory,
                                 Type = TaskType.Noise,
-                                Measurement = tm.Type
+                                Measurement = (TaskMeasurement)(byte)tm.Type
                             };
                             // For YPPD the substation's own type overrides the top-level type, for
                             // both the substation and its noise task.
                             if (this.Provider == TORROZO.Conversion.TaskProviderXml.YPPD)
                             {
-                                st.Measurement = ts.Type;
+                                st.Measurement = (TaskMeasurement)(byte)ts.Type;
                                 noise.Measurement = st.Measurement;
                             }
 
@@ -907,12 +909,12 @@ namespace PDUnit.Providers
                                         Id = sp.Id,
                                         Name = sp.Name,
                                         Part = sp.Part,
-                                        Measurement = tm.Type,
+                                        Measurement = (TaskMeasurement)(byte)tm.Type,
                                         Model = sp.Model
                                     };
                                     if (this.Provider == TORROZO.Conversion.TaskProviderXml.YPPD)
                                     {
-                                        mp.Measurement = ts.Type;
+                                        mp.Measurement = (TaskMeasurement)(byte)ts.Type;
                                     }
 
                                     sc.Subs.Add(mp);

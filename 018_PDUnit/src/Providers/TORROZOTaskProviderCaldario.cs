@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading.Tasks;
 using PDUnit.Communication;
 using PDUnit.Communication.TORROZO;
+using TORROZO.Conversion;
 using PDUnit.Views;
 
 namespace PDUnit.Providers

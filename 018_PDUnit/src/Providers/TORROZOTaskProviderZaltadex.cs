@@ -1,13 +1,11 @@
 using JalvaRel.PdExpert;
-using JalvaRel.PdExpert.Types;
 using Newtonsoft.Json;
 using PDUnit.Communication;
 using PDUnit.Communication.TORROZO;
 using PDUnit.DataModel;
-using PDUnit.Dialogs;
 using PDUnit.Views;
 using TORROZO.Conversion.Zaltadex;
-using TORROZO.Conversion.Standard;
+using TORROZO.Conversion;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using JalvaRel.Engine;
-using netExtensionLib.IO;
 using PDUnit.Communication;
 using PDUnit.Communication.Auth;
 using PDUnit.Communication.Data;

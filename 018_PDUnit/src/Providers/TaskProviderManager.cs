@@ -22,9 +22,11 @@ namespace PDUnit.Providers
     public static class TaskProviderManager
     {
         /// <summary>
-        /// Only SmartPDTaskProvider is registered, so the selected provider can resolve only to it.
+        /// The registered providers; the first one is chosen when nothing is selected.
         /// </summary>
-        public static ITaskProvider[] Providers { get; } = new ITaskProvider[] { new SmartPDTaskProvider() };
+        public static ITaskProvider[] Providers { get; } = new ITaskProvider[] { new SmartPDTaskProvider(),
+            new TORROZOTaskProvider(), new TORROZOTaskProviderBroadcast(), new TORROZOTaskProviderCaldario(), new TORROZOTaskProviderFujian(),
+            new TORROZOTaskProviderZaltadex(), new TORROZOTaskProviderShannxi(), new TORROZOTaskProviderZhejiang() };
 
         private static TaskProviderConfiguration Settings { get; set; }
 

@@ -1,4 +1,5 @@
 using JalvaRel.Data;
+using AR700Wireless = JalvaRel.Data.AR700Wireless;
 using PDUnit.DataModel;
 using PDUnit.DeviceControllers;
 using System;

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using JalvaRel.Data;
+using JalvaRel.PdExpert;
 using PDUnit.DataModel;
 using Xamarin.Forms;
 
@@ -54,13 +55,13 @@ namespace PDUnit.ViewModels
                 // channel titles keep their previous text.
                 switch (_units)
                 {
-                    case MeasurementType.DbmKV:
+                    case MeasurementType.ACO_dBmkV:
                         C0.Title = UnitText($"{Translate.Get("Channel")} 1", Translate.Get("dBmkV"));
                         C1.Title = UnitText($"{Translate.Get("Channel")} 2", Translate.Get("dBmkV"));
                         C2.Title = UnitText($"{Translate.Get("Channel")} 3", Translate.Get("dBmkV"));
                         C3.Title = UnitText($"{Translate.Get("Channel")} 4", Translate.Get("dBmkV"));
                         break;
-                    case MeasurementType.MiliVolts:
+                    case MeasurementType.Millivolt:
                         C0.Title = UnitText($"{Translate.Get("Channel")} 1", Translate.Get("Mv"));
                         C1.Title = UnitText($"{Translate.Get("Channel")} 2", Translate.Get("Mv"));
                         C2.Title = UnitText($"{Translate.Get("Channel")} 3", Translate.Get("Mv"));
@@ -113,7 +114,7 @@ namespace PDUnit.ViewModels
             double minValue;
             if (fixedMin)
             {
-                if (_units == MeasurementType.MiliVolts)
+                if (_units == MeasurementType.Millivolt)
                 {
                     minValue = 0;
                 }

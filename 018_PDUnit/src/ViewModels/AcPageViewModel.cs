@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using JalvaRel.Data;
+using JalvaRel.PdExpert;
 using PDUnit.DataModel;
 using Xamarin.Forms;
 
@@ -82,7 +83,7 @@ namespace PDUnit.ViewModels
                 OnDataTypeChanged();
                 switch (_units)
                 {
-                    case MeasurementType.DbmKV:
+                    case MeasurementType.ACO_dBmkV:
                         Rms.Title = UnitText(Translate.Get("AC_Rms"), Translate.Get("dBmkV"));
                         Peak.Title = UnitText(Translate.Get("AC_Peak"), Translate.Get("dBmkV"));
                         P50.Title = UnitText(Translate.Get("AC_50"), Translate.Get("dBmkV"));
@@ -90,7 +91,7 @@ namespace PDUnit.ViewModels
                         PeakRms = UnitText(Translate.Get("PeakRms"), Translate.Get("dBmkV"));
                         F50F100 = UnitText(Translate.Get("F50F100"), Translate.Get("dBmkV"));
                         break;
-                    case MeasurementType.MiliVolts:
+                    case MeasurementType.Millivolt:
                         Rms.Title = UnitText(Translate.Get("AC_Rms"), Translate.Get("Mv"));
                         Peak.Title = UnitText(Translate.Get("AC_Peak"), Translate.Get("Mv"));
                         P50.Title = UnitText(Translate.Get("AC_50"), Translate.Get("Mv"));
@@ -98,7 +99,7 @@ namespace PDUnit.ViewModels
                         PeakRms = UnitText(Translate.Get("PeakRms"), Translate.Get("Mv"));
                         F50F100 = UnitText(Translate.Get("F50F100"), Translate.Get("Mv"));
                         break;
-                    case MeasurementType.DbMv:
+                    case MeasurementType.dBmV:
                         Rms.Title = UnitText(Translate.Get("AC_Rms"), Translate.Get("dBmV"));
                         Peak.Title = UnitText(Translate.Get("AC_Peak"), Translate.Get("dBmV"));
                         P50.Title = UnitText(Translate.Get("AC_50"), Translate.Get("dBmV"));
@@ -222,7 +223,7 @@ namespace PDUnit.ViewModels
             double minValue;
             if (fixedMin)
             {
-                if (_units == MeasurementType.MiliVolts)
+                if (_units == MeasurementType.Millivolt)
                 {
                     minValue = 0;
                 }

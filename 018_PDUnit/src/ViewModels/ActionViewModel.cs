@@ -10,6 +10,7 @@ using netExtensionLib.Xml;
 using PDUnit.DataModel;
 using PDUnit.DeviceControllers;
 using Xamarin.Forms;
+using IDevice = JalvaRel.BLE.IDevice;
 
 namespace PDUnit.ViewModels
 {

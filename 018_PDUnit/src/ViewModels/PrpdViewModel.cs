@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using JalvaRel.Data;
-using JalvaRel.PdExpert.Standard;
 using PDUnit.DataModel;
 using PDUnit.Online;
 using Xamarin.Forms;

@@ -1,9 +1,7 @@
 using RALVETRA.XamForms.Popup.Views;
 using PDUnit.DataModel;
-using PDUnit.Models.Defect;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using PDUnit.Extensions;
 
 namespace PDUnit.Views
 {

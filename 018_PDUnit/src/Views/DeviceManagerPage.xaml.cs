@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using PDUnit.Models;
 using PDUnit;
 
 namespace PDUnit.Views
@@ -172,13 +171,6 @@ namespace PDUnit.Views
                 cell.View = rootGrid;
                 return cell;
             });
-        }
-
-        private static string Translate(string key)
-        {
-            // The extension is called directly from code rather than from XAML, so no service
-            // provider is passed in.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
         }
 
         private Color FindColorResource(string key)

@@ -93,7 +93,7 @@ namespace PDUnit.Views
                             case JalvaRel.Data.MeasurementType.UHF:
                                 result = result + _separator + AppSettingsUHF.GetBand(_filter.Value);
                                 break;
-                            case JalvaRel.Data.MeasurementType.VFTO:
+                            case JalvaRel.Data.MeasurementType.HF:
                                 result = result + _separator + Settings.Hf.Fir.GetName();
                                 break;
                         }

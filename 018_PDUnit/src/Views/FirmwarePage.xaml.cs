@@ -7,6 +7,8 @@ using System.Threading.Tasks;
 using JalvaRel.BLE;
 using JalvaRel.BLE.Standard;
 using PDUnit.Communication;
+using IDevice = JalvaRel.BLE.IDevice;
+using Frame = PDUnit.Communication.Frame;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

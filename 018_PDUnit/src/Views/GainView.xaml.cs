@@ -497,7 +497,7 @@ namespace PDUnit.Views
             AnimateSlow(image, aname);
             switch (CurrentMeasyrementType)
             {
-                case MeasurementType.Uhf:
+                case MeasurementType.UHF:
                     // Changing the scale by hand fixes it, so automatic scaling no longer
                     // overrides the chosen maximum.
                     if (!AppSettings.Default.Uhf.Scale.Fixed)
@@ -515,7 +515,7 @@ namespace PDUnit.Views
                         newvalue = 0;
                     AppSettings.Default.Uhf.Scale.Max = newvalue;
                     break;
-                case MeasurementType.Hf:
+                case MeasurementType.HF:
                     // When NcScale is set, the HF scale buttons do nothing.
                     if (!AppSettings.Default.Hf.NcScale)
                     {
@@ -562,7 +562,7 @@ namespace PDUnit.Views
                 CurrentValue = value;
                 switch (type)
                 {
-                    case MeasurementType.Uhf:
+                    case MeasurementType.UHF:
                         if (AppSettings.Default.Uhf.Scale.Fixed)
                         {
                             if (CurrentValue > AppSettings.Default.Uhf.Scale.Max)
@@ -575,7 +575,7 @@ namespace PDUnit.Views
                             }
                         }
                         break;
-                    case MeasurementType.Hf:
+                    case MeasurementType.HF:
                         if (!AppSettings.Default.Hf.NcScale)
                         {
                             if (CurrentValue > AppSettings.Default.Hf.Scale.Max)

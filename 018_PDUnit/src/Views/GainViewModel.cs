@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using PDUnit.DataModel;
+using PDUnit.Online;
 
 namespace PDUnit.Views
 {

@@ -260,7 +260,7 @@ namespace PDUnit.Views
             {
                 // At the top folder (no Owner) the default back handling runs. Otherwise the
                 // parent folder is loaded and true is returned so the page stays open.
-                if (viewModel.SelectedEntry?.Owner == null)
+                if (viewModel.SelectedEntry?.Parent == null)
                 {
                     base.OnBackButtonPressed();
                     return false;
@@ -280,7 +280,7 @@ namespace PDUnit.Views
         {
             try
             {
-                await viewModel.LoadEntries(viewModel.SelectedEntry?.Owner);
+                await viewModel.LoadEntries(viewModel.SelectedEntry?.Parent);
             }
             catch (Communication.Data.AuthException ex)
             {
@@ -318,7 +318,7 @@ namespace PDUnit.Views
 
                     switch (entry.Type)
                     {
-                        case DataModel.StorageEntryType.Directory:
+                        case DataModel.StorageEntryType.Folder:
                             {
                                 viewModel.IsBusy = true;
 

@@ -355,7 +355,7 @@ namespace PDUnit.Views
 
         public void Stop()
         {
-            ActiveThread?.Abort();
+            IsActive = false;
             ActiveThread = null;
             _appSettings = null;
             IsActive = false;
@@ -449,7 +449,7 @@ namespace PDUnit.Views
             switch (action)
             {
                 case DeviceActionType.ACRoot:
-                    if (type == MeasurementType.Aa)
+                    if (type == MeasurementType.ACO_dBAE)
                     {
                         if (_appSettings.Ac.Scale.Fixed)
                         {
@@ -462,7 +462,7 @@ namespace PDUnit.Views
                             SetDtnamic(type, action);
                         }
                     }
-                    else if (type == MeasurementType.Tap)
+                    else if (type == MeasurementType.ACO_mV)
                     {
                         if (_appSettings.Ac.Scale.Fixed)
                         {
@@ -534,18 +534,18 @@ namespace PDUnit.Views
             min = 0;
             switch (type)
             {
-                case MeasurementType.Uhf:
+                case MeasurementType.UHF:
                     min = -80f;
                     return MAX_AUTO_UHF;
 
-                case MeasurementType.Tev:
+                case MeasurementType.dBmV:
                     min = -10f;
                     return MAX_AUTO_TEV;
-                case MeasurementType.Tap:
+                case MeasurementType.ACO_mV:
                     min = -10f;
                     return MAX_AUTO_TEV;
 
-                case MeasurementType.Aa:
+                case MeasurementType.ACO_dBAE:
                     if (action == DeviceActionType.HFRoot)
                     {
                         min = 0f;
@@ -586,7 +586,7 @@ namespace PDUnit.Views
 
         public float ScaleFactor { get; set; }
 
-        SKPaint ImagePaint { get; } = new SKPaint { IsAntialias = false, FilterQuality = SKFilterQuality.None, HintingLevel = SKPaintHinting.None };
+        SKPaint ImagePaint { get; } = new SKPaint { IsAntialias = false, FilterQuality = SKFilterQuality.None, HintingLevel = SKPaintHinting.NoHinting };
         Color32 ClearColor { get; } = Color.FromArgb(255, 76, 76, 76).ToColor32();
 
         void OnPaintingCanvas(object sender, SKPaintGLSurfaceEventArgs e)

@@ -4,19 +4,14 @@ using Xamarin.Forms;
 using PDUnit.Communication;
 using Newtonsoft.Json;
 using PDUnit.DataModel;
-using PDUnit.DataModel.Transfer;
 
 using RALVETRA.XamForms.Popup;
 
 
-using PDUnit.Provider;
-using PDUnit.Measure;
 using System.Globalization;
 using Xamarin.Essentials;
 using JalvaRel.Data;
 using JalvaRel.IO;
-using JalvaRel.Device;
-using PDUnit.Views.PdExpert;
 using Xamarin.Forms.Xaml;
 
 

@@ -135,7 +135,7 @@ namespace EmbeddedRobotics.Tests.TORROZOConversion
             var point = new TaskXml { Id = "p1", Name = "Point", Group = TaskXmlGroup.Point, SN = 3, Reading = 12.5, Bgfilename = "a.dat,b.dat" };
             main.Children.Add(new TaskXml { Id = "s1", Group = TaskXmlGroup.Substation, Children = { point } });
 
-            var parsed = TaskXml.Parse(TaskXml.Save(new List<TaskXml> { main }), TaskProviderXml.YPPD).Single();
+            var parsed = TaskXml.Parse(TaskXml.Save(new List<TaskXml> { main }).ToString(), TaskProviderXml.YPPD).Single();
 
             Assert.Equal(("m1", "Main", TaskXmlType.Grid, "C", TaskProviderXml.YPPD), (parsed.Id, parsed.Name, parsed.Type, parsed.City, parsed.Provider));
             var p = parsed.GetAll(t => t.Group == TaskXmlGroup.Point).Single();

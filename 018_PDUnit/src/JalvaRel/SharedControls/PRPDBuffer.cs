@@ -70,10 +70,10 @@ namespace JalvaRel.SharedControls
                 case Data.MeasurementType.UHF:
                     min = -80;
                     return MAX_AUTO_UHF;
-                case Data.MeasurementType.TeV:
+                case Data.MeasurementType.dBmV:
                     min = -10;
                     return MAX_AUTO_TEV;
-                case Data.MeasurementType.AA:
+                case Data.MeasurementType.ACO_dBAE:
                     min = -10;
                     return MAX_AUTO_AA;
                 case Data.MeasurementType.HF:

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using PDUnit;
 
 using PDUnit.Communication;
-using PDUnit.Communication.Android;
 
 using YaseaPlugin;
 

@@ -5,6 +5,7 @@ using Android.Widget;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using PDUnit.Effects;
 using Color = Xamarin.Forms.Color;
 using AView = Android.Views.View;
 

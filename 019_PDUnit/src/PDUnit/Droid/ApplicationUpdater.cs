@@ -12,7 +12,8 @@ namespace PDUnit.Droid
         private const string KEY = "PDU";
         private const string APK = "com.renvitor.smartpd.apk";
 
-        public static readonly string[] UPDATE_URI =
+        /// <summary>Where productinfo.xml is looked for, in order (a setting).</summary>
+        public static string[] UPDATE_URI { get; set; } =
         {
             "http://updates.example/inva/productinfo.xml"
         };

@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System;
 using System.Diagnostics.Contracts;
-using JalvaRel.BLE.Mapping.Enums;
 using System.Resources;
 using Xamarin.Essentials;
 using JalvaRel.BLE.Standard;
@@ -10,6 +9,7 @@ using PDUnit.Droid;
 using System.Linq;
 using netExtensionLib.Xml;
 using JalvaRel.BLE.Mapping;
+using Activity = Android.App.Activity;
 
 namespace PDUnit.Droid
 {

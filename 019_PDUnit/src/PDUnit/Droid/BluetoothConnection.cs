@@ -12,7 +12,6 @@ using Android.App;
 using JalvaRel.BLE.Standard;
 using PDUnit.Communication;
 using PDUnit.Communication.TORROZO;
-using PDUnit.Communication.PDMB;
 
 namespace PDUnit.Droid
 {

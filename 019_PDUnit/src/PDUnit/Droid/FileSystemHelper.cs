@@ -21,6 +21,7 @@ using Android.App;
 using PDUnit.Droid;
 using netExtensionLib.Xml;
 using JalvaRel.PdExpert;
+using Stream = System.IO.Stream;
 [assembly: Dependency(typeof(FileSystemHelper))]
 namespace PDUnit.Droid
 {

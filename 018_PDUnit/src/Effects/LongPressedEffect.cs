@@ -1,0 +1,40 @@
+using System.Windows.Input;
+using Xamarin.Forms;
+
+namespace PDUnit.Effects
+{
+    /// <summary>
+    /// Long press on any view: the platform effect runs the attached Command with its
+    /// CommandParameter.
+    /// </summary>
+    public class LongPressedEffect : RoutingEffect
+    {
+        public LongPressedEffect() : base("PDUnit.LongPressedEffect")
+        {
+        }
+
+        public static readonly BindableProperty CommandProperty = BindableProperty.CreateAttached("Command", typeof(ICommand), typeof(LongPressedEffect), (object)null);
+
+        public static ICommand GetCommand(BindableObject view)
+        {
+            return (ICommand)view.GetValue(CommandProperty);
+        }
+
+        public static void SetCommand(BindableObject view, ICommand value)
+        {
+            view.SetValue(CommandProperty, value);
+        }
+
+        public static readonly BindableProperty CommandParameterProperty = BindableProperty.CreateAttached("CommandParameter", typeof(object), typeof(LongPressedEffect), (object)null);
+
+        public static object GetCommandParameter(BindableObject view)
+        {
+            return view.GetValue(CommandParameterProperty);
+        }
+
+        public static void SetCommandParameter(BindableObject view, object value)
+        {
+            view.SetValue(CommandParameterProperty, value);
+        }
+    }
+}
