@@ -1,4 +1,5 @@
 using JalvaRel.BLE.Mapping;
+using JalvaRel.Data.Security;
 
 using Forms9Patch;
 

@@ -1,4 +1,3 @@
-using JalvaRel.BLE.Gui.Controls;
 using JalvaRel.BLE.Gui.ViewModels;
 using System;
 using System.Linq;

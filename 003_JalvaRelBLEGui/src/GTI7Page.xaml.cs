@@ -16,10 +16,10 @@ namespace JalvaRel.BLE.Gui
         /// </summary>
         private bool _timerAlive;
 
-        public GTI7Page()
+        public GTI7Page(BleDevice device)
         {
             InitializeComponent();
-            this.ViewModel = new GTI7ViewModel();
+            this.BindingContext = this.ViewModel = new GTI7ViewModel(device, e => this.OutError(e));
         }
 
         private bool OnTimerTick()

@@ -211,7 +211,7 @@ namespace JalvaRel.BLE.Gui
                     return;
                 }
                 // Signals that are never saved have no history to plot.
-                if (item.SourceSignal.SaveMode == JalvaRel.BLE.Mapping.SignalSaveMode.None)
+                if (item.SourceSignal.SaveMode == JalvaRel.BLE.Mapping.SignalSaveMode.Ignore)
                 {
                     return;
                 }

@@ -1,7 +1,3 @@
-using JalvaRel.BLE.Universal;
-using JalvaRel.BLE.Universal.Models;
-using JalvaRel.BLE.Universal.Properties;
-using JalvaRel.BLE.ViewModel;
 using Xamarin.Forms;
 
 namespace JalvaRel.BLE.Gui

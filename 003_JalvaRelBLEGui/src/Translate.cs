@@ -1,5 +1,6 @@
 using System.Reflection;
 using System.Resources;
+using JalvaRel.Vibration.Client;
 using Xamarin.Forms;
 
 namespace JalvaRel.BLE.Gui
@@ -9,7 +10,7 @@ namespace JalvaRel.BLE.Gui
     /// 
     /// Translate to language based on device property.
     /// </summary>
-    internal static class Translate
+    internal static partial class Translate
     {
         private static readonly System.Globalization.CultureInfo ci;
         private const string ResourceId = "JalvaRel.BLE.Gui.Resx.AppResources";

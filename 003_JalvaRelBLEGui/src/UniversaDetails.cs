@@ -1,7 +1,3 @@
-using JalvaRel.BLE.Services;
-using JalvaRel.BLE.Universal;
-using JalvaRel.BLE.Universal.Properties;
-using JalvaRel.BLE.ViewModel;
 using JalvaRel.Vibration.Client;
 using System;
 using Xamarin.Forms;

@@ -1,8 +1,4 @@
-using BleCore.Interfaces;
-using BleCore.Models;
-using JalvaRel.BLE.Data.DataClasses;
 using JalvaRel.BLE.Gui.ViewModels;
-using Plugin.BLE.Abstractions.Contracts;
 using System;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;

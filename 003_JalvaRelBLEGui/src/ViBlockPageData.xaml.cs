@@ -1,6 +1,5 @@
 using System;
 using JalvaRel.BLE.Gui.ViewModels;
-using JalvaRel.BLE.Parameters.Data;
 using JalvaRel.Data;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

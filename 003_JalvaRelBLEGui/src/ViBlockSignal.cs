@@ -1,8 +1,4 @@
 using JalvaRel.BLE.Mapping;
-using JalvaRel.BLE.Universal.Collections;
-using JalvaRel.BLE.Universal.Models;
-using JalvaRel.BLE.Universal.ViewModels;
-using JalvaRel.Data.Entity;
 using Xamarin.Forms.Xaml;
 
 namespace JalvaRel.BLE.Gui

@@ -1,6 +1,4 @@
 using System;
-using JalvaRel.BLEAbstraction;
-using JalvaRel.BLE.Gui.Extensions;
 using JalvaRel.BLE.Gui.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -12,7 +12,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Widget;
 using JalvaRel.BLE.Gui.Droid;
-using netExtensionLib.Bluetooth;
+using PDUnit.Communication;
 using Application = global::Android.App.Application;
 using Timer = System.Timers.Timer;
 

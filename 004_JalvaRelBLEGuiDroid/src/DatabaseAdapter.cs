@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using JalvaRel.BLE.Mapping;
 using JalvaRel.Vibration.Client;
-using netExtensionLib.Threading;
+using PDUnit.Communication;
 using netExtensionLib.Xml;
 using SQLite;
 
@@ -176,7 +176,7 @@ namespace JalvaRel.BLE.Gui.Droid
         try {
           var device = state as BleDevice;
           if ( device == null ) return;
-          var signals = device.Values.Where(i => i.SourceSignal.IsVisible && i.SourceSignal.SaveMode != SignalSaveMode.NotSave).ToArray();
+          var signals = device.Values.Where(i => i.SourceSignal.IsVisible && i.SourceSignal.SaveMode != SignalSaveMode.Ignore).ToArray();
 
           using ( var db = new SQLiteConnection(DATAPATH) ) {
             // Поиск сигналов в базе (для старой версии)

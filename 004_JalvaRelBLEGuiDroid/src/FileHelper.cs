@@ -12,8 +12,8 @@ namespace JalvaRel.BLE.Gui.Droid
     {
         public static string GetLocalFilePath(string filename)
         {
-            // SpecialFolder.Personal is the app's private files directory on Xamarin.Android.
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), filename);
+            // The app's private files directory (SpecialFolder.Personal on Xamarin.Android, empty elsewhere).
+            return Path.Combine(FileSystem.AppDataDirectory, filename);
         }
     }
     public class FileSystemHelper : IFileSystemHelper

@@ -13,7 +13,6 @@ using Plugin.Permissions;
 using Android.App;
 using Android.Content.Res;
 using Android.Provider;
-using JalvaRel.BLE.Models;
 using JalvaRel.Data;
 using Android.Util;
 using Android.Views;
@@ -47,7 +46,7 @@ namespace JalvaRel.BLE.Gui.Droid
                @".*\\.drksi"
            },
            Icon = "@drawable/icon")]
-    [Activity(Label = "@string/app_name", Icon = "@drawable/icon", Theme = "@style/MainTheme", MainLauncher = false, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
+    [Activity(Label = "@string/app_name", Icon = "@drawable/icon", Theme = "@style/MainTheme", MainLauncher = true, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class MainActivity : FormsAppCompatActivity
     {
         string[] permissions = new string[]

@@ -1,4 +1,3 @@
-using JalvaRel.BLE.Gui.UniversalTypes;
 using netExtensionLib.Dataset;
 using System;
 using System.Linq;

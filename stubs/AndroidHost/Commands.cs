@@ -25,10 +25,33 @@ namespace AndroidHost
 		public void PrintSoon (Handler handler)
 		{
 			var version = ++printVersion;
+			Appear ();
 			handler.PostDelayed (() => {
+				Appear ();
 				if (version == printVersion)
 					printer.Print ();
 			}, 400);
+		}
+
+		List<Page> shown = new List<Page> ();
+
+		/// <summary>What the renderers do as pages come on screen and leave it: Appearing and Disappearing (an open flyout menu changes nothing).</summary>
+		void Appear ()
+		{
+			var leaf = PageText.VisiblePage ();
+			if (leaf is FlyoutPage flyout && flyout.IsPresented)
+				return;
+			if (leaf is TabbedPage tabbed && tabbed.CurrentPage != null)
+				leaf = tabbed.CurrentPage;
+			var chain = new List<Page> ();
+			for (Element e = leaf; e != null; e = e.Parent)
+				if (e is Page p)
+					chain.Insert (0, p);
+			foreach (var p in shown.Except (chain).Reverse ())
+				((IPageController) p).SendDisappearing ();
+			foreach (var p in chain.Except (shown))
+				((IPageController) p).SendAppearing ();
+			shown = chain;
 		}
 
 		/// <summary>Runs one command line; false when the host should stop.</summary>
@@ -66,8 +89,13 @@ namespace AndroidHost
 					if (!Type (field, text))
 						Console.WriteLine ($"[host] no entry '{field}'");
 					break;
+				case "pick":
+					var (picker, value) = SplitField (rest);
+					if (!Pick (picker, value))
+						Console.WriteLine ($"[host] no picker '{picker}' with '{value}'");
+					break;
 				default:
-					Console.WriteLine ("[host] commands: tap TEXT | type FIELD TEXT | back | broadcast ACTION [NAME=VALUE]... | show | quit");
+					Console.WriteLine ("[host] commands: tap TEXT | type FIELD TEXT | pick FIELD VALUE | back | broadcast ACTION [NAME=VALUE]... | show | quit");
 					break;
 				}
 			} catch (Exception e) {
@@ -114,8 +142,16 @@ namespace AndroidHost
 		static bool Tap (string text)
 		{
 			var targets = Targets ().ToList ();
-			var target = targets.FirstOrDefault (t => string.Equals (t.text?.Trim (), text, StringComparison.OrdinalIgnoreCase)).press
-				?? targets.FirstOrDefault (t => t.text != null && t.text.IndexOf (text, StringComparison.OrdinalIgnoreCase) >= 0).press;
+			// "#N TEXT": the N-th of several that show TEXT (toolbar items first, then the page in printed order)
+			var nth = 0;
+			var space = text.IndexOf (' ');
+			if (text.StartsWith ("#", StringComparison.Ordinal) && space > 1 && int.TryParse (text.Substring (1, space - 1), out var n) && n > 0) {
+				nth = n - 1;
+				text = text.Substring (space + 1);
+			}
+			var exact = targets.Where (t => string.Equals (t.text?.Trim (), text, StringComparison.OrdinalIgnoreCase)).ToList ();
+			var target = (exact.Count > 0 ? exact : targets.Where (t => t.text != null && t.text.IndexOf (text, StringComparison.OrdinalIgnoreCase) >= 0).ToList ())
+				.ElementAtOrDefault (nth).press;
 			if (target == null)
 				return false;
 			target ();
@@ -168,6 +204,8 @@ namespace AndroidHost
 		{
 			if (element == null || element is VisualElement v && !v.IsVisible)
 				yield break;
+			if (PageText.TapName (element) is string tapName)
+				yield return (tapName, () => ((View) element).GestureRecognizers.OfType<TapGestureRecognizer> ().First ().SendTapped ((View) element));
 			switch (element) {
 			case Button button:
 				yield return (button.Text, () => ((IButtonController) button).SendClicked ());
@@ -298,6 +336,16 @@ namespace AndroidHost
 			var page = PageText.VisiblePage ();
 			if (page == null)
 				return false;
+			if (field.StartsWith ("#", StringComparison.Ordinal) && int.TryParse (field.Substring (1), out var n)) {
+				// the n-th entry or editor shown on the page, for those with no placeholder or AutomationId
+				var input = All (page).OfType<InputView> ().Where (i => !(i is SearchBar) && Shown (i)).ElementAtOrDefault (n - 1);
+				if (input == null)
+					return false;
+				input.Text = text;
+				(input as Entry)?.SendCompleted ();
+				(input as Editor)?.SendCompleted ();
+				return true;
+			}
 			foreach (var element in All (page)) {
 				switch (element) {
 				case Entry entry when Named (entry.Placeholder, entry.AutomationId):
@@ -319,6 +367,28 @@ namespace AndroidHost
 				}
 			}
 			return false;
+		}
+
+		/// <summary>Chooses VALUE in the picker whose title or AutomationId is FIELD (#N: the N-th picker shown).</summary>
+		static bool Pick (string field, string value)
+		{
+			var page = PageText.VisiblePage ();
+			var pickers = page == null ? new List<Picker> () : All (page).OfType<Picker> ().Where (Shown).ToList ();
+			var picker = field.StartsWith ("#", StringComparison.Ordinal) && int.TryParse (field.Substring (1), out var n) ? pickers.ElementAtOrDefault (n - 1)
+				: pickers.FirstOrDefault (p => string.Equals (p.Title, field, StringComparison.OrdinalIgnoreCase) || string.Equals (p.AutomationId, field, StringComparison.OrdinalIgnoreCase));
+			var index = picker?.Items.ToList ().FindIndex (i => string.Equals (i, value, StringComparison.OrdinalIgnoreCase)) ?? -1;
+			if (index < 0)
+				return false;
+			picker.SelectedIndex = index;
+			return true;
+		}
+
+		static bool Shown (Element element)
+		{
+			for (var e = element; e != null && !(e is Page); e = e.Parent)
+				if (e is VisualElement v && !v.IsVisible)
+					return false;
+			return true;
 		}
 
 		static IEnumerable<Element> All (Element element)

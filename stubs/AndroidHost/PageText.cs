@@ -121,6 +121,8 @@ namespace AndroidHost
 		{
 			if (element == null || element is VisualElement v && !v.IsVisible)
 				yield break;
+			if (TapName (element) is string tapName)
+				yield return $"[tap] {tapName}";
 			switch (element) {
 			case Label label:
 				var text = label.FormattedText?.ToString () ?? label.Text;
@@ -149,7 +151,7 @@ namespace AndroidHost
 				yield return $"[check {(check.IsChecked ? "x" : " ")}] {check.AutomationId}";
 				yield break;
 			case Picker picker:
-				yield return $"[picker {picker.Title ?? picker.AutomationId}] {picker.SelectedItem}";
+				yield return $"[picker {picker.Title ?? picker.AutomationId}] {(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "")} ({string.Join (" | ", picker.Items)})";
 				yield break;
 			case Slider slider:
 				yield return $"[slider {slider.AutomationId}] {slider.Value}";
@@ -180,6 +182,14 @@ namespace AndroidHost
 		}
 
 		/// <summary>The cells of a list view's rows (made from its template as the platform would).</summary>
+		/// <summary>The name of a view (not a label) that takes taps by a gesture: its AutomationId, x:Name or image file.</summary>
+		public static string TapName (Element element)
+		{
+			if (!(element is View view) || element is Label || !view.GestureRecognizers.OfType<TapGestureRecognizer> ().Any ())
+				return null;
+			return view.AutomationId ?? view.StyleId ?? ((view as Image)?.Source as FileImageSource)?.File;
+		}
+
 		public static IEnumerable<Cell> Cells (ListView list)
 		{
 			var templated = ((ITemplatedItemsView<Cell>) list).TemplatedItems;

@@ -1,4 +1,5 @@
 using PDUnit.Communication;
+using JalvaRel.Lora;
 using Plugin.Firmware;
 using System;
 using System.Threading.Tasks;

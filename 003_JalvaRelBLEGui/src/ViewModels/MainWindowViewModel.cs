@@ -331,7 +331,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
                 }
                 else
                 {
-                    e.Device.Tag = Utils.GetStateImage(ThresholdState.Normal, false);
+                    e.Device.Tag = Utils.GetStateImage(ThresholdState.Ok, false);
                 }
 
                 // Devices are matched by address, not by reference. A new device is always sorted

@@ -880,7 +880,8 @@ namespace JalvaRel.BLE.Gui.ViewModels
 
         private void AddXLWorkbook(XLWorkbook workbook, string sheetName, string xName, string yName, double[] data, int from, int to, double step)
         {
-            var worksheet = workbook.Worksheets.Add(sheetName);
+            // Excel takes at most 31 characters in a sheet name.
+            var worksheet = workbook.Worksheets.Add(sheetName.Length > 31 ? sheetName.Substring(0, 31) : sheetName);
 
             worksheet.Cell("A" + 1).Value = xName;
             worksheet.Cell("B" + 1).Value = yName;

@@ -113,13 +113,13 @@ namespace JalvaRel.BLE.Gui.ViewModels
                     // direction uses the plain key.
                     switch (Interface.DirectionRequest)
                     {
-                        case VDirection.Vertical:
+                        case VDirection.V:
                             Interface.PendingDataset.Add("V_V_RMS::V", VValueJson.CreateFloat(0, (float) Velocity));
                             break;
-                        case VDirection.Horizontal:
+                        case VDirection.P:
                             Interface.PendingDataset.Add("V_V_RMS::P", VValueJson.CreateFloat(0, (float) Velocity));
                             break;
-                        case VDirection.Orthogonal:
+                        case VDirection.O:
                             Interface.PendingDataset.Add("V_V_RMS::O", VValueJson.CreateFloat(0, (float) Velocity));
                             break;
                         default:
@@ -702,7 +702,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
                 };
                 if (CurrentType == MEAS_TYPE.SPECTRUM
                     && CurrentUnits == MEAS_UNITS.VELOCITY)
-                    spectrum = new VSpectrum(arr, blocks.Header.Header.DataDX, VDirection.None);
+                    spectrum = new VSpectrum(arr, blocks.Header.Header.DataDX, VDirection.Undefined);
                 for (var i = 0; i < blocks.Header.Header.DataLen; i++)
                 {
                     

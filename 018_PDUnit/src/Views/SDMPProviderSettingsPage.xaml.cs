@@ -1,52 +1,25 @@
-using System;
 using PDUnit.Providers;
-using PDUnit.ViewModels;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace PDUnit.Views
 {
     /// <summary>
-    /// Settings page of the TORROZO Bluetooth provider: device name, zip, Bluetooth timeout and task wait time; the values go back into the provider's settings when the
-    /// page is left.
+    /// Settings page of the TORROZO Bluetooth provider: device name, zip, Bluetooth timeout and task wait time.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class SDMPProviderSettingsPage : ContentPage
+    public partial class SDMPProviderSettingsPage : ProviderSettingsPage
     {
-        private readonly KeyValueSettingsCollection _settings;
-        private readonly ITaskProvider _provider;
-        private readonly TORROZOProviderViewModel _viewModel;
-
-        public SDMPProviderSettingsPage(KeyValueSettingsCollection settings, ITaskProvider provider)
+        public SDMPProviderSettingsPage(KeyValueSettingsCollection settings, ITaskProvider provider) : base(settings, provider)
         {
-            _settings = settings;
-            _provider = provider;
             InitializeComponent();
-            BindingContext = _viewModel = new TORROZOProviderViewModel(settings, provider);
         }
 
-        /// <summary>Writes the page's values into the settings and stores them.</summary>
-        public async System.Threading.Tasks.Task Save()
+        protected override void ApplyPage()
         {
             _settings["BDN"] = _viewModel.Selected ?? _settings["BDN"];
             _settings["zip"] = _viewModel.Zip ? "1" : "0";
             _settings["BTO"] = _viewModel.BluetoothTimeout.ToString();
             _settings["TWT"] = _viewModel.TaskWaitTimeout.ToString();
-            _viewModel.Apply();
-            await TaskProviderManager.SaveProviderSettings(_provider, _settings);
-        }
-
-        protected override async void OnDisappearing()
-        {
-            base.OnDisappearing();
-            try
-            {
-                await Save();
-            }
-            catch (Exception ex)
-            {
-                this.OutError(ex);
-            }
         }
     }
 }

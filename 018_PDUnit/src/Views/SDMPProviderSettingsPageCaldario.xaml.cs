@@ -1,52 +1,25 @@
-using System;
 using PDUnit.Providers;
-using PDUnit.ViewModels;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace PDUnit.Views
 {
     /// <summary>
-    /// Settings page of the FTP task provider: server address, user, password and task folder; the values go back into the provider's settings when the
-    /// page is left.
+    /// Settings page of the FTP task provider: server address, user, password and task folder.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class SDMPProviderSettingsPageCaldario : ContentPage
+    public partial class SDMPProviderSettingsPageCaldario : ProviderSettingsPage
     {
-        private readonly KeyValueSettingsCollection _settings;
-        private readonly ITaskProvider _provider;
-        private readonly TORROZOProviderViewModel _viewModel;
-
-        public SDMPProviderSettingsPageCaldario(KeyValueSettingsCollection settings, ITaskProvider provider)
+        public SDMPProviderSettingsPageCaldario(KeyValueSettingsCollection settings, ITaskProvider provider) : base(settings, provider)
         {
-            _settings = settings;
-            _provider = provider;
             InitializeComponent();
-            BindingContext = _viewModel = new TORROZOProviderViewModel(settings, provider);
         }
 
-        /// <summary>Writes the page's values into the settings and stores them.</summary>
-        public async System.Threading.Tasks.Task Save()
+        protected override void ApplyPage()
         {
             _settings["FTP"] = _viewModel.Ftp ?? _settings["FTP"];
             _settings["FTPU"] = _viewModel.User ?? _settings["FTPU"];
             _settings["FTPP"] = _viewModel.Password ?? _settings["FTPP"];
             _settings["CST"] = _viewModel.Customer ?? _settings["CST"];
-            _viewModel.Apply();
-            await TaskProviderManager.SaveProviderSettings(_provider, _settings);
-        }
-
-        protected override async void OnDisappearing()
-        {
-            base.OnDisappearing();
-            try
-            {
-                await Save();
-            }
-            catch (Exception ex)
-            {
-                this.OutError(ex);
-            }
         }
     }
 }

@@ -1,0 +1,7 @@
+namespace JalvaRel.BLE.Gui
+{
+    public interface IVibration
+    {
+        void Vibrate(int milliseconds);
+    }
+}

@@ -1,0 +1,12 @@
+// Registers the head's implementations of the app's platform services with Xamarin.Forms' DependencyService.
+[assembly: Xamarin.Forms.Dependency(typeof(JalvaRel.BLE.Gui.Droid.Localize))]
+[assembly: Xamarin.Forms.Dependency(typeof(JalvaRel.BLE.Gui.Droid.FileSystemHelper))]
+[assembly: Xamarin.Forms.Dependency(typeof(JalvaRel.BLE.Gui.Droid.Vibration))]
+[assembly: Xamarin.Forms.Dependency(typeof(JalvaRel.BLE.Gui.Droid.ResourceExtensions))]
+[assembly: Xamarin.Forms.Dependency(typeof(JalvaRel.BLE.Gui.Droid.QRScannerTools))]
+[assembly: Xamarin.Forms.Dependency(typeof(JalvaRel.BLE.Gui.Droid.VPenControl))]
+[assembly: Xamarin.Forms.Dependency(typeof(JalvaRel.BLE.Gui.Droid.VPen2Control))]
+[assembly: Xamarin.Forms.Dependency(typeof(JalvaRel.BLE.Gui.Droid.ViBlockControl))]
+[assembly: Xamarin.Forms.Dependency(typeof(JalvaRel.BLE.Gui.Droid.DB2Control))]
+[assembly: Xamarin.Forms.Dependency(typeof(JalvaRel.BLE.Gui.Droid.UniversalSettingsControl))]
+[assembly: Xamarin.Forms.Dependency(typeof(JalvaRel.BLE.Gui.Droid.GattLink))]
