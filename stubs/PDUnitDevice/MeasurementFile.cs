@@ -1,7 +1,7 @@
 // Stands in for the PD unit's sensors: the measurement the device stand-in reports, read from a text file the
 // user gives. One item per line, '#' starts a comment:
 //   device PDU | AR7            which device this is (default PDU: one channel; AR7: four acoustic channels)
-//   version 1.05/3/2.1/1.2      what "VER ?;" answers
+//   version 1.05/3/2.1/1.2      what "VER ?;" answers (as "VER 1.05,3,2.1,1.2;")
 //   freq 50                     grid frequency in Hz
 //   pulse <phase deg> <amplitude>   a pulse in every cycle, in the measurement's units (dBm, mV, dBmV ...)
 //   source <x> <y> <z>          AR7: the acoustic source in metres, over sensors at the corners of a 0.3 m square

@@ -4,7 +4,7 @@
 //     frames 10 times a second: OnlineDataHeader, then per channel an OnlineChannelDataHeader and
 //     ZonesPerCycle x CyclesInPacket Single amplitudes computed from the measurement file (AR7: four channels, each
 //     header's first reserve bytes holding the channel's arrival delay in 0.5 us ticks);
-//   Stop -> Confirmation, data stops;  Console "VER ?;" -> "VER <version>;", "BTRST;" -> "BTRST", others echoed;
+//   Stop -> Confirmation, data stops;  Console "VER ?;" -> "VER <versions, comma-separated>;", "BTRST;" -> "BTRST", others echoed;
 //   File [type byte][offset Int32][total Int32][data] -> Confirmation;
 //   FileCrc [type byte][crc32 UInt32][total Int32] -> Confirmation when the image received has that length and CRC
 //     (the image then counts as installed), else Error.
@@ -142,7 +142,7 @@ namespace PDUnitDevice
                 case StackCommand.Console:
                     var text = Encoding.ASCII.GetString(f.Payload);
                     Log?.Invoke("console " + text);
-                    var reply = text.StartsWith("VER ?") ? $"VER {Measurement.Version};" : text.TrimEnd(';');
+                    var reply = text.StartsWith("VER ?") ? $"VER {Measurement.Version.Replace('/', ',')};" : text.TrimEnd(';');
                     Send(stream, Frame.Wrap(Encoding.ASCII.GetBytes(reply), StackCommand.Console));
                     break;
                 case StackCommand.File:

@@ -317,9 +317,9 @@ namespace TCPChannel.IO
             tc.ChangeActive += p_ChangeActive;
             tc.Error += p_Error;
             tc.ReadData += p_ReadData;
+            Clients.TryAdd(tc.Id, tc);
             tc.PortObj = socket;
             tc.ReceiveTimeout = ReceiveTimeout;
-            Clients.TryAdd(tc.Id, tc);
         }
 
         public void Dispose()

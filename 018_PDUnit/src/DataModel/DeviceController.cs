@@ -72,6 +72,8 @@ namespace PDUnit.DataModel
 
         public string LastSavedFile { get; set; }
 
+        private readonly WaveformBuffer _waveform = new WaveformBuffer();
+
         public event MonitorDataObtainedEventHandler NewDataObtained;
 
         /// <summary>
@@ -97,6 +99,8 @@ namespace PDUnit.DataModel
             if (data != null)
                 lock (_prpd)
                     _prpd.Append(data.Pulses, e.Descriptor.Time, p => p.ActualAmplitude, p => p.Phase, data.MeasurementType, Action, true);
+            if (data != null && IsRec)
+                _waveform.Append(data);
             NewDataObtained?.Invoke(this, e);
         }
 
@@ -132,10 +136,15 @@ namespace PDUnit.DataModel
                 Reader.Player?.Dispose();
                 Reader.Player = new RuntimePlayer(FileService.TempPath, DateTime.Now);
                 LastSavedFile = Reader.Player.Filename;
+                _waveform.Clear();
             }
             else if (Reader.Player != null)
             {
                 LastSavedFile = Reader.Player.Filename;
+                // the recorded pulses' waveform (.mswf) goes beside the record, which carries it when saved
+                var wave = _waveform.GetFile();
+                if (wave != null)
+                    System.IO.File.WriteAllBytes(System.IO.Path.ChangeExtension(LastSavedFile, StorageEntry.WAVEFORM), wave);
                 Reader.Player.Dispose();
                 Reader.Player = null;
             }

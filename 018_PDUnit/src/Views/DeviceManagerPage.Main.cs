@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using JalvaRel.BLE;
+using JalvaRel.BLE.Standard;
 using PDUnit.DataModel;
 using PDUnit.DeviceControllers;
 using PDUnit.ViewModels;
@@ -26,6 +28,9 @@ namespace PDUnit.Views
 
         public DeviceManagerViewModel ViewModel { get; }
 
+        /// <summary>The task point a device opened from here measures (TasksPage hands it on); null for none.</summary>
+        public MeasurementTask Task { get; set; }
+
         protected override async void OnAppearing()
         {
             base.OnAppearing();
@@ -46,7 +51,7 @@ namespace PDUnit.Views
         }
 
         /// <summary>
-        /// Starts the device's controller with this page and no task.
+        /// Starts the device's controller with this page and the task point, if any.
         /// </summary>
         public async System.Threading.Tasks.Task OpenDevice(BleDevice device)
         {
@@ -54,11 +59,33 @@ namespace PDUnit.Views
             {
                 var controller = DeviceControllerManager.Current.GetController(device);
                 if (controller == null) return;
-                await controller.Start(new DeviceControllerContext(device, DeviceControllerComand.NO) { Page = this });
+                if (string.IsNullOrEmpty(device.Version))
+                    device.Version = await ReadVersionAsync(device);
+                await controller.Start(new DeviceControllerContext(device, DeviceControllerComand.NO) { Page = this, Task = Task });
             }
             catch (Exception ex)
             {
                 await this.OutErrorAsync(ex);
+            }
+        }
+
+        /// <summary>
+        /// The unit's versions: its answer to "VER ?;" (e.g. "VER 1.05,3,2.1,1.2;") in the form the
+        /// controllers and FirmwarePage compare ("1.05/3/2.1/1.2"); empty when it does not answer.
+        /// </summary>
+        private static async System.Threading.Tasks.Task<string> ReadVersionAsync(BleDevice device)
+        {
+            using (var iface = new BluetoothInterface())
+            {
+                if (!await iface.Start(BluetoothConnectionArgs.ByAddress(device.BluetoothAddress())))
+                    return string.Empty;
+                using (var console = new BlockingCommandInterface(iface, null))
+                {
+                    var frame = await console.Write(PDUnit.Communication.Frame.ConsoleCommand("VER ?;"));
+                    if (frame == null) return string.Empty;
+                    var text = System.Text.Encoding.ASCII.GetString(frame.Payload).ToUpperInvariant().Replace("VER", string.Empty).TrimEnd(';');
+                    return string.Join("/", text.Split(',').Select(v => v.Trim()).Where(v => v.Length > 0));
+                }
             }
         }
 

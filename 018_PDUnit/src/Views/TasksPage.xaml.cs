@@ -42,6 +42,8 @@ namespace PDUnit.Views
             InitializeComponent();
             taskList.ItemsSource = _items;
             _selection = new SelectionHelper<MeasurementTask>(_items, "IcChecked", "CanCheck", selectAll, selectionButton);
+            // a point is measured from the device list, which hands it on to the device's context
+            MeasurementTask.LongPressHandler = async t => await Navigation.PushAsync(new DeviceManagerPage { Task = t });
         }
 
         protected override async void OnAppearing()
@@ -245,6 +247,8 @@ namespace PDUnit.Views
             {
                 task.IcChecked = !task.IcChecked;
             }
+            else
+                (e.SelectedItem as MeasurementTask)?.LongPress.Execute(null);
             taskList.SelectedItem = null;
         }
 

@@ -11,7 +11,7 @@ using SkiaSharp;
 using VibrationApi;
 using Xamarin.Forms;
 using Xunit;
-using static EmbeddedRobotics.Tests.VibrationClient.HeadlessForms;
+using static EmbeddedRobotics.Tests.Headless;
 
 namespace EmbeddedRobotics.Tests.VibrationClient
 {
@@ -24,11 +24,30 @@ namespace EmbeddedRobotics.Tests.VibrationClient
     {
         readonly VibrationApiServer server;
 
+        static VibrationClientTests()
+        {
+            // The client keeps its files in MyDocuments (Android: the app's own folder), under HOME.
+            var home = Directory.CreateTempSubdirectory("vibclient").FullName;
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", home);
+            Init();
+            // as the Android head registers its own
+            DependencyService.Register<ILocalize, Localize>();
+        }
+
+        class Localize : ILocalize
+        {
+            public System.Globalization.CultureInfo GetCurrentCultureInfo() => System.Globalization.CultureInfo.InvariantCulture;
+            public void SetLocale(System.Globalization.CultureInfo ci) { }
+            public string ThaiBuddhistCalendar(DateTime time) => null;
+        }
+
         public VibrationClientTests()
         {
             Init();
             server = new VibrationApiServer(Data());
-            Show(new App());
+            Application.Current = new App();
+            Xamarin.Forms.Forms.Render(Application.Current);
             Application.Current.MainPage.Layout(new Rectangle(0, 0, 800, 480));
             ApiController.Current.SaveUser(new UserInfo());
             ApiController.Current.Settings.SchematicCallerNodeId = null;
@@ -65,7 +84,7 @@ namespace EmbeddedRobotics.Tests.VibrationClient
         void SignIn() => ApiController.Current.SaveUser(new UserInfo("ivan", "pw") { Server = server.Address, Role = "user" });
 
         static void Tap(Page page, string text) =>
-            ((IButtonController)Descendants(page).OfType<Button>().First(b => text == null || b.Text == text)).SendClicked();
+            Click(Find<Button>(page, b => text == null || b.Text == text));
 
         [Fact]
         public async Task LogIn_SavesTheUserWithTheServersRole_AndAWrongPasswordIsRefused()
@@ -78,7 +97,7 @@ namespace EmbeddedRobotics.Tests.VibrationClient
             entries[1].Text = "ivan";
             entries[2].Text = "wrong";
             Tap(login, null);
-            await Until(() => Alerts.Any(a => a.Contains("Wrong user or password")));
+            await Accept("Wrong user or password");
             Assert.Same(login, Nav.CurrentPage);
             Assert.True(ApiController.Current.UserOrDefault().IsEmpty);
 
@@ -113,10 +132,10 @@ namespace EmbeddedRobotics.Tests.VibrationClient
         async Task<ViMeasurementInterface> ChooseParameter(int index)
         {
             SignIn();
-            await ApiController.Current.SyncAll();
+            await Done(ApiController.Current.SyncAll());
             var measuring = Nav.CurrentPage;
             var vmi = new ViMeasurementInterface(measuring, new[] { "V_V_RMS", "V_A_RMS" });
-            await vmi.Save();
+            await Done(vmi.Save());
             var tree = (DataStructurePage)Nav.CurrentPage;
             ((IPageController)tree).SendAppearing();
             await Until(() => tree.ViewModel.IsInitialized);
@@ -153,7 +172,7 @@ namespace EmbeddedRobotics.Tests.VibrationClient
             Assert.Equal(7, vmi.CurrentSelection.Sensor.Id);
 
             // The tree opens again at the level the schematic was opened from; Back goes up.
-            await vmi.Save();
+            await Done(vmi.Save());
             var again = (DataStructurePage)Nav.CurrentPage;
             ((IPageController)again).SendAppearing();
             await Until(() => again.ViewModel.IsInitialized);
@@ -168,11 +187,13 @@ namespace EmbeddedRobotics.Tests.VibrationClient
             var vmi = await ChooseParameter(1);
             var dataset = new VPendingDataset { IsCompleted = true };
             dataset.Add("V_A_RMS", VValueJson.CreateFloat(0, 4.5f));
-            await vmi.SaveDataset(dataset, vmi.CurrentSelection.Node, vmi.CurrentSelection.Sensor);
+            await Done(vmi.SaveDataset(dataset, vmi.CurrentSelection.Node, vmi.CurrentSelection.Sensor));
             // The next queued parameter is the one to measure now.
             Assert.Equal("V_V_RMS", vmi.CurrentSelection.SelectedParameter);
 
-            await vmi.UploadAllDatasets();
+            var upload = vmi.UploadAllDatasets();
+            await Accept();
+            await Done(upload);
             var uploaded = server.Data.Uploaded.Single();
             Assert.Equal((2, 20, 201L), (uploaded.Folder, uploaded.Source, uploaded.Values.Single().TagId));
             Assert.Equal(1, server.Data.Calculated[2]);

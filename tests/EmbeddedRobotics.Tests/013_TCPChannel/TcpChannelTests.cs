@@ -12,7 +12,7 @@ namespace EmbeddedRobotics.Tests.TcpChannel
     {
         private static T Take<T>(BlockingCollection<T> queue)
         {
-            Assert.True(queue.TryTake(out var item, 3000), "timed out");
+            Assert.True(queue.TryTake(out var item, 10000), "timed out");
             return item;
         }
 

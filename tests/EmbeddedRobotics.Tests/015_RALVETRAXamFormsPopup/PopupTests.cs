@@ -10,7 +10,7 @@ namespace EmbeddedRobotics.Tests.Popup
         [Fact]
         public void PopupShowsOverPageAndCloses()
         {
-            HeadlessForms.Init();
+            Headless.Init();
             var label = new Label { Text = "page" };
             var initializer = new PopUpInitializer();
             var stack = new StackLayout { Children = { label } };

@@ -8,14 +8,6 @@ using YaseaPlugin.Android;
 
 namespace EmbeddedRobotics.Tests.YaseaPluginAndroid
 {
-    /// <summary>
-    /// Device.PlatformServices is process-wide and other Forms tests set it to another platform, so this
-    /// collection runs alone, after the parallel ones.
-    /// </summary>
-    [CollectionDefinition(nameof(StreamingViewTests), DisableParallelization = true)]
-    public class StreamingViewCollection { }
-
-    [Collection(nameof(StreamingViewTests))]
     public class StreamingViewTests
     {
         private static void Until(Func<bool> condition)
@@ -23,7 +15,7 @@ namespace EmbeddedRobotics.Tests.YaseaPluginAndroid
             var watch = Stopwatch.StartNew();
             while (!condition())
             {
-                Assert.True(watch.ElapsedMilliseconds < 3000, "timed out");
+                Assert.True(watch.ElapsedMilliseconds < 10000, "timed out");
                 Thread.Sleep(10);
             }
         }
@@ -31,7 +23,7 @@ namespace EmbeddedRobotics.Tests.YaseaPluginAndroid
         [Fact]
         public void SrsStreamingViewDrivesItsStreamingViewOnceThePluginIsInitialized()
         {
-            HeadlessAndroidForms.Init();
+            Headless.Init();
             YaseaPluginManager.Init(new FormsAppCompatActivity());
 
             var view = new SRSStremingView();

@@ -65,10 +65,19 @@ namespace Xamarin.Forms
 		{
 			if (element == null)
 				return;
+			element.DescendantAdded -= OnDescendantAdded;
+			element.DescendantAdded += OnDescendantAdded;
+			Show (element);
+		}
+
+		static void OnDescendantAdded (object sender, ElementEventArgs e) => Show (e.Element);
+
+		static void Show (Element element)
+		{
 			if (element is VisualElement visual)
 				visual.IsPlatformEnabled = true;
 			foreach (var child in ((IElementController) element).LogicalChildren)
-				Render (child);
+				Show (child);
 		}
 
 		/// <summary>A dialog the app shows, waiting for one of its buttons (and, for a prompt, the text typed).</summary>
