@@ -5,6 +5,7 @@ using System.IO;
 using System.Threading.Tasks;
 using System.ComponentModel;
 using System.Xml.Serialization;
+using JalvaRel.BLE.Gui;
 using netExtensionLib.Xml;
 
 namespace PDUnit

@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Serialization;
+using JalvaRel.BLE.Gui;
 using JalvaRel.Engine.Fir;
 
 namespace PDUnit

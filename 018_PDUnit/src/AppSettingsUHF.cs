@@ -1,4 +1,5 @@
 using System.Xml.Serialization;
+using JalvaRel.BLE.Gui;
 
 namespace PDUnit
 {
