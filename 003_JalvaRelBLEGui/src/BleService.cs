@@ -26,7 +26,22 @@ namespace JalvaRel.BLE.Gui
         private IBleDataAdapter _subscribed;
 
         public IBleDataAdapter BleAdapter { get; set; }
-        public IDatabaseAdapter DatabaseAdapter { get; set; }
+        private IDatabaseAdapter _database;
+
+        /// <summary>A new adapter (the activity recreated) drops the templates and devices loaded from the old one.</summary>
+        public IDatabaseAdapter DatabaseAdapter
+        {
+            get => _database;
+            set
+            {
+                lock (_lock)
+                {
+                    _database = value;
+                    _templates = null;
+                    _saved = null;
+                }
+            }
+        }
         public IBleKeyStorage KeyStorage { get; set; } = new BleKeyStorage();
         public DemoDevices DemoDevices { get; set; }
 
@@ -55,7 +70,7 @@ namespace JalvaRel.BLE.Gui
             }
         }
 
-        /// <summary>Once, from the first DatabaseAdapter set.</summary>
+        /// <summary>Once per DatabaseAdapter set.</summary>
         private void LoadTemplates()
         {
             if (_templates != null || DatabaseAdapter == null)
