@@ -192,8 +192,17 @@ namespace EmbeddedRobotics.Tests.VibrationClient
             Assert.Equal("V_V_RMS", vmi.CurrentSelection.SelectedParameter);
 
             var upload = vmi.UploadAllDatasets();
-            await Accept();
-            await Done(upload);
+            // The client may ask again while an earlier save's question is still open: yes to each.
+            await Until(() =>
+            {
+                Xamarin.Forms.Forms.Dialog[] open;
+                lock (Xamarin.Forms.Forms.Dialogs)
+                    open = Xamarin.Forms.Forms.Dialogs.ToArray();
+                foreach (var dialog in open)
+                    dialog.Answer(dialog.Buttons.First());
+                return upload.IsCompleted;
+            });
+            await upload;
             var uploaded = server.Data.Uploaded.Single();
             Assert.Equal((2, 20, 201L), (uploaded.Folder, uploaded.Source, uploaded.Values.Single().TagId));
             Assert.Equal(1, server.Data.Calculated[2]);
