@@ -18,11 +18,14 @@ namespace Xamarin.Forms.Platform.Android
 	{
 		static readonly HttpClient http = new HttpClient ();
 
+		/// <summary>With no looper running (no host), main-thread work runs at once, one piece at a time, as on one main thread.</summary>
+		static readonly object main = new object ();
+
 		/// <summary>Runs the action on the main looper; with no looper running (no host), at once.</summary>
 		static void OnMain (Action action)
 		{
 			if (Looper.MainLooper.Thread == null || Looper.MainLooper.IsCurrentThread)
-				action ();
+				lock (main) action ();
 			else
 				Looper.MainLooper.Post (action);
 		}
@@ -36,7 +39,7 @@ namespace Xamarin.Forms.Platform.Android
 		public void BeginInvokeOnMainThread (Action action)
 		{
 			if (Looper.MainLooper.Thread == null)
-				action ();
+				lock (main) action ();
 			else
 				Looper.MainLooper.Post (action);
 		}
