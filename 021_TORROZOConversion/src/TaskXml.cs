@@ -14,7 +14,17 @@ namespace TORROZO.Conversion
     public class TaskXml
     {
         public TaskProviderXml Provider { get; set; }
-        public TaskXmlGroup Group { get; set; }
+        private TaskXmlGroup _group;
+
+        /// <summary>
+        /// The level of the node. Zhejiang's task files name the task, substation and equipment
+        /// levels A, M and O, so a Zhejiang node gives those names for them.
+        /// </summary>
+        public TaskXmlGroup Group
+        {
+            get => Provider == TaskProviderXml.Zhejiang && _group < TaskXmlGroup.Point ? TaskXmlGroup.A + (byte)_group : _group;
+            set => _group = value;
+        }
         public TaskXmlType Type { get; set; }
         public string Id { get; set; }
         public string Name { get; set; }

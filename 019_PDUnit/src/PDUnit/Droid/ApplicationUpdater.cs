@@ -12,8 +12,9 @@ namespace PDUnit.Droid
         private const string KEY = "PDU";
         private const string APK = "com.renvitor.smartpd.apk";
 
-        /// <summary>Where productinfo.xml is looked for, in order (a setting).</summary>
-        public static string[] UPDATE_URI { get; set; } =
+        /// <summary>Where productinfo.xml is looked for, in order: the setting PDUNIT_UPDATE_URI (addresses
+        /// separated by ';') when the environment has it.</summary>
+        public static string[] UPDATE_URI { get; set; } = Environment.GetEnvironmentVariable("PDUNIT_UPDATE_URI")?.Split(';') ?? new[]
         {
             "http://updates.example/inva/productinfo.xml"
         };

@@ -40,6 +40,11 @@ namespace PDUnit.Droid
 
         public NoHistoryWatcher Watcher { get; } = new NoHistoryWatcher();
 
+        /// <summary>
+        /// Looks for a newer application package when the app starts.
+        /// </summary>
+        public ApplicationUpdater Updater { get; } = new ApplicationUpdater();
+
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -64,12 +69,17 @@ namespace PDUnit.Droid
             App.Broadcast = new TaskBroadcastReceiver();
 
             LoadApplication(new App());
+
+            Updater.StartCheck();
         }
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Android.App.Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
 
+            // the volume the user granted holds the task storage FileSystemHelper waits for
+            if (requestCode == CardAccessRequestCode && resultCode == Android.App.Result.Ok)
+                FileSystemHelper.DFile = new DFileTools(data.Data, FileSystemHelper.DFileRoot);
             if (requestCode == CardAccessRequestCode || requestCode == UsbPermissionRequestCode)
                 ResultCode = requestCode;
         }

@@ -77,6 +77,16 @@ namespace Android.App
 
 		public virtual void StartActivityForResult (Intent intent, int requestCode)
 		{
+			// the system's storage access screen: the host grants the volume (on the main thread once a loop runs); its
+			// tree URI is the volume's folder
+			if (intent.Action == Android.OS.Storage.StorageVolume.ActionOpenExternalDirectory) {
+				Action answer = () => OnActivityResult (requestCode, Result.Ok, new Intent ().SetData (intent.Data));
+				if (Looper.MainLooper.Thread == null)
+					answer ();
+				else
+					Looper.MainLooper.Post (answer);
+				return;
+			}
 			ActivityManager.Start (intent, this, requestCode);
 		}
 

@@ -1,4 +1,5 @@
-// Stands in for Mono.Android's Java.IO.File (java.io.File): a path on the host's file system.
+// Stands in for Mono.Android's Java.IO.File (java.io.File): a path on the host's file system (Android's
+// /storage mapped by HostSettings.HostPath).
 namespace Java.IO
 {
 	public partial class File
@@ -7,7 +8,7 @@ namespace Java.IO
 
 		public File (string pathname)
 		{
-			path = pathname;
+			path = Android.HostSettings.HostPath (pathname);
 		}
 
 		public string AbsolutePath => System.IO.Path.GetFullPath (path);

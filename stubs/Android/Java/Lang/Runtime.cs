@@ -1,5 +1,6 @@
 // Stands in for Mono.Android's Java.Lang.Runtime and Java.Lang.Process (java.lang.Runtime.exec): the command runs
-// through /bin/sh on the host, and its output is read from InputStream.
+// through /bin/sh on the host (Android's /storage mapped by HostSettings.HostPath), and its output is read from
+// InputStream.
 using System.IO;
 using Android.Runtime;
 
@@ -20,7 +21,7 @@ namespace Java.Lang
 		{
 			var info = new System.Diagnostics.ProcessStartInfo ("/bin/sh") { RedirectStandardOutput = true, UseShellExecute = false };
 			info.ArgumentList.Add ("-c");
-			info.ArgumentList.Add (command);
+			info.ArgumentList.Add (command.Replace (" /storage", " " + Android.HostSettings.HostPath ("/storage")));
 			return new Process (System.Diagnostics.Process.Start (info));
 		}
 	}

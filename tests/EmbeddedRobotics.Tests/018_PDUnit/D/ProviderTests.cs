@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using JalvaRel.Data;
@@ -14,7 +12,6 @@ using JalvaRel.IO.F73;
 using PDUnit;
 using PDUnit.Communication;
 using PDUnit.Communication.Data;
-using PDUnit.Communication.IO;
 using PDUnit.Communication.TORROZO;
 using PDUnit.DataModel;
 using PDUnit.Providers;
@@ -63,69 +60,42 @@ namespace EmbeddedRobotics.Tests.PDUnitD
             }
         }
 
-        /// <summary>The Bluetooth provider with its link to the task host on a loopback port.</summary>
-        private class LoopbackProvider : TORROZOTaskProvider
-        {
-            public int Port;
-
-            protected override async Task<ICommunicationInterface> GetInterface(KeyValueSettingsCollection settings, CommCancellationToken control)
-            {
-                var link = new ClientInterface("127.0.0.1", Port) { Active = true };
-                await Until(() => link.Active);
-                return link;
-            }
-        }
-
         [Fact]
         public async Task Bluetooth_TaskHostSendsTasksAndConfirmsTheZippedResult()
         {
             Start();
-            var host = new TcpListener(IPAddress.Loopback, 0);
-            host.Start();
-            var provider = new LoopbackProvider { Port = ((IPEndPoint)host.LocalEndpoint).Port };
-            var settings = provider.DefaultSettings();
-            settings["BDN"] = "TaskHost";
-            settings["TWT"] = "5";
-
-            var hostSide = Task.Run(async () =>
+            var folder = Directory.CreateTempSubdirectory("pdunit-taskhost").FullName;
+            File.WriteAllText(Path.Combine(folder, "tasks.xml"), PlanXml("T1"));
+            using var host = new TaskHost.TaskHostServer(folder);
+            var saved = new[] { "ANDROID_STUB_BT_PORT", "ANDROID_STUB_BT_DEVICES" }.ToDictionary(n => n, Environment.GetEnvironmentVariable);
+            var control = new CommCancellationToken();
+            using var guard = new System.Threading.CancellationTokenSource(20000);
+            guard.Token.Register(() => control.Abort = true);
+            try
             {
-                using (var c = await host.AcceptTcpClientAsync())
-                {
-                    // the provider listens once its link is up
-                    await Task.Delay(300);
-                    var xml = Encoding.UTF8.GetBytes(PlanXml("T1"));
-                    await c.GetStream().WriteAsync(Frame.Wrap(xml, StackCommand.TaskResponse));
-                    await Task.Delay(500);
-                }
-                using (var c = await host.AcceptTcpClientAsync())
-                {
-                    var frames = new FrameProcessor();
-                    var got = new List<Frame>();
-                    var buffer = new byte[65536];
-                    while (!got.Any(f => f.Command == StackCommand.FilePush))
-                    {
-                        var n = await c.GetStream().ReadAsync(buffer, 0, buffer.Length);
-                        got.AddRange(frames.Parse(buffer.Take(n).ToArray()));
-                    }
-                    await c.GetStream().WriteAsync(Frame.GetCommand(StackCommand.Confirmation));
-                    await Task.Delay(500);
-                    return got;
-                }
-            });
+                // every other device goes to port 1, where nothing listens
+                Environment.SetEnvironmentVariable("ANDROID_STUB_BT_PORT", $"1;00:11:22:33:44:77={host.Port}");
+                Environment.SetEnvironmentVariable("ANDROID_STUB_BT_DEVICES", "PDU-1234=00:11:22:33:44:55;TaskHost=00:11:22:33:44:77");
+                var provider = new TORROZOTaskProvider();
+                var settings = provider.DefaultSettings();
+                settings["BDN"] = "TaskHost";
+                settings["TWT"] = "5";
 
-            var tasks = await provider.QueryTasksAsync(settings, new CommCancellationToken());
-            Assert.Equal("PlanT1", tasks.Tasks.Single().Name);
-            var point = await Finish(tasks);
+                var tasks = await provider.QueryTasksAsync(settings, control);
+                Assert.Equal("PlanT1", tasks.Tasks.Single().Name);
+                var point = await Finish(tasks);
+                var sent = await provider.UploadTasks(tasks, settings, new List<MeasurementTask>(), control);
 
-            var sent = await provider.UploadTasks(tasks, settings, new List<MeasurementTask>(), new CommCancellationToken());
-            Assert.Same(point, sent.Single());
-            var frames = await hostSide;
-            var list = FileList.FromXml(Encoding.UTF8.GetString(frames.Single(f => f.Command == StackCommand.FilePushPrepare).Payload));
-            Assert.Equal("zip", list.Action);
-            var pointXml = TaskXml.Parse(list.Param, TaskProviderXml.TORROZO).Single().GetAll(t => t.Group == TaskXmlGroup.Point).Single();
-            var dat = Entry(frames.Single(f => f.Command == StackCommand.FilePush).Payload, n => n == pointXml.Filename);
-            Assert.Equal(dat.Length, BitConverter.ToInt32(dat, 0));
-            host.Stop();
+                Assert.Same(point, sent.Single());
+                var pointXml = TaskXml.Parse(File.ReadAllText(Path.Combine(folder, "tasks.zip.xml")), TaskProviderXml.TORROZO).Single().GetAll(t => t.Group == TaskXmlGroup.Point).Single();
+                var dat = Entry(File.ReadAllBytes(Path.Combine(folder, "tasks.zip")), n => n == pointXml.Filename);
+                Assert.Equal(dat.Length, BitConverter.ToInt32(dat, 0));
+            }
+            finally
+            {
+                foreach (var v in saved)
+                    Environment.SetEnvironmentVariable(v.Key, v.Value);
+            }
         }
 
         [Fact]
@@ -209,18 +179,31 @@ namespace EmbeddedRobotics.Tests.PDUnitD
         }
 
         [Fact]
-        public async Task Zhejiang_TaskFilesAreReadFromTheGrantedStorage()
+        public async Task Zhejiang_TaskFilesAreReadFromTheGrantedStickAndTheResultWrittenBack()
         {
             Start();
-            // the storage the user granted (FileSystemHelper.GetUsb) as its document tree
+            // the USB stick the host plugs in; FileSystemHelper asks for it and MainActivity takes the granted volume
             var usb = Directory.CreateTempSubdirectory("pdunit-usb").FullName;
-            PDUnit.Droid.FileSystemHelper.DFile = new PDUnit.Droid.DFileTools(Android.Net.Uri.FromFile(new Java.IO.File(usb)), null);
-            File.WriteAllText(Path.Combine(usb, "G1.xml"), "<tasks><task group=\"A\" id=\"G1\" name=\"Works\"><task group=\"M\" id=\"M1\" name=\"Station\">"
-                + "<task group=\"O\" id=\"E1\" name=\"Bay\" type=\"" + (byte)TaskXmlType.BJBCFXRW + "\"><task group=\"Point\" id=\"P\" name=\"Point\" /></task></task></task></tasks>");
+            Directory.CreateDirectory(Path.Combine(usb, "CustomAccess"));
+            File.WriteAllText(Path.Combine(usb, "CustomAccess", "G1.xml"), "<tasks><task group=\"A\" id=\"G1\" name=\"Works\"><task group=\"M\" id=\"M1\" name=\"Station\">"
+                + "<task group=\"O\" id=\"E1\" name=\"Bay\"><task group=\"Point\" id=\"P\" name=\"Point\" /></task></task></task></tasks>");
+            Environment.SetEnvironmentVariable("ANDROID_STUB_USB_STORAGE", usb);
+            try
+            {
+                var provider = new TORROZOTaskProviderZhejiang();
+                var tasks = await provider.QueryTasksAsync(provider.DefaultSettings(), new CommCancellationToken());
+                Assert.Equal("Works", tasks.Tasks.Single().Name);
+                await Finish(tasks);
+                await provider.UploadTasks(tasks, provider.DefaultSettings(), new List<MeasurementTask>(), new CommCancellationToken());
 
-            var tasks = await new TORROZOTaskProviderZhejiang().QueryTasksAsync(new KeyValueSettingsCollection(), new CommCancellationToken());
-            Assert.Equal("Works", tasks.Tasks.Single().Name);
-            Assert.Equal("P", tasks.AllPoints.Single(p => p.Type == TaskType.Default).Id);
+                var xml = TaskXml.Parse(File.ReadAllText(Path.Combine(usb, "CustomAccess", "G1", "M1.xml")), TaskProviderXml.Zhejiang).Single();
+                var name = xml.GetAll(t => t.Group == TaskXmlGroup.Point).Single().Filename;
+                Assert.NotEmpty(Entry(File.ReadAllBytes(Path.Combine(usb, "CustomAccess", "G1", "M1.zip")), n => n == name));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ANDROID_STUB_USB_STORAGE", null);
+            }
         }
 
         private class Broadcasts : IBroadcast

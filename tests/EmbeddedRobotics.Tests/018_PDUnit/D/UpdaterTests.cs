@@ -29,7 +29,9 @@ namespace EmbeddedRobotics.Tests.PDUnitD
             info.FileSerializeAs(Path.Combine(root, "productinfo.xml"));
             ApplicationUpdater.UPDATE_URI = new[] { "http://127.0.0.1:1/productinfo.xml", host.Address + "productinfo.xml" };
 
-            var updater = new ApplicationUpdater();
+            // the app's own updater, once the check it started with is over
+            var updater = Main.Updater;
+            await Until(() => !updater.IsProcessing);
             ApplicationUpdaterEventArgs found = null;
             updater.NewVersionAvailable += (s, e) => found = e;
             updater.StartCheck();

@@ -1,5 +1,5 @@
-// Stands in for Mono.Android's Android.Hardware.Usb.UsbManager and UsbDevice: the host has no USB devices
-// attached to the app, so the device list is empty and no permission is held.
+// Stands in for Mono.Android's Android.Hardware.Usb.UsbManager and UsbDevice: the one USB device is the stick of
+// ANDROID_STUB_USB_STORAGE (none without it); the host grants the permission when it is asked for.
 using System.Collections.Generic;
 using Android.App;
 using Android.Runtime;
@@ -14,12 +14,16 @@ namespace Android.Hardware.Usb
 
 		internal static readonly UsbManager Instance = new UsbManager ();
 
-		public IDictionary<string, UsbDevice> DeviceList { get; } = new Dictionary<string, UsbDevice> ();
+		static readonly UsbDevice stick = new UsbDevice { DeviceName = "/dev/bus/usb/001/002" };
 
-		public bool HasPermission (UsbDevice device) => false;
+		public IDictionary<string, UsbDevice> DeviceList => string.IsNullOrEmpty (HostSettings.UsbStorage)
+			? new Dictionary<string, UsbDevice> () : new Dictionary<string, UsbDevice> { [stick.DeviceName] = stick };
+
+		public bool HasPermission (UsbDevice device) => device.Granted;
 
 		public void RequestPermission (UsbDevice device, PendingIntent pi)
 		{
+			device.Granted = true;
 		}
 	}
 
@@ -29,5 +33,6 @@ namespace Android.Hardware.Usb
 		public string DeviceName { get; internal set; }
 		public int VendorId { get; internal set; }
 		public int ProductId { get; internal set; }
+		internal bool Granted { get; set; }
 	}
 }

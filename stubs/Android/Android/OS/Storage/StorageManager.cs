@@ -1,5 +1,5 @@
 // Stands in for Mono.Android's Android.OS.Storage.StorageManager and StorageVolume: a volume is the folder holding
-// a path; asking for access to it gives an intent that no activity on the host answers.
+// a path; asking for access to it gives an intent that the host grants at once (Activity.StartActivityForResult).
 using Android.Content;
 using Android.Runtime;
 
@@ -23,9 +23,11 @@ namespace Android.OS.Storage
 			this.path = path;
 		}
 
+		internal const string ActionOpenExternalDirectory = "android.os.storage.action.OPEN_EXTERNAL_DIRECTORY";
+
 		public Intent CreateAccessIntent (string directoryName)
 		{
-			return new Intent ("android.os.storage.action.OPEN_EXTERNAL_DIRECTORY", Android.Net.Uri.Parse ("file://" + path));
+			return new Intent (ActionOpenExternalDirectory, Android.Net.Uri.Parse ("file://" + path));
 		}
 	}
 }
