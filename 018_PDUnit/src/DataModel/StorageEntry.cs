@@ -278,7 +278,7 @@ namespace PDUnit.DataModel
                         description.CheckPaths();
                         var entry = zip.CreateEntry((Name ?? "data") + "." + ContentDescriptionList.EXTENSION);
                         using (var s = entry.Open())
-                        using (var w = new StreamWriter(s))
+                        using (var w = new StreamWriter(s, System.Text.Encoding.Unicode))
                             w.Write(description.StringSerializeAs());
                     }
                 }

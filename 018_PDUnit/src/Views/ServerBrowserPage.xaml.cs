@@ -226,6 +226,9 @@ namespace PDUnit.Views
             try
             {
                 viewModel.IsBusy = true;
+                // the setting "ask for a comment": the comment goes into the uploaded archives
+                if (AppSettings.Default.PopupCommentBox)
+                    viewModel.Comment = await DisplayPromptAsync(Translate.Get(nameof(AppSettings.PopupCommentBox)), null, Translate.Get("Ok"), Translate.Get("Cancel"));
                 commentPopup.BindAndShow(viewModel);
 
                 await viewModel.Upload(_localRoot, _uploadList);

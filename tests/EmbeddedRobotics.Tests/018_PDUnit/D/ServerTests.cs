@@ -163,14 +163,18 @@ namespace EmbeddedRobotics.Tests.PDUnitD
             await Until(() => !vm.IsBusy);
             Assert.True(vm.IsEmpty);
 
-            vm.Comment = "bushing B";
+            AppSettings.Default.PopupCommentBox = true;
             page.SaveHere_Clicked(null, EventArgs.Empty);
+            await Until(() => Xamarin.Forms.Forms.Dialogs.Any(d => d.IsPrompt));
+            Xamarin.Forms.Forms.Dialogs.Single(d => d.IsPrompt).Answer("OK", "bushing B");
             await Until(() => nav.CurrentPage != page);
+            AppSettings.Default.PopupCommentBox = false;
             var stored = Directory.EnumerateFiles(UserRoot("bert"), "*.zip", SearchOption.AllDirectories).Single();
             using (var zip = ZipFile.OpenRead(stored))
             {
                 Assert.Contains(zip.Entries, e => e.Name == Path.GetFileName(dataset));
-                Assert.Contains(zip.Entries, e => e.Name.EndsWith("." + ContentDescriptionList.EXTENSION));
+                using (var description = zip.Entries.Single(e => e.Name.EndsWith("." + ContentDescriptionList.EXTENSION)).Open())
+                    Assert.Contains("bushing B", new StreamReader(description).ReadToEnd());
             }
 
             await vm.LoadEntries(vm.Root);
