@@ -102,42 +102,50 @@ namespace JalvaRel.BLE.Gui.ViewModels
         /// Writes the current readings into the pending route dataset once, then marks it complete
         /// and notifies the workflow. The keys must match those listed by CapableOf.
         /// </summary>
-        private async Task UpdatePendingDataset(VSpectrum spectrum = null)
+        private Task UpdatePendingDataset(VSpectrum spectrum = null) =>
+            UpdatePendingDataset(Interface, Temperature, Velocity, Acceleration, Excess, spectrum, "V_V_SPEC::2000");
+
+        /// <summary>
+        /// Writes a pen's readings into the pending dataset of measurement, as above; ViPen and ViPen-2
+        /// differ only in the spectrum's key.
+        /// </summary>
+        internal static async Task UpdatePendingDataset(ViMeasurementInterface measurement, double temperature, double velocity,
+            double acceleration, double excess, VSpectrum spectrum, string spectrumKey)
         {
-            if (Interface?.PendingDataset != null)
+            if (measurement?.PendingDataset != null)
             {
-                if (!Interface.PendingDataset.IsCompleted)
+                if (!measurement.PendingDataset.IsCompleted)
                 {
-                    Interface.PendingDataset.Add("V_T_ENV", VValueJson.CreateFloat(0, (float) Temperature));
+                    measurement.PendingDataset.Add("V_T_ENV", VValueJson.CreateFloat(0, (float) temperature));
                     // The velocity key carries the requested direction suffix; an unknown
                     // direction uses the plain key.
-                    switch (Interface.DirectionRequest)
+                    switch (measurement.DirectionRequest)
                     {
                         case VDirection.V:
-                            Interface.PendingDataset.Add("V_V_RMS::V", VValueJson.CreateFloat(0, (float) Velocity));
+                            measurement.PendingDataset.Add("V_V_RMS::V", VValueJson.CreateFloat(0, (float) velocity));
                             break;
                         case VDirection.P:
-                            Interface.PendingDataset.Add("V_V_RMS::P", VValueJson.CreateFloat(0, (float) Velocity));
+                            measurement.PendingDataset.Add("V_V_RMS::P", VValueJson.CreateFloat(0, (float) velocity));
                             break;
                         case VDirection.O:
-                            Interface.PendingDataset.Add("V_V_RMS::O", VValueJson.CreateFloat(0, (float) Velocity));
+                            measurement.PendingDataset.Add("V_V_RMS::O", VValueJson.CreateFloat(0, (float) velocity));
                             break;
                         default:
-                            Interface.PendingDataset.Add("V_V_RMS", VValueJson.CreateFloat(0, (float) Velocity));
+                            measurement.PendingDataset.Add("V_V_RMS", VValueJson.CreateFloat(0, (float) velocity));
                             break;
                     }
-                    Interface.PendingDataset.Add("V_ACC_RMS", VValueJson.CreateFloat(0, (float) Acceleration));
-                    Interface.PendingDataset.Add("V_KUR", VValueJson.CreateFloat(0, (float) Excess));
+                    measurement.PendingDataset.Add("V_ACC_RMS", VValueJson.CreateFloat(0, (float) acceleration));
+                    measurement.PendingDataset.Add("V_KUR", VValueJson.CreateFloat(0, (float) excess));
                     // A spectrum exists only for spectrum measurements in velocity units (see
                     // GetPlot), and it is stamped with the requested direction.
                     if (spectrum?.Data != null)
                     {
-                        spectrum.Direction = Interface.DirectionRequest;
-                        Interface.PendingDataset.Add("V_V_SPEC::2000", await VValueJson.CreateFloatSpectrumAscync(0, spectrum));
+                        spectrum.Direction = measurement.DirectionRequest;
+                        measurement.PendingDataset.Add(spectrumKey, await VValueJson.CreateFloatSpectrumAscync(0, spectrum));
                     }
 
-                    Interface.PendingDataset.IsCompleted = true;
-                    Interface?.MeasurementCompleted();
+                    measurement.PendingDataset.IsCompleted = true;
+                    measurement?.MeasurementCompleted();
                 }
             }
         }

@@ -127,7 +127,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
                 var (plot, spectrum) = await GetPlot(data);
                 if (Interface != null)
                     Interface.PendingDataset = new VPendingDataset();
-                await UpdatePendingDataset(spectrum);
+                await ViPen2ViewModel.UpdatePendingDataset(Interface, Temperature, Velocity, Acceleration, Excess, spectrum, "V_V_SPEC::1600");
                 return plot;
             }
             catch
@@ -163,37 +163,6 @@ namespace JalvaRel.BLE.Gui.ViewModels
             {
                 IsBusy = false;
             }
-        }
-
-        private async Task UpdatePendingDataset(VSpectrum spectrum)
-        {
-            if (Interface?.PendingDataset == null || Interface.PendingDataset.IsCompleted)
-                return;
-            Interface.PendingDataset.Add("V_T_ENV", VValueJson.CreateFloat(0, (float)Temperature));
-            switch (Interface.DirectionRequest)
-            {
-                case VDirection.V:
-                    Interface.PendingDataset.Add("V_V_RMS::V", VValueJson.CreateFloat(0, (float)Velocity));
-                    break;
-                case VDirection.P:
-                    Interface.PendingDataset.Add("V_V_RMS::P", VValueJson.CreateFloat(0, (float)Velocity));
-                    break;
-                case VDirection.O:
-                    Interface.PendingDataset.Add("V_V_RMS::O", VValueJson.CreateFloat(0, (float)Velocity));
-                    break;
-                default:
-                    Interface.PendingDataset.Add("V_V_RMS", VValueJson.CreateFloat(0, (float)Velocity));
-                    break;
-            }
-            Interface.PendingDataset.Add("V_ACC_RMS", VValueJson.CreateFloat(0, (float)Acceleration));
-            Interface.PendingDataset.Add("V_KUR", VValueJson.CreateFloat(0, (float)Excess));
-            if (spectrum?.Data != null)
-            {
-                spectrum.Direction = Interface.DirectionRequest;
-                Interface.PendingDataset.Add("V_V_SPEC::1600", await VValueJson.CreateFloatSpectrumAscync(0, spectrum));
-            }
-            Interface.PendingDataset.IsCompleted = true;
-            Interface.MeasurementCompleted();
         }
 
         public List<KeyValuePair<float, float>> LastValues { get; } = new List<KeyValuePair<float, float>>();
