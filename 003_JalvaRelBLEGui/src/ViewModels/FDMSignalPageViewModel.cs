@@ -98,6 +98,9 @@ namespace JalvaRel.BLE.Gui.ViewModels
                 item.Invalidate();
 
             }
+            // Handed on to the device first: a change of Version starts the firmware check, which
+            // reads the device's version.
+            Device.Version = string.Join("/", versions);
             Version = string.Join("/", versions);
 
           

@@ -75,5 +75,26 @@ namespace EmbeddedRobotics.Tests.BleGuiE2
             Assert.Equal(1500, written.Nr);
             Assert.Equal("M-01", Encoding.ASCII.GetString(written.TechIndex).TrimEnd('\0'));
         }
+
+        [Fact]
+        public async Task FdmWithOlderFirmwareIsUpdatedWithTheShippedImage()
+        {
+            using var host = new BleDroidHost();
+            var unit = new FdmDevice("00:1A:7D:DA:73:13");
+            host.Devices.Add(unit);
+            // Version 1/3 (address 0, high byte of address 7) against the shipped 1/4.
+            var fdm = new FDMSignalPage(Device("FDM", unit.Address, (0, 1, ""), (7, 0x0300, "")));
+            var current = new FDMSignalPage(Device("FDM", "00:1A:7D:DA:73:14", (0, 1, ""), (7, 0x0400, "")));
+            var nav = Show(new NavigationPage(fdm));
+            Appear(current);
+            Assert.False(current.viewModel.UpdateVisible);
+            Appear(fdm);
+            await Until(() => fdm.viewModel.UpdateVisible);
+            fdm.Update(null, EventArgs.Empty);
+            await Until(() => nav.CurrentPage is FirmwarePage);
+            ((IButtonController)Find<Button>(nav.CurrentPage)).SendClicked();
+            await Until(() => nav.CurrentPage == fdm);
+            Assert.Equal(System.IO.File.ReadAllBytes(Environment.GetEnvironmentVariable("ANDROID_STUB_ASSETS") + "/firmware/fdm.bin"), unit.Firmware);
+        }
     }
 }
