@@ -109,10 +109,14 @@ namespace JalvaRel.BLE.Gui.ViewModels
         {
             if (IsBusy)
                 return null;
+            // Dispose (the page leaving) aborts this token: a read not yet connected then stops.
+            var token = Token = new OperationToken();
             try
             {
                 IsBusy = true;
                 await Task.Run(() => { BleService.Instance.Stop(500); });
+                if (token.IsAborted)
+                    return null;
                 var controller = await Connect();
                 if (!measure)
                 {
@@ -283,6 +287,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
 
         public void Dispose()
         {
+            Token.IsAborted = true;
             try
             {
                 CurrentController?.Dispose();

@@ -34,6 +34,10 @@ namespace EmbeddedRobotics.Tests.BleGuiE2
             var plot = await page.viewModel.ReadData(true);
             Assert.Equal(1600, ((LineSeries)plot.Series.Single()).Points.Count);
             Assert.Equal("V=2.83", page.viewModel.V);
+            var left = page.viewModel.ReadData(true);
+            Appear(page);
+            ((IPageController)page).SendDisappearing();
+            Assert.Null(await left);
 
             var pen2 = Serve(host, new ViPen2Device("00:1A:7D:DA:74:02"));
             var page2 = Show(new ViPen2SiglalPage(Device("VP2", pen2.Address, (0, 77, ""), (7, 80, ""))));
