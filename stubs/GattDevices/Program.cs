@@ -43,7 +43,7 @@ namespace GattDevices
         {
             "ViPen=00:1A:7D:DA:71:01", "ViPen2=00:1A:7D:DA:71:02", "GTI7=00:1A:7D:DA:71:03", "ViBlock=00:1A:7D:DA:71:04",
             "Universal=00:1A:7D:DA:71:05", "DB2=00:1A:7D:DA:71:06", "Universal=00:1A:7D:DA:71:07",
-            "FDM=00:1A:7D:DA:71:0A"
+            "FDM=00:1A:7D:DA:71:0A", "Universal=00:1A:7D:DA:71:0C", "Universal=00:1A:7D:DA:71:0D"
         };
 
         static int ReadPort(string[] args, ref int port)

@@ -456,6 +456,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
 			Stops.Value = (UniversalSettingsStopBits)(byte)Settings.GetLong(0xFFFF, "Ms").Value;
 			Baudrate.Value = (UniversalSettingsBaudrate)(byte)Settings.GetLong(0xFFFF, "Mb").Value;
 			Parity.Value = (UniversalSettingsParity)(byte)Settings.GetLong(0xFFFF, "Mp").Value;
+			OnPropertyChanged(nameof(ModbusAddress));
 			base.SetModelValuesFromSetup();
 		}
 		protected override void SetSetupValuesFromModel(byte[] newAesKey)

@@ -105,7 +105,9 @@ namespace EmbeddedRobotics.Tests.BleGuiE2
             Assert.Equal(4321, ws.Settings.GetLong(0xFFFF, "Pn"));
 
             var universal = Serve(host, new UniversalDevice("00:1A:7D:DA:74:05"));
-            var upage = new UniversalSettingsPage(Device("M10", universal.Address));
+            var m10 = Device("M10", universal.Address);
+            m10.Template = BleService.Instance.AllTempales.Single(t => t.TemplateKey == "M10");
+            var upage = new UniversalSettingsPage(m10);
             await PushWithPin(nav, upage, "1234");
             await Until(() => upage.ViewModel.ReadSucess);
             upage.ViewModel.ModbusAddress = 9;
@@ -113,6 +115,9 @@ namespace EmbeddedRobotics.Tests.BleGuiE2
             await upage.ViewModel.WriteSetup(null);
             Assert.Equal(9, universal.Settings.GetLong(0xFFFF, "Ma"));
             Assert.Equal((long)UniversalSettingsBaudrate.B9600, universal.Settings.GetLong(0xFFFF, "Mb"));
+            var again = new UniversalSettingsPage(m10);
+            await PushWithPin(nav, again, "1234");
+            await Until(() => Find<Entry>(again, e => e.Text == "9") != null);
         }
 
         [Fact]
