@@ -8,7 +8,8 @@
 //   clock (7 bytes): year UInt16, month, day, hour, minute, second
 //   diagnosis (255 bytes): vpo 3, state (0 good, 1 warning, 2 alarm), resource %, online min (UInt32), next
 //     repair days (UInt16), defects (UInt32), then per channel 10 × (frequency, amplitude mm/s) floats
-//   raw signal (12307 bytes): vpo 3, sampling rate (float), coeff float ×3, 2048 × 3 Int16 samples (interleaved)
+//   raw signal (12307 bytes): vpo 3, sampling rate (float), coeff float ×3, 2048 × 3 Int16 samples (interleaved):
+//     acceleration, sample × coeff m/s² (the app integrates it to the velocity spectrum)
 //   service 0000fff0-0000-1000-8000-00805f9b34fb: fff1 data (write 1 raw signal, 2 diagnosis; notified on fff1),
 //   fff2 setup (read / write), fff3 clock (read / write), fff4 counter (read: measurements made), fff5 default
 //   (write 0xAA: factory setup)
@@ -153,10 +154,12 @@ namespace GattDevices
             for (int n = 0; n < 2048; n++)
                 for (int channel = 0; channel < 3; channel++)
                 {
-                    double v = 0;
+                    // The k-th harmonic's velocity peak is VelocityPeak / k mm/s, so its acceleration peak is
+                    // 2π RotationHz VelocityPeak / 1000 m/s² for every k.
+                    double a = 0;
                     for (int k = 1; k <= 3; k++)
-                        v += VelocityPeak * ChannelScale[channel] / k * Math.Sin(2 * Math.PI * RotationHz * k * n / SampleRate);
-                    w.Write((short)Math.Round(v / coeff));
+                        a += 2 * Math.PI * RotationHz * VelocityPeak * ChannelScale[channel] / 1000 * Math.Cos(2 * Math.PI * RotationHz * k * n / SampleRate);
+                    w.Write((short)Math.Round(a / coeff));
                 }
             return ms.ToArray();
         }
