@@ -79,14 +79,14 @@ namespace PDUnit.Views
             switch (Controller.Action)
             {
                 case DeviceActionType.UHFRoot:
-                    await Navigation.PushAsync(new SettingsPage(new UhfSettingsPage(), CurrentAppSettings));
+                    await Navigation.PushModalAsync(new SettingsPage(new UhfSettingsPage(), CurrentAppSettings));
                     break;
                 case DeviceActionType.TEVRoot:
                 case DeviceActionType.ACRoot:
-                    await Navigation.PushAsync(new SettingsPage(new TevSettingsPage(), CurrentAppSettings));
+                    await Navigation.PushModalAsync(new SettingsPage(new TevSettingsPage(), CurrentAppSettings));
                     break;
                 case DeviceActionType.HFRoot:
-                    await Navigation.PushAsync(new SettingsPage(new HFWFSettingsView(), CurrentAppSettings.Waveform));
+                    await Navigation.PushModalAsync(new SettingsPage(new HFWFSettingsView(), CurrentAppSettings.Waveform));
                     break;
             }
         }
@@ -168,12 +168,14 @@ namespace PDUnit.Views
             var data = e.Descriptor.Data.FirstOrDefault(d => d.Channel == channel) ?? e.Descriptor.Data.FirstOrDefault();
             if (data == null) return null;
             var amps = data.Pulses.Select(p => (double)p.ActualAmplitude).ToList();
+            var units = GetUnits(data.MeasurementType);
             var result = new IntergralOnlineData
             {
-                Amp = amps.Count > 0 ? amps.Max(a => Math.Abs(a)) * Math.Sign(amps.OrderByDescending(Math.Abs).First()) : 0,
+                // the strongest pulse: in dB the largest value, in mV and V the largest magnitude with its sign
+                Amp = amps.Count == 0 ? 0 : units == MeasurmentUnits.mV || units == MeasurmentUnits.V ? amps.OrderByDescending(Math.Abs).First() : amps.Max(),
                 Power = amps.Count > 0 ? amps.Sum(a => a * a) / amps.Count : 0,
                 Count = data.PulseCount,
-                Units = GetUnits(data.MeasurementType),
+                Units = units,
                 Source = data,
                 SourceEvent = e,
             };

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -21,17 +22,25 @@ namespace PDUnit.Views
         {
             try
             {
-                var ac = AppSettings.Default.Ac;
-                // The band setters do not check each other.
-                if (!ACBandCheck.IsAllowed(ac.FEnd.Value, ac.FStart.Value))
-                    throw new Exception(Translate.Get("WrongBand"));
-
-                await AppSettings.Default.SaveAsync();
+                await SaveAsync();
             }
             catch (Exception ex)
             {
                 await this.OutErrorAsync(ex);
             }
+        }
+
+        /// <summary>
+        /// The Save of both tabs: the band is checked, then the settings are saved.
+        /// </summary>
+        internal static Task SaveAsync()
+        {
+            var ac = AppSettings.Default.Ac;
+            // The band setters do not check each other.
+            if (!ACBandCheck.IsAllowed(ac.FEnd.Value, ac.FStart.Value))
+                throw new Exception(Translate.Get("WrongBand"));
+
+            return AppSettings.Default.SaveAsync();
         }
     }
 }

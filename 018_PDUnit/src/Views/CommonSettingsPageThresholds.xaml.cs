@@ -20,7 +20,7 @@ namespace PDUnit.Views
         {
             try
             {
-                await AppSettings.Default.SaveAsync();
+                await CommonSettingsPage.SaveAsync();
             }
             catch (Exception ex)
             {

@@ -104,16 +104,20 @@ namespace EmbeddedRobotics.Tests.PDUnitA
         public async Task CommonSettings_BandWithStartAboveEndIsRefusedAndNotSaved()
         {
             Start();
-            var page = new CommonSettingsPage();
-            Xamarin.Forms.Forms.Render(page);
+            var tabbed = new CommonSettingsPageTabbed();
+            Xamarin.Forms.Forms.Render(tabbed);
             var ac = AppSettings.Default.Ac;
             var (start, end) = (ac.FStart.Value, ac.FEnd.Value);
             ac.FStart.Value = ACFreqBandHigh.F100;
             ac.FEnd.Value = ACFreqBandLow.F50;
             try
             {
-                Click(Find<Button>(page, b => b.Text == "Save"));
-                await Accept();
+                // both tabs save the same settings
+                foreach (var page in tabbed.Children)
+                {
+                    Click(Find<Button>(page, b => b.Text == "Save"));
+                    Assert.Equal(Translate.Get("WrongBand"), (await Accept()).Message);
+                }
                 Assert.Null(AppSettings.FromLocation(FileService.Personal));
             }
             finally

@@ -95,7 +95,15 @@ namespace EmbeddedRobotics.Tests.PDUnitB
             await Back();
             await Press<TevPageTabbed>(actions, "TEVRoot");
             await Back();
-            await Press<HFPageTabbed>(actions, "HFRoot");
+            var hf = await Press<HFPageTabbed>(actions, "HFRoot");
+            Assert.Equal((Translate.Get("HFRoot"), Translate.Get("Mv")), (hf.Title, hf.Prpd.YaxisUnits));
+            // its settings open over it, and their Save closes them and keeps the setting
+            ((IMenuItemController)hf.ToolbarItems.Single(t => t.Text == Translate.Get("CommonSettings"))).Activate();
+            await Until(() => hf.Navigation.ModalStack.LastOrDefault() is SettingsPage);
+            AppSettings.Default.Waveform.CableLength = 321;
+            Click(Find<Button>(hf.Navigation.ModalStack.Last()));
+            await Until(() => hf.Navigation.ModalStack.Count == 0);
+            Assert.Equal(321, AppSettings.FromLocation(FileService.Personal).Waveform.CableLength);
             await Back();
             await Press<FileBrowserTabbedPage>(actions, "Archive");
             await Back();
@@ -112,7 +120,8 @@ namespace EmbeddedRobotics.Tests.PDUnitB
             var prps = page.Children.OfType<OnlinePDPage>().Single().Prps;
             prps.Start();
             await Until(() => prpd.Prpd != null && prpd.Prpd.Matrix.Cast<uint>().Sum(c => c) > 0);
-            Assert.Contains("-4", prpd.MessageLabel.Text);
+            // the strongest pulse
+            Assert.Contains("-42", prpd.MessageLabel.Text);
 
             await Until(() =>
             {
