@@ -137,6 +137,7 @@ namespace PDUnit.DataModel
                 Reader.Player = new RuntimePlayer(FileService.TempPath, DateTime.Now);
                 LastSavedFile = Reader.Player.Filename;
                 _waveform.Clear();
+                Reader.Waveforms.Items.Clear();
             }
             else if (Reader.Player != null)
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using JalvaRel.Data;
 using JalvaRel.Data.TDM;
@@ -53,6 +54,11 @@ namespace PDUnit.DeviceControllers
         protected int SentGain { get; private set; }
 
         public RuntimePlayer Player { get; set; }
+
+        /// <summary>
+        /// HF: the channel blocks received while recording, as waveforms (a sample per phase zone).
+        /// </summary>
+        public StoredWaveformCollection Waveforms { get; } = new StoredWaveformCollection();
 
         public bool CanUseSingleMode => false;
 
@@ -200,6 +206,8 @@ namespace PDUnit.DeviceControllers
             var descriptor = CreateDescriptor(header, blocks);
             var args = new MonitorDataObtainedEventArgs(descriptor, new RegisterMap(), null, header) { PeriodPerPart = header.CyclesInPacket };
             Player?.Append(args);
+            if (Player != null && Action == DeviceActionType.HFRoot)
+                Waveforms.Items.AddRange(blocks.Select(b => new StoredWaveform { Channel = b.Header.Number, SampleRate = header.ZonesPerCycle * header.Frequency, Time = descriptor.Time, Samples = b.Amplitudes }));
             NewDataObtained?.Invoke(this, args);
             OnBlocks(header, blocks);
         }

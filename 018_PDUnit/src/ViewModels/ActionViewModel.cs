@@ -145,6 +145,7 @@ namespace PDUnit.ViewModels
         public MeasurementTask Task { get; set; }
         public IDevice Device { get; set; }
         public StoredWaveformCollection Waveforms { get; set; }
+        public double Amplitude { get; set; }
         /// <summary>
         /// Moves the recording and every same-named sibling into the folder under the ticks name,
         /// and writes the waveforms alongside. Any failure returns null, and files already moved

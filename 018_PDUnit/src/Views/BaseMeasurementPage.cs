@@ -41,6 +41,11 @@ namespace PDUnit.Views
         public AppSettings CurrentAppSettings { get; }
 
         /// <summary>
+        /// Amp of the last reading.
+        /// </summary>
+        public double Amplitude { get; private set; }
+
+        /// <summary>
         /// Every reading of the selected channel, raised on the main thread.
         /// </summary>
         public event OnlineEventEventHandler OnlineEvent;
@@ -125,6 +130,8 @@ namespace PDUnit.Views
                 File = Controller.LastSavedFile,
                 Device = Context.Device,
                 Task = Context.Task,
+                Waveforms = Controller.Reader?.Waveforms,
+                Amplitude = Amplitude,
             };
             await Navigation.PushAsync(new FileBrowserTabbedPage(result) { NavigateBack = true });
         }
@@ -160,6 +167,7 @@ namespace PDUnit.Views
         {
             var args = CreateEvent(e, Controller.Reader?.SelectedChannel ?? 0, CurrentAppSettings);
             if (args == null) return;
+            Amplitude = args.Data.Amp;
             Device.BeginInvokeOnMainThread(() => OnlineEvent?.Invoke(this, args));
         }
 

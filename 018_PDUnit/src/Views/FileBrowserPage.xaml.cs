@@ -326,6 +326,7 @@ namespace PDUnit.Views
                 var saved = await SaveAsync(result, folder);
                 if (saved != null)
                 {
+                    result.Task.Reading = result.Amplitude;
                     result.Task.Files.Add(saved);
                     await MeasurementTaskManager.SaveAsync();
                 }

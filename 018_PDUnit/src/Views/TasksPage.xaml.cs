@@ -33,6 +33,7 @@ namespace PDUnit.Views
         private const string PENDINGFILE = "pendingtask.xml";
 
         private readonly SelectionHelper<MeasurementTask> _selection;
+        private readonly CommentPopup _details;
         private readonly System.Collections.ObjectModel.ObservableCollection<MeasurementTask> _items = new System.Collections.ObjectModel.ObservableCollection<MeasurementTask>();
         private CommCancellationToken _control;
         private ITaskProvider _running;
@@ -42,8 +43,9 @@ namespace PDUnit.Views
             InitializeComponent();
             taskList.ItemsSource = _items;
             _selection = new SelectionHelper<MeasurementTask>(_items, "IcChecked", "CanCheck", selectAll, selectionButton);
-            // a point is measured from the device list, which hands it on to the device's context
-            MeasurementTask.LongPressHandler = async t => await Navigation.PushAsync(new DeviceManagerPage { Task = t });
+            // a long press on a task shows its details (the diagnosis results returned for it)
+            _details = new CommentPopup(this, p => new TaskDetailsView(p));
+            MeasurementTask.LongPressHandler = t => _details.BindAndShow(MeasurementTask.DetailsText(t.GetAllDiagnosticResults()));
         }
 
         protected override async void OnAppearing()
@@ -52,7 +54,9 @@ namespace PDUnit.Views
             MenuPage.SetView<TasksPageMenu>(this);
             try
             {
-                await MeasurementTaskManager.LoadTasks();
+                // loaded once: the list in memory keeps what the measurements set (Reading is not stored)
+                if (MeasurementTaskManager.Tasks == null)
+                    await MeasurementTaskManager.LoadTasks();
                 Refresh();
                 await TakePending();
             }
@@ -247,8 +251,9 @@ namespace PDUnit.Views
             {
                 task.IcChecked = !task.IcChecked;
             }
-            else
-                (e.SelectedItem as MeasurementTask)?.LongPress.Execute(null);
+            // a point is measured from the device list, which hands it on to the device's context
+            else if (e.SelectedItem is MeasurementTask point)
+                Navigation.PushAsync(new DeviceManagerPage { Task = point });
             taskList.SelectedItem = null;
         }
 

@@ -37,22 +37,36 @@ namespace EmbeddedRobotics.Tests.PDUnitD
                 await Until(() => TaskTests.Items(tasks).Count == 2);
                 var point = TaskTests.Items(tasks)[0];
 
+                // a long press on it shows its details
+                point.DiagnosticResults.Add(new MeasurementTaskDiagnosticResult { Name = "Corona", Probability = 80 });
+                var cell = (Grid)((ViewCell)((ITemplatedItemsView<Cell>)tasks.FindByName<ListView>("taskList")).TemplatedItems[0]).View;
+                PDUnit.Effects.LongPressedEffect.GetCommand(cell).Execute(null);
+                Assert.Contains("Corona: 80%", Find<Label>(Find<TaskDetailsView>(tasks)).Text);
+
                 tasks.FindByName<ListView>("taskList").SelectedItem = point;
                 await Until(() => nav.NavigationStack.Last() is DeviceManagerPage);
                 var devices = (DeviceManagerPage)nav.NavigationStack.Last();
                 await devices.ViewModel.RefreshAsync();
                 await devices.OpenDevice(devices.ViewModel.VisibleDevices.Single());
-                Click(Find<Button>(nav.NavigationStack.Last(), b => b.AutomationId == "UHFRoot"));
-                await Until(() => nav.NavigationStack.Last() is UhfPageTabbed);
-                var uhf = (UhfPageTabbed)nav.NavigationStack.Last();
-                ((IPageController)uhf).SendAppearing();
+                Click(Find<Button>(nav.NavigationStack.Last(), b => b.AutomationId == "HFRoot"));
+                await Until(() => nav.NavigationStack.Last() is HFPageTabbed);
+                var hf = (HFPageTabbed)nav.NavigationStack.Last();
+                ((IPageController)hf).SendAppearing();
                 await Until(() => unit.IsStreaming);
-                uhf.Controller.Rec(true);
+                hf.Controller.Rec(true);
                 await Task.Delay(300);
-                await uhf.ShowArchivePage(false);
+                await hf.ShowArchivePage(false);
 
                 await Until(() => point.Files.Count == 1);
                 Assert.True(point.IsDone);
+                // the point's reading is the measured amplitude, also in the list shown again
+                ((IPageController)tasks).SendDisappearing();
+                ((IPageController)tasks).SendAppearing();
+                await Task.Delay(300);
+                Assert.Equal(-42, TaskTests.Items(tasks)[0].Reading);
+                // the waveforms received are kept with the measurement
+                var waveforms = StoredWaveformCollection.Parse(System.IO.File.ReadAllBytes(System.IO.Path.ChangeExtension(point.Files[0], "mswc")));
+                Assert.Contains(waveforms.Items, w => w.Samples.Contains(-42f));
             }
             finally
             {
