@@ -18,8 +18,8 @@ namespace PDUnit
         /// <summary>Discovery port (a setting).</summary>
         public static int Port { get; set; } = 10011;
 
-        /// <summary>Where the client heartbeat goes (a setting: the broadcast address on a network).</summary>
-        public static string Address { get; set; } = IPAddress.Loopback.ToString();
+        /// <summary>Where the client heartbeat goes: the broadcast address, or the setting PDUNIT_SERVER_LOCATOR.</summary>
+        public static string Address { get; set; } = Environment.GetEnvironmentVariable("PDUNIT_SERVER_LOCATOR") ?? IPAddress.Broadcast.ToString();
 
         private UdpClient _udp;
 
