@@ -27,26 +27,18 @@ namespace PDUnit.DataModel
             }
         }
 
-        /// <summary>
-        /// Set to use another root (a test, a second storage); null: the platform's.
-        /// </summary>
-        public static string RootOverride { get; set; }
-
         public static string Root
         {
             get
             {
-                string root = RootOverride;
-                if (string.IsNullOrEmpty(root))
+                string root;
+                try
                 {
-                    try
-                    {
-                        root = Helper?.GetStorageRoot();
-                    }
-                    catch
-                    {
-                        root = null;
-                    }
+                    root = Helper?.GetStorageRoot();
+                }
+                catch
+                {
+                    root = null;
                 }
                 if (string.IsNullOrEmpty(root))
                     root = Xamarin.Essentials.FileSystem.AppDataDirectory;
@@ -68,7 +60,7 @@ namespace PDUnit.DataModel
         /// <summary>
         /// The app's private folder.
         /// </summary>
-        public static string Personal => Folder(string.IsNullOrEmpty(RootOverride) ? Xamarin.Essentials.FileSystem.AppDataDirectory : System.IO.Path.Combine(RootOverride, "Personal"));
+        public static string Personal => Xamarin.Essentials.FileSystem.AppDataDirectory;
 
         public static string Settings => Folder(System.IO.Path.Combine(Root, "Settings"));
         public static string TaskPath => Folder(System.IO.Path.Combine(Root, "Tasks"));

@@ -355,7 +355,6 @@ namespace PDUnit.Views
 
         public void Stop()
         {
-            IsActive = false;
             ActiveThread = null;
             _appSettings = null;
             IsActive = false;

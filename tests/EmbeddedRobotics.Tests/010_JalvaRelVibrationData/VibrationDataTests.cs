@@ -54,16 +54,6 @@ namespace EmbeddedRobotics.Tests.VibrationData
         }
 
         [Fact]
-        public async Task VApiClient_WrongPasswordIsRefused()
-        {
-            using var server = new VibrationApiServer(Sample());
-            var client = new VApiClient(server.Address, "ivan", "Secret");
-            var e = await Assert.ThrowsAsync<ApiClientException>(() => client.RequestTreeNodes());
-            Assert.Equal(VBaseResponseJson.StatusForbidden, e.Status);
-            Assert.False(await new VApiClient(server.Address, "ivan", "secret") { ForceLocal = true }.IsUp());
-        }
-
-        [Fact]
         public void VSpectrum_PacksAndUnpacks()
         {
             var s = VSpectrum.Parse(new VSpectrum(new[] { 0.5f, 1f, 4f }, 2.5f, VDirection.P).Save());

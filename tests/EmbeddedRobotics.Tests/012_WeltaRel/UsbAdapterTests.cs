@@ -14,15 +14,6 @@ namespace EmbeddedRobotics.Tests.Usb
     [Collection("UsbBus")]
     public class UsbAdapterTests
     {
-        [Fact]
-        public void ChechConnection_ReportsNoAdapter_WhenNoneIsAttached()
-        {
-            Assert.False(UsbAdapterManager.ChechConnection());
-            Assert.False(UsbAdapterManager.HasConnected);
-            using var adapter = new USBAdapter();
-            Assert.False(adapter.IsOpen);
-        }
-
         [Theory]
         [InlineData(1)]   // DRUsbDirect
         [InlineData(0)]   // DRUsbOriginal

@@ -110,7 +110,8 @@ namespace EmbeddedRobotics.Tests
                 }
                 var app = (PDUnit.App)_main.FormsApplication;
                 PDUnit.App.Broadcast = _broadcast;
-                FileService.RootOverride = Directory.CreateTempSubdirectory("pdunit").FullName;
+                // each test's own storage, as the host's setting gives it
+                Environment.SetEnvironmentVariable("ANDROID_STUB_DATA", Xamarin.Essentials.FileSystem.Root = Directory.CreateTempSubdirectory("pdunit").FullName);
                 return app;
             }
         }

@@ -28,10 +28,6 @@ namespace Android.Bluetooth
 
 		public static BluetoothAdapter DefaultAdapter { get; } = new BluetoothAdapter ();
 
-		public string Name => "AndroidHost";
-
-		public string Address => "02:00:00:00:00:00";
-
 		public State State { get; private set; } = State.On;
 
 		public bool IsEnabled => State == State.On;
@@ -39,12 +35,6 @@ namespace Android.Bluetooth
 		public bool Enable ()
 		{
 			State = State.On;
-			return true;
-		}
-
-		public bool Disable ()
-		{
-			State = State.Off;
 			return true;
 		}
 

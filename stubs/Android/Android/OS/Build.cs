@@ -3,24 +3,14 @@ namespace Android.OS
 {
 	public static partial class Build
 	{
-		public const string Manufacturer = "host";
-		public const string Model = "AndroidHost";
-
 		public static class VERSION
 		{
 			public static BuildVersionCodes SdkInt => BuildVersionCodes.R;
-			public static string Release => "11";
 		}
 	}
 
 	public enum BuildVersionCodes
 	{
-		Lollipop = 21,
-		M = 23,
-		N = 24,
-		O = 26,
-		P = 28,
-		Q = 29,
 		R = 30,
 	}
 }

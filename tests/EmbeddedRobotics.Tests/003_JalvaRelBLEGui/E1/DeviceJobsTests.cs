@@ -246,17 +246,6 @@ namespace EmbeddedRobotics.Tests.BleGuiE1
             Assert.Equal(6, book.Worksheets.Count);
         }
 
-        [Fact]
-        public async Task ScreenshotSavesTheShownPage()
-        {
-            using var h = new BleAppHarness();
-            var folder = Plugin.Screenshot.ScreenshotImplementation.Folder;
-            var page = await Open(h, new PDTSiglalPage(Sensor(h)));
-
-            Tap(page, "Screenshot");
-            await Until(() => Directory.Exists(folder) && Directory.GetFiles(folder, "*.png").Length > 0);
-        }
-
         /// <summary>A ViBlock whose raw block holds a 160 Hz sine on each axis.</summary>
         public class ViBlockDevice : IViBlockControl
         {

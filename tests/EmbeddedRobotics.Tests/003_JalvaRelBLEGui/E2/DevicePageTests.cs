@@ -9,7 +9,7 @@ using static EmbeddedRobotics.Tests.BleGuiE2.E2Pages;
 namespace EmbeddedRobotics.Tests.BleGuiE2
 {
     /// <summary>
-    /// Issue 14: each device opens its own page (SignalPageManager.GetPage) showing its values.
+    /// Each device opens its own page (SignalPageManager.GetPage) showing its values.
     /// </summary>
     public class DevicePageTests
     {

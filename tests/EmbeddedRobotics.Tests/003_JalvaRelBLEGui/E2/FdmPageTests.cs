@@ -15,7 +15,7 @@ using static EmbeddedRobotics.Tests.BleGuiE2.E2Pages;
 namespace EmbeddedRobotics.Tests.BleGuiE2
 {
     /// <summary>
-    /// Issue 14: the FDM's diagnosis, settings and spectrum pages show the blocks the unit sends;
+    /// The FDM's diagnosis, settings and spectrum pages show the blocks the unit sends;
     /// its settings go back to the unit over GATT.
     /// </summary>
     public class FdmPageTests

@@ -14,7 +14,7 @@ using static EmbeddedRobotics.Tests.BleGuiE2.E2Pages;
 namespace EmbeddedRobotics.Tests.BleGuiE2
 {
     /// <summary>
-    /// Issue 14: the device pages that talk to their sensor over GATT (004's controllers against
+    /// The device pages that talk to their sensor over GATT (004's controllers against
     /// the GATT device stand-in on 127.0.0.1).
     /// </summary>
     public class GattPageTests

@@ -17,7 +17,7 @@ using Application = Xamarin.Forms.Application;
 namespace EmbeddedRobotics.Tests.PDUnitA
 {
     /// <summary>
-    /// Issue 10: PDUnit starts from its Android head (SplashScreen, then MainActivity) and shows
+    /// PDUnit starts from its Android head (SplashScreen, then MainActivity) and shows
     /// its shell: the main page, the menu with About and the hidden settings, the settings pages.
     /// </summary>
     [Collection("PDUnitDevice")]

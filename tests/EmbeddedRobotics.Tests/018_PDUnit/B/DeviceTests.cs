@@ -18,7 +18,7 @@ using static EmbeddedRobotics.Tests.PDUnitHeadless;
 namespace EmbeddedRobotics.Tests.PDUnitB
 {
     /// <summary>
-    /// Issue 11: the device list and the live measurement screens, against the PD unit stand-in
+    /// The device list and the live measurement screens, against the PD unit stand-in
     /// (stubs/PDUnitDevice) reached through the app's Bluetooth connection (019) and stubs/Android's
     /// socket on 127.0.0.1.
     /// </summary>

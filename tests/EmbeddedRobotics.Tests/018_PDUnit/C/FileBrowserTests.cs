@@ -24,7 +24,7 @@ using static EmbeddedRobotics.Tests.PDUnitHeadless;
 namespace EmbeddedRobotics.Tests.PDUnitC
 {
     /// <summary>
-    /// Issue 12: the file browser and the stored measurements, through the app's pages.
+    /// The file browser and the stored measurements, through the app's pages.
     /// </summary>
     [Collection("PDUnitDevice")]
     public class FileBrowserTests

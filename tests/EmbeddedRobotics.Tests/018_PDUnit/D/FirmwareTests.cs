@@ -15,7 +15,7 @@ using static EmbeddedRobotics.Tests.PDUnitHeadless;
 namespace EmbeddedRobotics.Tests.PDUnitD
 {
     /// <summary>
-    /// Issue 13: the firmware update of the PD unit over Bluetooth, against the device stand-in
+    /// The firmware update of the PD unit over Bluetooth, against the device stand-in
     /// (stubs/PDUnitDevice) that the Bluetooth socket reaches on a loopback port.
     /// </summary>
     public class FirmwareTests

@@ -24,7 +24,7 @@ using static EmbeddedRobotics.Tests.PDUnitHeadless;
 namespace EmbeddedRobotics.Tests.PDUnitD
 {
     /// <summary>
-    /// Issue 13: each TORROZO task provider fetches a task list and sends a finished point back in
+    /// Each TORROZO task provider fetches a task list and sends a finished point back in
     /// its own format, against the stand-in of its server.
     /// </summary>
     public class ProviderTests

@@ -22,7 +22,7 @@ using static EmbeddedRobotics.Tests.PDUnitHeadless;
 namespace EmbeddedRobotics.Tests.PDUnitD
 {
     /// <summary>
-    /// Issue 13: the file server pages against the cloud server stand-in (stubs/CloudServer) on
+    /// The file server pages against the cloud server stand-in (stubs/CloudServer) on
     /// 127.0.0.1:10010, the port the app uses.
     /// </summary>
     public class ServerTests

@@ -13,7 +13,7 @@ using static EmbeddedRobotics.Tests.PDUnitHeadless;
 namespace EmbeddedRobotics.Tests.PDUnitD
 {
     /// <summary>
-    /// Issue 13: a task point is measured (task list, device list, device, measurement, save) and the
+    /// A task point is measured (task list, device list, device, measurement, save) and the
     /// saved measurement is linked to the point, which is then done and can be uploaded.
     /// </summary>
     [Collection("PDUnitDevice")]

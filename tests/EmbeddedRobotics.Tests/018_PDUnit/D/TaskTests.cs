@@ -20,7 +20,7 @@ using static EmbeddedRobotics.Tests.PDUnitHeadless;
 namespace EmbeddedRobotics.Tests.PDUnitD
 {
     /// <summary>
-    /// Issue 13: the task list page and its menu, with the cloud provider against the cloud server
+    /// The task list page and its menu, with the cloud provider against the cloud server
     /// stand-in.
     /// </summary>
     public class TaskTests

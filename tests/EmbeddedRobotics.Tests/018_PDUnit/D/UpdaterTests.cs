@@ -11,7 +11,7 @@ using static EmbeddedRobotics.Tests.PDUnitHeadless;
 namespace EmbeddedRobotics.Tests.PDUnitD
 {
     /// <summary>
-    /// Issue 13: the application update check against the update server stand-in (stubs/UpdateServer).
+    /// The application update check against the update server stand-in (stubs/UpdateServer).
     /// </summary>
     public class UpdaterTests
     {
