@@ -62,6 +62,22 @@ namespace EmbeddedRobotics.Tests.PDUnitA
         }
 
         [Fact]
+        public async Task ModalPage_ShowsItsAlertAndBackClosesIt()
+        {
+            Start();
+            var mainPage = MainPage.GetMainPage();
+            Click(Find<Button>(mainPage.Menu.View, b => b.Text == "Register"));
+            var add = Assert.IsType<AddUserPage>(mainPage.Navigation.ModalStack.LastOrDefault());
+
+            Click(Find<Button>(add, b => b.Text == "Register"));
+            await Accept("Wrong user name or password");
+
+            Main.OnBackPressed();
+            Assert.Empty(mainPage.Navigation.ModalStack);
+            Assert.False(Main.IsFinishing);
+        }
+
+        [Fact]
         public void SettingsPages_BuildAndBindTheAppSettings()
         {
             Start();

@@ -1,8 +1,9 @@
 // Stands in for Xamarin.Forms.Platform.Android's FormsAppCompatActivity and FormsApplicationActivity: the
 // activity that hosts a Xamarin.Forms Application. LoadApplication makes it the current application, "renders"
-// its pages (Forms.Render) and runs its Start / Sleep / Resume with the activity's lifecycle; back goes to the
-// app's navigation first, as on Android.
+// its pages (Forms.Render), modal ones too, and runs its Start / Sleep / Resume with the activity's lifecycle; back goes
+// to the top modal page (closing it) or else the app's navigation first, as on Android.
 using System;
+using System.Linq;
 using Android.OS;
 using Android.Runtime;
 
@@ -114,6 +115,7 @@ namespace Xamarin.Forms.Platform.Android
 			Xamarin.Forms.Application.Current = application;
 			Forms.Render (application.MainPage);
 			application.DescendantAdded += (s, e) => Forms.Render (e.Element);
+			application.ModalPushing += (s, e) => Forms.Render (e.Modal);
 			application.PropertyChanged += (s, e) => {
 				if (e.PropertyName == nameof (Xamarin.Forms.Application.MainPage))
 					Forms.Render (application.MainPage);
@@ -147,6 +149,15 @@ namespace Xamarin.Forms.Platform.Android
 			Application.SendSleep ();
 		}
 
-		public bool Back () => Application?.MainPage?.SendBackButtonPressed () == true;
+		/// <summary>Back goes to the top modal page first and closes it when the page does not take it, as Android's platform does.</summary>
+		public bool Back ()
+		{
+			var modal = Application?.NavigationProxy.ModalStack.LastOrDefault ();
+			if (modal == null)
+				return Application?.MainPage?.SendBackButtonPressed () == true;
+			if (!modal.SendBackButtonPressed ())
+				Application.NavigationProxy.PopModalAsync ();
+			return true;
+		}
 	}
 }
