@@ -170,7 +170,7 @@ namespace AndroidHost
 			if (page == null)
 				yield break;
 			foreach (var item in PageText.ToolbarItems (page))
-				yield return (item.Text, () => ((IMenuItemController) item).Activate ());
+				yield return (PageText.ToolbarName (item), () => ((IMenuItemController) item).Activate ());
 			foreach (var target in PageTargets (page))
 				yield return target;
 			for (Element e = page; e != null; e = e.Parent) {

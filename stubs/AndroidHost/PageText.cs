@@ -1,6 +1,7 @@
 // Part of the Android host stand-in: what the screen would show, as text. The visible page is followed from the
 // top activity's Xamarin.Forms application (modal pages, navigation, tabs, flyout, shell); the page's title,
-// toolbar items and the labels, buttons, entries, switches, cells and list items under it are listed in order.
+// toolbar items (an icon-only one by its icon file) and the labels, buttons, entries, switches, cells and list
+// items under it are listed in order.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -79,19 +80,22 @@ namespace AndroidHost
 			return "";
 		}
 
-		/// <summary>The toolbar items of the page and of the pages that hold it.</summary>
+		/// <summary>The toolbar items of the page (of a tabbed page's current tab) and of the pages that hold it.</summary>
 		public static IEnumerable<ToolbarItem> ToolbarItems (Page page)
 		{
-			for (Element e = page; e != null; e = e.Parent)
+			for (Element e = page is TabbedPage tabbed && tabbed.CurrentPage != null ? Follow (tabbed.CurrentPage) : page; e != null; e = e.Parent)
 				if (e is Page p)
 					foreach (var item in p.ToolbarItems)
 						yield return item;
 		}
 
+		/// <summary>A toolbar item's text, or its icon file when it shows only an icon.</summary>
+		public static string ToolbarName (ToolbarItem item) => string.IsNullOrEmpty (item.Text) ? (item.IconImageSource as FileImageSource)?.File : item.Text;
+
 		static IEnumerable<string> Lines (Page page)
 		{
 			foreach (var item in ToolbarItems (page))
-				yield return $"[toolbar] {item.Text}";
+				yield return $"[toolbar] {ToolbarName (item)}";
 			foreach (var line in PageLines (page))
 				yield return line;
 		}
