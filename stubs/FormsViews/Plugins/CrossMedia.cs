@@ -1,6 +1,8 @@
 // Stands in for Plugin.Media's CrossMedia: the camera and the photo gallery.
-// Headless there is no camera: a photo taken answers as cancelled (null). The gallery answers with the file named
-// by MediaImplementation.GalleryFile (the stand-in's setting, as if the user picked it), or as cancelled when none.
+// Headless there is no camera: the camera "takes" the picture file named by the setting ANDROID_STUB_CAMERA_PHOTO and
+// the gallery "picks" the one named by ANDROID_STUB_GALLERY_PHOTO (environment, read on each call); without the
+// setting, or when the file is not there, the user cancelled (null).
+using System;
 using System.IO;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
@@ -14,17 +16,20 @@ namespace Plugin.Media
 
     public class MediaImplementation : IMedia
     {
-        public static string GalleryFile { get; set; }
-
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
         {
-            return Task.FromResult<MediaFile>(null);
+            return Picture("ANDROID_STUB_CAMERA_PHOTO");
         }
 
         public Task<MediaFile> PickPhotoAsync()
         {
-            var path = GalleryFile;
-            return Task.FromResult(path != null && File.Exists(path) ? new MediaFile(path) : null);
+            return Picture("ANDROID_STUB_GALLERY_PHOTO");
+        }
+
+        static Task<MediaFile> Picture(string setting)
+        {
+            var path = Environment.GetEnvironmentVariable(setting);
+            return Task.FromResult(!string.IsNullOrEmpty(path) && File.Exists(path) ? new MediaFile(Path.GetFullPath(path)) : null);
         }
     }
 }

@@ -1,7 +1,11 @@
 // Stands in for ZXing.Net.Mobile.Forms.ZXingScannerPage: a page that scans a code with the camera.
-// Headless there is no camera: no code is ever read, so the scan ends only when the user leaves the page (cancelled).
+// Headless there is no camera: once the page shows, it reads the code of the setting ANDROID_STUB_SCAN_TEXT (see
+// MobileBarcodeScanner) and reports it off the UI thread, as the camera does; without the setting no code is ever
+// read, so the scan ends only when the user leaves the page (cancelled).
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using ZXing;
+using ZXing.Mobile;
 
 namespace ZXing.Net.Mobile.Forms
 {
@@ -22,6 +26,9 @@ namespace ZXing.Net.Mobile.Forms
         {
             base.OnAppearing();
             IsScanning = true;
+            var result = MobileBarcodeScanner.Read();
+            if (result != null)
+                Task.Run(() => { if (IsScanning) OnScanResult?.Invoke(result); });
         }
 
         protected override void OnDisappearing()

@@ -126,7 +126,7 @@ namespace EmbeddedRobotics.Tests.PDUnitC
         }
 
         [Fact]
-        public async Task StoredPrpd_OpensWithExpertResultAndDetails_ScanCancelledChangesNothing()
+        public async Task StoredPrpd_OpensWithExpertResultAndDetails_ScanCancelledChangesNothing_ScanSavesTestPoint()
         {
             Start();
             var file = await Record(FileService.Path, new DateTime(2024, 5, 2, 8, 30, 0));
@@ -168,6 +168,16 @@ namespace EmbeddedRobotics.Tests.PDUnitC
             await entry.CheckAttributesAsync();
             Assert.Null(entry.Attributes["TPC"]);
             Assert.Equal("T1", entry.Attributes["EQN"]);
+
+            // a code read closes the scanner and is saved as the test point
+            Environment.SetEnvironmentVariable("ANDROID_STUB_SCAN_TEXT", "TP-7");
+            using var unset = new Reset(() => Environment.SetEnvironmentVariable("ANDROID_STUB_SCAN_TEXT", null));
+            Click(Find<Button>(details, b => b.Text == Translate.Get("Scan")));
+            await Until(() => nav.CurrentPage is ZXingScannerPage);
+            ((IPageController)nav.CurrentPage).SendAppearing();
+            await Until(() => page.ViewModel.TPCode == "TP-7" && nav.CurrentPage == page);
+            await entry.CheckAttributesAsync();
+            Assert.Equal("TP-7", entry.Attributes["TPC"]);
         }
 
         [Fact]
@@ -199,7 +209,7 @@ namespace EmbeddedRobotics.Tests.PDUnitC
         }
 
         [Fact]
-        public async Task Attachments_CancelledCameraKeepsEntry_GalleryAddsPhoto()
+        public async Task Attachments_CancelledCameraKeepsEntry_GalleryAndCameraAddPhotosThatOpen()
         {
             Start();
             var file = await Record(FileService.Path, new DateTime(2024, 5, 4, 10, 0, 0));
@@ -217,18 +227,30 @@ namespace EmbeddedRobotics.Tests.PDUnitC
                 await Task.Delay(300);
             }
 
-            using var reset = new Reset(() => Plugin.Media.MediaImplementation.GalleryFile = null);
+            using var reset = new Reset(() =>
+            {
+                Environment.SetEnvironmentVariable("ANDROID_STUB_GALLERY_PHOTO", null);
+                Environment.SetEnvironmentVariable("ANDROID_STUB_CAMERA_PHOTO", null);
+            });
             await Tap("photo");
             await Tap("gallery");
             Assert.False(File.Exists(entry.BindingsFile));
             Assert.Empty((await new FileBrowserDetailsViewModel(entry).LoadBindings()).Items);
 
-            Plugin.Media.MediaImplementation.GalleryFile = photo;
+            Environment.SetEnvironmentVariable("ANDROID_STUB_GALLERY_PHOTO", photo);
             await Tap("gallery");
             await Until(() => File.Exists(entry.BindingsFile));
             var saved = Assert.Single((await new FileBrowserDetailsViewModel(entry).LoadBindings()).Items);
             Assert.Equal(StorageEntryBindingType.Photo, saved.Type);
             Assert.Equal(photo, saved.Value);
+
+            // a photo taken with the camera opens in ImagePage
+            Environment.SetEnvironmentVariable("ANDROID_STUB_CAMERA_PHOTO", photo);
+            await Tap("photo");
+            var list = files.FindByName<ListView>("bindingList");
+            await Until(() => ((System.Collections.IList)list.ItemsSource).Count == 2);
+            list.SelectedItem = ((System.Collections.IList)list.ItemsSource)[1];
+            await Until(() => files.Navigation.ModalStack.LastOrDefault() is ImagePage);
         }
     }
 }
