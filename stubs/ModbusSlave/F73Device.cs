@@ -1,17 +1,17 @@
+// Stands in for the F73 side (function 73) of a device on the network, on ModbusTcpSlave.
 using System;
 using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.Linq;
-using ModbusSlave;
 
-namespace EmbeddedRobotics.Tests.JalvaRelIO
+namespace ModbusSlave
 {
     /// <summary>
     /// The F73 side (function 73) of a device on the Modbus slave stand-in: status registers
     /// 32000..32004, configuration read (1, 68), write (2, 69) and apply (3), V2 block map (64),
     /// headers (65) and block data (66), and custom reads keyed by (command, RecNum).
     /// </summary>
-    internal sealed class F73Device
+    public sealed class F73Device
     {
         private readonly ModbusTcpSlave _slave;
         private byte[] _pending = new byte[0];
