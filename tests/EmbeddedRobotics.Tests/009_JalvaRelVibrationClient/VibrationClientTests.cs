@@ -182,6 +182,25 @@ namespace EmbeddedRobotics.Tests.VibrationClient
         }
 
         [Fact]
+        public async Task Scan_OpensTheScannedFoldersSchematic()
+        {
+            SignIn();
+            await Done(ApiController.Current.SyncAll());
+            // the head's scanner, as the BLE app registers it
+            DependencyService.Register<IQRScanner, JalvaRel.BLE.Gui.Droid.QRScannerTools>();
+            Environment.SetEnvironmentVariable("ANDROID_STUB_SCAN_TEXT", JsonQR.Create(2));
+            try
+            {
+                await Done(new ViMeasurementInterface(Nav.CurrentPage, new[] { "V_V_RMS" }).Scan());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ANDROID_STUB_SCAN_TEXT", null);
+            }
+            Assert.Equal("Plant/Pump", ((SchematicPage)Nav.CurrentPage).ViewModel.Title);
+        }
+
+        [Fact]
         public async Task SavedDataset_IsUploadedAndTheFolderCalculated()
         {
             var vmi = await ChooseParameter(1);
