@@ -17,7 +17,7 @@ using Application = Xamarin.Forms.Application;
 namespace EmbeddedRobotics.Tests.PDUnitA
 {
     /// <summary>
-    /// Issue 10: PDUnit starts from its Android head (SplashScreen, then MainActivity) and shows
+    /// PDUnit starts from its Android head (SplashScreen, then MainActivity) and shows
     /// its shell: the main page, the menu with About and the hidden settings, the settings pages.
     /// </summary>
     [Collection("PDUnitDevice")]
@@ -59,6 +59,22 @@ namespace EmbeddedRobotics.Tests.PDUnitA
             tap.SendTapped(version);
             await Until(() => modals.LastOrDefault() is HiddenSettingsPage);
             await mainPage.DevicePage.Navigation.PopModalAsync();
+        }
+
+        [Fact]
+        public async Task ModalPage_ShowsItsAlertAndBackClosesIt()
+        {
+            Start();
+            var mainPage = MainPage.GetMainPage();
+            Click(Find<Button>(mainPage.Menu.View, b => b.Text == "Register"));
+            var add = Assert.IsType<AddUserPage>(mainPage.Navigation.ModalStack.LastOrDefault());
+
+            Click(Find<Button>(add, b => b.Text == "Register"));
+            await Accept("Wrong user name or password");
+
+            Main.OnBackPressed();
+            Assert.Empty(mainPage.Navigation.ModalStack);
+            Assert.False(Main.IsFinishing);
         }
 
         [Fact]
