@@ -1,9 +1,10 @@
-// Part of the Android host stand-in: the commands read from stdin (tap, type, back, show, quit), done on the main
+// Part of the Android host stand-in: the commands read from stdin (tap, hold, type, back, show, quit), done on the main
 // looper as a touch or key press would be.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using Android.App;
 using Android.OS;
 using Xamarin.Forms;
@@ -77,6 +78,10 @@ namespace AndroidHost
 					if (!Tap (Unquote (rest)))
 						Console.WriteLine ($"[host] nothing shows '{rest}'");
 					break;
+				case "hold":
+					if (!Hold (Unquote (rest)))
+						Console.WriteLine ($"[host] nothing held shows '{rest}'");
+					break;
 				case "broadcast":
 					var parts = rest.Split (' ', StringSplitOptions.RemoveEmptyEntries);
 					var intent = new Android.Content.Intent (parts.FirstOrDefault () ?? "");
@@ -95,7 +100,7 @@ namespace AndroidHost
 						Console.WriteLine ($"[host] no picker '{picker}' with '{value}'");
 					break;
 				default:
-					Console.WriteLine ("[host] commands: tap TEXT | type FIELD TEXT | pick FIELD VALUE | back | broadcast ACTION [NAME=VALUE]... | show | quit");
+					Console.WriteLine ("[host] commands: tap TEXT | hold TEXT | type FIELD TEXT | pick FIELD VALUE | back | broadcast ACTION [NAME=VALUE]... | show | quit");
 					break;
 				}
 			} catch (Exception e) {
@@ -156,6 +161,27 @@ namespace AndroidHost
 				return false;
 			target ();
 			return true;
+		}
+
+		/// <summary>
+		/// A long press on the innermost view showing the text that a long-press effect is attached to: the view's long
+		/// click, which the platform effect turns into the effect's attached Command (with its CommandParameter).
+		/// </summary>
+		static bool Hold (string text)
+		{
+			var page = PageText.VisiblePage ();
+			if (page == null)
+				return false;
+			// innermost first: All lists a view before the views inside it
+			foreach (var view in All (page).OfType<View> ().Where (v => Shown (v) && Texts (v).Any (t => t?.IndexOf (text, StringComparison.OrdinalIgnoreCase) >= 0)).Reverse ())
+				foreach (var effect in view.Effects) {
+					var type = effect.GetType ();
+					if (type.GetField ("CommandProperty")?.GetValue (null) is BindableProperty command && view.GetValue (command) is ICommand run) {
+						run.Execute (type.GetField ("CommandParameterProperty")?.GetValue (null) is BindableProperty parameter ? view.GetValue (parameter) : null);
+						return true;
+					}
+				}
+			return false;
 		}
 
 		static IEnumerable<(string text, Action press)> Targets ()

@@ -3,6 +3,7 @@
 // launcher activity ([Activity(MainLauncher = true)]) with that intent and runs the main looper. The current page is printed as text after each command; commands come from stdin:
 //   tap TEXT          press the button, toolbar item, tab, list item, cell or dialog button showing TEXT
 //                     (tap #N TEXT: the N-th of those showing TEXT, toolbar first)
+//   hold TEXT         long-press the view showing TEXT that has a long-press effect (its attached Command runs)
 //   type FIELD TEXT   put TEXT into the entry whose placeholder or AutomationId is FIELD ("quoted" if it has spaces)
 //                     (FIELD #N: the N-th entry or editor on the page)
 //   pick FIELD VALUE  choose VALUE in the picker whose title or AutomationId is FIELD (or #N)
