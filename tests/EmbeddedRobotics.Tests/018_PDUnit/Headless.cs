@@ -95,7 +95,8 @@ namespace EmbeddedRobotics.Tests
             lock (Sync)
             {
                 Headless.Init();
-                if (_main == null)
+                // started again when another app's activity came to the front: MainActivity finishes when stopped
+                if (_main == null || _main.IsFinishing)
                 {
                     Environment.SetEnvironmentVariable("ANDROID_STUB_DATA", Directory.CreateTempSubdirectory("pdunit").FullName);
                     ActivityManager.Start(new Intent(Android.App.Application.Context, typeof(SplashScreen)) { Action = Intent.ActionMain });
