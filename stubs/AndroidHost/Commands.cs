@@ -229,7 +229,7 @@ namespace AndroidHost
 				foreach (var cell in PageText.Cells (list)) {
 					var row = index++;
 					var tapped = cell;
-					foreach (var text in CellTexts (cell))
+					foreach (var text in CellTexts (cell).DefaultIfEmpty (PageText.RowName (row + 1)))
 						yield return (text, () => TapRow (list, tapped, row));
 					if (cell is ViewCell viewCell)
 						foreach (var inner in ViewTargets (viewCell.View))
@@ -315,10 +315,10 @@ namespace AndroidHost
 
 		static IEnumerable<string> Texts (Element element)
 		{
+			if (element == null || element is VisualElement v && !v.IsVisible)
+				yield break;
 			if (element is Label label)
 				yield return label.FormattedText?.ToString () ?? label.Text;
-			if (element == null)
-				yield break;
 			foreach (var child in ((IElementController) element).LogicalChildren)
 				foreach (var t in Texts (child))
 					yield return t;

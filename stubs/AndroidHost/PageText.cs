@@ -161,9 +161,13 @@ namespace AndroidHost
 				yield return $"[slider {slider.AutomationId}] {slider.Value}";
 				yield break;
 			case ListView list:
-				foreach (var cell in Cells (list))
-					foreach (var line in CellLines (cell, "[item]"))
+				int row = 0;
+				foreach (var cell in Cells (list)) {
+					row++;
+					var lines = CellLines (cell, "[item]").DefaultIfEmpty ($"[item] {RowName (row)}");
+					foreach (var line in lines)
 						yield return line;
+				}
 				yield break;
 			case TableView table:
 				foreach (var section in table.Root) {
@@ -193,6 +197,9 @@ namespace AndroidHost
 				return null;
 			return view.AutomationId ?? view.StyleId ?? ((view as Image)?.Source as FileImageSource)?.File;
 		}
+
+		/// <summary>The name of a list row that shows no text (an image only), by its place.</summary>
+		public static string RowName (int row) => $"row {row}";
 
 		public static IEnumerable<Cell> Cells (ListView list)
 		{
