@@ -17,7 +17,7 @@ using Application = Xamarin.Forms.Application;
 namespace EmbeddedRobotics.Tests.PDUnitA
 {
     /// <summary>
-    /// Issue 10: PDUnit starts from its Android head (SplashScreen, then MainActivity) and shows
+    /// PDUnit starts from its Android head (SplashScreen, then MainActivity) and shows
     /// its shell: the main page, the menu with About and the hidden settings, the settings pages.
     /// </summary>
     [Collection("PDUnitDevice")]
@@ -59,6 +59,22 @@ namespace EmbeddedRobotics.Tests.PDUnitA
             tap.SendTapped(version);
             await Until(() => modals.LastOrDefault() is HiddenSettingsPage);
             await mainPage.DevicePage.Navigation.PopModalAsync();
+        }
+
+        [Fact]
+        public async Task ModalPage_ShowsItsAlertAndBackClosesIt()
+        {
+            Start();
+            var mainPage = MainPage.GetMainPage();
+            Click(Find<Button>(mainPage.Menu.View, b => b.Text == "Register"));
+            var add = Assert.IsType<AddUserPage>(mainPage.Navigation.ModalStack.LastOrDefault());
+
+            Click(Find<Button>(add, b => b.Text == "Register"));
+            await Accept("Wrong user name or password");
+
+            Main.OnBackPressed();
+            Assert.Empty(mainPage.Navigation.ModalStack);
+            Assert.False(Main.IsFinishing);
         }
 
         [Fact]
@@ -104,16 +120,20 @@ namespace EmbeddedRobotics.Tests.PDUnitA
         public async Task CommonSettings_BandWithStartAboveEndIsRefusedAndNotSaved()
         {
             Start();
-            var page = new CommonSettingsPage();
-            Xamarin.Forms.Forms.Render(page);
+            var tabbed = new CommonSettingsPageTabbed();
+            Xamarin.Forms.Forms.Render(tabbed);
             var ac = AppSettings.Default.Ac;
             var (start, end) = (ac.FStart.Value, ac.FEnd.Value);
             ac.FStart.Value = ACFreqBandHigh.F100;
             ac.FEnd.Value = ACFreqBandLow.F50;
             try
             {
-                Click(Find<Button>(page, b => b.Text == "Save"));
-                await Accept();
+                // both tabs save the same settings
+                foreach (var page in tabbed.Children)
+                {
+                    Click(Find<Button>(page, b => b.Text == "Save"));
+                    Assert.Equal(Translate.Get("WrongBand"), (await Accept()).Message);
+                }
                 Assert.Null(AppSettings.FromLocation(FileService.Personal));
             }
             finally
