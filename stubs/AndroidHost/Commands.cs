@@ -36,7 +36,10 @@ namespace AndroidHost
 
 		List<Page> shown = new List<Page> ();
 
-		/// <summary>What the renderers do as pages come on screen and leave it: Appearing and Disappearing (an open flyout menu changes nothing).</summary>
+		/// <summary>The screen each page is laid out on as it comes on it (a phone's, in units).</summary>
+		static readonly Rectangle Screen = new Rectangle (0, 0, 480, 800);
+
+		/// <summary>What the renderers do as pages come on screen and leave it: Appearing and Disappearing, and the layout on the screen (an open flyout menu changes nothing).</summary>
 		void Appear ()
 		{
 			var leaf = PageText.VisiblePage ();
@@ -52,6 +55,8 @@ namespace AndroidHost
 				((IPageController) p).SendDisappearing ();
 			foreach (var p in chain.Except (shown))
 				((IPageController) p).SendAppearing ();
+			foreach (var p in chain.Where (p => p.Width <= 0))
+				p.Layout (Screen);
 			shown = chain;
 		}
 
