@@ -15,7 +15,7 @@ namespace VibrationApi
                 return;
             }
             var data = VibrationApiData.Load(args[0]);
-            using (var server = new VibrationApiServer(data, args.Length > 1 ? int.Parse(args[1]) : 5080))
+            using (var server = new VibrationApiServer(data, args.Length > 1 ? int.Parse(args[1]) : 5080) { Log = Console.Out })
             {
                 Console.WriteLine($"Vibration API stand-in on {server.Address} (Ctrl+C stops)");
                 var stop = new ManualResetEventSlim();

@@ -21,6 +21,9 @@ namespace VibrationApi
         private readonly object _lock = new object();
 
         public VibrationApiData Data { get; }
+
+        /// <summary>Where each upload and calculation is written (none: not written).</summary>
+        public TextWriter Log { get; set; }
         public int Port { get; }
         public string Address => $"http://127.0.0.1:{Port}/";
 
@@ -188,6 +191,7 @@ namespace VibrationApi
             foreach (var set in request.Datasets)
             {
                 Data.Uploaded.Add(set);
+                Log?.WriteLine($"upload: folder {set.Folder}, source {set.Source}, tags {string.Join(" ", set.Values.Select(v => v.TagId))}");
                 var ds = FindFolder(set.Folder).Datasources.First(d => d.Id == set.Source);
                 if (!ds.TaskCompleted.HasValue || ds.TaskCompleted < set.Time)
                     ds.TaskCompleted = set.Time;
@@ -202,6 +206,7 @@ namespace VibrationApi
             if (!request.Id.HasValue || FindFolder(request.Id.Value) == null) return VBaseResponseJson.NotFound;
 
             Data.Calculated[request.Id.Value] = Data.Uploaded.Count(d => d.Folder == request.Id.Value);
+            Log?.WriteLine($"calculate: folder {request.Id.Value}, {Data.Calculated[request.Id.Value]} datasets");
             return VBaseResponseJson.Ok;
         }
 
