@@ -180,7 +180,7 @@ namespace JalvaRel.Vibration.Client.Resx {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Удалить этот параметр?.
+        ///   Looks up a localized string similar to Сохранить этот параметр?.
         /// </summary>
         public static string SaveParameterQuestion {
             get {
