@@ -142,6 +142,8 @@ namespace AndroidHost
 			var data = Environment.GetEnvironmentVariable ("ANDROID_STUB_DATA");
 			Directory.CreateDirectory (data);
 			Xamarin.Essentials.FileSystem.Root = data;
+			// as on Android, the Personal (MyDocuments) folder is the app's files folder
+			Environment.SetEnvironmentVariable ("XDG_DOCUMENTS_DIR", Directory.CreateDirectory (Path.Combine (data, "files")).FullName);
 		}
 
 		/// <summary>Creates the head's Application subclass, if it has one, and runs its OnCreate.</summary>

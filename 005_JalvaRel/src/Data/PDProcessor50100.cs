@@ -92,7 +92,7 @@ namespace JalvaRel.Data
                 data[i] = new Complex(profile[Math.Min(column, profile.Length - 1)], 0);
             }
             FourierTransform.FFT(data, FourierTransform.Direction.Forward);
-            return data.Select(c => c.Magnitude / size).ToArray();
+            return data.Select(c => c.Magnitude).ToArray();
         }
 
         public static double Scale(double value, double min, double max, double minScale, double maxScale)

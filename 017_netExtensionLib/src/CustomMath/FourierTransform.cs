@@ -1,8 +1,8 @@
 namespace netExtensionLib.CustomMath
 {
     /// <summary>
-    /// In-place radix-2 fast Fourier transform. The length must be a power of two. Backward divides
-    /// by the length, so Forward then Backward gives the input back.
+    /// In-place radix-2 fast Fourier transform. The length must be a power of two. Forward divides
+    /// by the length, as its callers' amplitude scaling takes it, so Forward then Backward gives the input back.
     /// </summary>
     public static class FourierTransform
     {
@@ -47,7 +47,7 @@ namespace netExtensionLib.CustomMath
                     }
                 }
             }
-            if (direction == Direction.Backward)
+            if (direction == Direction.Forward)
                 for (var i = 0; i < n; i++)
                     data[i] = new Complex(data[i].Re / n, data[i].Im / n);
         }

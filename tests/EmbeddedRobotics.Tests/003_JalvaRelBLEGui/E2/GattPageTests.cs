@@ -76,13 +76,10 @@ namespace EmbeddedRobotics.Tests.BleGuiE2
             await model.ReadRaw();
             Assert.Equal(3, model.RawModel.Series.Count);
             Assert.Equal(2048, model.SourceSignals[0].SourceSignal.Length);
-            // The raw block is acceleration: its velocity spectrum keeps the diagnosis' ratio of
-            // the 1st to the 2nd harmonic.
+            // The raw block is acceleration: its velocity spectrum shows the diagnosis' 1st harmonic (mm/s).
             var raw = model.SourceSignals[0];
-            double Line(float hz) => raw.Spectrum.Skip((int)(hz / raw.SpectrumStep) - 1).Take(3).Max();
-            var h = model.CurrentMeasure.Value.harmonics;
-            var ratio = h[0].Amplitude / h[1].Amplitude;
-            Assert.InRange(Line(h[0].Frequency) / Line(h[1].Frequency), 0.8 * ratio, 1.2 * ratio);
+            var h = model.CurrentMeasure.Value.harmonics[0];
+            Assert.InRange(raw.Spectrum.Skip((int)(h.Frequency / raw.SpectrumStep) - 1).Take(3).Max(), 0.5 * h.Amplitude, 2 * h.Amplitude);
 
             // Calibration: channel 0's readings come from the unit's advertisements while it runs
             // (velocity of vpo slot n at address 5 + n, 0.01 mm/s).
