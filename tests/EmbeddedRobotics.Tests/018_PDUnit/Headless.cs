@@ -95,10 +95,11 @@ namespace EmbeddedRobotics.Tests
             lock (Sync)
             {
                 Headless.Init();
+                // each test's own storage, as the host's setting gives it
+                Environment.SetEnvironmentVariable("ANDROID_STUB_DATA", Xamarin.Essentials.FileSystem.Root = Directory.CreateTempSubdirectory("pdunit").FullName);
                 // started again when another app's activity came to the front: MainActivity finishes when stopped
                 if (_main == null || _main.IsFinishing)
                 {
-                    Environment.SetEnvironmentVariable("ANDROID_STUB_DATA", Directory.CreateTempSubdirectory("pdunit").FullName);
                     ActivityManager.Start(new Intent(Android.App.Application.Context, typeof(SplashScreen)) { Action = Intent.ActionMain });
                     _main = ActivityManager.Stack.OfType<MainActivity>().Last();
                     _broadcast = PDUnit.App.Broadcast;
@@ -111,8 +112,6 @@ namespace EmbeddedRobotics.Tests
                 }
                 var app = (PDUnit.App)_main.FormsApplication;
                 PDUnit.App.Broadcast = _broadcast;
-                // each test's own storage, as the host's setting gives it
-                Environment.SetEnvironmentVariable("ANDROID_STUB_DATA", Xamarin.Essentials.FileSystem.Root = Directory.CreateTempSubdirectory("pdunit").FullName);
                 return app;
             }
         }
