@@ -1,8 +1,9 @@
 // Stand-in for the REST task service: login gives a token; api/tasks sends the task tree from
 // tasks.json; api/upload takes a main task (multipart field "task", JSON) and its zip of DAT
 // files (field "file"), keeps the zip and answers with the main task in which every test point
-// whose DAT file is in the zip is marked received (diagResult 0, no defect details); points
-// whose file is missing come back without details.
+// whose DAT file is in the zip is marked received (diagResult 0) with the diagnosis its DAT
+// carries: one detail per PD type whose probability in the PRPD header is not zero (read with
+// 021's DatFileParser); points whose file is missing come back without details.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +14,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using TORROZO.Conversion;
 using TORROZO.Conversion.Zaltadex;
 
 namespace ZaltadexServer
@@ -109,15 +111,23 @@ namespace ZaltadexServer
                 var main = JsonConvert.DeserializeObject<MainTaskPDUZaltadex>(Encoding.UTF8.GetString(taskJson.Data));
                 var uploads = Directory.CreateDirectory(Path.Combine(_data, "uploads")).FullName;
                 File.WriteAllBytes(Path.Combine(uploads, Path.GetFileName(zip.FileName ?? main.Id + ".zip")), zip.Data);
-                HashSet<string> names;
                 using (var archive = new ZipArchive(new MemoryStream(zip.Data)))
-                    names = new HashSet<string>(archive.Entries.Select(e => e.FullName));
-                foreach (var point in main.SubTasks.SelectMany(s => s.Clearances).SelectMany(c => c.TestPoints))
                 {
-                    if (!string.IsNullOrEmpty(point.TestFileName) && names.Contains(point.TestFileName))
+                    foreach (var point in main.SubTasks.SelectMany(s => s.Clearances).SelectMany(c => c.TestPoints))
                     {
+                        var entry = string.IsNullOrEmpty(point.TestFileName) ? null : archive.GetEntry(point.TestFileName);
+                        if (entry == null)
+                            continue;
                         point.DiagResult = 0;
                         point.Details = new List<TestPoingResutZaltadex>();
+                        using (var dat = entry.Open())
+                        {
+                            var prpd = DatFileParser.Parse(dat, false)?.Blocks.Select(b => b.Header).OfType<PRPD_PRPS>().FirstOrDefault();
+                            var probabilities = prpd?.PDTypeProbability ?? new byte[0];
+                            for (var type = 0; type < probabilities.Length; type++)
+                                if (probabilities[type] != 0)
+                                    point.Details.Add(new TestPoingResutZaltadex { Type = type, Prob = probabilities[type] });
+                        }
                     }
                 }
                 return new { code = 0, msg = "ok", data = main };

@@ -5,6 +5,7 @@ using JalvaRel.BLE;
 using JalvaRel.BLE.Standard;
 using PDUnit.DataModel;
 using PDUnit.DeviceControllers;
+using PDUnit.Properties;
 using PDUnit.ViewModels;
 using Xamarin.Forms;
 
@@ -34,6 +35,7 @@ namespace PDUnit.Views
         protected override async void OnAppearing()
         {
             base.OnAppearing();
+            MenuPage.SetView<AboutPage>(CustomVersionInfo.Current);
             if (ViewModel.VisibleDevices.Count == 0)
                 await ViewModel.RefreshAsync();
         }

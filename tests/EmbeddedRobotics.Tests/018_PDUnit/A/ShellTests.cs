@@ -42,10 +42,14 @@ namespace EmbeddedRobotics.Tests.PDUnitA
         }
 
         [Fact]
-        public async Task About_FiveTapsOnTheVersionOpenTheHiddenSettings()
+        public async Task About_ShownAgainWithTheDeviceList_FiveTapsOnTheVersionOpenTheHiddenSettings()
         {
             Start();
             var mainPage = MainPage.GetMainPage();
+            // the file browser's menu gives way to the about view when the device list is back in front
+            ((IPageController)new FileBrowserTabbedPage().Browser).SendAppearing();
+            Assert.IsType<FileBrowserPageMenu>(mainPage.Menu.View);
+            ((IPageController)mainPage.DevicePage).SendAppearing();
             mainPage.IsPresented = true;
             var version = Find<Label>(mainPage.Menu.View, l => l.Text == PDUnit.Properties.CustomVersionInfo.Current.Version.Version);
             var tap = version.GestureRecognizers.OfType<TapGestureRecognizer>().Single();

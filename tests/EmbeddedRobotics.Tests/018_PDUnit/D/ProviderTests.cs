@@ -145,10 +145,14 @@ namespace EmbeddedRobotics.Tests.PDUnitD
             var point = await Finish(tasks);
             await provider.UploadTasks(tasks, settings, new List<MeasurementTask>(), new CommCancellationToken());
 
+            // the point is diagnosed with the PD types its DAT carries
             Assert.Equal(0, point.DiagnosticState);
             var upload = Directory.GetFiles(Path.Combine(data, "uploads")).Single();
+            byte[] carried;
             using (var zip = ZipFile.OpenRead(upload))
-                Assert.Contains(zip.Entries, e => e.Name.EndsWith(".dat"));
+            using (var dat = zip.Entries.Single(e => e.Name.EndsWith(".dat")).Open())
+                carried = DatFileParser.Parse(dat, true).Blocks.Select(b => b.Header).OfType<PRPD_PRPS>().First().PDTypeProbability;
+            Assert.Equal(carried.Select((p, t) => (t, (float)p)).Where(d => d.Item2 != 0), point.DiagnosticResults.Select(r => (r.Type, r.Probability)));
         }
 
         [Fact]

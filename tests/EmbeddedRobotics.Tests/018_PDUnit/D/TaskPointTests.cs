@@ -41,6 +41,7 @@ namespace EmbeddedRobotics.Tests.PDUnitD
                 point.DiagnosticResults.Add(new MeasurementTaskDiagnosticResult { Name = "Corona", Probability = 80 });
                 var cell = (Grid)((ViewCell)((ITemplatedItemsView<Cell>)tasks.FindByName<ListView>("taskList")).TemplatedItems[0]).View;
                 PDUnit.Effects.LongPressedEffect.GetCommand(cell).Execute(null);
+                tasks.Layout(new Rectangle(0, 0, 480, 800));
                 Assert.Contains("Corona: 80%", Find<Label>(Find<TaskDetailsView>(tasks)).Text);
 
                 tasks.FindByName<ListView>("taskList").SelectedItem = point;

@@ -1,5 +1,5 @@
 // Stands in for Xamarin.Forms.Platform.Android's Xamarin.Forms.Forms (Forms.Init): installs a headless
-// Device.PlatformServices (HeadlessPlatformServices) and system resources, so the real Xamarin.Forms pages build,
+// Device.PlatformServices (HeadlessPlatformServices), Device.Info and system resources, so the real Xamarin.Forms pages build,
 // bind and navigate without a screen. Alerts, action sheets and prompts wait in Forms.Dialogs for an answer.
 using System;
 using System.Collections.Generic;
@@ -31,6 +31,7 @@ namespace Xamarin.Forms
 				var services = new HeadlessPlatformServices ();
 				Device.PlatformServices = services;
 				Device.SetIdiom (TargetIdiom.Phone);
+				Device.Info = new HeadlessPlatformServices.ScreenInfo ();
 				DependencyService.RegisterSingleton<ISystemResourcesProvider> (services);
 				try {
 					Registrar.RegisterAll (new[] { typeof (ExportRendererAttribute) });

@@ -117,5 +117,17 @@ namespace Xamarin.Forms.Platform.Android
 				timer = null;
 			}
 		}
+
+		/// <summary>The screen the host lays pages out on: 480×800, one pixel per unit, in portrait.</summary>
+		internal sealed class ScreenInfo : DeviceInfo
+		{
+			public ScreenInfo () => CurrentOrientation = DeviceOrientation.Portrait;
+
+			public override Size PixelScreenSize => new Size (480, 800);
+
+			public override Size ScaledScreenSize => PixelScreenSize;
+
+			public override double ScalingFactor => 1;
+		}
 	}
 }
