@@ -100,8 +100,9 @@ namespace JalvaRel.BLE.Gui.ViewModels
             }
             // Handed on to the device first: a change of Version starts the firmware check, which
             // reads the device's version.
-            Device.Version = string.Join("/", versions);
-            Version = string.Join("/", versions);
+            var version = string.Join("/", versions);
+            Device.Version = version;
+            Version = version;
 
           
         }

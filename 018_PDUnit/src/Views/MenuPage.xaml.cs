@@ -20,13 +20,16 @@ namespace PDUnit.Views
 
         /// <summary>
         /// Replaces the menu's view with a new TView bound to bindingContext; the old view is
-        /// disposed when it can be. Does nothing while the main page is not shown.
+        /// disposed when it can be. A TView already shown for bindingContext stays. Does nothing
+        /// while the main page is not shown.
         /// </summary>
         public static TView SetView<TView>(object bindingContext) where TView : View, new()
         {
             var menu = MainPage.GetMainPage()?.Menu;
             if (menu == null)
                 return null;
+            if (menu.container.Content is TView shown && shown.BindingContext == bindingContext)
+                return shown;
 
             (menu.container.Content as IDisposable)?.Dispose();
 
