@@ -183,6 +183,7 @@ namespace Classification
                     return;
                 }
             }
+            p2 = new DPt(source.Length - 1, 0);
         }
 
         /// <summary>
