@@ -223,7 +223,11 @@ namespace JalvaRel.BLE.Mapping
                 CalcKey = CalcKey,
                 SourceAddress = SourceAddress,
                 SubAddress = SubAddress,
-                ValueFormat = ValueFormat
+                ValueFormat = ValueFormat,
+                IsThresholdsInverted = IsThresholdsInverted,
+                MinVersion = MinVersion,
+                IsSerial = IsSerial,
+                Roll = Roll
             };
             foreach (var item in CalcIns)
                 result.CalcIns.Add(item.Clone());
