@@ -48,7 +48,10 @@ namespace JalvaRel.BLE.Mapping
             {
                 TemplateKey = TemplateKey,
                 Name = Name,
-                ZeroUndefined = ZeroUndefined
+                ZeroUndefined = ZeroUndefined,
+                IsEncrypted = IsEncrypted,
+                SaveMode = SaveMode,
+                InvariantName = InvariantName
             };
             foreach (var item in _items)
                 result.Items.Add(item.Clone());
