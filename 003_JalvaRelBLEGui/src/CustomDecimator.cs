@@ -82,7 +82,7 @@ namespace JalvaRel.BLE.Gui
                     {
                         break;
                     }
-                    if (prevIsNull)
+                    if (prevIsNull || i == 0)
                     {
                         // Takes the first later point with Y above zero. If there is none, the
                         // last point is used.
