@@ -228,7 +228,7 @@ namespace JalvaRel.BLE.Gui
                     // With no new changes but defects present, the animation is replayed at most
                     // once per second, counted from the last restart. The pace still depends on
                     // how often notifications arrive.
-                    if (loopInterval.Elapsed.TotalSeconds > 1)
+                    if (loopInterval.Elapsed.TotalSeconds > 1 && !stopwatch.IsRunning)
                     {
                         AnimationLoop();
                         loopInterval.Restart();
@@ -627,7 +627,7 @@ namespace JalvaRel.BLE.Gui
                 //VALUE
                 var t = h - (float)ScaleValue(value, 0, max, 0, h);
                 var vLF = new SKPaint() { Style = SKPaintStyle.Fill, Color = SKColors.Green };
-                canvas.DrawRoundRect(new SKRect(2, t, w - 2, h), 15, 15, vLF);
+                canvas.DrawRoundRect(new SKRect(2, t, w - 2, h), 15, 15, strokePaint);
 
                 //GAIN
                 var x = (float)ScaleValue(gain, 1, 66, 0, w);
