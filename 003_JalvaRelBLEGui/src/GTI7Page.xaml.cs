@@ -51,10 +51,13 @@ namespace JalvaRel.BLE.Gui
 
         public GTI7ViewModel ViewModel { get; }
 
+        private int _appearance;
+
         protected override async void OnAppearing()
         {
             try
             {
+                var appearance = ++_appearance;
                 await Task.Run(
                     () =>
                     {
@@ -63,6 +66,9 @@ namespace JalvaRel.BLE.Gui
                         BleService.Instance.Stop(500);
                     });
 
+                // Nothing is started once the page has left while scanning stopped.
+                if (appearance != _appearance)
+                    return;
                 this._timerAlive = true;
                 // Sends a keep-alive every 10 seconds for as long as the page stays visible.
                 Device.StartTimer(TimeSpan.FromSeconds(10), this.OnTimerTick);
@@ -79,6 +85,7 @@ namespace JalvaRel.BLE.Gui
         {
             // Cleared first so that no heartbeat is sent after the controller is disposed.
             this._timerAlive = false;
+            _appearance++;
             await this.ViewModel.DisposeController();
             base.OnDisappearing();
             // Unsubscribed before scanning restarts, so later readings no longer reach this page.

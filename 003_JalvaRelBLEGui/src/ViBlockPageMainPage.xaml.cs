@@ -12,9 +12,11 @@ namespace JalvaRel.BLE.Gui
             InitializeComponent();
             BindingContext = ViewModel = model;
         }
+        private int _appearance;
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            _appearance++;
             BleService.Instance.ValuesChanged -= Instance_ValuesChanged;
             StaticTimer.Default.Tick -= Default_Tick;
             StaticTimer.Default.Check();            
@@ -36,6 +38,7 @@ namespace JalvaRel.BLE.Gui
             try
             {
                 base.OnAppearing();
+                var appearance = ++_appearance;
                 try
                 {
                     ViewModel.ReadingModel.Refresh(false);
@@ -44,15 +47,19 @@ namespace JalvaRel.BLE.Gui
                         await ViewModel.ReadSetup(true, true);
                     }
                     await ResetSetup();
-                    StaticTimer.Default.Tick += Default_Tick;
-                    StaticTimer.Default.Check();                    
+                    if (appearance == _appearance)
+                    {
+                        StaticTimer.Default.Tick += Default_Tick;
+                        StaticTimer.Default.Check();
+                    }
                 }
                 finally
                 {
                     // Subscribing in finally keeps live updates on even when reading or applying
                     // the setup throws. OnDisappearing removes both handlers, so repeated
-                    // appearances never stack them.
-                    BleService.Instance.ValuesChanged += Instance_ValuesChanged;
+                    // appearances never stack them. Nothing is added once the page has left.
+                    if (appearance == _appearance)
+                        BleService.Instance.ValuesChanged += Instance_ValuesChanged;
                 }
             }
             catch (System.Exception e)
