@@ -43,14 +43,14 @@ namespace JalvaRel.BLE.Gui
             }
         }
 
-        public static bool HasSettings(BleDevice device) => Plugins.TryGetValue(device.Template.TemplateKey, out var plugin) && plugin.SettingsVisible;
+        public static bool HasSettings(BleDevice device) => Plugins.TryGetValue(device.Template?.TemplateKey ?? string.Empty, out var plugin) && plugin.SettingsVisible;
 
-        public static bool HasData(BleDevice device) => Plugins.TryGetValue(device.Template.TemplateKey, out var plugin) && plugin.DataVisible;
+        public static bool HasData(BleDevice device) => Plugins.TryGetValue(device.Template?.TemplateKey ?? string.Empty, out var plugin) && plugin.DataVisible;
 
         /// <summary>
         /// Devices with no handler still show a name field, unlike settings and data, which stay
         /// hidden for unknown types.
         /// </summary>
-        public static bool HasName(BleDevice device) => Plugins.TryGetValue(device.Template.TemplateKey, out var plugin) ? plugin.NameVisible : true;
+        public static bool HasName(BleDevice device) => Plugins.TryGetValue(device.Template?.TemplateKey ?? string.Empty, out var plugin) ? plugin.NameVisible : true;
     }
 }

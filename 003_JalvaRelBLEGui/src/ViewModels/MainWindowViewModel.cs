@@ -162,7 +162,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
             try
             {
                 //Сброс возможных фильтров по типу
-                var groups = Devices.GroupBy(s => s.Template.TemplateKey);
+                var groups = Devices.Where(s => s.Template != null).GroupBy(s => s.Template.TemplateKey);
 
                 foreach (var group in groups)
                 {
@@ -287,7 +287,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
             //Все параметры фильтра
             if (_typeFilterEnabled && _selectedTypeFilter != null)
             {
-                can = device.Template.TemplateKey == _selectedTypeFilter.Type;
+                can = device.Template != null && device.Template.TemplateKey == _selectedTypeFilter.Type;
             }
 
             if (!string.IsNullOrEmpty(Search))

@@ -35,6 +35,10 @@ namespace EmbeddedRobotics.Tests.BleGuiE1
         public void SearchAndTypeFilterNarrowTheList()
         {
             using var h = new BleAppHarness();
+            // A sensor with no template is listed but belongs to no type.
+            var unknown = Ad("00:1A:7D:DA:71:16", -60, (1, 1));
+            unknown.DeviceName = "UNK";
+            h.Scanner.Report(unknown);
             h.Scanner.Report(Ad("00:1A:7D:DA:71:13", -60, (1, 1)));
             h.Scanner.Report(Ad("00:1A:7D:DA:71:14", -60, (1, 1)));
             var other = Ad("00:1A:7D:DA:71:15", -60, (1, 1));
