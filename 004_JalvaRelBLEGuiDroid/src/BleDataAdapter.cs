@@ -143,6 +143,9 @@ namespace JalvaRel.BLE.Gui.Droid
     {
       lock ( _lock ) {
         try {
+          if ( !_isRestarting ) {
+            _restartTimer?.Stop();
+          }
           IsRunning = false;
           // With no adapter yet, this throws and the exception is swallowed, so Stop is harmless
           // before Start.
