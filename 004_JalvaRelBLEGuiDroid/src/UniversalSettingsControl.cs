@@ -269,13 +269,15 @@ namespace JalvaRel.BLE.Gui.Droid
                     // bytes.
                     var size = BitConverter.GetBytes((int)payload.Length);
                     // A failed write is retried on the same link while attempts remain. Once
-                    // attempt reaches 6, a false result no longer stops the transfer.
+                    // attempt reaches 6, a false result ends the call with an exception.
                     if (!await Gatt.Write(size, chsize, TimeSpan.FromSeconds(20), false))
                         if (attempt < 6)
                         {
                             attempt++;
                             continue;
                         }
+                        else
+                            throw new Exception("Write failed!");
                     int offset = 0;
                     bool restart = false;
                     while (offset < payload.Length)
@@ -292,6 +294,8 @@ namespace JalvaRel.BLE.Gui.Droid
                                 restart = true;
                                 break;
                             }
+                            else
+                                throw new Exception("Write failed!");
                         offset += sendsize;
                     }
                     if (restart)
