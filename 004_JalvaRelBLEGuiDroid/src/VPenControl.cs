@@ -334,7 +334,10 @@ namespace JalvaRel.BLE.Gui.Droid
                     throw new Exception("Cant find characteristics!");
                 }
 
-                await Gatt.Write(payload, cControl, TimeSpan.FromSeconds(2), wResp:true);
+                if (!await Gatt.Write(payload, cControl, TimeSpan.FromSeconds(2), wResp:true))
+                {
+                    return false;
+                }
 
                 return true;
             }
