@@ -29,9 +29,9 @@ namespace JalvaRel.BLE.Gui.Droid
             {
                 adapter.Enable();
 
-                // Waits at most 64 × 10 ms = 640 ms for the adapter to report On. A slower start
-                // falls through to the IsEnabled check below and throws.
-                for (int i = 0; i < 64; i++)
+                // Waits at most DELAY for the adapter to report On. A slower start falls through
+                // to the IsEnabled check below and throws.
+                for (int i = 0; i < DELAY.TotalMilliseconds / 10; i++)
                 {
                     if (adapter.State == Android.Bluetooth.State.On)
                         break;

@@ -45,7 +45,7 @@ namespace JalvaRel.BLE.Gui.Droid
             if (!adapter.IsEnabled)
             {
                 _ = adapter.Enable();
-                for (int i = 0; i < 64; i++)
+                for (int i = 0; i < DELAY.TotalMilliseconds / 10; i++)
                 {
                     if (adapter.State == Android.Bluetooth.State.On)
                         break;

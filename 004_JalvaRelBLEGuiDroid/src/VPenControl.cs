@@ -56,9 +56,9 @@ namespace JalvaRel.BLE.Gui.Droid
             if (!adapter.IsEnabled)
             {
                 adapter.Enable();
-                // This waits at most 64 × 10 ms ≈ 640 ms for the adapter to report On. The
+                // This waits at most 500 × 10 ms = 5 s for the adapter to report On. The
                 // IsEnabled check below decides the outcome.
-                for (int i = 0; i < 64; i++)
+                for (int i = 0; i < 500; i++)
                 {
                     if (adapter.State == State.On)
                     {

@@ -56,10 +56,10 @@ namespace JalvaRel.BLE.Gui.Droid
                 adapter.Enable();
 
                 //Ждем перевода в режим "12=ON"
-                for (var i = 0; i < 64; i++)
+                for (var i = 0; i < DELAY.TotalMilliseconds / 10; i++)
                 {
-                    // Enable() returns before the radio is up, so this polls at most 64 × 10 ms,
-                    // about 0.64 s. If the adapter is still off after that, the check below
+                    // Enable() returns before the radio is up, so this polls every 10 ms for up
+                    // to DELAY. If the adapter is still off after that, the check below
                     // throws.
                     if (adapter.State == State.On) break;
                     System.Threading.Thread.Sleep(10);
