@@ -90,7 +90,7 @@ namespace JalvaRel.Data
             {
                 switch (dataType)
                 {
-                    case INT8: return DataTypeModbus.UINT8;
+                    case INT8: return DataTypeModbus.INT8;
                     case INT16: return DataTypeModbus.INT16;
                     case INT32: return DataTypeModbus.INT32;
                     case INT64: return DataTypeModbus.INT64;
