@@ -154,24 +154,25 @@ namespace JalvaRel.Data
                 int index = 0;
                 int i1 = 0;
                 // Samples are placed, not added. Gaps between sources stay zero.
-                for (int pos = 0; pos < length; pos++)
+                for (int pos = 0; index < deltas.Length; pos++)
                 {
                     if (index >= deltas.Length)
                     {
                         break;
                     }
 
-                    if (pos > deltas[index] + sources[index].Source.Length)
+                    if (i1 >= sources[index].Source.Length)
                     {
                         i1 = 0;
                         index++;
+                        continue;
                     }
                     int s = (int)(deltas[index] + i1);
-                    if (s < length && i1 < sources[index].Source.Length)
+                    if (s < length)
                     {
                         result[s] = sources[index].Source[i1];
-                        i1++;
                     }
+                    i1++;
                 }
                 return result;
             }
