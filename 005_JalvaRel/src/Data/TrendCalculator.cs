@@ -34,7 +34,7 @@ namespace JalvaRel.Data
         uint dBScale,
         double ZeroValue = 0.0001)
         {
-            double u, v, w;
+            double u, v, w, s;
             uint lim0, lim1, lim2, lim3;
             uint valid_val = 0;
             uint fl10, skp10;
@@ -61,7 +61,7 @@ namespace JalvaRel.Data
                 v += u * u;
                 v = v / (cnt365 + 1);
                 v = System.Math.Pow(v, 0.5);
-                Sigma = v;
+                s = v;
                 // The 0.1 floor applies only to the 3-sigma spike test; the stored Sigma keeps the
                 // unclamped value.
                 if (v < 0.1)
@@ -156,6 +156,7 @@ namespace JalvaRel.Data
                 };
                 if (valid_val != 0)
                 {
+                    Sigma = s;
                     cnt365 += 1;
                 };
             };
