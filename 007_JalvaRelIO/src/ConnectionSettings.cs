@@ -413,7 +413,8 @@ namespace JalvaRel.IO
                 Port = Port,
                 Type = Type,
                 ModbusAddress = ModbusAddress,
-                Name = Name
+                Name = Name,
+                WriteDelay = WriteDelay
             };
         }
 
@@ -433,6 +434,8 @@ namespace JalvaRel.IO
             Type = connection.Type;
             ModbusAddress = connection.ModbusAddress;
             Name = connection.Name;
+            WriteDelay = connection.WriteDelay;
+            Date = connection.Date?.Clone();
         }
 
         /// <summary>
