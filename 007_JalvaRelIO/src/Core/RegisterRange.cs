@@ -18,10 +18,9 @@ namespace JalvaRel.IO.Core
         public RegisterRange(ushort from, ushort to)
         {
             // Bounds are inclusive, so (10, 12) gives 10, 11, 12, and from greater than to gives
-            // nothing. The ushort counter wraps to 0 after 65535, so to must stay below 65535 for
-            // the loop to end.
-            for (ushort i = from; i <= to; i++)
-                _source.Add(i);
+            // nothing. The counter is an int, so to may be 65535 and the loop still ends.
+            for (int i = from; i <= to; i++)
+                _source.Add((ushort)i);
         }
 
         /// <summary>
