@@ -122,7 +122,8 @@ namespace JalvaRel.IO
         {
             return new DateSettings()
             {
-                Utc = Utc
+                Utc = Utc,
+                TimeZone = TimeZone
             };
         }
     }
