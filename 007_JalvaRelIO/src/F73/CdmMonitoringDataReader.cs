@@ -151,17 +151,23 @@ namespace JalvaRel.IO.F73
 
                     // The climate registers are read after the data. If they are unavailable, the
                     // parsed descriptor is still returned without temperature or humidity.
-                    var ppfsData = Master.ReadHoldingRegisters(SlaveAddress, (ushort)11000, (ushort)5);
-                    if (ppfsData == null || ppfsData.Length < 5)
+                    try
                     {
-                        return descriptor;
+                        var ppfsData = Master.ReadHoldingRegisters(SlaveAddress, (ushort)11000, (ushort)5);
+                        if (ppfsData == null || ppfsData.Length < 5)
+                        {
+                            return descriptor;
+                        }
+                        var val = new short[5];
+                        Buffer.BlockCopy(ppfsData, 0, val, 0, val.Length + 2);
+                        // Values are signed hundredths, truncated toward zero. For example, 2356 gives
+                        // 23 and -250 gives -2.
+                        descriptor.Temperature = (int)(val[0] / 100.0);
+                        descriptor.Humidity = (int)(val[1] / 100.0);
                     }
-                    var val = new short[5];
-                    Buffer.BlockCopy(ppfsData, 0, val, 0, val.Length + 2);
-                    // Values are signed hundredths, truncated toward zero. For example, 2356 gives
-                    // 23 and -250 gives -2.
-                    descriptor.Temperature = (int)(val[0] / 100.0);
-                    descriptor.Humidity = (int)(val[1] / 100.0);
+                    catch (Exception)
+                    {
+                    }
                     return descriptor;
                 }
             }
