@@ -72,7 +72,7 @@ namespace JalvaRel.IO.F73
                                         if (configCrc != condition.ConfigCrc)
                                         {
                                             var config = ReadComplexConfig(slaveAddress, master, contextData, readData);
-                                            if (config != null)
+                                            if (config != null && config.Length > 0)
                                             {
                                                 ret1.IsResultNew = true;
                                                 OnResult(new Function73Result()
@@ -547,6 +547,7 @@ namespace JalvaRel.IO.F73
         public static bool ApplyComplexConfigNoReg(byte deviceAddr, ModbusMaster master, uint ID, bool throwError = false, uint command = 3)
         {
             byte[] buffer = new byte[0];
+            bool applied = false;
             // Up to 5 tries with 1 s between errors; with throwError set, the first error reply
             // that has data throws at once.
             for (int i = 0; i < 5; i++)
@@ -567,11 +568,12 @@ namespace JalvaRel.IO.F73
                 else
                 {
                     // OK
+                    applied = true;
                     break;
                 }
             }
 
-            return buffer.Length > 0;
+            return applied;
         }
 
         /// <summary>
@@ -634,6 +636,7 @@ namespace JalvaRel.IO.F73
             {
                 byte[] block = new byte[copySize];
                 Array.Copy(cfgdata, currentOffset, block, 0, copySize);
+                bool written = false;
                 for (int i = 0; i < 5; i++)
                 {
                     var data = new F73Data(command, ID, currentOffset, 0, block);
@@ -652,11 +655,12 @@ namespace JalvaRel.IO.F73
                     else
                     {
                         // OK
+                        written = true;
                         break;
                     }
                 }
 
-                if (block.Length == 0)
+                if (block.Length == 0 || !written)
                 {
                     return false;
                 }
@@ -1347,6 +1351,11 @@ namespace JalvaRel.IO.F73
                         Thread.Sleep(100);
                     }
 
+                    if (readData.Length == 0)
+                    {
+                        throw new Exception("Read data error!");
+                    }
+
                     uint copyLength = (uint)readData.Length;
                     if ((offset + readData.Length) > dataSt2)
                     {
@@ -1467,6 +1476,11 @@ namespace JalvaRel.IO.F73
                             break;
                         }
                         Thread.Sleep(100);
+                    }
+
+                    if (readData.Length == 0)
+                    {
+                        return null;
                     }
 
                     uint copyLength = (uint)readData.Length;
