@@ -64,7 +64,7 @@ namespace JalvaRel.IO.F73V2
             List<Tuple<stF73BlockInfo, byte[]>> result = new List<Tuple<stF73BlockInfo, byte[]>>();
             //GetBlockMap
             F73Command blockMapCommand = ExecuteAndWait(slaveAddress, master, GetData(64, 0, 0, FromU32Array(ToJalvarelTime(time))), 64, 250);
-            // ExecuteAndWait returns null only after ten attempts with no response.
+            // ExecuteAndWait returns null only after ten attempts with no response or a busy response.
             if (blockMapCommand == null)
                 throw new Exception(string.Format("Null response to {0} command!", 64));
 
@@ -196,9 +196,8 @@ namespace JalvaRel.IO.F73V2
         }
 
         /// <summary>
-        /// Sleeps delay ms after no response or after a response carrying delatErrorCode. It
-        /// returns the first non-null response whatever its error code, so only missing responses
-        /// are retried.
+        /// Sleeps delay ms after no response or after a response carrying delatErrorCode, then
+        /// retries. It returns the first response with any other error code.
         /// </summary>
         private static F73Command ExecuteAndWait(byte slaveAddress, ModbusMaster master, F73Data data, byte delatErrorCode, int delay = 250, int iterations = 10, int maxSendSize = 4096)
         {
@@ -209,7 +208,7 @@ namespace JalvaRel.IO.F73V2
                 {
                     Thread.Sleep(delay);
                 }
-                if (result != null) return result;
+                else return result;
             }
             return null;
         }
