@@ -15,7 +15,7 @@ namespace JalvaRel.IO.OnlineTest
 
 		public OnlineTestEnviroment(OnlineTestSettings settings)
 		{
-			Settings = new OnlineTestSettings();
+			Settings = settings;
 			ValueStorage = new OnlineTestValueStorage();
 			// Keys without a registered type are skipped without error.
 			foreach (var d in settings.Deices)
