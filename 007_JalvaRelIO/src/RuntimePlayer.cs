@@ -90,6 +90,7 @@ namespace JalvaRel.IO
 
             _timer = new Timer(25);
             _timer.Elapsed += _timer_Elapsed;
+            _last = DateTime.Now;
             _timer.Start();
         }
 
