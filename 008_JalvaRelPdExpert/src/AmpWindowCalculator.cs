@@ -49,9 +49,11 @@ namespace JalvaRel.PdExpert
 					if (noiseLevel == 0) noiseLevel = AmpWindowCalculator.MaxVolts;
 					// Only windows strictly below the noise level count, and pulses that are not
 					// IPulseWindow are skipped.
-					return pulses.OfType<IPulseWindow>().Count(p => p.AmpWindow < noiseLevel);
+					var windowCount = pulses.OfType<IPulseWindow>().Count(p => p.AmpWindow < noiseLevel);
+					return returnTotal ? windowCount : (double)windowCount / first.Owner.MeasureLength;
 				}
-				return pulses.Count();
+				var totalCount = pulses.Count();
+				return returnTotal ? totalCount : (double)totalCount / first.Owner.MeasureLength;
 			}
 			catch
 			{
