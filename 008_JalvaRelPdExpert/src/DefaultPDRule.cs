@@ -358,7 +358,10 @@ namespace JalvaRel.PdExpert
 				var cls = new Cluster();
 				cls.Items = GetArea(matrix, max, max0, used, mx, my).ToArray();
 				if(cls.Items.Length == 0)
+				{
+					used[max.X, max.Y] = true;
 					continue;
+				}
 				
 				foundClusters.Add(cls);
 			}
