@@ -619,9 +619,9 @@ namespace JalvaRel.PdExpert
 
 				comb.AngleSlopeA1 = Angle(Slope(comb.A, comb.WidthA, true));
 				comb.AngleSlopeA2 = Angle(Slope(comb.A, comb.WidthA, false));
-				// B's slopes use WidthA, while PeakB uses WidthB.
-				comb.AngleSlopeB1 = Angle(Slope(comb.B, comb.WidthA, true));
-				comb.AngleSlopeB2 = Angle(Slope(comb.B, comb.WidthA, false));
+				// B's slopes use WidthB, as PeakB does.
+				comb.AngleSlopeB1 = Angle(Slope(comb.B, comb.WidthB, true));
+				comb.AngleSlopeB2 = Angle(Slope(comb.B, comb.WidthB, false));
 
 				comb.PeakA = PeakCount(comb.A, comb.WidthA);
 				comb.PeakB = PeakCount(comb.B, comb.WidthB);
