@@ -92,7 +92,7 @@ namespace JalvaRel.PdExpert
                     foreach (var sub in e.ForAnalyze())
                     {
                         //Исключаем слишком "широкие" сигналы
-                        if (AvgToRms(e.Data) >= 0.98) continue;
+                        if (AvgToRms(sub.Data) >= 0.98) continue;
 
                         sub.AverageEnv = sub.Data.Average();
                         sub.SumEnv = sub.Data.Sum();
@@ -650,6 +650,7 @@ namespace JalvaRel.PdExpert
                 // Data.Length). Example: a window with Data 1 at i=9 and 3 at i=11 gives (9+33)/4
                 // = 10.5. An all-zero window makes sumN zero, so the quotient is NaN.
                 float vf = (float)(sum / sumN % e.Data.Length);
+                if (vf < 0) vf += e.Data.Length;
                 result.Add(vf);
             }
 
@@ -717,9 +718,9 @@ namespace JalvaRel.PdExpert
         public static PdExpertResult AnalizeCable(EnvelModelResult result, PdExpertSettings settings, IPdDevice<IComplexPulse> source, IEnumerable<uint> tripleShift)
         {
             PdExpertSettings settingsClone = settings.StringSerializeAs<PdExpertSettings>().StringDeserializeAs<PdExpertSettings>();
-            // This changes the caller's settings, not the clone, and the clone was serialized
-            // beforehand, so the clone keeps its original polarities.
-            foreach (PdDefectZone pdDefectZone in settings.Defects.SelectMany(d => d.Zones).Where(c => c.Polarity != Polarity.Any))
+            // This changes the clone only, so the caller's settings keep their original
+            // polarities.
+            foreach (PdDefectZone pdDefectZone in settingsClone.Defects.SelectMany(d => d.Zones).Where(c => c.Polarity != Polarity.Any))
                 pdDefectZone.Polarity = Polarity.Any;
 
             settingsClone.TripeShiftChannels = tripleShift.ToList();
@@ -741,8 +742,7 @@ namespace JalvaRel.PdExpert
                     if ((minAmp / maxAmp) < 0.5) continue;
 
                     // The first attempt uses only the pattern's arms. The full matrix is tried
-                    // only when the expert returns null. It breaks on null, though, so the second
-                    // pass never runs.
+                    // only when the expert returns null.
                     for (int i = 0; i < 2; ++i)
                     {
                         //Cropping source matrix
@@ -754,7 +754,7 @@ namespace JalvaRel.PdExpert
                         PDDomain PDDomain = expert.AnalyseTransferMatrix(settingsClone, null, null,
                             source.FirstOrDefault(s => s.Number == e.Channel), cropped, true, ref expertValue, true, (ExpertUsage)0xFF, env.IsMadeFromOnePeak);
 
-                        if (PDDomain == null) break;
+                        if (PDDomain == null) continue;
 
                         // The lock is needed because AddDomain and the defect updates run from
                         // parallel workers sharing finalResult.
