@@ -72,6 +72,7 @@ namespace JalvaRel.PdExpert
             // Each iteration appends only to its own device's Result list.
             Parallel.ForEach(Devices, device =>
             {
+                device.Result.Clear();
                 var previous = device.PreviousData;
                 // A device without a previous matrix adds nothing. An empty AllowedChannels set
                 // means every channel is kept.
