@@ -60,6 +60,7 @@ namespace JalvaRel.PdExpert
 
             Parallel.ForEach(Devices, device =>
             {
+                device.Result.Clear();
                 var previous = device.PreviousData;
                 var envel = previous.Matrix != null && previous.Matrix.Count > 0
                             ? GetEnvels(device.PreviousData) : null;
