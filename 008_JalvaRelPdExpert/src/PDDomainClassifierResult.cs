@@ -84,9 +84,9 @@ namespace JalvaRel.PdExpert
                 // "8 - floating narrow" classes are skipped. Only one of them is listed.
                 if (!first)
                 {
-                    first = i.Mapping.Name == "2 - floating potential" || i.Mapping.Name == "8 - floating narrow";
+                    first = i.Mapping?.Name == "2 - floating potential" || i.Mapping?.Name == "8 - floating narrow";
                 }
-                else if (i.Mapping.Name == "2 - floating potential" || i.Mapping.Name == "8 - floating narrow")
+                else if (i.Mapping?.Name == "2 - floating potential" || i.Mapping?.Name == "8 - floating narrow")
                     continue;
 
                 if (ThresholdsEnabled)
