@@ -313,25 +313,35 @@ namespace JalvaRel.PdExpert
                 return;
             }
             
-            for (int i = 0; i < directions.Length; i++) {
+            var stack = new Stack<int[]>();
+            stack.Push(new[] { x, y, 0 });
+            while (stack.Count > 0) {
+                int[] frame = stack.Peek();
+                if (frame[2] >= directions.Length) {
+                    stack.Pop();
+                    continue;
+                }
+                int i = frame[2]++;
                 // Skips the three two-step directions with a negative amplitude offset.
                 if (Math.Abs(directions[i][1]) == 2 && directions[i][1] < 0) {
                     continue;
                 }
                 Cell cell;
                 bool search;
-                if (TryGetNeighbour(matrix, (x + directions[i][0]), (y + directions[i][1]), mx, my, out cell, cellSelector, out search, used)) {
+                if (TryGetNeighbour(matrix, (frame[0] + directions[i][0]), (frame[1] + directions[i][1]), mx, my, out cell, cellSelector, out search, used)) {
                     // Reaching an accepted cell resets the gap counter, so growth can continue
                     // across gaps.
                     depth = 0;
                     result[cell.X, cell.Y] = cell.Count;
 
-                    GetSurround(matrix, cell.X, cell.Y, mx, my, cellSelector, used, result, ref sum, ref depth);
                     sum += cell.Count;
+                    stack.Push(new[] { cell.X, cell.Y, 0 });
                 }
                 else if (search) {
                     depth++;
-                    GetSurround(matrix, cell.X, cell.Y, mx, my, cellSelector, used, result, ref sum, ref depth);
+                    if (depth <= 1) {
+                        stack.Push(new[] { cell.X, cell.Y, 0 });
+                    }
                 }
             }
         }
