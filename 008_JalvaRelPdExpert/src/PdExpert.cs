@@ -222,11 +222,13 @@ namespace JalvaRel.PdExpert
 										{
 											// The power starts as null and is filled by the first
 											// call that is allowed to set it. With a 256-column
-											// split, both halves are then scaled against one total
-											// instead of each against its own.
+											// split, it is taken from the whole matrix first, so both
+											// halves are scaled against one total instead of each
+											// against its own.
 											var power = default(double?);
 											if (settings.SplitMode == HalfSplitMode.SplitInto256colums && channel.IsHF == false)
 											{
+												power = PDMatrix.Convert(converted, null).TotalPowerUnfiltered;
 												var splits = converted.SplitIntoHalf(true);
 
 												foreach (var item in splits)
