@@ -663,7 +663,7 @@ namespace JalvaRel.PdExpert
                             actual = pulse2.Phase;
                             if (pulse1 == null)
                                 return pulse2.Phase;
-                            return (pulse2.Phase + pulse1.Phase) / 2.0;
+                            return ((pulse2.Phase + pulse1.Phase + (pulse1.Phase > pulse2.Phase ? 360.0 : 0.0)) / 2.0) % 360.0;
                         default:
                             return 0.0;
                     }
