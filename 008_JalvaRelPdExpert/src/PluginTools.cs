@@ -102,9 +102,10 @@ namespace JalvaRel.PdExpert
 
                     //Read header streams
                     UInt16 curSubstr = Convert.ToUInt16(fs.Position);
-                    // Skips a fixed 96 bytes further on before the table of 15 position/size pairs
-                    // is read.
-                    curSubstr = Convert.ToUInt16(curSubstr + 96);
+                    UInt16 magic = br.ReadUInt16();   //Optional header magic
+                    // Skips 96 bytes (PE32) or 112 bytes (PE32+) further on before the table of 15
+                    // position/size pairs is read.
+                    curSubstr = Convert.ToUInt16(curSubstr + (magic == 0x20b ? 112 : 96));
                     fs.Position = curSubstr;
                     for (int i = 0; i < 15; i++)
                     {
