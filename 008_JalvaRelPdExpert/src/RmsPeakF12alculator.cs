@@ -16,6 +16,7 @@ namespace JalvaRel.PdExpert
 
             public void GetMax()
             {
+                Max = Rms;
                 if (Rms > Max) {
                     Max = Rms;
                 }

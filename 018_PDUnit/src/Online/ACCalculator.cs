@@ -48,6 +48,7 @@ namespace PDUnit.Online
             public double Max { get; set; }
             public void GetMax()
             {
+                Max = Rms;
                 if(Rms > Max)
                 {
                     Max = Rms;
