@@ -69,8 +69,8 @@ namespace JalvaRel.PdExpert
         public static float KurtosisPop(float[] x)
         {
             int n = x.Length;
-            // Fewer than three samples return 0.
-            if (n >= 3)
+            // Fewer than four samples return 0.
+            if (n > 3)
                 return (float)((n - 1) * ((n + 1) * Kurtosis(x) + 6) / ((n - 2) * (n - 3)));
             return 0f;
         }
