@@ -48,9 +48,12 @@ namespace JalvaRel.Vibration.Client
                     Task<bool> up = Client?.IsUp();
                     IsUpDetected = await up;
                 }
-                UpTimer.Start();
             }
             catch { }
+            finally
+            {
+                UpTimer.Start();
+            }
         }
         /// <summary>
         /// Returns null if the scan is cancelled or empty, the QR text does not parse, or
@@ -129,7 +132,7 @@ namespace JalvaRel.Vibration.Client
                         continue;
                     if (list.Count > 0 && !status.IsTaskCompleted(pair.Key, sensorPositionId.Value)) 
                     {
-                        if (sensor == null)
+                        if (sensor != null)
                         {
                             if (!list.Any(i => status.IsTaskCompleted(i, sensorPositionId.Value)))
                                 continue;
