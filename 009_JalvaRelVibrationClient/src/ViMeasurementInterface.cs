@@ -350,8 +350,7 @@ namespace JalvaRel.Vibration.Client
 
         /// <summary>
         /// Returns the highest numeric value among keys that have a threshold on the sensor, or
-        /// null when none match. The threshold comes from the last matching key, even when that
-        /// key's value is not numeric.
+        /// null when none match. The threshold comes from the key that holds the highest value.
         /// </summary>
         public double? MaxVisibleValue(VSensorJson sensor, out double? threshold)
         {
@@ -362,11 +361,13 @@ namespace JalvaRel.Vibration.Client
                 var sp = sensor.Parameters.FirstOrDefault(p => p.Key == v.Key && p.Th != null);
                 if (sp != null)
                 {
-                    threshold = sp.Th.Value;
                     var value = v.Value.GetDouble();
                     if (!value.HasValue) continue;
-                    if (max == null) max = value;
-                    else if (value.Value > max.Value) max = value;
+                    if (max == null || value.Value > max.Value)
+                    {
+                        max = value;
+                        threshold = sp.Th.Value;
+                    }
                 }
             }
             return max;

@@ -209,6 +209,13 @@ namespace EmbeddedRobotics.Tests.VibrationClient
             await Done(vmi.SaveDataset(dataset, vmi.CurrentSelection.Node, vmi.CurrentSelection.Sensor));
             // The next queued parameter is the one to measure now.
             Assert.Equal("V_V_RMS", vmi.CurrentSelection.SelectedParameter);
+            // The alarm is judged against the threshold of the key that holds the highest value.
+            var sensor = new VSensorJson { Parameters = { new VSensorParameterJson { Key = "A", Th = 10 }, new VSensorParameterJson { Key = "B", Th = 100 } } };
+            var two = new VPendingDataset();
+            two.Add("A", VValueJson.CreateFloat(0, 50f));
+            two.Add("B", VValueJson.CreateFloat(0, 5f));
+            Assert.Equal(50, two.MaxVisibleValue(sensor, out var threshold));
+            Assert.Equal(10, threshold);
 
             var upload = vmi.UploadAllDatasets();
             // The client may ask again while an earlier save's question is still open: yes to each.
