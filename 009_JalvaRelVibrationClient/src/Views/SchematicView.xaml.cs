@@ -268,7 +268,7 @@ namespace JalvaRel.Vibration.Client.Views
                     {
                         continue;
                     }
-                var sensorRadius = sensor.R * scale * 2;
+                var sensorRadius = ScaleValue(sensor.R * scale * 2, 0, cw, 0, width);
                 var tgr = GetControl(sensorRadius, sensor, completed, val, state);
                 // Measured sensors get no tap handler, so they cannot be selected again.
                 if (completed == false)
