@@ -39,20 +39,20 @@ namespace JalvaRel.Vibration.Data.Api
         }
 
         /// <summary>
-        /// Creates entries on demand. TryAdd may lose a race with another thread, and the object
-        /// then updated here is not the stored one.
+        /// Creates entries on demand. If another thread adds the same entry first, the stored
+        /// object is the one updated here.
         /// </summary>
         public void Set(string parameterName, int sensorId, bool isCompleted, VSensorJson sensor = null, double? value = null, double? threshold = null)
         {
             if (!Parameters.TryGetValue(sensorId, out var sensorDict))
             { 
                 sensorDict = new ConcurrentDictionary<string, VTaskParameter>();
-                Parameters.TryAdd(sensorId, sensorDict);
+                sensorDict = Parameters.GetOrAdd(sensorId, sensorDict);
             }    
             if(!sensorDict.TryGetValue(parameterName, out var parameter))
             {
                 parameter = new VTaskParameter() { Name = parameterName };
-                sensorDict.TryAdd(parameterName, parameter);
+                parameter = sensorDict.GetOrAdd(parameterName, parameter);
             }
             parameter.IsCompleted = isCompleted;
             // Resetting to not completed also clears any previous value and alarm.
