@@ -574,7 +574,7 @@ namespace JalvaRel.Vibration.Data
                         var result = new DeviceDataParameter(channel)
                         {
                                 Data = new byte[value.Length * 4],
-                                Type = DeviceDataType.ByteArray,
+                                Type = DeviceDataType.FloatArray,
                         };
 
                         Buffer.BlockCopy(value, 0, result.Data, 0, result.Data.Length);
