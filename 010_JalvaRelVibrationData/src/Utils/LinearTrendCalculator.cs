@@ -55,7 +55,10 @@ namespace JalvaRel.Vibration.Data.Utils
 
             // A span under 7 days leaves Asqr unset, so GetTimeByValue returns null.
             if (dt < 7)
+            {
+                Asqr = null;
                 return;
+            }
 
             Asqr = GetA(values, Min);
         }
