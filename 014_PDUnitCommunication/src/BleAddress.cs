@@ -36,8 +36,7 @@ namespace PDUnit.Communication
                 // Null or empty input leaves Data unchanged, so the previous address survives.
                 if (string.IsNullOrEmpty(value)) return;
 
-                // A bad hex pair is swallowed by the empty catch; Data may then hold a partly
-                // filled new array.
+                // A bad hex pair is swallowed by the empty catch and leaves Data as it was.
                 try
                 {
                     var sdata = value.Trim().Split('-');
@@ -45,11 +44,12 @@ namespace PDUnit.Communication
                     // Data.
                     if (sdata.Length == 6)
                     {
-                        this.Data = new byte[6];
+                        var bytes = new byte[6];
                         for (int i = 0; i < sdata.Length; i++)
                         {
-                            Data[i] = Convert.ToByte(sdata[i], 16);
+                            bytes[i] = Convert.ToByte(sdata[i], 16);
                         }
+                        this.Data = bytes;
                     }
                 }
                 catch{ }

@@ -599,11 +599,12 @@ namespace JalvaRel.Wdm.DataModel
                     var parts = value.Trim().Split('-');
                     if (parts.Length == 6)
                     {
-                        Data = new byte[6];
+                        var bytes = new byte[6];
                         for (int i = 0; i < parts.Length; i++)
                         {
-                            Data[i] = Convert.ToByte(parts[i], 16);
+                            bytes[i] = Convert.ToByte(parts[i], 16);
                         }
+                        Data = bytes;
                     }
                 }
                 catch
