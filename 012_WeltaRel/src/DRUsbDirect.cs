@@ -41,7 +41,9 @@ namespace WeltaRel
             try
             {
                 var usbDevice = UsbDevice.OpenUsbDevice(UsbFinder);
-                return usbDevice != null;
+                var exists = usbDevice != null;
+                usbDevice?.Close();
+                return exists;
             }
             catch
             {
@@ -224,8 +226,7 @@ namespace WeltaRel
         {
             if (IsDisposed) throw new ObjectDisposedException("DRUsbDirect");
             var bytesToSend = Copy(buffer, offset, count);
-            Send(bytesToSend);
-            return count;
+            return Send(bytesToSend) ? count : 0;
         }
 
 #if !DEBUG

@@ -52,7 +52,9 @@ namespace WeltaRel
             try
             {
                 var usbDevice = UsbDevice.OpenUsbDevice(UsbFinder);
-                return usbDevice != null;
+                var exists = usbDevice != null;
+                usbDevice?.Close();
+                return exists;
             }
             catch
             {
