@@ -52,9 +52,8 @@ namespace WeltaRel
                             Source = new DRUsbDirect(usbDevice);
                         else
                             Source = new DRUsbOriginal(usbDevice);
-                        // This branch returns before ActiveWatch.Restart and before CurrentUsb is
-                        // set.
-                        return;
+                        // This branch also continues to ActiveWatch.Restart and sets CurrentUsb.
+                        break;
                 }
 
                 ActiveWatch.Restart();
@@ -78,7 +77,9 @@ namespace WeltaRel
             try
             {
                 var usbDevice = UsbDevice.OpenUsbDevice(UsbFinder);
-                return usbDevice != null;
+                if (usbDevice == null) return false;
+                usbDevice.Close();
+                return true;
             }
             catch
             {
