@@ -511,7 +511,7 @@ namespace TCPChannel.IO
             {
                 lock (ConnDisconn)
                 {
-                    if (Active == value) return;
+                    if (Active == value && StateConnect != stateConnect.Connecting) return;
 
                     try
                     {
