@@ -6,7 +6,7 @@ namespace TCPChannel.Standard
 {
     /// <summary>
     /// Waits until a condition holds, re-checking it after each Set or time slice; a fresh
-    /// AutoResetEvent is made for each pass.
+    /// AutoResetEvent is made for each call to Wait.
     /// </summary>
     public class ConditionalAutoResetEvent : IDisposable
     {
@@ -27,9 +27,12 @@ namespace TCPChannel.Standard
                 {
                     lock (Lock)
                     {
-                        DisposeAre();
+                        if (i == 0)
+                        {
+                            DisposeAre();
+                            Are = new AutoResetEvent(false);
+                        }
                         Stop.Restart();
-                        Are = new AutoResetEvent(false);
                     }
 
                     Are.WaitOne(timeleft);
