@@ -25,6 +25,7 @@ namespace PDUnit.Communication.Auth
         public PermissionManager PermissionManager { get; } = new PermissionManager();
         public List<UserInfo> Users { get; } = new List<UserInfo>();
         private readonly object _lock = new object();
+        private bool _loadFailed;
 
         public UserPermissionController(string usersPath)
         {
@@ -403,6 +404,7 @@ namespace PDUnit.Communication.Auth
             }
             catch
             {
+                _loadFailed = true;
                 return new List<T>();
             }
         }
@@ -470,6 +472,11 @@ namespace PDUnit.Communication.Auth
         {
             lock (_lock)
             {
+                // The stored file is not overwritten when it could not be read at start.
+                if (_loadFailed)
+                {
+                    return;
+                }
                 try
                 {
                     Users.FileSerializeAs(_usersPath);
