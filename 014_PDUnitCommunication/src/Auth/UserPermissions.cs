@@ -71,6 +71,11 @@ namespace PDUnit.Communication.Auth
             {
                 return false;
             }
+            // A folder that holds a permitted folder is readable, but never removable.
+            if (PermissionIndex.Keys.Any(k => Normalize(k) is string entry && IsWithin(entry, Normalize(moduleDirectory))))
+            {
+                return false;
+            }
             return GetPermission(directory);
         }
         public bool GetPermission(string directory)

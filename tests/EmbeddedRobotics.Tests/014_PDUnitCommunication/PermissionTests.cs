@@ -31,6 +31,9 @@ namespace EmbeddedRobotics.Tests.PDUnitCommunication
             Assert.False(pm.CanRead(ann, boss.Path));
             Assert.False(pm.CanRemove(boss, ann.Path));
             Assert.True(pm.CanRemove(boss, Path.Combine(ann.Path, "old")));
+            // The common root holds bob's folder too: readable for listing, never removable.
+            Assert.True(pm.CanRead(boss, pm.GetRoot(boss)));
+            Assert.False(pm.CanRemove(boss, pm.GetRoot(boss)));
             Assert.Equal(Path.Combine(root, "users"), pm.GetRoot(boss));
             Assert.Equal(ann.Path, pm.GetRoot(ann));
             Assert.Equal(new[] { "boss", "ann" }, controller.GetControlGroup(boss).Select(u => u.UserID));
