@@ -339,9 +339,9 @@ namespace PDUnit.Communication.Data
             // request public key from server
             _authError = AuthError.Undefined;
             _isError = false;
-            StartWrite(Frame.GetCommand(StackCommand.RSARequest));
             _publicKey = null;
-            await ResponseAre.WaitOneAsync(span);
+            await WriteAsync(Frame.GetCommand(StackCommand.RSARequest));
+            await WaitFor(span, () => !string.IsNullOrEmpty(_publicKey) || _isError);
             if (string.IsNullOrEmpty(_publicKey))
             {
                 throw new AuthException(_authError);
@@ -349,7 +349,7 @@ namespace PDUnit.Communication.Data
             // get authorization
             var bytes = DefaultEncoding.GetBytes(AuthInfo.FromUser(user.Encrypt(_publicKey), command, AuthError.None).ToXml());
             StartWrite(Frame.Wrap(bytes, StackCommand.AuthRequest));
-            await ResponseAre.WaitOneAsync(span);
+            await WaitFor(span, () => _authError != AuthError.Undefined || _isError);
             if (_authError == AuthError.None)
                 return;
             if (_authError != 0)
@@ -367,8 +367,8 @@ namespace PDUnit.Communication.Data
             _authError = AuthError.Undefined;
             _isError = false;
             ResponseData = null;
-            StartWrite(Frame.GetCommand(StackCommand.CloudSettingsRequest));
-            await ResponseAre.WaitOneAsync(span);
+            await WriteAsync(Frame.GetCommand(StackCommand.CloudSettingsRequest));
+            await WaitFor(span, () => ResponseData != null || _authError != AuthError.Undefined || _isError);
             if (ResponseData is UserInfoCollection uic)
                 return uic;
 
@@ -386,8 +386,8 @@ namespace PDUnit.Communication.Data
             _authError = AuthError.Undefined;
             _isError = false;
             ResponseData = null;
-            StartWrite(Frame.Wrap(ToByteArray(settings), StackCommand.CloudSettingsApply));
-            await ResponseAre.WaitOneAsync(span);
+            await WriteAsync(Frame.Wrap(ToByteArray(settings), StackCommand.CloudSettingsApply));
+            await WaitFor(span, () => ResponseData != null || _authError != AuthError.Undefined || _isError);
             if (ResponseData is bool b && b)
                 return;
 
@@ -406,8 +406,8 @@ namespace PDUnit.Communication.Data
             _authError = AuthError.Undefined;
             _isError = false;
             ResponseData = null;
-            StartWrite(Frame.GetCommand(StackCommand.ServerInfoRequest));
-            await ResponseAre.WaitOneAsync(span);
+            await WriteAsync(Frame.GetCommand(StackCommand.ServerInfoRequest));
+            await WaitFor(span, () => ResponseData != null || _authError != AuthError.Undefined || _isError);
             if (ResponseData is ServerInformation si)
                 return si;
 
