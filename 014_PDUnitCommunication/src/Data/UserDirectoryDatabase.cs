@@ -160,6 +160,10 @@ public class UserDirectoryDatabase : IServerDataSource {
 	public virtual async Task<byte[]> GetFile(FileList request, UserInfo user) {
 		var filePath = CombineWithinRoot(UserRoot(user), request.Items[0].Path);
 
+		if (!string.IsNullOrEmpty(filePath) && !Controller.PermissionManager.CanRead(user, filePath)) {
+			throw new ErrorResponseException();
+		}
+
 		return string.IsNullOrEmpty(filePath) ? null : await Task.Run(() => System.IO.File.ReadAllBytes(filePath));
 	}
 
