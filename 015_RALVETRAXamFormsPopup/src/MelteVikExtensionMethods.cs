@@ -13,10 +13,10 @@ namespace RALVETRA.XamForms.Popup
         {
             double x = view.X;
             double y = view.Y;
-            // Throws when Parent is null or is not a VisualElement.
+            // Throws when Parent is null; the walk stops at the first ancestor that is not a VisualElement.
             if (view.Parent.GetType() != typeof(Xamarin.Forms.Application))
             {
-                VisualElement parent = (VisualElement)view.Parent;
+                VisualElement parent = view.Parent as VisualElement;
                 while (parent != null)
                 {
                     x += parent.X + parent.TranslationX;
@@ -27,7 +27,7 @@ namespace RALVETRA.XamForms.Popup
                     }
                     else
                     {
-                        parent = (VisualElement)parent.Parent;
+                        parent = parent.Parent as VisualElement;
                     }
                 }
             }
