@@ -39,7 +39,7 @@ namespace netExtensionLib.Std
             IntPtr ptr = Marshal.AllocHGlobal(size);
             try
             {
-                Marshal.StructureToPtr(str, ptr, true);
+                Marshal.StructureToPtr(str, ptr, false);
                 Marshal.Copy(ptr, arr, 0, size);
             }
             finally

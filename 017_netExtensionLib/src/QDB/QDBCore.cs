@@ -439,7 +439,7 @@ namespace netExtensionLib.QDB
 
             try
             {
-                System.Runtime.InteropServices.Marshal.StructureToPtr<T>(str, ptr, true);
+                System.Runtime.InteropServices.Marshal.StructureToPtr<T>(str, ptr, false);
                 System.Runtime.InteropServices.Marshal.Copy(ptr, arr, 0, size);
             }
             finally
