@@ -60,6 +60,8 @@ namespace netExtensionLib.Dataset
 					return BitConverter.ToSingle(Data, 0);
 				case DeviceDataType.Int:
 					return BitConverter.ToInt32(Data, 0);
+				case DeviceDataType.Uint:
+					return BitConverter.ToUInt32(Data, 0);
 			}
 			return null;
 		}
