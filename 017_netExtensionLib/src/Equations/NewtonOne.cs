@@ -38,7 +38,7 @@ namespace netExtensionLib.Equations
 			double y = f.Invoke(x);
 
 			// Stops once |f(x)| is at most Eps.
-			while (Math.Abs(y) > Eps)
+			while (!(Math.Abs(y) <= Eps))
 			{
 				if (Iters >= MaxIters)
 					return double.NaN;
