@@ -145,9 +145,11 @@ namespace netExtensionLib.Plugin
                         optionalHeaderSize = binaryReader.ReadUInt16();
                         characteristics = binaryReader.ReadUInt16();
                         // 0x60 is the size of the PE32 optional-header fields before the data
-                        // directories. Positions above 65535 throw in ToUInt16, which the catch
-                        // turns into true.
-                        ushort ntHeaderSize = Convert.ToUInt16(Convert.ToUInt16(fileStream.Position) + 0x60);
+                        // directories, and 0x70 for PE32+ (magic 0x20b). Positions above 65535
+                        // throw in ToUInt16, which the catch turns into true.
+                        long optionalHeaderStart = fileStream.Position;
+                        ushort optionalHeaderMagic = binaryReader.ReadUInt16();
+                        ushort ntHeaderSize = Convert.ToUInt16(Convert.ToUInt16(optionalHeaderStart) + (optionalHeaderMagic == 0x20b ? 0x70 : 0x60));
                         fileStream.Position = ntHeaderSize;
 
                         // Only 15 of the 16 directory entries are read; entry 14 is the CLR
