@@ -308,18 +308,21 @@ namespace netExtensionLib.QDB
             if (_header.HasFooter == 0 || _header.FooterSize == 0 || _header.FooterOffset == 0)
                 return null;
 
-            long pos = _stream.Position;
+            lock (_iolock)
+            {
+                long pos = _stream.Position;
 
-            if (_stream.Position != _header.FooterOffset)
-                _stream.Position = _header.FooterOffset;
+                if (_stream.Position != _header.FooterOffset)
+                    _stream.Position = _header.FooterOffset;
 
-            byte[] data = new byte[_header.FooterSize];
+                byte[] data = new byte[_header.FooterSize];
 
-            _stream.Read(data, 0, _header.FooterSize);
+                _stream.Read(data, 0, _header.FooterSize);
 
-            _stream.Position = pos;
+                _stream.Position = pos;
 
-            return data;
+                return data;
+            }
         }
 
         /// <summary>
@@ -342,6 +345,8 @@ namespace netExtensionLib.QDB
 
 
                 //WRITE INDEX
+                if (_position == 0)
+                    _position = _headerSize;
                 newHeader.IndexOffset = _position;
                 // Reads may have moved the stream away from the end of the records.
                 if (_stream.Position != _position)
@@ -367,6 +372,8 @@ namespace netExtensionLib.QDB
                     newHeader.FooterOffset = _stream.Position;
                     _stream.Write(footer, 0, footer.Length);
                 }
+
+                _stream.SetLength(_stream.Position);
 
 
                 //WRITE HEADER

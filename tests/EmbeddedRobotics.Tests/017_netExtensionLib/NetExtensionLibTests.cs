@@ -68,6 +68,11 @@ namespace EmbeddedRobotics.Tests.NetExtensionLib
                 Assert.Equal(new byte[] { 9, 9 }, db.ReadFooter());
                 Assert.True(db.GetMinIndexKey(out var min) && min == 10);
             }
+            // A file closed with no records reopens with an empty index.
+            var empty = Path.Combine(_dir, "e.qdb");
+            using (new QDBCore(empty, false)) { }
+            using (var db = new QDBCore(empty, true))
+                Assert.False(db.GetMinIndexKey(out _));
         }
 
         [Fact]
