@@ -212,12 +212,14 @@ namespace netExtensionLib.QDB
                                     if (key >= from && key < to)
                                     {
                                         var data = Convert.FromBase64String(line[1]);
-                                        db.Append(key, data);
+                                        var datatowrite = SelectedEncoding.GetBytes($"{key};{Convert.ToBase64String(data)}{NEWLINE}");
+                                        db.Stream.Write(datatowrite, 0, datatowrite.Length);
                                     }
                                 }
-                                catch { continue; }
+                                catch (Exception ex) when (!(ex is IOException || ex is ObjectDisposedException)) { continue; }
                             }
 
+                            db.Stream.Flush(true);
                             return true;
                         }
                         catch { return false; }
