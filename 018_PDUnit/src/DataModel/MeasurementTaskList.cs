@@ -101,12 +101,13 @@ namespace PDUnit.DataModel
             {
                 try
                 {
-                    // Write failures are swallowed, so the caller gets no signal that the file was
-                    // not written.
+                    // Write failures are passed on to the caller, so it knows the file was not
+                    // written.
                     this.FileSerializeAs(fileName);
                 }
                 catch
                 {
+                    throw;
                 }
             }
 
