@@ -227,8 +227,8 @@ namespace PDUnit.Online
             {
                 matrix[item.X, item.Y] += (uint)item.Count;
                 // Each cell's row index is mapped back to an amplitude between the matrix MinAmp
-                // and MaxAmp. Each cell adds one value to the sums while count grows by the cell
-                // count.
+                // and MaxAmp. Each cell adds its value to the sums once per pulse it holds, and
+                // count grows by the cell count.
                 var d = ScaleValue(item.Y, 0, source.Matrix.My - 1, source.Matrix.MinAmp, source.Matrix.MaxAmp);
                 if (convert)
                 {
@@ -243,8 +243,8 @@ namespace PDUnit.Online
                     maxamp = d;
                 }
 
-                rms += d * d;
-                avg += d;
+                rms += d * d * item.Count;
+                avg += d * item.Count;
                 count += item.Count;
             }
 
