@@ -128,13 +128,13 @@ namespace PDUnit.Providers
                 device.Add(0, new JalvaRel.Data.PdChannel<JalvaRel.Data.IComplexPulse>(0, device) { IsEnabled = true });
                 device.Matrix = source.MatrixSource;
                 var infos = await provider.ProcessAsync(device, null);
-                // Results are grouped by defect id, and the reliability of the first result in
-                // each group is used; the byte cast truncates any fraction.
-                var groups = infos.GroupBy(i => i.Source.Defect.Id);
+                // Results are grouped by the PD type their defect id maps to, and the reliability
+                // of the first result in each group is used; the byte cast truncates any fraction.
+                var groups = infos.GroupBy(i => GetPDType(i.Source.Defect.Id));
                 foreach (var g in groups)
                 {
                     var first = g.First();
-                    result.Add(GetPDType(g.Key), (byte)first.Source.Reliability);
+                    result.Add(g.Key, (byte)first.Source.Reliability);
                 }
                 return result;
             }
