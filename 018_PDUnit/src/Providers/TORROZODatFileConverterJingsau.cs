@@ -99,13 +99,14 @@ namespace PDUnit.Providers
                 channels.Add(0, new PdChannel<IComplexPulse>(0, channels) { IsEnabled = true });
                 channels.Matrix =  source.MatrixSource;
                 var list = await provider.ProcessAsync(channels, null);
-                // Only the first result per defect id is used. Several ids that all map to BuZhi
-                // would make Add throw, and the catch below would then discard every result.
+                // Only the first result per defect id is used. Where several ids map to the same
+                // type, such as BuZhi, the first one kept wins.
                 foreach (var i in list.GroupBy(i=>i.Source.Defect.Id))
                 {
                     var info = i.First();
                     // The cast to byte truncates reliability values above 255.
-                    result.Add(GetPDType(i.Key), (byte)info.Source.Reliability);
+                    if (!result.ContainsKey(GetPDType(i.Key)))
+                        result.Add(GetPDType(i.Key), (byte)info.Source.Reliability);
                 }
                 return result;
             }
