@@ -58,8 +58,9 @@ namespace PDUnit.Providers
             else
             {
                 // The folder from CST and the file name are joined with exactly one slash, e.g.
-                // "tasks/" and "/a.xml" give "tasks/a.xml", resolved against the FTP base.
-                uri = new Uri(loc, settings["CST"].TrimEnd('/') + "/" + filename.TrimStart('/'));
+                // "tasks/" and "/a.xml" give "tasks/a.xml", resolved against the FTP base; an empty
+                // CST keeps the file in the FTP base folder, as the listing does.
+                uri = new Uri(loc, (string.IsNullOrEmpty(settings["CST"]) ? string.Empty : settings["CST"].TrimEnd('/') + "/") + filename.TrimStart('/'));
             }
             var result = WebRequest.Create(uri);
             var ftpu = settings["FTPU"];
@@ -228,8 +229,12 @@ namespace PDUnit.Providers
                     if (await Task.Run(()=>this.UploadFile(setting, zipNameTmp, content)))
                     {
                         // 2.重命名这个zipNameTmp为zipName
-                         await Task.Run(() => this.RenameFile(setting, zipNameTmp, zipName));
+                        if (!await Task.Run(() => this.RenameFile(setting, zipNameTmp, zipName)))
+                        {
+                            throw new Exception("Rename error!");
+                        }
                         // 3.重命名xmlName为newXmlName
+                        // Not checked: a plan uploaded again finds its XML already renamed.
                          await Task.Run(() => this.RenameFile(setting, xmlName, newXmlName));
                     }
                 }
@@ -267,6 +272,10 @@ namespace PDUnit.Providers
                 var xml = TORROZO.Conversion.TaskXml.Save(new[] { task }.ToList());
                 xml.Save(Path.Combine(DataModel.FileService.TempPath, "filedescrip.xml"));
                 var broadcast = Path.Combine(broadcas, task.Id + GetName(DateTime.Now) + ".zip");
+                if (!Path.GetFullPath(broadcast).StartsWith(Path.GetFullPath(broadcas).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                {
+                    throw new InvalidOperationException("Invalid task id.");
+                }
                 // CreateFromDirectory fails if the target exists; the id plus a seconds timestamp
                 // makes that unlikely within one run.
                 System.IO.Compression.ZipFile.CreateFromDirectory(DataModel.FileService.TempPath, broadcast);

@@ -124,6 +124,13 @@ namespace EmbeddedRobotics.Tests.PDUnitD
             Assert.NotEmpty(Entry(zip, n => n == name));
             Assert.False(File.Exists(Path.Combine(root, "tasks", "PlanT2.xml")));
             Assert.Single(Directory.GetFiles(Path.Combine(root, "tasks"), "PlanT2.xml.*"));
+
+            // With no CST, the files are read from the folder the FTP address names, as listed.
+            Directory.CreateDirectory(Path.Combine(root, "plans"));
+            File.WriteAllText(Path.Combine(root, "plans", "PlanT3.xml"), PlanXml("T3"));
+            settings["FTP"] = $"ftp://127.0.0.1:{ftp.Port}/plans/";
+            settings["CST"] = "";
+            Assert.Equal("PlanT3", (await provider.QueryTasksAsync(settings, new CommCancellationToken())).Tasks.Single().Name);
         }
 
         [Fact]
