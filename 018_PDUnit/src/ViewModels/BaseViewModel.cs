@@ -91,13 +91,18 @@ namespace PDUnit.ViewModels
         }
         public static string SmartRoundFixed(this double value)
         {
+            // From 100000 (or from -10000 when negative) five characters cannot hold the integer part.
+            if (value >= 100000 || value <= -10000)
+            {
+                return ((int)value).ToString();
+            }
             return value.RoundLimit();
         }
         public static string SmartRoundFixedFour(this double value)
         {
-            // Above 10000 the integer part is shown whole, because four characters could not hold
-            // it.
-            if (Math.Abs(value) > 10000)
+            // From 10000 (or from -1000 when negative) the integer part is shown whole, because
+            // four characters could not hold it.
+            if (value >= 10000 || value <= -1000)
             {
                 return ((int)value).ToString();
             }
