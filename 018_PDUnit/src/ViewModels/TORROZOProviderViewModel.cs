@@ -40,7 +40,14 @@ namespace PDUnit.ViewModels
                 BluetoothDevices.AddRange(devices
                     .Select(d => d.Key)
                     .Distinct());
+            }
+            catch
+            {
+                // error
+            }
 
+            try
+            {
                 // A stored device name is kept even if it is not in the current list; only a
                 // missing one falls back to the first device, or null when none are paired.
                 Selected = settings["BDN"];
@@ -51,12 +58,11 @@ namespace PDUnit.ViewModels
                 if (!string.IsNullOrEmpty(zip) && !(zip == "0")) Zip = true;
 
                 var bto = settings["BTO"];
-                // A non-numeric or negative value throws here, and the catch skips all settings
-                // read after this point, leaving their defaults.
-                if (!string.IsNullOrEmpty(bto)) BluetoothTimeout = Convert.ToUInt32(bto);
+                // A non-numeric or negative value is ignored and leaves the default.
+                if (!string.IsNullOrEmpty(bto) && uint.TryParse(bto, out var btoValue)) BluetoothTimeout = btoValue;
 
                 var wt = settings["TWT"];
-                if (!string.IsNullOrEmpty(wt)) TaskWaitTimeout = Convert.ToUInt32(wt);
+                if (!string.IsNullOrEmpty(wt) && uint.TryParse(wt, out var wtValue)) TaskWaitTimeout = wtValue;
 
                 var ftp = settings["FTP"];
                 // Empty stored values leave the field unset rather than overwriting it with an
