@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Specialized;
+using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -72,7 +74,21 @@ namespace PDUnit.Views
                 Text = Translate("NoSensorFound")
             };
             Grid.SetRow(actionLabel, 1);
-            actionLabel.SetBinding(VisualElement.IsVisibleProperty, "IsBusy", BindingMode.OneWay);
+            INotifyCollectionChanged observedDevices = null;
+            PropertyChangedEventHandler syncActionLabel = (s, e) =>
+            {
+                if (e.PropertyName == ListView.ItemsSourceProperty.PropertyName)
+                {
+                    if (observedDevices != null)
+                        observedDevices.CollectionChanged -= DeviceItems_CollectionChanged;
+                    observedDevices = deviceList.ItemsSource as INotifyCollectionChanged;
+                    if (observedDevices != null)
+                        observedDevices.CollectionChanged += DeviceItems_CollectionChanged;
+                }
+                UpdateActionLabel();
+            };
+            deviceList.PropertyChanged += syncActionLabel;
+            syncActionLabel(deviceList, new PropertyChangedEventArgs(ListView.ItemsSourceProperty.PropertyName));
             rootGrid.Children.Add(actionLabel);
 
             actionSelection = new Grid { StyleId = "actionSelection" };
@@ -169,6 +185,18 @@ namespace PDUnit.Views
 
             item.Children.Add(textGrid);
             return item;
+        }
+
+        private void DeviceItems_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            UpdateActionLabel();
+        }
+
+        private void UpdateActionLabel()
+        {
+            var items = deviceList.ItemsSource;
+            var empty = items == null || !items.GetEnumerator().MoveNext();
+            actionLabel.IsVisible = !deviceList.IsRefreshing && empty;
         }
 
         /// <summary>
