@@ -117,6 +117,7 @@ namespace PDUnit.Views
                 }
                 catch
                 {
+                    iface?.Dispose();
                 }
                 await Task.Delay(1000);
             }
