@@ -76,6 +76,11 @@ namespace PDUnit.Views
                     string oldPath = Model.CurrentFolder.Path;
                     var fileinfo = new DirectoryInfo(oldPath);
                     string newPath = Path.Combine(fileinfo.Parent.FullName, Model.CurrentFolder.Name);                
+                    if (String.Equals(newPath, fileinfo.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), StringComparison.Ordinal))
+                    {
+                        await Navigation.PopModalAsync();
+                        return;
+                    }
                     // The old file list is read before the move because those paths no longer
                     // exist afterwards. The scan then covers both the removed and the new
                     // locations.
