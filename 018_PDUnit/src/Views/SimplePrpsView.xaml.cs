@@ -147,7 +147,7 @@ namespace PDUnit.Views
 
                     var bipolarPrpd = new PRPDBufferOnlineItem(prpd.Matrix.GetLength(0),
                         prpd.Matrix.GetLength(1),
-                        (float)prpd.Min, (float)prpd.Max);
+                        newMin, newMax);
                     var oldvalue = 0;
                     var oldMax = bipolarPrpd.MY - 1;
                     for (int x = 0; x < bipolarPrpd.MX; x++)
@@ -161,7 +161,7 @@ namespace PDUnit.Views
                                 // This keeps zero amplitude on the middle row. With 64 rows, Min 0
                                 // and Max 10, row 63 stays 63 and row 0 moves to 32 (31.5 rounds
                                 // to even).
-                                oldvalue = (int)Math.Round(ScaleF(ScaleF(y, 0, oldMax, bipolarPrpd.Min, bipolarPrpd.Max), newMin, newMax, 0, oldMax));
+                                oldvalue = (int)Math.Round(ScaleF(ScaleF(y, 0, oldMax, (float)prpd.Min, (float)prpd.Max), newMin, newMax, 0, oldMax));
                                 // Several source rows can land on the same target row. The later
                                 // row overwrites the earlier one instead of adding to it.
                                 bipolarPrpd.PRPD[x, oldvalue] = (ushort)prpd.Matrix[x, y];
