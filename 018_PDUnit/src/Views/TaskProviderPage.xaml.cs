@@ -22,9 +22,15 @@ namespace PDUnit.Views
 
         async void Save()
         {
-            TaskProviderConfiguration configuration = await TaskProviderManager.GetConfigurationAsync();
-            configuration.Selected = viewModel.Selected.Name;
-            await TaskProviderManager.SaveConfigurationAsync();
+            try
+            {
+                TaskProviderConfiguration configuration = await TaskProviderManager.GetConfigurationAsync();
+                configuration.Selected = viewModel.Selected.Name;
+                await TaskProviderManager.SaveConfigurationAsync();
+            }
+            catch
+            {
+            }
         }
         protected override void OnDisappearing()
         {
