@@ -31,6 +31,7 @@ namespace PDUnit.Views
                 {
                     ip.PropertyChanged += P_PropertyChanged;
                 }
+                _hookedSettings = CurrentSettings;
 
             }
             catch (Exception ex)
@@ -39,14 +40,18 @@ namespace PDUnit.Views
         }
         public AppSettings? CurrentSettings => BindingContext as AppSettings;
 
+        private AppSettings? _hookedSettings;
+
        
 
         public void Dispose()
         {
-            foreach (INotifyPropertyChanged ip in CurrentSettings.GetINPCProperties())
+            AppSettings? settings = _hookedSettings ?? CurrentSettings;
+            foreach (INotifyPropertyChanged ip in settings.GetINPCProperties())
             {
                 ip.PropertyChanged -= P_PropertyChanged;
             }
+            _hookedSettings = null;
         }
 
         /// <summary>
