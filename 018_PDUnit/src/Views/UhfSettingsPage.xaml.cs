@@ -8,6 +8,8 @@ namespace PDUnit.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UhfSettingsPage : ContentView, IDisposable, IValueValidChecker
     {
+        private AppSettings subscribedSettings;
+
         public UhfSettingsPage()
         {
             this.InitializeComponent();
@@ -20,6 +22,14 @@ namespace PDUnit.Views
             try
             {
                 base.OnBindingContextChanged();
+                if (this.subscribedSettings != null)
+                {
+                    foreach (INotifyPropertyChanged notifyPropertyChanged in this.subscribedSettings.GetINPCProperties())
+                    {
+                        notifyPropertyChanged.PropertyChanged -= this.P_PropertyChanged;
+                    }
+                }
+                this.subscribedSettings = this.CurrentSettings;
                 // Removing the handlers first stops them being attached twice when the same
                 // settings object is bound again.
                 this.Dispose();
