@@ -80,6 +80,9 @@ namespace PDUnit
                             if (!Directory.Exists(dir))
                                 Directory.CreateDirectory(dir);
 
+                            if (string.IsNullOrEmpty(entry.Name))
+                                continue;
+
                             // An existing file is removed first so that a shorter entry leaves no
                             // stale tail from the old file.
                             if (File.Exists(targetFile))
