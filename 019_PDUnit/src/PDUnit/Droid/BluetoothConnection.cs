@@ -108,7 +108,7 @@ namespace PDUnit.Droid
 				{
 					// Closes any previous socket and read thread first. LocalDispose takes _lock
 					// again, which Monitor allows on the same thread.
-					Dispose();
+					LocalDispose();
 
 					var uuid = string.IsNullOrEmpty( args.UUID ) ? DEFAULTUUID : UUID.FromString( args.UUID );
 					BluetoothDevice device = null;
