@@ -61,7 +61,16 @@ namespace PDUnit.Droid
                 using (var reader = new FileInputStream(readOnlyMode.FileDescriptor))
                 {
                     byte[] file = new byte[size];
-                    reader.Read(file);
+                    int offset = 0;
+                    while (offset < file.Length)
+                    {
+                        int count = reader.Read(file, offset, file.Length - offset);
+                        if (count <= 0)
+                            break;
+                        offset += count;
+                    }
+                    if (offset < file.Length)
+                        Array.Resize(ref file, offset);
 
                     reader.Close();
                     readOnlyMode.Close();

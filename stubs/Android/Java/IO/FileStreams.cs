@@ -39,6 +39,12 @@ namespace Java.IO
 			return total == 0 && b.Length > 0 ? -1 : total;
 		}
 
+		public int Read (byte[] b, int off, int len)
+		{
+			int n = fd.Stream.Read (b, off, len);
+			return n == 0 && len > 0 ? -1 : n;
+		}
+
 		public void Close ()
 		{
 		}
