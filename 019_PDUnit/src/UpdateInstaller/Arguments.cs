@@ -14,7 +14,7 @@ namespace UpdateInstaller
         {
             Parameters = new StringDictionary();
 
-            Regex Spliter = new Regex(@"^-{1,2}|^/|=|:", 
+            Regex Spliter = new Regex(@"^-{1,2}|^/|(?<=^(?:-{1,2}|/)[^=:]*)[=:]", 
                 RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
             Regex Remover = new Regex(@"^['""]?(.*?)['""]?$",
