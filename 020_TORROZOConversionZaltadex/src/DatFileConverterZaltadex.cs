@@ -418,7 +418,7 @@ namespace TORROZO.Conversion.Zaltadex
             bool prpdOnly = false)
         {
             var prpd = data.Matrix?.FirstOrDefault(i => i.Channel == channel.Number);
-            if (prpd is null) return ConvertPRPD(data, channel, sys, time, pdexpert, weather, hum, tem);
+            if (prpd is null) return ConvertPRPD(data, channel, sys, time, pdexpert, weather, hum, tem, forcePrps, prpdOnly);
             switch (prpd.MeasurementType)
             {
                 case MeasurementType.ACO_dBmkV:
@@ -546,10 +546,18 @@ namespace TORROZO.Conversion.Zaltadex
                         unit = AmplitudeUnit.mV;
                         prpdType = PatternType.AC_PRPD;
                         prpsType = PatternType.AC_PRPS;
-                        // This branch reads prpd without a null check, so it depends on a matrix
-                        // being present for this measurement type.
-                        maxLimits = (float)prpd.MaxAmp;
-                        minLimits = (float)prpd.MinAmp;
+                        // Limits come from the matrix when there is one, otherwise from the
+                        // observed pulse amplitude range.
+                        if (prpd != null)
+                        {
+                            maxLimits = (float)prpd.MaxAmp;
+                            minLimits = (float)prpd.MinAmp;
+                        }
+                        else if (data1.Length > 0)
+                        {
+                            maxLimits = (float)(data1.Max(i => i.ActualAmplitude));
+                            minLimits = (float)(data1.Min(i => i.ActualAmplitude));
+                        }
                         break;
                     }
                 case MeasurementType.ACO_dBmkV:

@@ -23,6 +23,10 @@ namespace EmbeddedRobotics.Tests.TORROZOConversionZaltadex
         {
             var device = Device(out var channel);
             Assert.Equal(new[] { PatternType.UHF_PRPD, PatternType.UHF_PRPS }, Write(device, channel).Blocks.Select(b => b.Type));
+            // An acoustic channel in mV with no matrix takes its limits from its pulses.
+            var acoustic = Device(out var acChannel);
+            acChannel.MeasurementType = MeasurementType.ACO_mV;
+            Assert.Equal(new[] { PatternType.AC_PRPD, PatternType.AC_PRPS }, Write(acoustic, acChannel).Blocks.Select(b => b.Type));
 
             device.Matrix = new MatrixCollection(device);
             var matrix = new DevicePdMatrix(device.Matrix) { Channel = 0, MeasurementType = MeasurementType.dBmV, Mx = 4, My = 11, MinAmp = 0, MaxAmp = 50 };
