@@ -246,13 +246,14 @@ namespace TORROZO.Conversion
             acWaveform.maxLimit = FloatMarshal.ToBytes(5000.0f);
             acWaveform.minLimit = FloatMarshal.ToBytes(-5000.0f);
             acWaveform.signalSource = 1;
-            // acChannel comes from FirstOrDefault, so a device with no channel numbered like this
-            // one throws here.
-            acWaveform.n = acChannel.Points.Count;
+            // acChannel comes from FirstOrDefault; a device with no channel numbered like this
+            // one gives a waveform with no points.
+            acWaveform.n = acChannel?.Points.Count ?? 0;
             acWaveform.sensorType = 255;
             acWaveform.dataLength = Marshal.SizeOf<ACWaveform>() + (acWaveform.n * 4);
             DatFileUtils.Fill(acWaveform.reserved, 255);
-            acWaveform.sampleRate = acChannel.SamplingRate / downsample;
+            if (acChannel != null)
+                acWaveform.sampleRate = acChannel.SamplingRate / downsample;
 
             if (pdexpert != null)
             {
@@ -267,7 +268,7 @@ namespace TORROZO.Conversion
             var acWaveformData = new List<float>();
             // Every downsample-th point is kept. For example, 10 points with downsample 4 keep
             // indices 0, 4 and 8, so n becomes 3. A downsample of 0 never advances the loop.
-            for (int i = 0; i < acChannel.Points.Count; i += downsample)
+            for (int i = 0; i < (acChannel?.Points.Count ?? 0); i += downsample)
             {
                 acWaveformData.Add(acChannel.Points[i].Amplitude);
             }

@@ -245,8 +245,8 @@ namespace TORROZO.Conversion.Caldario
             featureUHFFly.dataLength = Marshal.SizeOf(typeof(ACPhasePattern)) + flyData.Length;
             featureUHFFly.n = flyCount;
 
-            // FirstOrDefault returns null when no acoustic channel has this number; the next lines
-            // dereference it without a check.
+            // FirstOrDefault returns null when no acoustic channel has this number; the waveform
+            // then carries no points.
             var waveFUHF = acDEvice.FirstOrDefault(d => d.Number == channel.Number);
 
 
@@ -264,7 +264,7 @@ namespace TORROZO.Conversion.Caldario
             wf.maxLimit = FloatMarshal.ToBytes(5000);
             wf.minLimit = FloatMarshal.ToBytes(-5000);
             wf.signalSource = (byte)SignalSource.NoiseSensorReceive;
-            wf.n = waveFUHF.Points.Count;
+            wf.n = waveFUHF?.Points.Count ?? 0;
             wf.sensorType = (byte)SensorType.UltraHighFrequencySensor;
             wf.dataLength = Marshal.SizeOf(typeof(ACWaveform)) + wf.n * 4;
 
@@ -272,7 +272,8 @@ namespace TORROZO.Conversion.Caldario
             // Sample rate is divided by the same factor used to decimate the points below.
             // Example: 4096 points with downsample 4 give 1024 points. A downsample of 0 makes
             // this integer division throw.
-            wf.sampleRate = waveFUHF.SamplingRate / downsample;
+            if (waveFUHF != null)
+                wf.sampleRate = waveFUHF.SamplingRate / downsample;
 
             if (pdexpert != null)
             {
@@ -284,7 +285,7 @@ namespace TORROZO.Conversion.Caldario
             wf.PDTypeProbability.CheckPrpb();
             var wfList = new List<float>();
 
-            for (int i = 0; i < waveFUHF.Points.Count; i += downsample)
+            for (int i = 0; i < (waveFUHF?.Points.Count ?? 0); i += downsample)
             {
                 wfList.Add(waveFUHF.Points[i].Amplitude);
             }
