@@ -28,7 +28,7 @@ namespace TORROZO.Conversion.Shandong
                 case DataType.type_int64:
                 {
                     var data = new Int64[raw.Length / 8];
-                    Buffer.BlockCopy(raw, 0, data, 0, raw.Length);
+                    Buffer.BlockCopy(raw, 0, data, 0, data.Length * 8);
 
                     var result = new double[data.Length];
                     for (int i = 0; i < result.Length; i++)
@@ -64,7 +64,7 @@ namespace TORROZO.Conversion.Shandong
                 case DataType.type_int16:
                 {
                     var data = new short[raw.Length / 2];
-                    Buffer.BlockCopy(raw, 0, data, 0, raw.Length);
+                    Buffer.BlockCopy(raw, 0, data, 0, data.Length * 2);
 
                     var result = new double[data.Length];
                     for (int i = 0; i < result.Length; i++)
@@ -77,7 +77,7 @@ namespace TORROZO.Conversion.Shandong
                 case DataType.type_double:
                 {
                     var data = new Double[raw.Length / 8];
-                    Buffer.BlockCopy(raw, 0, data, 0, raw.Length);
+                    Buffer.BlockCopy(raw, 0, data, 0, data.Length * 8);
 
                     var result = new double[data.Length];
                     for (int i = 0; i < result.Length; i++)
@@ -90,7 +90,7 @@ namespace TORROZO.Conversion.Shandong
                 case DataType.type_float:
                 {
                     var data = new float[raw.Length / 4];
-                    Buffer.BlockCopy(raw, 0, data, 0, raw.Length);
+                    Buffer.BlockCopy(raw, 0, data, 0, data.Length * 4);
 
                     var result = new double[data.Length];
                     for (int i = 0; i < result.Length; i++)
@@ -103,7 +103,7 @@ namespace TORROZO.Conversion.Shandong
                 default:
                 {
                     var data = new int[raw.Length / 4];
-                    Buffer.BlockCopy(raw, 0, data, 0, raw.Length);
+                    Buffer.BlockCopy(raw, 0, data, 0, data.Length * 4);
 
                     var result = new double[data.Length];
                     for (int i = 0; i < result.Length; i++)
