@@ -59,8 +59,8 @@ namespace TORROZO.Conversion.Caldario
         /// <param name="prob"></param>
         public static void CheckPrpb(this byte[] prob)
         {
-            // A null array is left alone.
-            if (prob == null)
+            // A null or empty array is left alone.
+            if (prob == null || prob.Length == 0)
                 return;
             for (int i = 0; i < prob.Length; i++)
             {

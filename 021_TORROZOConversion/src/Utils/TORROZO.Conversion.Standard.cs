@@ -18,7 +18,7 @@ namespace TORROZO.Conversion.Utils
         /// </summary>
         public static void CheckPrpb(this byte[] prob)
         {
-            if (prob == null)
+            if (prob == null || prob.Length == 0)
             {
                 return;
             }
