@@ -63,7 +63,7 @@ namespace JalvaRel.IO.F73V2
         {
             List<Tuple<stF73BlockInfo, byte[]>> result = new List<Tuple<stF73BlockInfo, byte[]>>();
             //GetBlockMap
-            F73Command blockMapCommand = ExecuteAndWait(slaveAddress, master, GetData(64, 0, 0, FromU32Array(ToJalvarelTime(time))), 64, 250);
+            F73Command blockMapCommand = ExecuteAndWait(slaveAddress, master, GetData(64, 0, 0, FromU32Array(ToJalvarelTime(time))), F73V2Errors.WaitingForReply, 250);
             // ExecuteAndWait returns null only after ten attempts with no response or a busy response.
             if (blockMapCommand == null)
                 throw new Exception(string.Format("Null response to {0} command!", 64));
@@ -80,7 +80,7 @@ namespace JalvaRel.IO.F73V2
             {
                 List<Tuple<stF73BlockInfo, byte[]>> blocks = new List<Tuple<stF73BlockInfo, byte[]>>();
 
-                var commandResult = ConvertToBlockHeaderArray(ExecuteStream(slaveAddress, master, GetData(65, i), 64));
+                var commandResult = ConvertToBlockHeaderArray(ExecuteStream(slaveAddress, master, GetData(65, i), F73V2Errors.WaitingForReply));
 
                 var blockHeaderArray = commandResult;
 
@@ -171,9 +171,9 @@ namespace JalvaRel.IO.F73V2
 
                     switch (result.Data.Errors)
                     {
-                        case 0:
+                        case F73V2Errors.NoErrors:
                             break;
-                        case 65:
+                        case F73V2Errors.EndOfData:
                             return ms.ToArray();
                         default:
                             throw new Exception($"Stream read: error code = {result.Data.Errors} (error code undefined)!");
@@ -251,9 +251,9 @@ namespace JalvaRel.IO.F73V2
                     cmd.Senddata = data;
                     if (offset + data.Length >= senddataSize)
                     {
-                        // Only the final chunk carries 0x41, the same value as the end-of-stream
-                        // code 65. The last non-null response is returned.
-                        cmd.Errors = 0x41;
+                        // Only the final chunk carries EndOfData, the end-of-stream code. The last
+                        // non-null response is returned.
+                        cmd.Errors = F73V2Errors.EndOfData;
                     }
                     cmd.Offset = offset;
                     var cmdRes = ExecuteCommand(master, new F73Command(slaveAddress, cmd));
@@ -269,10 +269,10 @@ namespace JalvaRel.IO.F73V2
             }
             else
             {
-                // An empty payload is sent without the 0x41 marker.
+                // An empty payload is sent without the EndOfData marker.
                 if (command.Senddata.Length > 0)
                 {
-                    command.Errors = 0x41;
+                    command.Errors = F73V2Errors.EndOfData;
                 }
                 return ExecuteCommand(master, new F73Command(slaveAddress, command));
             }
