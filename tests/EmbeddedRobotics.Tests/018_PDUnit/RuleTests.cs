@@ -4,7 +4,7 @@ using PDUnit;
 using PDUnit.DeviceControllers;
 using Xunit;
 
-namespace EmbeddedRobotics.Tests.PDUnitB
+namespace EmbeddedRobotics.Tests.PDUnitApp
 {
     /// <summary>
     /// The rules the device list rests on: reading the unit's advertisement and deciding on a

@@ -21,7 +21,7 @@ using ZXing.Net.Mobile.Forms;
 using static EmbeddedRobotics.Tests.Headless;
 using static EmbeddedRobotics.Tests.PDUnitHeadless;
 
-namespace EmbeddedRobotics.Tests.PDUnitC
+namespace EmbeddedRobotics.Tests.PDUnitApp
 {
     /// <summary>
     /// The file browser and the stored measurements, through the app's pages.

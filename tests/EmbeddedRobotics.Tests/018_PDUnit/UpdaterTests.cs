@@ -8,7 +8,7 @@ using Xunit;
 using static EmbeddedRobotics.Tests.Headless;
 using static EmbeddedRobotics.Tests.PDUnitHeadless;
 
-namespace EmbeddedRobotics.Tests.PDUnitD
+namespace EmbeddedRobotics.Tests.PDUnitApp
 {
     /// <summary>
     /// The application update check against the update server stand-in (stubs/UpdateServer).

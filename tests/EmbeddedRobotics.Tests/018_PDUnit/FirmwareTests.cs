@@ -12,7 +12,7 @@ using Xunit;
 using static EmbeddedRobotics.Tests.Headless;
 using static EmbeddedRobotics.Tests.PDUnitHeadless;
 
-namespace EmbeddedRobotics.Tests.PDUnitD
+namespace EmbeddedRobotics.Tests.PDUnitApp
 {
     /// <summary>
     /// The firmware update of the PD unit over Bluetooth, against the device stand-in

@@ -7,13 +7,13 @@ using JalvaRel.BLE.Mapping;
 using PDUnit.Communication;
 using Xamarin.Forms;
 
-namespace EmbeddedRobotics.Tests.BleGuiE2
+namespace EmbeddedRobotics.Tests.BleGui
 {
     /// <summary>
     /// Devices and headless pages for the device page tests; the app itself is started by the 004
     /// tests' BleDroidHost (MainActivity, the GATT device stand-in on 127.0.0.1).
     /// </summary>
-    internal static class E2Pages
+    internal static class DevicePages
     {
         /// <summary>A device of a template with values at signal addresses.</summary>
         public static BleDevice Device(string key, string address, params (ushort Address, double Value, string Units)[] values)

@@ -4,9 +4,9 @@ using JalvaRel.BLE.Gui;
 using JalvaRel.BLE.Gui.SignalPages;
 using Xamarin.Forms;
 using Xunit;
-using static EmbeddedRobotics.Tests.BleGuiE2.E2Pages;
+using static EmbeddedRobotics.Tests.BleGui.DevicePages;
 
-namespace EmbeddedRobotics.Tests.BleGuiE2
+namespace EmbeddedRobotics.Tests.BleGui
 {
     /// <summary>
     /// Each device opens its own page (SignalPageManager.GetPage) showing its values.

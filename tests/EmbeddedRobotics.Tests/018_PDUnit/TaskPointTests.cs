@@ -10,7 +10,7 @@ using Xunit;
 using static EmbeddedRobotics.Tests.Headless;
 using static EmbeddedRobotics.Tests.PDUnitHeadless;
 
-namespace EmbeddedRobotics.Tests.PDUnitD
+namespace EmbeddedRobotics.Tests.PDUnitApp
 {
     /// <summary>
     /// A task point is measured (task list, device list, device, measurement, save) and the

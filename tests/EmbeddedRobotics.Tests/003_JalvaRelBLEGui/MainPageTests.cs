@@ -6,15 +6,15 @@ using System.Threading.Tasks;
 using JalvaRel.BLE.Gui;
 using Xamarin.Forms;
 using Xunit;
-using static EmbeddedRobotics.Tests.BleGuiE1.BleAppHarness;
+using static EmbeddedRobotics.Tests.BleGui.BleAppHarness;
 
-namespace EmbeddedRobotics.Tests.BleGuiE1
+namespace EmbeddedRobotics.Tests.BleGui
 {
     /// <summary>
     /// The main page's sensor list fed by the scanner. BleService is one per process, so the
     /// app's tests run one after another.
     /// </summary>
-    [Collection("BleGuiE1")]
+    [Collection("BleGui")]
     public class MainPageTests
     {
         [Fact]

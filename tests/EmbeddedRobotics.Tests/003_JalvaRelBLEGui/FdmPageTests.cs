@@ -10,9 +10,9 @@ using JalvaRel.Data;
 using OxyPlot.Series;
 using Xamarin.Forms;
 using Xunit;
-using static EmbeddedRobotics.Tests.BleGuiE2.E2Pages;
+using static EmbeddedRobotics.Tests.BleGui.DevicePages;
 
-namespace EmbeddedRobotics.Tests.BleGuiE2
+namespace EmbeddedRobotics.Tests.BleGui
 {
     /// <summary>
     /// The FDM's diagnosis, settings and spectrum pages show the blocks the unit sends;

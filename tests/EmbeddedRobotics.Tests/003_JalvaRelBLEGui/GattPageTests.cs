@@ -9,9 +9,9 @@ using JalvaRel.BLE.Gui.ViewModels;
 using OxyPlot.Series;
 using Xamarin.Forms;
 using Xunit;
-using static EmbeddedRobotics.Tests.BleGuiE2.E2Pages;
+using static EmbeddedRobotics.Tests.BleGui.DevicePages;
 
-namespace EmbeddedRobotics.Tests.BleGuiE2
+namespace EmbeddedRobotics.Tests.BleGui
 {
     /// <summary>
     /// The device pages that talk to their sensor over GATT (004's controllers against

@@ -19,7 +19,7 @@ using File = System.IO.File;
 using static EmbeddedRobotics.Tests.Headless;
 using static EmbeddedRobotics.Tests.PDUnitHeadless;
 
-namespace EmbeddedRobotics.Tests.PDUnitD
+namespace EmbeddedRobotics.Tests.PDUnitApp
 {
     /// <summary>
     /// The file server pages against the cloud server stand-in (stubs/CloudServer) on

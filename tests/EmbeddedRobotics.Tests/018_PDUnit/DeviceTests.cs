@@ -15,7 +15,7 @@ using Xunit;
 using static EmbeddedRobotics.Tests.Headless;
 using static EmbeddedRobotics.Tests.PDUnitHeadless;
 
-namespace EmbeddedRobotics.Tests.PDUnitB
+namespace EmbeddedRobotics.Tests.PDUnitApp
 {
     /// <summary>
     /// The device list and the live measurement screens, against the PD unit stand-in

@@ -14,7 +14,7 @@ using static EmbeddedRobotics.Tests.Headless;
 using static EmbeddedRobotics.Tests.PDUnitHeadless;
 using Application = Xamarin.Forms.Application;
 
-namespace EmbeddedRobotics.Tests.PDUnitA
+namespace EmbeddedRobotics.Tests.PDUnitApp
 {
     /// <summary>
     /// PDUnit starts from its Android head (SplashScreen, then MainActivity) and shows

@@ -11,15 +11,15 @@ using netExtensionLib.Dataset;
 using Plugin.Firmware;
 using Xamarin.Forms;
 using Xunit;
-using static EmbeddedRobotics.Tests.BleGuiE1.BleAppHarness;
+using static EmbeddedRobotics.Tests.BleGui.BleAppHarness;
 
-namespace EmbeddedRobotics.Tests.BleGuiE1
+namespace EmbeddedRobotics.Tests.BleGui
 {
     /// <summary>
     /// A sensor's firmware, name, AES key and exports, from its pages; the device answers through
     /// the harness's GATT device and settings control.
     /// </summary>
-    [Collection("BleGuiE1")]
+    [Collection("BleGui")]
     public class DeviceJobsTests
     {
         const string Address = "00:1A:7D:DA:71:13";

@@ -15,14 +15,14 @@ using Plugin.Firmware;
 using Xamarin.Forms;
 using Xunit;
 
-namespace EmbeddedRobotics.Tests.BleGuiE1
+namespace EmbeddedRobotics.Tests.BleGui
 {
     /// <summary>
     /// BleService, Application.Current and stubs/Android's dialog list are one per process: these
     /// tests run alone.
     /// </summary>
-    [CollectionDefinition("BleGuiE1", DisableParallelization = true)]
-    public class BleGuiE1Collection
+    [CollectionDefinition("BleGui", DisableParallelization = true)]
+    public class BleGuiCollection
     {
     }
 

@@ -21,7 +21,7 @@ using File = System.IO.File;
 using static EmbeddedRobotics.Tests.Headless;
 using static EmbeddedRobotics.Tests.PDUnitHeadless;
 
-namespace EmbeddedRobotics.Tests.PDUnitD
+namespace EmbeddedRobotics.Tests.PDUnitApp
 {
     /// <summary>
     /// Each TORROZO task provider fetches a task list and sends a finished point back in
