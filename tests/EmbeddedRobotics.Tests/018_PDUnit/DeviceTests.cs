@@ -128,11 +128,12 @@ namespace EmbeddedRobotics.Tests.PDUnitApp
                 prps.ViewModel.Append(prps.ViewModel.Buffer.Get(prps.ViewModel.Type, 1000), true);
                 return prps.ViewModel.CycleCount > 0;
             });
-            prps.Init(64, 64);
+            // Larger than the 256 × 256 colour map, so each of its cells covers a pixel.
+            prps.Init(512, 512);
             prps.RenderScene(prps.ViewModel.Scene);
             var pixels = prps.BufferedBitmap.BackBuffer;
             // Besides the grey background and the white axes, the pulses' colours are drawn.
-            Assert.Contains(Enumerable.Range(0, pixels.Length / 4), i => pixels[i * 4 + 1] != pixels[i * 4 + 2]);
+            Assert.Contains(Enumerable.Range(0, pixels.Length / 4), i => pixels[i * 4] != pixels[i * 4 + 1] || pixels[i * 4 + 1] != pixels[i * 4 + 2]);
             prps.Stop();
         }
 
