@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: the commands read from stdin (tap, hold, type, back, show, quit), done on the main
+// Part of the Android host stand-in: the commands read from stdin (tap, hold, type, pick, back, broadcast, show, quit), done on the main
 // looper as a touch or key press would be.
 using System;
 using System.Collections.Generic;
@@ -259,9 +259,8 @@ namespace AndroidHost
 				int index = 0;
 				foreach (var cell in PageText.Cells (list)) {
 					var row = index++;
-					var tapped = cell;
 					foreach (var text in CellTexts (cell).DefaultIfEmpty (PageText.RowName (row + 1)))
-						yield return (text, () => TapRow (list, tapped, row));
+						yield return (text, () => TapRow (list, cell, row));
 					if (cell is ViewCell viewCell)
 						foreach (var inner in ViewTargets (viewCell.View))
 							yield return inner;
@@ -290,9 +289,8 @@ namespace AndroidHost
 					foreach (var t in inner)
 						yield return t;
 					if (items is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None) {
-						var chosen = item;
 						foreach (var text in Texts (view))
-							yield return (text, () => selectable.SelectedItem = chosen);
+							yield return (text, () => selectable.SelectedItem = item);
 					}
 				}
 				yield break;

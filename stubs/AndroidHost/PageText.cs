@@ -189,7 +189,6 @@ namespace AndroidHost
 					yield return line;
 		}
 
-		/// <summary>The cells of a list view's rows (made from its template as the platform would).</summary>
 		/// <summary>The name of a view (not a label) that takes taps by a gesture: its AutomationId, x:Name or image file.</summary>
 		public static string TapName (Element element)
 		{
@@ -201,6 +200,7 @@ namespace AndroidHost
 		/// <summary>The name of a list row that shows no text (an image only), by its place.</summary>
 		public static string RowName (int row) => $"row {row}";
 
+		/// <summary>The cells of a list view's rows (made from its template as the platform would).</summary>
 		public static IEnumerable<Cell> Cells (ListView list)
 		{
 			var templated = ((ITemplatedItemsView<Cell>) list).TemplatedItems;

@@ -1,6 +1,6 @@
 // Part of the GATT device stand-in: the FDM motor diagnostic unit. It has only the firmware service; its data
 // blocks (firmware control 03 <type>), little-endian, packed:
-//   1, 2  current spectrum (long / short): line steps of the long and short spectrum (Hz), ADC-to-current
+//   1, 2  current spectrum (long / short): line steps of the short and long spectrum (Hz), ADC-to-current
 //         factor (floats), 4 reserved bytes, then 1024 UInt16 lines: the 50 Hz supply line and the rotor's
 //         sidebands (Slip)
 //   3     settings (74 bytes): header (length UInt32, CRC UInt16, id UInt16), tech index 10 bytes, rotor speed,

@@ -12,8 +12,7 @@ namespace GattDevices
     {
         public static int Main(string[] args)
         {
-            int port = 5700;
-            using var server = new GattDeviceServer(ReadPort(args, ref port)) { Log = Console.Out };
+            using var server = new GattDeviceServer(ReadPort(args, 5700)) { Log = Console.Out };
             var named = Array.FindAll(args, a => a.Contains('='));
             if (named.Length == 0)
                 named = Defaults;
@@ -46,10 +45,10 @@ namespace GattDevices
             "FDM=00:1A:7D:DA:71:0A", "Universal=00:1A:7D:DA:71:0C", "Universal=00:1A:7D:DA:71:0D"
         };
 
-        static int ReadPort(string[] args, ref int port)
+        static int ReadPort(string[] args, int defaultPort)
         {
             var i = Array.IndexOf(args, "--port");
-            return i >= 0 && i + 1 < args.Length ? int.Parse(args[i + 1]) : port;
+            return i >= 0 && i + 1 < args.Length ? int.Parse(args[i + 1]) : defaultPort;
         }
 
         public static GattDevice Create(string kind, string address) => kind.ToLowerInvariant() switch

@@ -7,13 +7,13 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Modbus.Message;
 using Modbus.Utility;
 
 namespace ModbusSlave
 {
     public class ModbusTcpSlave : IDisposable
     {
-        private const byte UserStrFunction = 0x64;
         private readonly TcpListener _listener;
         private UdpClient _udp;
         private readonly List<TcpClient> _clients = new List<TcpClient>();
@@ -230,7 +230,7 @@ namespace ModbusSlave
                                     HoldingRegisters[start + i] = (ushort)Word(data, 5 + i * 2);
                                 return Concat(new[] { function }, Slice(data, 0, 4));
                             }
-                        case UserStrFunction:
+                        case UserStrFunctionData.UserStrFunction:
                             {
                                 string text = Encoding.ASCII.GetString(data, 2, Word(data, 0));
                                 byte[] reply = Encoding.ASCII.GetBytes(Console?.Invoke(text) ?? "");

@@ -225,13 +225,13 @@ namespace PDUnitDevice
                 var reserve = new byte[16];
                 if (ar7)
                 {
-                    var min = double.MaxValue;
-                    for (var i = 0; i < 4; i++) min = Math.Min(min, Measurement.DistanceTo(i));
-                    BitConverter.GetBytes((float)((Measurement.DistanceTo(c) - min) / (0.0000005 * 343.3))).CopyTo(reserve, 0);
+                    var nearest = double.MaxValue;
+                    for (var i = 0; i < 4; i++) nearest = Math.Min(nearest, Measurement.DistanceTo(i));
+                    BitConverter.GetBytes((float)((Measurement.DistanceTo(c) - nearest) / (0.0000005 * 343.3))).CopyTo(reserve, 0);
                 }
                 var amps = new float[Zones * CyclesPerPacket];
                 var max = 0f;
-                var min2 = 0f;
+                var min = 0f;
                 foreach (var p in Measurement.Pulses)
                 {
                     var zone = (int)(((p.Phase % 360) + 360) % 360 / 360f * Zones);
@@ -239,12 +239,12 @@ namespace PDUnitDevice
                     for (var cycle = 0; cycle < CyclesPerPacket; cycle++)
                         amps[cycle * Zones + zone] = a;
                     max = Math.Max(max, a);
-                    min2 = Math.Min(min2, a);
+                    min = Math.Min(min, a);
                 }
                 Write(ms, new OnlineChannelDataHeader
                 {
                     Number = (ushort)(ar7 ? c : Channel),
-                    Min = min2,
+                    Min = min,
                     Max = max,
                     DataType = Action,
                     PulsesPerSecond = (ushort)(Measurement.Pulses.Count * CyclesPerPacket * FramesPerSecond),

@@ -1,5 +1,5 @@
-// Stands in for Mono.Android's Android.App.Activity (android.app.Activity). Named so far only by using lines;
-// the heads' callers add the members they call.
+// Stands in for Mono.Android's Android.App.Activity (android.app.Activity): its constructors; the lifecycle and
+// the calls an activity makes on itself are in Activity.Lifecycle.cs.
 using System;
 using Android.Runtime;
 

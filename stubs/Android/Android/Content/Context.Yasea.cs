@@ -1,5 +1,6 @@
 // Stands in for Mono.Android's Android.Content.Context (android.content.Context): the system service lookup the
-// streaming view calls. The host has the services written here and no others.
+// streaming view calls. A plain Context gives only the camera; ContextWrapper adds the others (Bluetooth, USB,
+// storage, vibrator).
 using Android.Hardware.Camera2;
 
 namespace Android.Content

@@ -1,5 +1,5 @@
-// Stands in for Mono.Android's Android.Util.DisplayMetrics (android.util.DisplayMetrics). Named so far only by
-// using lines; callers add the members they read.
+// Stands in for Mono.Android's Android.Util.DisplayMetrics (android.util.DisplayMetrics); its fields are in
+// DisplayMetrics.Values.cs.
 using System;
 using Android.Runtime;
 
