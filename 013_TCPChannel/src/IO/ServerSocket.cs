@@ -272,7 +272,7 @@ namespace TCPChannel.IO
                         }
                         catch (SocketException ex)
                         {
-                            // 10004 is the interrupt caused by Stop and means a normal shutdown.
+                            // SocketError.Interrupted is the interrupt caused by Stop and means a normal shutdown.
                             if (ex.SocketErrorCode == SocketError.Interrupted)
                             {
                                 StateConnect = ServerConnectionState.None;

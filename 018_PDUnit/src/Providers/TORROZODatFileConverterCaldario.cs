@@ -77,7 +77,7 @@ namespace PDUnit.Providers
         }
 
         /// <summary>
-        /// Expert probabilities for width matrices, by the defect mapping of
+        /// Expert probabilities for UHF matrices, by the defect mapping of
         /// TORROZODatFileConverter.GetPDType.
         /// </summary>
         private static async Task<Dictionary<PDType, byte>> GetPdExpertResult(PdChannelCollection<IComplexPulse> device, IPdMatrix matrix, PdExpertResultProvider provider)

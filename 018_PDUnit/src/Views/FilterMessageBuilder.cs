@@ -86,7 +86,7 @@ namespace PDUnit.Views
                             + AppSettingsAC.GetACFreqBandLow(_end.Value);
                         break;
                     default:
-                        // Measurement types other than UHF and VFTO get only the sync text, with
+                        // Measurement types other than UHF and HF get only the sync text, with
                         // no separator.
                         switch (e.Data.Source.MeasurementType)
                         {

@@ -99,9 +99,9 @@ namespace PDUnit.Views
                         break;
 
                     case JalvaRel.SharedControls.MeasurmentUnits.mV:
-                        // For Temperature -500 or -501, the mV readout shows RMS instead of pulse
+                        // For Temperature AC50 or AC30, the mV readout shows RMS instead of pulse
                         // count and skips the charge conversion.
-                        if (e.Data.Source.Parent.Temperature == -500 || e.Data.Source.Parent.Temperature == -501)
+                        if (e.Data.Source.Parent.Temperature == Online.TEMPERATURE_SPECIAL.AC50 || e.Data.Source.Parent.Temperature == Online.TEMPERATURE_SPECIAL.AC30)
                         {
                             message = $"{_s_amp} (Q02): {valString} {_s_mv}{N}{_s_r}: {rmsString} {_s_mv}{N}{_s_freq} {gridFreq:0.00} {_s_freq_u}";
                             break;

@@ -261,7 +261,7 @@ namespace PDUnit.Views
         {
             try
             {
-                // At the top folder (no Owner) the default back handling runs. Otherwise the
+                // At the top folder (no Parent) the default back handling runs. Otherwise the
                 // parent folder is loaded and true is returned so the page stays open.
                 if (viewModel.SelectedEntry?.Parent == null)
                 {

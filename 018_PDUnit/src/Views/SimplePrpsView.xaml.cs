@@ -439,8 +439,8 @@ namespace PDUnit.Views
 
         /// <summary>
         /// Fixed settings turn off automatic range checking and force the configured limits.
-        /// Otherwise the defaults from GetAutoMax apply. Under ACRoot, Aa uses Min1/Max1 and Tap
-        /// uses Min/Max. Any other type there leaves the scale unchanged.
+        /// Otherwise the defaults from GetAutoMax apply. Under ACRoot, ACO_dBAE uses Min1/Max1 and
+        /// ACO_mV uses Min/Max. Any other type there leaves the scale unchanged.
         /// </summary>
         void SetFixedScale(MeasurementType type, DeviceActionType action)
         {
@@ -524,8 +524,8 @@ namespace PDUnit.Views
         }
 
         /// <summary>
-        /// Returns the top of the automatic range and outputs its bottom: Uhf -80..-65, Tev and Tap
-        /// -10..5, Aa 0..5 under HFRoot and 0..2 otherwise. Any other type gets min 0 and max
+        /// Returns the top of the automatic range and outputs its bottom: UHF -80..-65, dBmV and
+        /// ACO_mV -10..5, ACO_dBAE 0..5 under HFRoot and 0..2 otherwise. Any other type gets min 0 and max
         /// float.MinValue.
         /// </summary>
         static float GetAutoMax(MeasurementType type, DeviceActionType action, out float min)

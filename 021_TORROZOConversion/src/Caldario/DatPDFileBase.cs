@@ -70,7 +70,7 @@ namespace TORROZO.Conversion.Caldario
                 }
             }
             // When every probability is zero, all weight goes to the first discharge type, so the
-            // file never carries an all-zero distribution. Throws on an empty array.
+            // file never carries an all-zero distribution.
             prob[0] = 100;
         }
 
