@@ -17,9 +17,6 @@ namespace JalvaRel.PdExpert
             public void GetMax()
             {
                 Max = Rms;
-                if (Rms > Max) {
-                    Max = Rms;
-                }
                 if (Peak > Max) {
                     Max = Peak;
                 }

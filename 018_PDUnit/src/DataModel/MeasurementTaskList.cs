@@ -99,16 +99,9 @@ namespace PDUnit.DataModel
         {
             lock (SaveLock)
             {
-                try
-                {
-                    // Write failures are passed on to the caller, so it knows the file was not
-                    // written.
-                    this.FileSerializeAs(fileName);
-                }
-                catch
-                {
-                    throw;
-                }
+                // Write failures are passed on to the caller, so it knows the file was not
+                // written.
+                this.FileSerializeAs(fileName);
             }
 
         }

@@ -49,10 +49,6 @@ namespace PDUnit.Online
             public void GetMax()
             {
                 Max = Rms;
-                if(Rms > Max)
-                {
-                    Max = Rms;
-                }
                 if (Peak > Max)
                 {
                     Max = Peak;
@@ -201,9 +197,9 @@ namespace PDUnit.Online
             result.Peak = maxamp;
             avg /= pulses.Pulses.Count;
             
-            // A parent temperature of -501 is the only case that enables the settings' 50 Hz and
+            // A parent temperature of AC30 is the only case that enables the settings' 50 Hz and
             // 100 Hz correction factors.
-            CalculateSpectrum(convert, result, avg, matrix, min, settings, pulses.Parent.Temperature == -501);
+            CalculateSpectrum(convert, result, avg, matrix, min, settings, pulses.Parent.Temperature == TEMPERATURE_SPECIAL.AC30);
 
             return result;
         }
@@ -259,8 +255,8 @@ namespace PDUnit.Online
         }
 
         /// <summary>
-        /// Voltage and the log types hold dB amplitudes that are converted to linear before
-        /// averaging and back afterwards; MRD and Charge are used as linear magnitudes. The min
+        /// UHF, dBmV and ACO_dBmkV hold dB amplitudes that are converted to linear before
+        /// averaging and back afterwards; Millivolt and HF are used as linear magnitudes. The min
         /// value is the dB floor for the spectral results.
         /// </summary>
         private static void GetConvertAndType(out bool convert, out double min, MeasurementType type)

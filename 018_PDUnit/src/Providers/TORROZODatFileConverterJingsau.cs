@@ -105,8 +105,7 @@ namespace PDUnit.Providers
                 {
                     var info = i.First();
                     // The cast to byte truncates reliability values above 255.
-                    if (!result.ContainsKey(GetPDType(i.Key)))
-                        result.Add(GetPDType(i.Key), (byte)info.Source.Reliability);
+                    result.TryAdd(GetPDType(i.Key), (byte)info.Source.Reliability);
                 }
                 return result;
             }
