@@ -39,19 +39,19 @@ namespace PDUnit.Views
 
         public StoredWaveformCollection Waveforms { get; private set; }
 
-        private async void Load(StoredWaveformCollection waveforms)
+        private async void Load(StoredWaveformCollection collection)
         {
             try
             {
-                if (waveforms == null)
+                if (collection == null)
                 {
                     var file = Context?.Entry?.WaveformCollectionFile;
-                    waveforms = await Task.Run(() => StoredWaveformCollection.Parse(File.ReadAllBytes(file)));
+                    collection = await Task.Run(() => StoredWaveformCollection.Parse(File.ReadAllBytes(file)));
                 }
-                Waveforms = waveforms;
-                waveforms.Items.ForEach(w => waveforms_Add(w));
-                if (waveforms.Items.Count > 0)
-                    this.waveforms.SelectedIndex = 0;
+                Waveforms = collection;
+                collection.Items.ForEach(AddPickerItem);
+                if (collection.Items.Count > 0)
+                    waveforms.SelectedIndex = 0;
             }
             catch (Exception ex)
             {
@@ -59,7 +59,7 @@ namespace PDUnit.Views
             }
         }
 
-        private void waveforms_Add(StoredWaveform w) => waveforms.Items.Add($"{w.Time:HH:mm:ss.fff} ({w.Channel + 1})");
+        private void AddPickerItem(StoredWaveform w) => waveforms.Items.Add($"{w.Time:HH:mm:ss.fff} ({w.Channel + 1})");
 
         private void Waveforms_SelectedIndexChanged(object sender, EventArgs e)
         {
