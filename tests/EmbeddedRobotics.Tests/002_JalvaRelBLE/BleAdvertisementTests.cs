@@ -95,8 +95,7 @@ namespace EmbeddedRobotics.Tests.JalvaRelBle
         public void EncryptedAdvertisementNeedsTheRightKey()
         {
             var device = new BleDevice { Template = Template(true) };
-            var payload = Payload(0x01020304, Key, Registers(650, 2.25f, 0));
-            var data = new BleData { Rssi = -60, Payload = payload };
+            var data = new BleData { Rssi = -60, Payload = Payload(0x01020304, Key, Registers(650, 2.25f, 0)) };
 
             Receive(device, data, new BleAesKey { Key = Key }, DateTime.Now);
             Assert.Equal(0x01020304u, device.SignalSet.Serial);

@@ -41,7 +41,7 @@ namespace EmbeddedRobotics.Tests.BleGui
         public MemoryDatabase Database { get; } = new MemoryDatabase();
         public App App { get; }
         public MainPage Main { get; }
-        readonly EmbeddedRobotics.Tests.BleGui.BleAppState _state = new EmbeddedRobotics.Tests.BleGui.BleAppState();
+        readonly BleAppState _state = new BleAppState();
 
         static BleAppHarness()
         {

@@ -42,7 +42,7 @@ namespace EmbeddedRobotics.Tests.BleGuiDroid
             }
             var launcher = ActivityManager.FindLauncher(typeof(MainActivity).Assembly);
             Activity = (MainActivity)ActivityManager.Start(new Intent(Application.Context, launcher) { Action = Intent.ActionMain });
-            // What Android's page renderer does once the page is shown (stubs/Android does not yet).
+            // What Android's page renderer does once the page is shown (stubs/Android has no page renderer).
             ((Xamarin.Forms.IPageController)Activity.FormsApplication.MainPage).SendAppearing();
         }
 

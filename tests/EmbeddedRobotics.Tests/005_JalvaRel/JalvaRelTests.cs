@@ -41,7 +41,7 @@ namespace EmbeddedRobotics.Tests.JalvaRelData
             var prps = new PrpsAppendix { Header = new PrpsAppendixHeader { MaxCycle = 100, PhaseResolution = 127, ActualPulseCount = 2, MinAmp = 0, MaxAmp = 60 } };
             prps.Items.Add(new PrpsAppendixItem { Amp = short.MaxValue, Phase = 0, Cycle = 1 });
             prps.Items.Add(new PrpsAppendixItem { Amp = 0, Phase = 127, Cycle = 2 });
-            var bytes = TransportMatrixBytes(0x00 /* UHF */, cells, AppendixType.Prps, prps.ToArray());
+            var bytes = TransportMatrixBytes((byte)SPDSSignalHandler.SPDSMeasurementType.UHF, cells, AppendixType.Prps, prps.ToArray());
 
             var device = (PdChannelCollection<IComplexPulse>)new SPDSSignalHandler().GetSignals(bytes, null, null, null, null, null);
 

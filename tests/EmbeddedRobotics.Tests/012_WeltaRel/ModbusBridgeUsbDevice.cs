@@ -18,8 +18,8 @@ namespace EmbeddedRobotics.Tests.Usb
             : base(new UsbDeviceInfo(new UsbDeviceDescriptor { VendorID = 1089, ProductID = 20937, Protocol = protocol }),
                    new List<UsbConfigInfo> { new UsbConfigInfo(new List<UsbInterfaceInfo> { new UsbInterfaceInfo(new List<UsbEndpointInfo>
                    {
-                       new UsbEndpointInfo(new UsbEndpointDescriptor { EndpointID = 0x81, MaxPacketSize = 64 }),
-                       new UsbEndpointInfo(new UsbEndpointDescriptor { EndpointID = 0x02, MaxPacketSize = 64 }),
+                       new UsbEndpointInfo(new UsbEndpointDescriptor { EndpointID = (byte)ReadEndpointID.Ep01, MaxPacketSize = 64 }),
+                       new UsbEndpointInfo(new UsbEndpointDescriptor { EndpointID = (byte)WriteEndpointID.Ep02, MaxPacketSize = 64 }),
                    }) }) })
         {
             _link.Connect("127.0.0.1", slavePort);

@@ -36,7 +36,7 @@ namespace EmbeddedRobotics.Tests.PDUnitApp
             public void Dispose() => _undo();
         }
 
-[Fact]
+        [Fact]
         public async Task Browser_ListsAddsRenamesCutsPastesSharesAndDeletes()
         {
             Start();

@@ -79,8 +79,8 @@ namespace EmbeddedRobotics.Tests
     }
 
     /// <summary>
-    /// PDUnit as the host starts it (SplashScreen, then MainActivity), once; each test gets the app's
-    /// main page back and its own data folder.
+    /// PDUnit as the host starts it (SplashScreen, then MainActivity), again only when MainActivity has
+    /// finished; each test gets the app's main page back and its own data folder.
     /// </summary>
     internal static class PDUnitHeadless
     {

@@ -49,10 +49,10 @@ namespace EmbeddedRobotics.Tests.PDUnitApp
             return point;
         }
 
-        internal static byte[] Entry(byte[] zip, Func<string, bool> name)
+        internal static byte[] Entry(byte[] zip, Func<string, bool> matches)
         {
             using (var a = new ZipArchive(new MemoryStream(zip)))
-            using (var s = a.Entries.First(e => name(e.Name)).Open())
+            using (var s = a.Entries.First(e => matches(e.Name)).Open())
             using (var m = new MemoryStream())
             {
                 s.CopyTo(m);

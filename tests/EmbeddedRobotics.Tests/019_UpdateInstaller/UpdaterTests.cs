@@ -14,10 +14,10 @@ namespace EmbeddedRobotics.Tests.UpdateInstallerTests
         [Fact]
         public void Updater_ReadsTheUpdateDescriptionAndDownloadsTheProduct()
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var prefix = $"http://127.0.0.1:{((IPEndPoint)l.LocalEndpoint).Port}/";
-            l.Stop();
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var prefix = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
             var installer = new byte[] { 1, 2, 3, 4 };
             var xml = "<UpdateInfo><Products><ProductInfo><Id>9a1b6f0e-52c8-4c6e-9a56-3c1f2d7e8b10</Id><Name>unit</Name>" +
                       $"<Key>pd</Key><Path>{prefix}files/unit-setup.msi</Path><Size>4</Size></ProductInfo></Products></UpdateInfo>";
