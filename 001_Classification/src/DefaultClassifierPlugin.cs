@@ -42,9 +42,9 @@ namespace Classification
 							ampFactor = 0.001;
 						}
 					}
-					// A usage value of 255 is replaced here with HF or Default, depending on
+					// An Undefined usage is replaced here with HF or Default, depending on
 					// tm.IsHf.
-					if ((int)usage == 255) {
+					if (usage == ThresholdUsage.Undefined) {
 						usage = tm.IsHf ? ThresholdUsage.HF : ThresholdUsage.Default;
 					}
 					// TotalPower must be set before Convert runs, because Convert reads the domain
@@ -76,8 +76,8 @@ namespace Classification
 		{
 			PdExpertResult result = new PdExpertResult (settings);
 			if (actualMode == ProcessingMode.MatrixSum) {
-				// A missing or empty matrix set switches to the pulse path. Line 83 then
-				// dereferences pulses, so pulses itself must not be null.
+				// A missing or empty matrix set switches to the pulse path. The pulses.Any check
+				// below then dereferences pulses, so pulses itself must not be null.
 				if (pulses == null || pulses.Matrix == null || !pulses.Matrix.Any (m => m.Items.Count > 0)) {
 					actualMode = ProcessingMode.Matrix;
 				}
@@ -110,8 +110,8 @@ namespace Classification
 											}
 										}
 										// A usage stored on the matrix overrides the HF choice
-										// made from IsHf, unless it is 255.
-										if ((int)matrix.Usage != 255) {
+										// made from IsHf, unless it is Undefined.
+										if (matrix.Usage != ExpertUsage.Undefined) {
 											usage = (ThresholdUsage)matrix.Usage;
 										}
 										TransferMatrix tm = TransferMatrix.Convert (matrix, 256, 128, true);
@@ -166,7 +166,7 @@ namespace Classification
 									}
 								}
 								IPdMatrix matrix = channel.Owner?.Matrix?.FirstOrDefault (m => m.Channel == channel.Number && m.IsEnabled);
-								if (matrix != null && (int)matrix.Usage != 255) {
+								if (matrix != null && matrix.Usage != ExpertUsage.Undefined) {
 									usage = (ThresholdUsage)matrix.Usage;
 								}
 								ClassifierAndSettings classifier = GetByUsage (usage);

@@ -612,7 +612,7 @@ namespace JalvaRel.BLE.Gui
 
                 var canvas = e.Surface.Canvas;
                 canvas.Clear(SKColors.White);
-                SKPaint strokePaint = new SKPaint { IsAntialias = true, Style = SKPaintStyle.Fill, Color = GetColor(index) };
+                SKPaint valuePaint = new SKPaint { IsAntialias = true, Style = SKPaintStyle.Fill, Color = GetColor(index) };
 
 
                 var h = view.CanvasSize.Height;
@@ -626,8 +626,7 @@ namespace JalvaRel.BLE.Gui
 
                 //VALUE
                 var t = h - (float)ScaleValue(value, 0, max, 0, h);
-                var vLF = new SKPaint() { Style = SKPaintStyle.Fill, Color = SKColors.Green };
-                canvas.DrawRoundRect(new SKRect(2, t, w - 2, h), 15, 15, strokePaint);
+                canvas.DrawRoundRect(new SKRect(2, t, w - 2, h), 15, 15, valuePaint);
 
                 //GAIN
                 var x = (float)ScaleValue(gain, 1, 66, 0, w);
@@ -639,7 +638,7 @@ namespace JalvaRel.BLE.Gui
                 value = values.GetCMax(index);
                 // The extra 2 makes the 2 px line end exactly at the scaled CMax height.
                 t = h - (float)(ScaleValue(value, 0, max, 0, h) + 2);
-                vLF = new SKPaint() { Style = SKPaintStyle.Fill, Color = SKColors.DodgerBlue };
+                var vLF = new SKPaint() { Style = SKPaintStyle.Fill, Color = SKColors.DodgerBlue };
                 canvas.DrawRoundRect(new SKRect(2, t, w - 2, t + 2), 15, 15, vLF);
 
 

@@ -267,7 +267,7 @@ namespace JalvaRel.BLE.Gui.Droid
                     var payload = dataset.ToByteArray();
                     // E.g. a 300-byte payload sends 2C 01 00 00, then chunks of 128, 128 and 44
                     // bytes.
-                    var size = BitConverter.GetBytes((int)payload.Length);
+                    var size = BitConverter.GetBytes(payload.Length);
                     // A failed write is retried on the same link while attempts remain. Once
                     // attempt reaches 6, a false result ends the call with an exception.
                     if (!await Gatt.Write(size, chsize, TimeSpan.FromSeconds(20), false))

@@ -52,7 +52,6 @@ namespace WeltaRel
                             Source = new DRUsbDirect(usbDevice);
                         else
                             Source = new DRUsbOriginal(usbDevice);
-                        // This branch also continues to ActiveWatch.Restart and sets CurrentUsb.
                         break;
                 }
 

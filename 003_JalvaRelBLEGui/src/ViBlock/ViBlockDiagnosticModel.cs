@@ -38,7 +38,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
             Defects.Clear();
             if (Parent.CurrentMeasure is stMeasureViBlock m)
             {
-                State = Utils.GetStateImage(m.state > 2 ? ThresholdState.Undefined : (ThresholdState)m.state, false);
+                State = Utils.GetStateImage(m.state > (int)ThresholdState.Alarm ? ThresholdState.Undefined : (ThresholdState)m.state, false);
                 OnlineDays = $"{m.online_min / 1440} {Translate.Get("Day")}";
                 NextRepair = System.DateTime.Today.AddDays(m.next_repair_days).ToShortDateString();
                 for (var i = 0; i < DefectKeys.Length; i++)

@@ -1,7 +1,7 @@
 namespace JalvaRel.Data
 {
     /// <summary>
-    /// The name 007 calls; the work is done by BlockCompressor.
+    /// The name JalvaRel.IO calls (Utils.DecompressDeflateStream); the work is done by BlockCompressor.
     /// </summary>
     public static class CompressionUtils
     {

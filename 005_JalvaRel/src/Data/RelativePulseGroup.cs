@@ -154,13 +154,8 @@ namespace JalvaRel.Data
                 int index = 0;
                 int i1 = 0;
                 // Samples are placed, not added. Gaps between sources stay zero.
-                for (int pos = 0; index < deltas.Length; pos++)
+                while (index < deltas.Length)
                 {
-                    if (index >= deltas.Length)
-                    {
-                        break;
-                    }
-
                     if (i1 >= sources[index].Source.Length)
                     {
                         i1 = 0;

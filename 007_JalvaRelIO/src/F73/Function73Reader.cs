@@ -546,7 +546,6 @@ namespace JalvaRel.IO.F73
 
         public static bool ApplyComplexConfigNoReg(byte deviceAddr, ModbusMaster master, uint ID, bool throwError = false, uint command = 3)
         {
-            byte[] buffer = new byte[0];
             bool applied = false;
             // Up to 5 tries with 1 s between errors; with throwError set, the first error reply
             // that has data throws at once.

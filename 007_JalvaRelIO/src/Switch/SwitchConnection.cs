@@ -12,8 +12,8 @@ namespace JalvaRel.IO.Switch
         private string _host = DefaultHost;
 
         /// <summary>
-        /// Host a new connection starts with: the SWITCH_HOST environment variable when set (runs
-        /// and tests point it at 127.0.0.1), otherwise the device's factory address.
+        /// Host a new connection starts with: the SWITCH_HOST environment variable when set,
+        /// otherwise the device's factory address.
         /// </summary>
         public static string DefaultHost { get; set; } = System.Environment.GetEnvironmentVariable("SWITCH_HOST") ?? "192.168.15.240";
         private bool _isUsb;

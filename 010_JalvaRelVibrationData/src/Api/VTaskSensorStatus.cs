@@ -46,13 +46,11 @@ namespace JalvaRel.Vibration.Data.Api
         {
             if (!Parameters.TryGetValue(sensorId, out var sensorDict))
             { 
-                sensorDict = new ConcurrentDictionary<string, VTaskParameter>();
-                sensorDict = Parameters.GetOrAdd(sensorId, sensorDict);
+                sensorDict = Parameters.GetOrAdd(sensorId, new ConcurrentDictionary<string, VTaskParameter>());
             }    
             if(!sensorDict.TryGetValue(parameterName, out var parameter))
             {
-                parameter = new VTaskParameter() { Name = parameterName };
-                parameter = sensorDict.GetOrAdd(parameterName, parameter);
+                parameter = sensorDict.GetOrAdd(parameterName, new VTaskParameter() { Name = parameterName });
             }
             parameter.IsCompleted = isCompleted;
             // Resetting to not completed also clears any previous value and alarm.

@@ -53,7 +53,7 @@ namespace JalvaRel.Vibration.Data.Utils
 
             var dt = (max - Min).TotalDays;
 
-            // A span under 7 days leaves Asqr unset, so GetTimeByValue returns null.
+            // A span under 7 days clears Asqr, so GetTimeByValue returns null.
             if (dt < 7)
             {
                 Asqr = null;
