@@ -515,6 +515,22 @@ namespace TORROZO.Conversion.Zaltadex
             // Only pulses accepted by CanUsePulse feed the PRPD and PRPS built from pulses.
             var data1 = channel.Where(c => ComplexPulseTools.CanUsePulse(c)).ToArray();
 
+            // Limits come from the matrix when there is one, otherwise from the observed pulse
+            // amplitude range; with neither, the limits set before are kept.
+            void LimitsFromMatrixOrPulses()
+            {
+                if (prpd != null)
+                {
+                    maxLimits = (float)prpd.MaxAmp;
+                    minLimits = (float)prpd.MinAmp;
+                }
+                else if (data1.Length > 0)
+                {
+                    maxLimits = (float)(data1.Max(i => i.ActualAmplitude));
+                    minLimits = (float)(data1.Min(i => i.ActualAmplitude));
+                }
+            }
+
             if (prpd != null) mesht = prpd.MeasurementType;
             else mesht = channel.MeasurementType;
             switch (mesht)
@@ -529,16 +545,7 @@ namespace TORROZO.Conversion.Zaltadex
                         // Limits come from the matrix when there is one. Otherwise they come from
                         // the observed pulse amplitude range, and the ±5 defaults are used only
                         // when no usable pulses exist.
-                        if (prpd != null)
-                        {
-                            maxLimits = (float)prpd.MaxAmp;
-                            minLimits = (float)prpd.MinAmp;
-                        }
-                        else if (data1.Length > 0)
-                        {
-                            maxLimits = (float)(data1.Max(i => i.ActualAmplitude));
-                            minLimits = (float)(data1.Min(i => i.ActualAmplitude));
-                        }
+                        LimitsFromMatrixOrPulses();
                         break;
                     }
                 case MeasurementType.ACO_mV:
@@ -546,18 +553,7 @@ namespace TORROZO.Conversion.Zaltadex
                         unit = AmplitudeUnit.mV;
                         prpdType = PatternType.AC_PRPD;
                         prpsType = PatternType.AC_PRPS;
-                        // Limits come from the matrix when there is one, otherwise from the
-                        // observed pulse amplitude range.
-                        if (prpd != null)
-                        {
-                            maxLimits = (float)prpd.MaxAmp;
-                            minLimits = (float)prpd.MinAmp;
-                        }
-                        else if (data1.Length > 0)
-                        {
-                            maxLimits = (float)(data1.Max(i => i.ActualAmplitude));
-                            minLimits = (float)(data1.Min(i => i.ActualAmplitude));
-                        }
+                        LimitsFromMatrixOrPulses();
                         break;
                     }
                 case MeasurementType.ACO_dBmkV:
