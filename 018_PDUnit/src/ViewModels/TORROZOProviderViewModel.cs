@@ -59,10 +59,10 @@ namespace PDUnit.ViewModels
 
                 var bto = settings["BTO"];
                 // A non-numeric or negative value is ignored and leaves the default.
-                if (!string.IsNullOrEmpty(bto) && uint.TryParse(bto, out var btoValue)) BluetoothTimeout = btoValue;
+                if (uint.TryParse(bto, out var btoValue)) BluetoothTimeout = btoValue;
 
                 var wt = settings["TWT"];
-                if (!string.IsNullOrEmpty(wt) && uint.TryParse(wt, out var wtValue)) TaskWaitTimeout = wtValue;
+                if (uint.TryParse(wt, out var wtValue)) TaskWaitTimeout = wtValue;
 
                 var ftp = settings["FTP"];
                 // Empty stored values leave the field unset rather than overwriting it with an

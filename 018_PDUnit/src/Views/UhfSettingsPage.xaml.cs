@@ -22,14 +22,6 @@ namespace PDUnit.Views
             try
             {
                 base.OnBindingContextChanged();
-                if (this.subscribedSettings != null)
-                {
-                    foreach (INotifyPropertyChanged notifyPropertyChanged in this.subscribedSettings.GetINPCProperties())
-                    {
-                        notifyPropertyChanged.PropertyChanged -= this.P_PropertyChanged;
-                    }
-                }
-                this.subscribedSettings = this.CurrentSettings;
                 // Removing the handlers first stops them being attached twice when the same
                 // settings object is bound again.
                 this.Dispose();
@@ -37,6 +29,7 @@ namespace PDUnit.Views
                 {
                     notifyPropertyChanged.PropertyChanged += this.P_PropertyChanged;
                 }
+                this.subscribedSettings = this.CurrentSettings;
             }
             catch
             {
@@ -53,12 +46,12 @@ namespace PDUnit.Views
 
         public void Dispose()
         {
-            // Needs an AppSettings binding context; otherwise CurrentSettings is null and this
-            // throws.
-            foreach (INotifyPropertyChanged notifyPropertyChanged in this.CurrentSettings.GetINPCProperties())
+            // Unhooks the settings hooked last, else the current ones; with neither this throws.
+            foreach (INotifyPropertyChanged notifyPropertyChanged in (this.subscribedSettings ?? this.CurrentSettings).GetINPCProperties())
             {
                 notifyPropertyChanged.PropertyChanged -= this.P_PropertyChanged;
             }
+            this.subscribedSettings = null;
         }
 
         private void P_PropertyChanged(object sender, PropertyChangedEventArgs e)
