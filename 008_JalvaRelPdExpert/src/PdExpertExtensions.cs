@@ -70,34 +70,34 @@ namespace JalvaRel.PdExpert
                 count2 = ((IPdDevice) owner.Owner).MatrixSettings.Uhf.My;
             }
 
-            int index1;
-            int index2;
-            var array = new PulseMatrixItem[count1, count2];
-            double num1 = 0.0;
+            int durationIndex;
+            int frequencyIndex;
+            var matrix = new PulseMatrixItem[count1, count2];
+            double maxAmpSum = 0.0;
             if (filtered.Length == 0)
             {
-                return array;
+                return matrix;
             }
 
-            float num2 = filtered.Max<IComplexPulse>((Func<IComplexPulse, float>) (p => p.Duration));
-            float num3 = filtered.Min<IComplexPulse>((Func<IComplexPulse, float>) (p => p.Duration));
-            double num4 = filtered.Max<IComplexPulse>((Func<IComplexPulse, double>) (p => p.GetFrequency()));
-            double num5 = filtered.Min<IComplexPulse>((Func<IComplexPulse, double>) (p => p.GetFrequency()));
+            float maxDuration = filtered.Max(p => p.Duration);
+            float minDuration = filtered.Min(p => p.Duration);
+            double maxFrequency = filtered.Max(p => p.GetFrequency());
+            double minFrequency = filtered.Min(p => p.GetFrequency());
 
 
             foreach (IComplexPulse pulse in filtered)
             {
                 // If every duration is equal, Scale meets 0/0 and returns 0, so all pulses land in
                 // the first row.
-                index1 = (int) Scale(pulse.Duration, num3, num2, 0.0, (double) (count1 - 1));
-                index2 = (int) Scale(pulse.GetFrequency(), num5, num4, 0.0, (double) (count2 - 1));
-                if (index1 >= 0 && index2 >= 0 && index1 <= count1 - 1 && index2 <= count2 - 1)
+                durationIndex = (int) Scale(pulse.Duration, minDuration, maxDuration, 0.0, count1 - 1);
+                frequencyIndex = (int) Scale(pulse.GetFrequency(), minFrequency, maxFrequency, 0.0, count2 - 1);
+                if (durationIndex >= 0 && frequencyIndex >= 0 && durationIndex <= count1 - 1 && frequencyIndex <= count2 - 1)
                 {
-                    PulseMatrixItem pulseMatrixItem = array[index1, index2];
+                    PulseMatrixItem pulseMatrixItem = matrix[durationIndex, frequencyIndex];
                     if (pulseMatrixItem == null)
                     {
-                        pulseMatrixItem = new PulseMatrixItem(index1, index2);
-                        array[index1, index2] = pulseMatrixItem;
+                        pulseMatrixItem = new PulseMatrixItem(durationIndex, frequencyIndex);
+                        matrix[durationIndex, frequencyIndex] = pulseMatrixItem;
                     }
 
                     // Pulses are added without recalculation; each cell is recalculated once in
@@ -106,25 +106,25 @@ namespace JalvaRel.PdExpert
                 }
             }
 
-            for (int index3 = 0; index3 < count1; ++index3)
+            for (int x = 0; x < count1; ++x)
             {
-                for (int index4 = 0; index4 < count2; ++index4)
+                for (int y = 0; y < count2; ++y)
                 {
-                    if (array[index3, index4] != null)
+                    if (matrix[x, y] != null)
                     {
-                        array[index3, index4].HandleChildrenChange();
+                        matrix[x, y].HandleChildrenChange();
                         // Strict > keeps the first cell found when AmpSum ties.
-                        if (array[index3, index4].AmpSum > num1)
+                        if (matrix[x, y].AmpSum > maxAmpSum)
                         {
-                            num1 = array[index3, index4].AmpSum;
-                            mcX = index3;
-                            mcY = index4;
+                            maxAmpSum = matrix[x, y].AmpSum;
+                            mcX = x;
+                            mcY = y;
                         }
                     }
                 }
             }
 
-            return array;
+            return matrix;
         }
 
         public static double FromVoltsToDbms(this double v)
@@ -170,24 +170,24 @@ namespace JalvaRel.PdExpert
         {
             // Bounds are exclusive: a pulse whose magnitude is exactly amp ± amp·percent is not
             // returned.
-            double num1 = Math.Abs(amp * percent);
-            double num2 = 0.0;
+            double tolerance = Math.Abs(amp * percent);
+            double pulseAmp = 0.0;
             foreach (IComplexPulse pulse in pulses)
             {
-                num2 = Math.Abs(pulse.AmpVolts());
-                if (num2 > amp - num1 && num2 < amp + num1)
+                pulseAmp = Math.Abs(pulse.AmpVolts());
+                if (pulseAmp > amp - tolerance && pulseAmp < amp + tolerance)
                     yield return pulse;
             }
         }
 
         internal static IPdChannel<IComplexPulse> GetOwner(this IEnumerable<IComplexPulse> pulses)
         {
-            if (!pulses.Any<IComplexPulse>())
+            if (!pulses.Any())
             {
                 return null;
             }
 
-            return pulses.First<IComplexPulse>().Owner;
+            return pulses.First().Owner;
         }
 
         /// <summary>
@@ -197,28 +197,28 @@ namespace JalvaRel.PdExpert
         /// </summary>
         internal static double GetPdi(this IPdChannel<IComplexPulse> owner, double ampSum)
         {
-            double num = ampSum * (!owner.IsHF
+            double pdi = ampSum * (!owner.IsHF
                 ? 1000000.0 / owner.MeasureLength
                 : (double) owner.Sens * owner.RatedVoltage * 0.001 / SQRT3 / owner.MeasureLength);
-            if (double.IsNaN(num) || double.IsInfinity(num))
+            if (double.IsNaN(pdi) || double.IsInfinity(pdi))
             {
                 return 0.0;
             }
 
-            return num;
+            return pdi;
         }
 
         internal static double GetPdi(this IPdMatrix owner, double ampSum)
         {
-            double num = ampSum * (!owner.IsHf
+            double pdi = ampSum * (!owner.IsHf
                 ? 1000000.0 / owner.MeasurementLenght
                 : (double) owner.Sens * owner.RatedVoltage * 0.001 / SQRT3 / owner.MeasurementLenght);
-            if (double.IsNaN(num) || double.IsInfinity(num))
+            if (double.IsNaN(pdi) || double.IsInfinity(pdi))
             {
                 return 0.0;
             }
 
-            return num;
+            return pdi;
         }
 
         internal static PowerCenter[] GetPowerCenter(this IEnumerable<IComplexPulse> pulses, PdRange range,
@@ -228,22 +228,22 @@ namespace JalvaRel.PdExpert
             int index;
             // Equal bounds fall into the wrapped branch and are treated as a full 360-degree
             // circle.
-            if ((double) range.From < (double) range.To)
+            if (range.From < range.To)
             {
-                double num1 = (range.To - range.From) / (double) subrangeCount;
+                double step = (range.To - range.From) / subrangeCount;
                 for (index = 0; index < subrangeCount; ++index)
-                    powerCenterArray[index] = pulses.GetPowerCenter((double) range.From + num1 * (double) index,
-                        (double) range.From + num1 * (double) (index + 1));
+                    powerCenterArray[index] = pulses.GetPowerCenter(range.From + step * index,
+                        range.From + step * (index + 1));
             }
             else
             {
                 // Wrapped span, e.g. from 300 to 60 is 360 - 300 + 60 = 120 degrees; each subrange
                 // bound is taken modulo 360 so later subranges continue from 0.
-                double num1 = (360.0 - (double) range.From + range.To) / (double) subrangeCount;
+                double step = (360.0 - range.From + range.To) / subrangeCount;
                 for (index = 0; index < subrangeCount; ++index)
                     powerCenterArray[index] = pulses.GetPowerCenter(
-                        ((double) range.From + num1 * (double) index) % 360.0,
-                        ((double) range.From + num1 * (double) (index + 1)) % 360.0);
+                        (range.From + step * index) % 360.0,
+                        (range.From + step * (index + 1)) % 360.0);
             }
 
             return powerCenterArray;
@@ -251,71 +251,66 @@ namespace JalvaRel.PdExpert
 
         internal static PowerCenter GetPowerCenter(this IEnumerable<IComplexPulse> pulses, double from, double to)
         {
-            double actual1 = 0.0;
-            double actual2 = 0.0;
-            double num1 = 0.0;
-            double num2 = 0.0;
-            double num3 = 0.0;
-            double num4 = 0.0;
+            double actualAmp = 0.0;
+            double actualPhase = 0.0;
+            double phase = 0.0;
+            double amp = 0.0;
+            double powerInRange = 0.0;
+            double power = 0.0;
             // A range with from > to wraps past 360, e.g. 300..60, and is split into (from, 360)
             // and (0, to). Bounds are exclusive, so pulses exactly at from, to, 0 or 360 are left
             // out.
-            if ((double) from > (double) to)
+            if (from > to)
             {
-                IComplexPulse[] array1 = pulses.Where<IComplexPulse>((Func<IComplexPulse, bool>) (p =>
+                IComplexPulse[] head = pulses.Where(p =>
                 {
-                    if ((double) p.Phase > 0.0)
-                        return (double) p.Phase < (double) to;
+                    if (p.Phase > 0.0)
+                        return p.Phase < to;
                     return false;
-                })).ToArray<IComplexPulse>();
-                IComplexPulse[] array2 = pulses.Where<IComplexPulse>((Func<IComplexPulse, bool>) (p =>
+                }).ToArray();
+                IComplexPulse[] tail = pulses.Where(p =>
                 {
-                    if ((double) p.Phase > (double) from)
-                        return (double) p.Phase < 360.0;
+                    if (p.Phase > from)
+                        return p.Phase < 360.0;
                     return false;
-                })).ToArray<IComplexPulse>();
-                int length1 = array1.Length;
-                int length2 = array2.Length;
-                if (length1 != 0 || length2 != 0)
+                }).ToArray();
+                if (head.Length != 0 || tail.Length != 0)
                 {
-                    num4 = array1.Power() + array2.Power();
+                    power = head.Power() + tail.Power();
                     // The tail above from is placed before the head below to, so both halves are
                     // walked in wrapped order; each half is sorted on its own, so the amplitude
                     // walk is not globally ordered.
-                    num2 = array2.OrderBy<IComplexPulse, double>((Func<IComplexPulse, double>) (i => i.AmpAbs()))
-                        .Concat<IComplexPulse>((IEnumerable<IComplexPulse>) array1.OrderBy<IComplexPulse, double>(
-                            (Func<IComplexPulse, double>) (i => i.AmpAbs()))).GetCenter(num4 / 2.0,
-                            PdExpertExtensions.CelterType.Amp, out actual1);
-                    num1 = array2.OrderBy<IComplexPulse, double>((Func<IComplexPulse, double>) (i => i.Phase))
-                        .Concat<IComplexPulse>(
-                            (IEnumerable<IComplexPulse>) array1.OrderBy<IComplexPulse, double>(
-                                (Func<IComplexPulse, double>) (i => i.Phase)))
-                        .GetCenter(num4 / 2.0, PdExpertExtensions.CelterType.Phase, out actual2);
+                    amp = tail.OrderBy(i => i.AmpAbs())
+                        .Concat(head.OrderBy(i => i.AmpAbs())).GetCenter(power / 2.0,
+                            CelterType.Amp, out actualAmp);
+                    phase = tail.OrderBy(i => i.Phase)
+                        .Concat(head.OrderBy(i => i.Phase))
+                        .GetCenter(power / 2.0, CelterType.Phase, out actualPhase);
                     // Power held by pulses within ±15% of the centre amplitude.
-                    num3 = array1.GetInAmpRange(num2, 0.15).Power() + array2.GetInAmpRange(num2, 0.15).Power();
+                    powerInRange = head.GetInAmpRange(amp, 0.15).Power() + tail.GetInAmpRange(amp, 0.15).Power();
                 }
             }
             else
             {
-                IComplexPulse[] array = pulses.Where<IComplexPulse>((Func<IComplexPulse, bool>) (p =>
+                IComplexPulse[] array = pulses.Where(p =>
                 {
-                    if ((double) p.Phase > (double) from)
-                        return (double) p.Phase < (double) to;
+                    if (p.Phase > from)
+                        return p.Phase < to;
                     return false;
-                })).ToArray<IComplexPulse>();
+                }).ToArray();
                 if (array.Length != 0)
                 {
-                    num4 = array.Power();
-                    num2 = array.OrderBy<IComplexPulse, double>((Func<IComplexPulse, double>) (i => i.AmpAbs())).GetCenter(num4 / 2.0, PdExpertExtensions.CelterType.Amp, out actual1);
-                    num1 = array.OrderBy<IComplexPulse, double>((Func<IComplexPulse, double>) (i => i.Phase)).GetCenter(num4 / 2.0, PdExpertExtensions.CelterType.Phase, out actual2);
-                    num3 = array.GetInAmpRange(num2, 0.15).Power();
+                    power = array.Power();
+                    amp = array.OrderBy(i => i.AmpAbs()).GetCenter(power / 2.0, CelterType.Amp, out actualAmp);
+                    phase = array.OrderBy(i => i.Phase).GetCenter(power / 2.0, CelterType.Phase, out actualPhase);
+                    powerInRange = array.GetInAmpRange(amp, 0.15).Power();
                 }
             }
 
             // For HF the centre amplitude is scaled by channel sensitivity; UHF stays in volts
             // converted from dBm.
-            return new PowerCenter(pulses.IsHF() ? (num2 * pulses.GetSens()) : num2, num1, from, to, num3, num4,
-                actual1);
+            return new PowerCenter(pulses.IsHF() ? (amp * pulses.GetSens()) : amp, phase, from, to, powerInRange, power,
+                actualAmp);
         }
 
         internal static PowerCenter GetPowerCenter(this IEnumerable<IComplexPulse> pulses, PdRange range)
@@ -326,21 +321,21 @@ namespace JalvaRel.PdExpert
         public static double GetQ02(this IEnumerable<float> data, TimeSpan lenght, bool absAmp, double freq,
             bool isUhf)
         {
-            double num = 1.0 / freq;
+            double period = 1.0 / freq;
             if (lenght.TotalSeconds > 0.0)
             {
-                float[] array = data.OrderBy<float, float>((Func<float, float>) (i =>
+                float[] array = data.OrderBy(i =>
                     {
                         if (!absAmp)
                             return i;
                         return Math.Abs(i);
-                    }))
-                    .ToArray<float>();
+                    })
+                    .ToArray();
                 if (array.Length != 0)
                 {
                     // Target count is a fifth of the periods in the measurement; e.g. 2 s at 50 Hz
                     // gives round(2 / 0.02 * 0.2) = 20, so the 20th largest value is returned.
-                    int len = (int) Math.Round(lenght.TotalSeconds / num * 0.2, 0);
+                    int len = (int) Math.Round(lenght.TotalSeconds / period * 0.2, 0);
                     if (QF(ref len, array.Length))
                         return isUhf ? -75.0 : 0.0;
                     // The array is ascending, so Length - len indexes the len-th largest value; QF
@@ -355,19 +350,19 @@ namespace JalvaRel.PdExpert
         public static double GetQ02(this IEnumerable<double> data, TimeSpan lenght, bool absAmp, double freq,
             bool isUhf)
         {
-            double num = 1.0 / freq;
+            double period = 1.0 / freq;
             if (lenght.TotalSeconds > 0.0)
             {
-                double[] array = data.OrderBy<double, double>((Func<double, double>) (i =>
+                double[] array = data.OrderBy(i =>
                     {
                         if (!absAmp)
                             return i;
                         return Math.Abs(i);
-                    }))
-                    .ToArray<double>();
+                    })
+                    .ToArray();
                 if (array.Length != 0)
                 {
-                    int len = (int) Math.Round(lenght.TotalSeconds / num * 0.2, 0);
+                    int len = (int) Math.Round(lenght.TotalSeconds / period * 0.2, 0);
                     if (QF(ref len, array.Length))
                         return isUhf ? -75.0 : 0.0;
                     return array[array.Length - len];
@@ -379,7 +374,7 @@ namespace JalvaRel.PdExpert
 
         public static double GetQ02(this IEnumerable<IComplexPulse> data)
         {
-            IComplexPulse complexPulse = data.FirstOrDefault<IComplexPulse>();
+            IComplexPulse complexPulse = data.FirstOrDefault();
             if (complexPulse != null && complexPulse.Owner is PdChannel<IComplexPulse> owner)
             {
                 if (((IPdDevice) owner.Owner).Attributes.CalculationMode ==
@@ -393,11 +388,11 @@ namespace JalvaRel.PdExpert
                 // HF amplitudes are signed volts and are ranked by magnitude; UHF amplitudes are
                 // dBm, where larger is always stronger, so they are ranked as they are.
                 IComplexPulse[] array = (owner.IsHF
-                        ? data.OrderBy<IComplexPulse, double>((Func<IComplexPulse, double>) (i =>
-                            Math.Abs(i.ActualAmplitude)))
-                        : data.OrderBy<IComplexPulse, double>((Func<IComplexPulse, double>) (i =>
-                            i.ActualAmplitude)))
-                    .ToArray<IComplexPulse>();
+                        ? data.OrderBy(i =>
+                            Math.Abs(i.ActualAmplitude))
+                        : data.OrderBy(i =>
+                            i.ActualAmplitude))
+                    .ToArray();
                 int len = (int) Math.Round(owner.MeasureLength / ((IPdDevice) owner.Owner).Period * 0.2,
                     0);
                 if (QF(ref len, array.Length))
@@ -426,68 +421,51 @@ namespace JalvaRel.PdExpert
             // Target pulse count is a fifth of the periods in the measurement: MeasurementLenght *
             // Freq * 0.2. For 1 s at 50 Hz that is 10 pulses; cells are walked from the largest
             // amplitude down until their counts reach it.
-            int num1 = (int) Math.Round(matrix.MeasurementLenght / (1.0 / matrix.Freq) * 0.2, 0);
-            int num2 = 0;
+            int target = (int) Math.Round(matrix.MeasurementLenght / (1.0 / matrix.Freq) * 0.2, 0);
+            int count = 0;
             switch (mode)
             {
                 case Q02CalculationMode.BothUhf:
                     // Cell row Y is mapped linearly from 0..My-1 onto MinAmp..MaxAmp, so each cell
                     // stands for one amplitude level weighted by its pulse count.
-                    using (IEnumerator<w<double, int>> enumerator = matrix.Items.Select((Func<DevicePdMatrixItem, w<double, int>>) (i => new w<double, int>(Scale(i.Y, 0.0, (double) (matrix.My - 1), matrix.MinAmp, matrix.MaxAmp), i.Count))).OrderByDescending((Func<w<double, int>, double>) (p => p.A)).GetEnumerator())
+                    foreach (var item in matrix.Items.Select(i => new WeightedValue<double, int>(Scale(i.Y, 0.0, matrix.My - 1, matrix.MinAmp, matrix.MaxAmp), i.Count)).OrderByDescending(p => p.Value))
                     {
-                        while (enumerator.MoveNext())
-                        {
-                            w<double, int> current = enumerator.Current;
-                            num2 += current.C;
-                            if (num2 >= num1)
-                                return current.A;
-                        }
-
-                        break;
+                        count += item.Weight;
+                        if (count >= target)
+                            return item.Value;
                     }
+
+                    break;
 
                 case Q02CalculationMode.BothHF:
-                    using (IEnumerator<w<double, int>>
-                           enumerator = matrix.Items.Select((Func<DevicePdMatrixItem, w<double, int>>) (i => new w<double, int>(Math.Abs(Scale(i.Y, 0.0, (double) (matrix.My - 1), matrix.MinAmp, matrix.MaxAmp)), i.Count))).OrderByDescending((Func<w<double, int>, double>) (p => p.A)).GetEnumerator())
+                    foreach (var item in matrix.Items.Select(i => new WeightedValue<double, int>(Math.Abs(Scale(i.Y, 0.0, matrix.My - 1, matrix.MinAmp, matrix.MaxAmp)), i.Count)).OrderByDescending(p => p.Value))
                     {
-                        while (enumerator.MoveNext())
-                        {
-                            w<double, int> current = enumerator.Current;
-                            num2 += current.C;
-                            if (num2 >= num1)
-                                return current.A;
-                        }
-
-                        break;
+                        count += item.Weight;
+                        if (count >= target)
+                            return item.Value;
                     }
+
+                    break;
 
                 case Q02CalculationMode.NegativeAbs:
-                    using (IEnumerator<w<double, int>> enumerator = matrix.Items.Select((Func<DevicePdMatrixItem, w<double, int>>) (i => new w<double, int>(Scale(i.Y, 0.0, (double) (matrix.My - 1), matrix.MinAmp, matrix.MaxAmp), i.Count))).Where((Func<w<double, int>, bool>) (i => i.A < 0.0)).OrderBy((Func<w<double, int>, double>) (p => p.A)).GetEnumerator())
+                    foreach (var item in matrix.Items.Select(i => new WeightedValue<double, int>(Scale(i.Y, 0.0, matrix.My - 1, matrix.MinAmp, matrix.MaxAmp), i.Count)).Where(i => i.Value < 0.0).OrderBy(p => p.Value))
                     {
-                        while (enumerator.MoveNext())
-                        {
-                            w<double, int> current = enumerator.Current;
-                            num2 += current.C;
-                            if (num2 >= num1)
-                                return current.A;
-                        }
-
-                        break;
+                        count += item.Weight;
+                        if (count >= target)
+                            return item.Value;
                     }
+
+                    break;
 
                 case Q02CalculationMode.PositiveAbs:
-                    using (IEnumerator<w<double, int>> enumerator = matrix.Items.Select((Func<DevicePdMatrixItem, w<double, int>>) (i => new w<double, int>(Scale(i.Y, 0.0, (double) (matrix.My - 1), matrix.MinAmp, matrix.MaxAmp), i.Count))).Where((Func<w<double, int>, bool>) (i => i.A > 0.0)).OrderByDescending((Func<w<double, int>, double>) (p => p.A)).GetEnumerator())
+                    foreach (var item in matrix.Items.Select(i => new WeightedValue<double, int>(Scale(i.Y, 0.0, matrix.My - 1, matrix.MinAmp, matrix.MaxAmp), i.Count)).Where(i => i.Value > 0.0).OrderByDescending(p => p.Value))
                     {
-                        while (enumerator.MoveNext())
-                        {
-                            w<double, int> current = enumerator.Current;
-                            num2 += current.C;
-                            if (num2 >= num1)
-                                return current.A;
-                        }
-
-                        break;
+                        count += item.Weight;
+                        if (count >= target)
+                            return item.Value;
                     }
+
+                    break;
             }
 
             // When no mode reaches the target count, the result is the floor value: 0 for HF and
@@ -517,33 +495,33 @@ namespace JalvaRel.PdExpert
 
         public static double GetQ02Signed(this IEnumerable<IComplexPulse> data, bool absAmp)
         {
-            IComplexPulse complexPulse = data.FirstOrDefault<IComplexPulse>();
+            IComplexPulse complexPulse = data.FirstOrDefault();
             if (complexPulse != null && complexPulse.Owner is PdChannel<IComplexPulse> owner)
             {
                 if (((IPdDevice) owner.Owner).Attributes.CalculationMode ==
                     PdDeviceAttributes.PDCalculationMode.Window)
                 {
-                    double num = AmpWindowCalculator.CalculateQ02WindowMv(
+                    double q02 = AmpWindowCalculator.CalculateQ02WindowMv(
                                     owner.MeasureLength / ((IPdDevice) owner.Owner).Period * 0.2,
                                     data) / 1000.0;
                     // The window result is unsigned, so its sign is taken from the first pulse
                     // only.
-                    if ((double) complexPulse.ActualAmplitude > 0.0)
-                        return num;
-                    return num * -1.0;
+                    if (complexPulse.ActualAmplitude > 0.0)
+                        return q02;
+                    return q02 * -1.0;
                 }
 
                 IComplexPulse[] array = data
-                    .OrderBy<IComplexPulse, double>(
-                        (Func<IComplexPulse, double>) (i => !absAmp
-                            ? (double) i.ActualAmplitude
-                            : Math.Abs(i.ActualAmplitude)))
-                    .ToArray<IComplexPulse>();
+                    .OrderBy(
+                        i => !absAmp
+                            ? i.ActualAmplitude
+                            : Math.Abs(i.ActualAmplitude))
+                    .ToArray();
                 int len = (int) Math.Round(owner.MeasureLength / ((IPdDevice) owner.Owner).Period * 0.2,
                     0);
                 if (QF(ref len, array.Length))
                     return 0.0;
-                return (double) array[array.Length - len].ActualAmplitude;
+                return array[array.Length - len].ActualAmplitude;
             }
 
             return 0.0;
@@ -555,17 +533,17 @@ namespace JalvaRel.PdExpert
         /// </summary>
         public static bool IsHF(this IEnumerable<IComplexPulse> pulses)
         {
-            if (!pulses.Any<IComplexPulse>())
+            if (!pulses.Any())
             {
                 return true;
             }
 
-            if (pulses.First<IComplexPulse>().Owner == null)
+            if (pulses.First().Owner == null)
             {
                 return true;
             }
         
-            return pulses.First<IComplexPulse>().Owner.IsHF;
+            return pulses.First().Owner.IsHF;
         }
 
         public static double Power(this IEnumerable<IComplexPulse> pulses)
@@ -627,9 +605,9 @@ namespace JalvaRel.PdExpert
         {
             // Filtering runs in parallel with PLINQ, so the result order may not match the source
             // order.
-            return source.AsParallel<IComplexPulse>()
-                        .Where<IComplexPulse>((Func<IComplexPulse, bool>) (p => p.CanUsePulse()))
-                .ToArray<IComplexPulse>();
+            return source.AsParallel()
+                        .Where(p => p.CanUsePulse())
+                .ToArray();
         }
 
         /// <summary>
@@ -639,37 +617,37 @@ namespace JalvaRel.PdExpert
         /// sum never crosses, including for empty input.
         /// </summary>
         private static double GetCenter(this IEnumerable<IComplexPulse> orderedPulses, double halfTotal,
-            PdExpertExtensions.CelterType type, out double actual)
+            CelterType type, out double actual)
         {
             actual = 0.0;
-            IComplexPulse pulse1 = (IComplexPulse) null;
+            IComplexPulse previous = null;
             double ampSum = 0.0;
-            foreach (IComplexPulse pulse2 in orderedPulses)
+            foreach (IComplexPulse pulse in orderedPulses)
             {
-                ampSum += pulse2.PwrAbs();
+                ampSum += pulse.PwrAbs();
                 // Intensity is recomputed for the running sum so that it can be compared with
                 // halfTotal, which was computed the same way through GetPdi.
-                if (pulse2.Owner.GetPdi(ampSum) > halfTotal)
+                if (pulse.Owner.GetPdi(ampSum) > halfTotal)
                 {
                     switch (type)
                     {
-                        case PdExpertExtensions.CelterType.Amp:
-                            actual = pulse2.ActualAmplitude;
-                            if (pulse1 == null)
-                                return Math.Abs(pulse2.AmpVolts());
-                            return (Math.Abs(pulse2.AmpVolts()) +
-                                    Math.Abs(pulse1.AmpVolts())) / 2.0;
-                        case PdExpertExtensions.CelterType.Phase:
-                            actual = pulse2.Phase;
-                            if (pulse1 == null)
-                                return pulse2.Phase;
-                            return ((pulse2.Phase + pulse1.Phase + (pulse1.Phase > pulse2.Phase ? 360.0 : 0.0)) / 2.0) % 360.0;
+                        case CelterType.Amp:
+                            actual = pulse.ActualAmplitude;
+                            if (previous == null)
+                                return Math.Abs(pulse.AmpVolts());
+                            return (Math.Abs(pulse.AmpVolts()) +
+                                    Math.Abs(previous.AmpVolts())) / 2.0;
+                        case CelterType.Phase:
+                            actual = pulse.Phase;
+                            if (previous == null)
+                                return pulse.Phase;
+                            return ((pulse.Phase + previous.Phase + (previous.Phase > pulse.Phase ? 360.0 : 0.0)) / 2.0) % 360.0;
                         default:
                             return 0.0;
                     }
                 }
 
-                pulse1 = pulse2;
+                previous = pulse;
             }
 
             return 0.0;
@@ -680,7 +658,7 @@ namespace JalvaRel.PdExpert
             IPdChannel<IComplexPulse> owner = pulses.GetOwner();
             if (owner != null && owner.IsHF)
             {
-                return (double) owner.Sens;
+                return owner.Sens;
             }
 
             return 1.0;
@@ -692,14 +670,14 @@ namespace JalvaRel.PdExpert
         /// </summary>
         private static double Scale(double value, double min, double max, double minScale, double maxScale)
         {
-            double num = minScale + (value - min) / (max - min) * (maxScale - minScale);
-            if (double.IsNaN(num) || double.IsInfinity(num))
+            double scaled = minScale + (value - min) / (max - min) * (maxScale - minScale);
+            if (double.IsNaN(scaled) || double.IsInfinity(scaled))
                 return minScale;
-            if (num < minScale)
+            if (scaled < minScale)
                 return minScale;
-            if (num > maxScale)
+            if (scaled > maxScale)
                 return maxScale;
-            return num;
+            return scaled;
         }
         
     }
