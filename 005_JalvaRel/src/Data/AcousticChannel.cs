@@ -136,15 +136,15 @@ namespace JalvaRel.Data
         {
             var bag = new ConcurrentBag<IAcousticPoint>();
 
-            var chanksOnEachSide = Math.Max(1, values.Count / 8);
+            var chunkSize = Math.Max(1, values.Count / 8);
             var from = 0; // make some chanks, for parallel calculate
             var chanks = new List<Tuple<int, int>>();
-            var to = chanksOnEachSide;
+            var to = chunkSize;
             while (to < values.Count)
             {
                 chanks.Add(new Tuple<int, int>(from, to));
                 from = to;
-                to += chanksOnEachSide;
+                to += chunkSize;
             }
 
             if (from < values.Count)

@@ -32,25 +32,25 @@ namespace JalvaRel.Data
         /// </summary>
         public static List<JalvaRel.Data.CommonDataModel.DeviceMeasurement.Block> GetBlocks(byte[] data)
         {
-            var d = SevenZipHelper.Decompress(data);
+            var decompressed = SevenZipHelper.Decompress(data);
             var result = new List<JalvaRel.Data.CommonDataModel.DeviceMeasurement.Block>();
-            using (MemoryStream stream2 = new MemoryStream(d))
+            using (MemoryStream stream = new MemoryStream(decompressed))
             {
-                stream2.Position = 0;
+                stream.Position = 0;
                 byte[] bytes = new byte[4];
-                while (stream2.Position < stream2.Length)
+                while (stream.Position < stream.Length)
                 {
-                    stream2.Read(bytes, 0, bytes.Length);
+                    stream.Read(bytes, 0, bytes.Length);
                     var block = new JalvaRel.Data.CommonDataModel.DeviceMeasurement.Block()
                     {
                         IsArchived = false,
                         Type = BitConverter.ToInt32(bytes, 0)
                     };
-                    stream2.Read(bytes, 0, bytes.Length);
-                    int num = BitConverter.ToInt32(bytes, 0);
-                    byte[] array = new byte[num];
-                    stream2.Read(array, 0, num);
-                    block.Data = array;
+                    stream.Read(bytes, 0, bytes.Length);
+                    int length = BitConverter.ToInt32(bytes, 0);
+                    byte[] payload = new byte[length];
+                    stream.Read(payload, 0, length);
+                    block.Data = payload;
                     result.Add(block);
                 }
             }
@@ -72,10 +72,10 @@ namespace JalvaRel.Data
                     var data = dataSelector(item);
                     if(compressedSelector(item))
                         data = DecompressDeflateStream(data);
-                    int num = numberSelector(item);
+                    int type = numberSelector(item);
                     lock (memoryStream)
                     {
-                        memoryStream.Write(BitConverter.GetBytes(num), 0, 4);
+                        memoryStream.Write(BitConverter.GetBytes(type), 0, 4);
                         memoryStream.Write(BitConverter.GetBytes(data.Length), 0, 4);
                         memoryStream.Write(data, 0, data.Length);
                     }

@@ -90,11 +90,11 @@ namespace JalvaRel.Data
                 {
                     if (Matrix[i, j] > 0)
                     {
-                        var x = Scale(i, 0, (float)(nx - 1), MinX, MaxX);
-                        var y = Scale(j, 0, (float)(ny - 1), MinY, MaxY);
+                        var x = Scale(i, 0, nx - 1, MinX, MaxX);
+                        var y = Scale(j, 0, ny - 1, MinY, MaxY);
 
-                        var newX = (int)Math.Round(Scale(x, newMinX, newMaxX, 0, (float)(nx - 1)));
-                        var newY = (int)Math.Round(Scale(y, newMinY, newMaxY, 0, (float)(ny - 1)));
+                        var newX = (int)Math.Round(Scale(x, newMinX, newMaxX, 0, nx - 1));
+                        var newY = (int)Math.Round(Scale(y, newMinY, newMaxY, 0, ny - 1));
 
                         newMatrix[newX, newY] += Matrix[i, j];
                     }

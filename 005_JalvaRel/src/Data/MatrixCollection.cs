@@ -82,8 +82,8 @@ namespace JalvaRel.Data
                     {
                         // The old range is kept because the existing rows were binned against it.
                         // They must be re-binned after MinAmp and MaxAmp widen.
-                        var mBefore = a.MinAmp;
-                        var maBefore = a.MaxAmp;
+                        var minAmpBefore = a.MinAmp;
+                        var maxAmpBefore = a.MaxAmp;
                         a.Amplitude = Math.Max(a.Amplitude, matrix.Item2.Amplitude);
                         a.Energy = a.Energy + matrix.Item2.Energy;
                         a.MeasurementLenght += matrix.Item2.MeasurementLenght; //Суммируются, т.к. приняты порознь
@@ -100,7 +100,7 @@ namespace JalvaRel.Data
                                 // the merged range. For example, with My = 10 and an old range of
                                 // 0..90, row 9 maps to 90. In a new range of 0..180 that gives
                                 // 4.5, which Math.Round rounds to even, so row 4.
-                                var y = (int)Math.Round(Scale(Scale(i.Y, 0, (a.My - 1), mBefore, maBefore), a.MinAmp, a.MaxAmp, 0, (a.My - 1)));
+                                var y = (int)Math.Round(Scale(Scale(i.Y, 0, (a.My - 1), minAmpBefore, maxAmpBefore), a.MinAmp, a.MaxAmp, 0, (a.My - 1)));
 
                                 // An X outside 0..Mx-1 throws, which ends the merge in the catch.
                                 ranges[i.X, y] += i.Count;

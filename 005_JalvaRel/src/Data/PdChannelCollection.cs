@@ -216,11 +216,11 @@ public sealed class PdChannelCollection<T> : Dictionary<Int32, PdChannel<T>>, IP
                 target.MeasureLength += i.MeasureLength;
                 // This cast succeeds only when T is exactly IComplexPulse. Otherwise the moved
                 // pulses keep their previous owner.
-                PdChannel<IComplexPulse> sourceChan = target as PdChannel<IComplexPulse>;
-                if (sourceChan != null)
+                PdChannel<IComplexPulse> targetChan = target as PdChannel<IComplexPulse>;
+                if (targetChan != null)
                     foreach(var pulse in i.OfType<IComplexPulse>())
 					{
-                        pulse.Owner = sourceChan;
+                        pulse.Owner = targetChan;
 					}
 
                 target.AddRange(i);

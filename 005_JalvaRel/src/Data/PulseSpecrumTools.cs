@@ -93,7 +93,7 @@ namespace JalvaRel.Data
             // The DC bin is zeroed. Bins under 0.2 MHz are left out of scaling and the peak
             // search.
             source[0] = 0;
-            double maxMHz = 0;
+            double maxMagnitude = 0;
             double maxFreq = 0;
             for (int i = 1; i < source.Length; i++)
             {
@@ -105,9 +105,9 @@ namespace JalvaRel.Data
                 source[i] = y[i].Magnitude * model.AmpFactor * 2 * 1.97;
                 // The peak is searched only below half the length, because a real input's upper
                 // half mirrors the lower. MaxMHZ is returned in MHz.
-                if (source[i] > maxMHz && i < source.Length / 2)
+                if (source[i] > maxMagnitude && i < source.Length / 2)
                 {
-                    maxMHz = source[i];
+                    maxMagnitude = source[i];
                     maxFreq = i * Dv;
                 }
             }

@@ -122,12 +122,12 @@ namespace JalvaRel.Data
                     min = pulse.ActualTimeOfArrival - distance;
                     max = pulse.ActualTimeOfArrival + distance;
 
-                    foreach (var time in Find(lookup, min, max))
+                    foreach (var neighbour in Find(lookup, min, max))
                     {
-                        if (time != pulse && !usedTimes.ContainsKey(time.ActualTimeOfArrival))
+                        if (neighbour != pulse && !usedTimes.ContainsKey(neighbour.ActualTimeOfArrival))
                         {
-                            usedTimes.Add(time.ActualTimeOfArrival, time);
-                            group.Relatives.Add(RelativePulseGroup.FromPulse(time));
+                            usedTimes.Add(neighbour.ActualTimeOfArrival, neighbour);
+                            group.Relatives.Add(RelativePulseGroup.FromPulse(neighbour));
                         }
                     }
 

@@ -152,22 +152,22 @@ namespace JalvaRel.Data
                 }
                 var result = new double[length];
                 int index = 0;
-                int i1 = 0;
+                int sampleIndex = 0;
                 // Samples are placed, not added. Gaps between sources stay zero.
                 while (index < deltas.Length)
                 {
-                    if (i1 >= sources[index].Source.Length)
+                    if (sampleIndex >= sources[index].Source.Length)
                     {
-                        i1 = 0;
+                        sampleIndex = 0;
                         index++;
                         continue;
                     }
-                    int s = (int)(deltas[index] + i1);
+                    int s = (int)(deltas[index] + sampleIndex);
                     if (s < length)
                     {
-                        result[s] = sources[index].Source[i1];
+                        result[s] = sources[index].Source[sampleIndex];
                     }
-                    i1++;
+                    sampleIndex++;
                 }
                 return result;
             }

@@ -71,13 +71,13 @@ namespace JalvaRel.Data
                 // Whole X units since XStart, truncated by the int casts; 0 is raised to 1 so
                 // every window holds at least one sample. Each limit below is this count capped,
                 // e.g. 20 gives lim0=3, lim1=10, lim2=20, lim3=20.
-                var tmp_s = (int)XValue - (int)XStart;
-                if (tmp_s == 0) tmp_s = 1;
-                if (tmp_s < MaxLimit0) lim0 = (uint)tmp_s;
+                var elapsed = (int)XValue - (int)XStart;
+                if (elapsed == 0) elapsed = 1;
+                if (elapsed < MaxLimit0) lim0 = (uint)elapsed;
                 else lim0 = MaxLimit0;
-                if (tmp_s < MaxLimit1)
+                if (elapsed < MaxLimit1)
                 {
-                    lim1 = (uint)tmp_s;
+                    lim1 = (uint)elapsed;
                     fl10 = 0;
                 }
                 else
@@ -104,9 +104,9 @@ namespace JalvaRel.Data
                         skp10_curr = 0;
                     }
                 }
-                if (tmp_s < MaxLimit2) lim2 = (uint)tmp_s;
+                if (elapsed < MaxLimit2) lim2 = (uint)elapsed;
                 else lim2 = MaxLimit2;
-                if (tmp_s < MaxLimit3) lim3 = (uint)tmp_s;
+                if (elapsed < MaxLimit3) lim3 = (uint)elapsed;
                 else lim3 = MaxLimit3;
                 if (cnt365 != 0)
                 {

@@ -263,9 +263,9 @@ namespace JalvaRel.Data
         public static void SetNameByUnitKey(this IEnumerable<AbstractValueListGroup> source, CommonUnits units, int phase, string name)
         {
             // This applies to matching series in every group, not just the first.
-            foreach (var group in source.SelectMany(g => g.Children).Where(e => e.UnitKey == (int) units && e.Phase == phase))
+            foreach (var series in source.SelectMany(g => g.Children).Where(e => e.UnitKey == (int) units && e.Phase == phase))
             {
-                group.Name = name;
+                series.Name = name;
             }
         }
 
@@ -278,9 +278,9 @@ namespace JalvaRel.Data
         public static void SetUnitsNyUnitKey(this IEnumerable<AbstractValueListGroup> source, CommonUnits units, string name)
         {
             // Sets the units for every phase of that unit key in every group.
-            foreach (var group in source.SelectMany(g => g.Children).Where(e => e.UnitKey == (int)units))
+            foreach (var series in source.SelectMany(g => g.Children).Where(e => e.UnitKey == (int)units))
             {
-               group.Units = name;
+               series.Units = name;
             }
         }
 

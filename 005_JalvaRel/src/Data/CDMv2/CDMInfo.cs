@@ -420,9 +420,9 @@ namespace JalvaRel.Data.CDMv2
         #endregion
 
         /// <summary>
-        /// Four entries of stDefect at 20 bytes each take 80 bytes. This matches Consts.MaxDefects.
+        /// Four (Consts.MaxDefects) entries of stDefect at 20 bytes each take 80 bytes.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxDefects)]
         public stDefect[] Defect;
 
         /// <summary>

@@ -21,13 +21,13 @@ namespace JalvaRel.Data.CDMv2
         /// </summary>
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)] public byte[] modbus_addr;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)] public byte[] ModBusProtocol;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)] public sam_usart_opt_t[] usart_settings;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.BOARD_USART_CNT)] public sam_usart_opt_t[] usart_settings;
         public byte ScheduleType;
         public stMeasurementsInfo dTime;
         /// <summary>
         /// Exactly 50 schedule entries are marshalled whatever number is actually in use.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 50)] public stMeasurementsInfo[] MeasurementsInfo;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxMeasurementsPerDay)] public stMeasurementsInfo[] MeasurementsInfo;
         public byte RelayMode;
         public ushort TimeOfRelayAlarm;
         public byte OutTime;

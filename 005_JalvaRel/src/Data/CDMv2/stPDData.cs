@@ -23,8 +23,8 @@ namespace JalvaRel.Data.CDMv2
         public uint SumPRPDLen;
         public ushort SourceType;
         public uint SourceLen;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)] public ushort[] PSpeed;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)] public ushort[] PJump;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxSpeedLimit)] public ushort[] PSpeed;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxSpeedLimit)] public ushort[] PJump;
         public ushort PhaseShift;
         public ushort ADCFreq;
         public ushort TriggerFreq;
@@ -34,7 +34,7 @@ namespace JalvaRel.Data.CDMv2
         /// Exactly 45 per-channel entries are marshalled; the array must be allocated with that
         /// length.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 45)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaximumPDChannels)]
         public stChannelPDParam[] PDTableParam;
 
         public uint PDWaveLen;

@@ -8,7 +8,7 @@ namespace JalvaRel.Data.CDMv2
     [StructLayout(LayoutKind.Sequential, Pack = 4, CharSet = CharSet.Ansi)]
     public struct stPDFilterSetup
     {
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)] public uint[] FilterParam;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)] public float[] FilterParamAdd;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxFilterLevels)] public uint[] FilterParam;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxFilterLevelsAdd)] public float[] FilterParamAdd;
     }
 }

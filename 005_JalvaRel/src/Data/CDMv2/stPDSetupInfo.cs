@@ -28,17 +28,17 @@ namespace JalvaRel.Data.CDMv2
         public ushort WatchFunctionEnabled;
         public ushort WatchFunctionTriger;
         public ushort WatchFunctionSec;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)] public ushort[] PSpeed;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)] public ushort[] PJump;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxSpeedLimit)] public ushort[] PSpeed;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxSpeedLimit)] public ushort[] PJump;
         public ushort CalcSpeedStackSize;
         /// <summary>
         /// 45 inline channel records make up most of the record; changing stChannelSetupInfo scales
         /// this by 45.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 45)] public stChannelSetupInfo[] ChannelSetup;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaximumPDChannels)] public stChannelSetupInfo[] ChannelSetup;
         public stCDMFilterSetup Filters;
         public stTDRParameters TDRInfo;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)] public ushort[] ADCPDChannelsNullLIne;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxADCPDChannels)] public ushort[] ADCPDChannelsNullLIne;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)] public ushort[] PhShifts;
         public ushort DoCalcPowerShift;
         public stPIDSettings PIDSettings;

@@ -9,7 +9,7 @@ namespace JalvaRel.Data.CDMv2
     public struct stScheme
     {
         public ushort ElementCount;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 80)] public stElement[] Elements;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxSchemeElements)] public stElement[] Elements;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 14)] public byte[] reserv;
     }
 }

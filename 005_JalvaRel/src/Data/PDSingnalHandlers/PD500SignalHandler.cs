@@ -195,7 +195,7 @@ namespace JalvaRel.Data.PDSingnalHandlers
                 var channelIndex = GetChannelNumber(item);
                 // ScaleBase is at most -80: a header Min of -60 gives -80, and -95 gives -95. The
                 // switch below resets it to 0 for every type except UHF and unlisted ones.
-                var channel = new PdChannel<IComplexPulse>((int)channelIndex, chCollection)
+                var channel = new PdChannel<IComplexPulse>(channelIndex, chCollection)
                 {
                     IsEnabled = true,
                     IsHF = false,
@@ -394,7 +394,7 @@ namespace JalvaRel.Data.PDSingnalHandlers
                     RatedVoltage = 110,
                     Freq = item.Header.Freq,
                     IsEnabled = true,
-                    Channel = (int)channelIndex,
+                    Channel = channelIndex,
                     MeasurementLenght = Math.Round(item.Header.Duration)
                 };
 

@@ -35,15 +35,15 @@ namespace JalvaRel.Data.PDSingnalHandlers
                 var initial = setup.Deserialize<stSetup>();
                 var inf = header.Deserialize<stParameters>();
                 // Enabled flags go into 16 slots; more than 16 flags make CopyTo throw.
-                var m_isCh = new bool[16];
-                inf.PDParameters.IsEnabled.CopyTo(m_isCh, 0);
+                var enabled = new bool[16];
+                inf.PDParameters.IsEnabled.CopyTo(enabled, 0);
                 // Stored values are scaled: PDI_t and PSpeed[1] by 1/100, PDI by 1/10.
                 var pdiTrend = inf.PDParameters.Param.Select(p => p.PDI_t / 100.0).ToArray();
                 var msTrend = initial.PDSetupInfo.PSpeed[1] / 100.0;
                 var pdiJump = new ushort[15];
                 var q02 = inf.PDParameters.Param.Select(p => p.Q02mV).ToArray();
                 var energy = inf.PDParameters.Param.Select(p => p.PDI / 10.0).ToArray();
-                var setupInfo = new PdSetupInfo(m_isCh, pdiTrend, msTrend, pdiJump, q02, energy);
+                var setupInfo = new PdSetupInfo(enabled, pdiTrend, msTrend, pdiJump, q02, energy);
                 for (var i = 0; i < setupInfo.Q02.Length; i++)
                 {
                     // Q02mV times channel sensitivity over 1000, so 200 with a sensitivity of 50

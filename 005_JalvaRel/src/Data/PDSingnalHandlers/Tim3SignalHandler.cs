@@ -25,11 +25,11 @@ namespace JalvaRel.Data.PDSingnalHandlers
 
                 // There are 16 fixed slots; CopyTo throws if IsEnabled is longer, and a shorter
                 // array leaves the remaining slots false.
-                bool[] iE = new bool[16];
+                bool[] enabled = new bool[16];
 
-                pm.PDParameters.IsEnabled.CopyTo(iE, 0);
+                pm.PDParameters.IsEnabled.CopyTo(enabled, 0);
 
-                var result = new PdSetupInfo(iE,
+                var result = new PdSetupInfo(enabled,
                     pm.PDParameters.Param.Select(p => p.PDI_t/100.0).ToArray(),
                     pm.PDParameters.PSpeed[1]/100.0,
                     new ushort[16],

@@ -16,14 +16,14 @@ namespace JalvaRel.Data.PdFilter
         /// </summary>
         public static FilterChannelRelationCollection Default(int channelNumber)
         {
-            var factory = new FilterChannelRelationCollection();
+            var result = new FilterChannelRelationCollection();
 
             for (int i = 0; i < channelNumber; i++)
             {
-                factory._items.Add(FilterChannelRelation.Default(channelNumber, i));
+                result._items.Add(FilterChannelRelation.Default(channelNumber, i));
             }
 
-            return factory;
+            return result;
         }
     }
 
@@ -40,17 +40,17 @@ namespace JalvaRel.Data.PdFilter
         /// </summary>
         public static FilterChannelRelation Default(int channelNumber, int source)
         {
-            var factory = new FilterChannelRelation
+            var result = new FilterChannelRelation
             {
                 SourceChannel = source
             };
 
             for (int i = 0; i < channelNumber; i++)
             {
-                factory._relations.Add(new ChannelRelation { Channel = i });
+                result._relations.Add(new ChannelRelation { Channel = i });
             }
 
-            return factory;
+            return result;
         }
 
         /// <summary>

@@ -20,9 +20,9 @@ namespace JalvaRel.Data.R2200
         public byte MaxPDIChannel;
         public byte MaxQ02Channel;
         public float Frequency;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxSpeedLimit)]
         public ushort[] PSpeed;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxSpeedLimit)]
         public ushort[] PJump;
         public byte State;
         public float ZoneWidth;
@@ -40,7 +40,7 @@ namespace JalvaRel.Data.R2200
         /// Marshalling requires exactly nine entries here; a null or shorter array fails to
         /// marshal.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 9)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxPDChannels)]
         public stChPDParameters[] Param;
     }
 }

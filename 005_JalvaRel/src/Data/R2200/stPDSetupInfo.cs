@@ -9,7 +9,7 @@ namespace JalvaRel.Data.R2200
     [StructLayout(LayoutKind.Sequential, Pack = 4)]
     public struct stPDSetupInfo
     {
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 9)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxPDChannels)]
         public stChannelSetupInfo[] ChannelSetup;
     }
 }

@@ -213,8 +213,8 @@ namespace JalvaRel.Data.RFM
         {
           if (element.Meters < defect || element.Meters > lenght) continue;
           var t = element.Meters == lenght ? RfmModelResultType.End : RfmModelResultType.MultipleType;
-          var jt = element.Type;
-          if (jt == JointType.Middle || jt == JointType.Termination || jt == JointType.Useful)
+          var jointType = element.Type;
+          if (jointType == JointType.Middle || jointType == JointType.Termination || jointType == JointType.Useful)
             t = RfmModelResultType.MultipleType;
           // Reduces to 2 × (element − defect) × ns/m. Example: lenght 100, defect 40 and 5 ns/m
           // put the end at 600 ns.
@@ -255,14 +255,14 @@ namespace JalvaRel.Data.RFM
       // 10 % of the one-way time, at least 100 ns, and at least 2000 ns below 1 MHz.
       var farEndDelta = Math.Max(doublesize / 2 * 0.1, 100);
       if (freqMhz < 1) farEndDelta = Math.Max(farEndDelta, 2000);
-      var ded = filtered.OrderBy(d => Math.Abs(d.Delay - doublesize))
+      var endReflection = filtered.OrderBy(d => Math.Abs(d.Delay - doublesize))
         .FirstOrDefault(d => Math.Abs(d.Delay - doublesize) < farEndDelta);
       // Edits the caller's pulse object in place.
-      if ((ded != null) & preferFarEnd)
+      if ((endReflection != null) & preferFarEnd)
       {
-        if (ded.Delay > doublesize) ded.Delay = doublesize;
-        ded.Amp = Math.Max(0.15, ded.Amp);
-        ded.MarkedAsEndReflection = true;
+        if (endReflection.Delay > doublesize) endReflection.Delay = doublesize;
+        endReflection.Amp = Math.Max(0.15, endReflection.Amp);
+        endReflection.MarkedAsEndReflection = true;
       }
 
       var aMaxValid = double.MinValue;
@@ -291,9 +291,9 @@ namespace JalvaRel.Data.RFM
           }
         }
 
-        var od = delays.Where(i => i.Delay.Delay != 0);
+        var nonZero = delays.Where(i => i.Delay.Delay != 0);
         var maxAmp = 0.0;
-        if (od.Any()) maxAmp = od.Max(n => n.Delay.Amp);
+        if (nonZero.Any()) maxAmp = nonZero.Max(n => n.Delay.Amp);
         if (delays.Count > 0)
           bag.Add(new DelayGroup(delays, maxAmp, m2 / 3.0) );
       });
@@ -377,23 +377,23 @@ namespace JalvaRel.Data.RFM
       }
       var outOrder = 0.0;
      bool absOffset = true;
-      foreach (var amp in candidate.Delays.Where(d => d.Difference < 125)
+      foreach (var delayGroup in candidate.Delays.Where(d => d.Difference < 125)
         .GroupBy(i => i.Delay))
       {
-        var dif = amp.Average(g => g.Difference);
-        var ampavg = Scale(amp.Average(g => g.Delay.Amp), 0, 1, 1, 3);
+        var dif = delayGroup.Average(g => g.Difference);
+        var ampavg = Scale(delayGroup.Average(g => g.Delay.Amp), 0, 1, 1, 3);
         dif = Scale(dif, 0, 125, 1, 1.2);
         var order = ampavg / dif;
-        var mltp = amp.FirstOrDefault(g => g.VitrualPulseDelay.Type == RfmModelResultType.MultipleType);
-        if (mltp != null)
+        var multiple = delayGroup.FirstOrDefault(g => g.VitrualPulseDelay.Type == RfmModelResultType.MultipleType);
+        if (multiple != null)
         {
-          var axm = 0.5 - Scale(mltp.VitrualPulseDelay.Defect, 0, len, 0, 0.5);
+          var axm = 0.5 - Scale(multiple.VitrualPulseDelay.Defect, 0, len, 0, 0.5);
           order *= (2 + axm);
         }
-        else if (amp.Any(g => g.VitrualPulseDelay.Type == RfmModelResultType.End))
+        else if (delayGroup.Any(g => g.VitrualPulseDelay.Type == RfmModelResultType.End))
           order *= 2;
-        if (amp.Any( g => g.Delay.Delay > 0 )) absOffset = false;
-        order *= amp.Count();
+        if (delayGroup.Any( g => g.Delay.Delay > 0 )) absOffset = false;
+        order *= delayGroup.Count();
         outOrder += order;
       }
       if (absOffset) outOrder = 0;

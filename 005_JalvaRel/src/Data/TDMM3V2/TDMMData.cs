@@ -89,7 +89,7 @@ namespace JalvaRel.Data.TDMM3V2
         {
             get
             {
-                return (float) Math.Round((double) (this._KT_Warning_Level * 0.002f), 5);
+                return (float) Math.Round(this._KT_Warning_Level * 0.002f, 5);
             }
             set
             {
@@ -153,7 +153,7 @@ namespace JalvaRel.Data.TDMM3V2
         {
             get
             {
-                return (float) Math.Round((double) (this._Trend_Warning_Level * 0.2f), 2);
+                return (float) Math.Round(this._Trend_Warning_Level * 0.2f, 2);
             }
             set
             {

@@ -6,9 +6,8 @@ namespace JalvaRel.Data.TDMM4PDv3
     #region Константы
 
     /// <summary>
-    /// The array sizes in the records below are written as literals in SizeConst rather than taken
-    /// from these constants; when a constant changes, every matching SizeConst has to be edited by
-    /// hand or the marshaled layout will no longer agree.
+    /// The records below size their channel, filter, defect and similar arrays from these
+    /// constants, so changing one changes the marshaled layout.
     /// </summary>
     internal static class Consts
     {
@@ -259,13 +258,13 @@ namespace JalvaRel.Data.TDMM4PDv3
         /// Forty-five entries, matching MaximumPDChannels; each stChPDFilterSetup is 20 bytes, so
         /// this array is 900 bytes inline.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 45)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaximumPDChannels)]
         public stChPDFilterSetup[] Filters;
         /// <summary>
         /// Sixteen entries, matching MaxFilters; each stPDFilterSetup is 6 × 4 + 2 × 4 = 32 bytes,
         /// so 512 bytes inline.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxFilters)]
         public stPDFilterSetup[] FilterParams;
     }
 
@@ -315,13 +314,13 @@ namespace JalvaRel.Data.TDMM4PDv3
         /// <summary>
         /// Five entries, matching FiltersSources; 10 bytes inline.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 5)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.FiltersSources)]
         public UInt16[] Sources;
         /// <summary>
         /// Five entries paired index by index with Sources; 10 bytes, making the struct 20 bytes
         /// with no padding.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 5)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.FiltersSources)]
         public UInt16[] EnabledFilters;
     }
 
@@ -466,7 +465,7 @@ namespace JalvaRel.Data.TDMM4PDv3
         /// Four entries, matching MaxDefects; each stDefect of this generation is 4 × 2 + 4 = 12
         /// bytes, so 48 bytes inline.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxDefects)]
         public stDefect[] Defect;
         /// <summary>
         /// Ареус1. Резервное поле.
@@ -711,7 +710,7 @@ namespace JalvaRel.Data.TDMM4PDv3
         /// <summary>
         /// Массив времён для однодневного запуска.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 50)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxMeasurementsPerDay)]
         public stMeasurementsInfo[] MeasurementsInfo;
         /// <summary>
         /// Режим аварийного срабатывания реле.
@@ -951,7 +950,7 @@ namespace JalvaRel.Data.TDMM4PDv3
         /// <summary>
         /// Параметры каждого канала.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 45)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaximumPDChannels)]
         public stChannelPDParam[] PDTableParam;
         /// <summary>
         /// Длина осциллограммы.
@@ -1000,12 +999,12 @@ namespace JalvaRel.Data.TDMM4PDv3
         /// <summary>
         /// Параметры.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxFilterLevels)]
         public UInt32[] FilterParam;
         /// <summary>
         /// Дополнительные параметры.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxFilterLevelsAdd)]
         public float[] FilterParamAdd;
     }
 
@@ -1087,12 +1086,12 @@ namespace JalvaRel.Data.TDMM4PDv3
         /// <summary>
         /// Плюс скорость.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxSpeedLimit)]
         public UInt16[] PSpeed;
         /// <summary>
         /// Минус скорость
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxSpeedLimit)]
         public UInt16[] PJump;
         /// <summary>
         /// Размер стека для вычисления скорости распространения ЧР.
@@ -1101,7 +1100,7 @@ namespace JalvaRel.Data.TDMM4PDv3
         /// <summary>
         /// Канальная информация.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 45)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaximumPDChannels)]
         public stChannelSetupInfo[] ChannelSetup;
         /// <summary>
         /// Настройки фильтров.
@@ -1114,7 +1113,7 @@ namespace JalvaRel.Data.TDMM4PDv3
         /// <summary>
         /// Порог нулевой линии.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxADCPDChannels)]
         public UInt16[] ADCPDChannelsNullLIne;
         /// <summary>
         /// Ареус2. Скорость вращения фазового преобразователя.
@@ -1225,7 +1224,7 @@ namespace JalvaRel.Data.TDMM4PDv3
         /// Электрическая схема (набор простейших электрических элементов).
         /// Типы 101,102, 106 - имелись в наличии в разработанной ранее программе (все остальные - новые). 
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 80)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxSchemeElements)]
         public stElement[] Elements;
         /// <summary>
         /// Резерв.

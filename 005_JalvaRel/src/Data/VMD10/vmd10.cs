@@ -177,9 +177,9 @@ StructLayout(LayoutKind.Sequential, Pack = 4)]
 		private UInt32 _pDWaveLen;
 		private byte _maxPDIChannel;    //канал с максимальным значением ЧР тока 
 		private byte _maxQ02Channel;  //канал с максимальным значением кажущегося заряда 
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst = GlobalConstants.MaxSpeedLimit)]
 		private UInt16[] _pSpeed;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst = GlobalConstants.MaxSpeedLimit)]
 		private UInt16[] _pJump;
 		private UInt16 _phaseShift;       // сдвиг фаз напряжения двух измер. таров.  (0 ... 360); градусы
 		private double _startRead1;
@@ -187,9 +187,9 @@ StructLayout(LayoutKind.Sequential, Pack = 4)]
 		private double _startRead2;
 		private double _stopRead2;
 		private UInt32 _realStartTime;   //задает время старта для опроса байтов ЧР по всем запрошенным каналам в 10 усек
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst = GlobalConstants.MaxFilters)]
 		private stPDFilterSetup[] _filters;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst = GlobalConstants.MaxPDChannels)]
 		private stChPDParameters[] _param;
 		private UInt16 _defaultHFTrigger;
 		private Int16 _defaultUHFTrigger;
@@ -1010,7 +1010,7 @@ StructLayout(LayoutKind.Sequential, Pack = 4)]
 				// Decoding uses Encoding.Default, which depends on the runtime. A null array
 				// throws.
 				int Len = 0; for (; Len < _name.Length; Len++) if (_name[Len] == 0) break;
-				return Encoding.Default.GetString(_name, 0, Len).ToString();
+				return Encoding.Default.GetString(_name, 0, Len);
 			}
 		}
 	};

@@ -19,7 +19,7 @@ namespace JalvaRel.Data.TDM.Config
         /// The array must contain exactly MaxMeasurementsPerDay (50) entries of 2 bytes each, 100
         /// bytes in all.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int) StructConstants.MaxMeasurementsPerDay)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = StructConstants.MaxMeasurementsPerDay)]
         public stMeasurementsInfo[] MeasurementsInfo;
 
         public uint DisplayFlag;

@@ -53,10 +53,9 @@ namespace JalvaRel.Data.TDM.Config
         public uint[] PDSource; //0-HF, 1-UHF
 
         /// <summary>
-        /// Must hold exactly 16 filter setups, the same count as MaxFilters, though the size is
-        /// written as a literal.
+        /// Must hold exactly MaxFilters (16) filter setups.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = StructConstants.MaxFilters)]
         public stPDFilterSetup[] Filters;
         public stParamDiagFiltr FiltrInfo; // Параметры диаграммного фильтра
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
