@@ -155,13 +155,13 @@ namespace Classification
 
         public TrainingResult Training(ClassifierSettings currentSettings, IEnumerable<ClassInfo> result, ref bool abort, Action<double> errorInvoker, double eps)
         {
-            TrainingResult settings = new TrainingResult();
+            TrainingResult trainingResult = new TrainingResult();
 
             // The sequence is enumerated several times, so it should be a stable collection.
-            int fq = result.Count();
-            double[][] inputs = new double[fq][];
-            int[] outputs = new int[fq];
-            int всего = 0;
+            int sampleCount = result.Count();
+            double[][] inputs = new double[sampleCount][];
+            int[] outputs = new int[sampleCount];
+            int sampleIndex = 0;
 
             Dictionary<string, int> classMapping = new Dictionary<string, int>();
             int k = 0;
@@ -173,7 +173,7 @@ namespace Classification
                 k++;
             }
 
-            settings.Settings.ClassNameMappings.AddRange(classMapping.Select(m => new ClassMapping { Class = m.Value, Name = m.Key }));
+            trainingResult.Settings.ClassNameMappings.AddRange(classMapping.Select(m => new ClassMapping { Class = m.Value, Name = m.Key }));
 
             // Grouping reorders samples by class; inputs and outputs stay aligned because both use
             // the same counter.
@@ -186,9 +186,9 @@ namespace Classification
                     classMapping.TryGetValue(measure.ClassName, out index);
 
 
-                    inputs[всего] = measure.Features;
-                    outputs[всего] = index;
-                    всего++;
+                    inputs[sampleIndex] = measure.Features;
+                    outputs[sampleIndex] = index;
+                    sampleIndex++;
                     i++;
                 }
             }
@@ -245,12 +245,12 @@ namespace Classification
             using (var ms = new MemoryStream())
             {
                 network.Save(ms);
-                settings.Settings.Processor = ms.ToArray();
-                settings.Settings.ProcessorType = network.GetType().FullName;
+                trainingResult.Settings.Processor = ms.ToArray();
+                trainingResult.Settings.ProcessorType = network.GetType().FullName;
                
             }
 
-            return settings;
+            return trainingResult;
         }
 
         protected virtual IActivationFunction GetActivationFunction()

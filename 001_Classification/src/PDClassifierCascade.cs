@@ -219,7 +219,7 @@ namespace Classification
 
         public TrainingResult Training(ClassifierSettings currentSettings, IEnumerable<ClassInfo> result, ref bool abort, Action<double> errorInvoker, double eps)
         {
-            TrainingResult settings = new TrainingResult();
+            TrainingResult trainingResult = new TrainingResult();
 
             // Global ids follow first appearance of class names; stages use their own
             // ClassMappings ids instead.
@@ -231,17 +231,17 @@ namespace Classification
                 k++;
             }
 
-            settings.Settings.ClassNameMappings.AddRange(classMapping.Select(m => new ClassMapping { Class = m.Value, Name = m.Key }));
+            trainingResult.Settings.ClassNameMappings.AddRange(classMapping.Select(m => new ClassMapping { Class = m.Value, Name = m.Key }));
 
 
-            CascadeSettings _settings = CreateCascadeSettings();
+            CascadeSettings cascadeSettings = CreateCascadeSettings();
             int count = result.Count();
-            Cascade(_settings, result, ref abort, errorInvoker, eps, classMapping, count);
+            Cascade(cascadeSettings, result, ref abort, errorInvoker, eps, classMapping, count);
 
-            settings.Settings.Processor = _settings.Save();
-            settings.Settings.ProcessorType = _settings.GetType().FullName;
+            trainingResult.Settings.Processor = cascadeSettings.Save();
+            trainingResult.Settings.ProcessorType = cascadeSettings.GetType().FullName;
 
-            return settings;
+            return trainingResult;
         }
 
         public void Cascade(CascadeSettings settings, IEnumerable<ClassInfo> allClassInfo, ref bool abort, Action<double> errorInvoker, double eps, Dictionary<string, int> mappings, int samplesCount)
@@ -268,7 +268,7 @@ namespace Classification
             }
             double[][] inputs = new double[samplesCount][];
             int[] outputs = new int[samplesCount];
-            int всего = 0;
+            int sampleIndex = 0;
 
 
             // Samples whose class is not mapped in this stage fall back to the #NOCLASS entry; if
@@ -278,17 +278,17 @@ namespace Classification
             {
                 ClassMapping classMapping;
                 settings.ClassMappings.TryGetValue(item.ClassName, out classMapping);
-                inputs[всего] = FeaturesForClass(item.Features, settings);
+                inputs[sampleIndex] = FeaturesForClass(item.Features, settings);
                 if (classMapping != null)
                 {
-                    outputs[всего] = classMapping.Class;
+                    outputs[sampleIndex] = classMapping.Class;
                 }
                 else
                 {
-                    outputs[всего] = def.Class;
+                    outputs[sampleIndex] = def.Class;
                 }
 
-                всего++;
+                sampleIndex++;
             }
 
             // Throws when the stage received no samples.
@@ -314,7 +314,7 @@ namespace Classification
                 error = teacher.RunEpoch(inputs, outputs2);
                 // Error is normalised before comparing with eps, unlike PDClassifier, which
                 // compares the raw epoch error.
-                error = ((double)error / inputs.Length) * 100;
+                error = (error / inputs.Length) * 100;
 
                 if (errorInvoker != null)
                 {

@@ -16,17 +16,17 @@ namespace Classification
         {
             
         }
-        internal override PDFeatureExtracror.DistributionParameters[] GetDistributions()
+        internal override DistributionParameters[] GetDistributions()
         {
-            return new PDFeatureExtracror.DistributionParameters[]
+            return new DistributionParameters[]
             {
-                 new PDFeatureExtracror.DistributionParameters(){ Type = PDFeatureExtracror.DistributionType.PhaseCount, Selector = GetPhaseCountGraph   },
-                 new PDFeatureExtracror.DistributionParameters(){ Type = PDFeatureExtracror.DistributionType.PhaseEnergy, Selector = GetPhasePowerGraph  },
-                 new PDFeatureExtracror.DistributionParameters(){ Type = PDFeatureExtracror.DistributionType.PhaseAmp, Selector = GetPhaseAmpGraph  }
+                 new DistributionParameters(){ Type = DistributionType.PhaseCount, Selector = GetPhaseCountGraph   },
+                 new DistributionParameters(){ Type = DistributionType.PhaseEnergy, Selector = GetPhasePowerGraph  },
+                 new DistributionParameters(){ Type = DistributionType.PhaseAmp, Selector = GetPhaseAmpGraph  }
             };
         }
 
-        protected override void PostProcesResult(PDFeatureExtracror.FeatureExtractorResult result)
+        protected override void PostProcesResult(FeatureExtractorResult result)
         {
             // Forces GetVector to resample each 16-bin result to CurveCount points.
             result.Curve = true;

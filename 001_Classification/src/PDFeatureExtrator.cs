@@ -483,7 +483,7 @@ namespace Classification
                     result.Add(AvgToMax.Value);
                 result.AddRange(SpectrumVector);
                 int cnt = 10;
-                PDFeatureExtracror pdFeatureExtracror = (PDFeatureExtracror)(extractor as PDFeatureExtracror);
+                PDFeatureExtracror pdFeatureExtracror = extractor as PDFeatureExtracror;
                 if (pdFeatureExtracror != null)
                 {
                     cnt = pdFeatureExtracror.CurveCount;

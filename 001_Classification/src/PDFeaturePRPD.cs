@@ -74,12 +74,12 @@ namespace Classification
                     {
                         if (tm.Matrix[j, i] != 0)
                         {
-                            int ny = (int)Math.Round(PDMatrix.Scale(j, 0, w - 1,
+                            int nx = (int)Math.Round(PDMatrix.Scale(j, 0, w - 1,
                                 0, nmx - 1));
-                            int nx = (int)Math.Round(PDMatrix.Scale(i, 0, h - 1,
+                            int ny = (int)Math.Round(PDMatrix.Scale(i, 0, h - 1,
                                 0, nmy - 1));
-                            result[ny, nx] += tm.Matrix[j, i];
-                            max = Math.Max(result[ny, nx], max);
+                            result[nx, ny] += tm.Matrix[j, i];
+                            max = Math.Max(result[nx, ny], max);
                         }
                     }
                 }

@@ -73,10 +73,10 @@ namespace JalvaRel.BLE.Gui {
 		private int CheckAndRemovePending() {
 			foreach(string key in PendingDevices.Keys.ToArray()) {
 				try {
-					BlePendingEncrypted pd = PendingDevices[key];
-					BleAesKey aes = GetKeyFromStorage(key, pd.Template);
+					BlePendingEncrypted pending = PendingDevices[key];
+					BleAesKey aes = GetKeyFromStorage(key, pending.Template);
 					if(aes != null) {
-						BleSignalSet.Create(new BleData() { Payload = pd.Payload }, pd.Template, aes);
+						BleSignalSet.Create(new BleData() { Payload = pending.Payload }, pending.Template, aes);
 						PendingDevices.TryRemove(key, out _);
 					}
 				} catch {
@@ -109,9 +109,9 @@ namespace JalvaRel.BLE.Gui {
 
 					item = UserKeyStorege?.GetKey(address, device.TemplateKey);
 					if(item == null) {
-						DeciceTypeInfo dt = DefaultKeyStorege?.Devices.FirstOrDefault(d => !d.HasDeviceId && d.DeviceType == device.TemplateKey);
-						if(dt != null) {
-							return new BleAesKey() { Key = dt.Key, Address = address };
+						DeciceTypeInfo defaultEntry = DefaultKeyStorege?.Devices.FirstOrDefault(d => !d.HasDeviceId && d.DeviceType == device.TemplateKey);
+						if(defaultEntry != null) {
+							return new BleAesKey() { Key = defaultEntry.Key, Address = address };
 						}
 					}
 					if(item != null) {

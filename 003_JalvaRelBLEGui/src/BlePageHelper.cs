@@ -287,12 +287,12 @@ namespace JalvaRel.BLE.Gui {
 		/// message instead of exc.Message.
 		/// </summary>
 		public static async Task OutError(this Page page, Exception exc) {
-			BluetoothExceprion b = exc as BluetoothExceprion;
-			if(b == null) {
-				b = exc.InnerException as BluetoothExceprion;
+			BluetoothExceprion bluetoothError = exc as BluetoothExceprion;
+			if(bluetoothError == null) {
+				bluetoothError = exc.InnerException as BluetoothExceprion;
 			}
 
-			if(b == null) {
+			if(bluetoothError == null) {
 				// Any error...
 				await page.DisplayAlert(Translate.Get("Error"), exc.Message, Translate.Get("Ok"));
 			} else {

@@ -12,7 +12,7 @@ namespace JalvaRel.BLE.Gui
 
         public object Tag 
         { 
-            get { return (object)GetValue(TagProperty); }
+            get { return GetValue(TagProperty); }
             set { SetValue(TagProperty, value); }
         }
     }

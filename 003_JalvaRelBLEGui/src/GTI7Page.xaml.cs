@@ -41,7 +41,7 @@ namespace JalvaRel.BLE.Gui
                 // call.
                 if (this._timerAlive)
                 {
-                    await this.ViewModel.Operation(4, 0);
+                    await this.ViewModel.Operation(GTI7ViewModel.GTI7_Command_Idle, 0);
                 }
             }
             catch
@@ -171,13 +171,13 @@ namespace JalvaRel.BLE.Gui
             try
             {
 
-                var parentAnimation1 = new Animation();
+                var animation = new Animation();
 
                 // With a 250 ms length, the image shrinks to 0.7 over 75 ms and is back at 1 by
                 // 150 ms. It then holds for the rest.
-                parentAnimation1.Add(0, 0.3, new Animation(v => image.Scale = v, 1, 0.7));
-                parentAnimation1.Add(0.3, 0.6, new Animation(v => image.Scale = v, 0.7, 1));
-                parentAnimation1.Commit(this, name, 16, 250);
+                animation.Add(0, 0.3, new Animation(v => image.Scale = v, 1, 0.7));
+                animation.Add(0.3, 0.6, new Animation(v => image.Scale = v, 0.7, 1));
+                animation.Commit(this, name, 16, 250);
             }
             catch
             {

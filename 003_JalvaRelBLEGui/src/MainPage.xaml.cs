@@ -311,7 +311,7 @@ namespace JalvaRel.BLE.Gui
             try
             {
                 // Same flow as OnSelection, for the selection-changed event.
-                if ((deviceView.SelectedItem as BleDevice) is BleDevice device)
+                if (deviceView.SelectedItem is BleDevice device)
                 {
                     var page = SignalPages.SignalPageManager.GetPage(device);
                     if (page is null)

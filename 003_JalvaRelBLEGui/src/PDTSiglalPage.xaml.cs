@@ -355,8 +355,8 @@ namespace JalvaRel.BLE.Gui
 
                     // The CMax marker is scaled against the full height, while the fill uses h -
                     // padding.
-                    var t10 = h - (float)(ScaleValue(values.CMaxTemperature, 0, 80, 0, h) + 2);
-                    canvas.DrawRoundRect(new SKRect(10, t10, (w - padding), t10 + 2), 15, 15, new SKPaint() { Style = SKPaintStyle.Fill, Color = SKColors.DodgerBlue });
+                    var cmaxY = h - (float)(ScaleValue(values.CMaxTemperature, 0, 80, 0, h) + 2);
+                    canvas.DrawRoundRect(new SKRect(10, cmaxY, (w - padding), cmaxY + 2), 15, 15, new SKPaint() { Style = SKPaintStyle.Fill, Color = SKColors.DodgerBlue });
 
 
                     canvas.DrawRect(new SKRect(0, 0, w, h), new SKPaint() { Style = SKPaintStyle.Stroke, Color = SKColors.Gray, IsAntialias = true, StrokeWidth = 1 });

@@ -192,7 +192,7 @@ namespace JalvaRel.BLE.Gui
             }
             else
             {
-                _ledState = Utils.GetStateImage(0, false);
+                _ledState = Utils.GetStateImage(JalvaRel.BLE.Mapping.ThresholdState.Ok, false);
             }
             // The image source is only reassigned when the state image actually changes.
             if (_ledState != old)

@@ -74,18 +74,18 @@ namespace JalvaRel.BLE.Gui
                 var hh = c.CanvasSize.Height;
                 var ww = c.CanvasSize.Width;
                 var min = Math.Min(hh, ww);
-                using (SKImage info = SkiaResourceManager.Instance.DecodeImageAsync("d_vib_1024.png"))
+                using (SKImage image = SkiaResourceManager.Instance.DecodeImageAsync("d_vib_1024.png"))
                 {
-                    var maxim = Math.Max(info.Width, info.Height);
+                    var maxim = Math.Max(image.Width, image.Height);
                     // Scale divisor that makes the image's longest side 0.6 of the canvas's
                     // shorter side. For a 1024 px image on an 800 px shorter side, mm = 1024 / 800
                     // / 0.6 ≈ 2.13, so the longest side is drawn at about 480 px.
                     var mm = maxim / min / 0.6f;
-                    var w = info.Width / mm;
-                    var h = info.Height / mm;
+                    var w = image.Width / mm;
+                    var h = image.Height / mm;
                     var centerX = ww / 2;
                     var centerY = hh / 2;
-                    canvas.DrawImage(info, SKRect.Create(centerX - w / 2, centerY - h / 2, w, h), null);
+                    canvas.DrawImage(image, SKRect.Create(centerX - w / 2, centerY - h / 2, w, h), null);
                     // Circle radius is 8% of the canvas's shorter side.
                     var p = min * 0.08f;
                     DrawCorcle(canvas, min, p, new SKPoint(centerX, centerY - h / 1.5f), TTop);

@@ -242,17 +242,17 @@ namespace JalvaRel.BLE.Gui.Droid
         _restartTimer?.Stop();
         _restartTimer?.Start();
         _errorCount = 0;
-        var bMctRecord = result.ScanRecord.GetManufacturerSpecificData(MANUFACTURER);
-        if ( bMctRecord == null ) {
-          bMctRecord = result.ScanRecord.GetManufacturerSpecificData(0xFFFF);
+        var manufacturerData = result.ScanRecord.GetManufacturerSpecificData(MANUFACTURER);
+        if ( manufacturerData == null ) {
+          manufacturerData = result.ScanRecord.GetManufacturerSpecificData(0xFFFF);
         }
-        if ( bMctRecord != null ) {
+        if ( manufacturerData != null ) {
           if ( result.Device == null )
             return;
           var mac = BleAddress.Parse(result.Device.Address, ':');
           // Raised on a worker task, so NewData handlers run off the scan callback thread and in
           // no set order.
-          Task.Factory.StartNew(OnNewDataAsync, new BleData {Rssi = result.Rssi, Address = mac.Data, Payload = bMctRecord, DeviceName = result.ScanRecord.DeviceName});
+          Task.Factory.StartNew(OnNewDataAsync, new BleData {Rssi = result.Rssi, Address = mac.Data, Payload = manufacturerData, DeviceName = result.ScanRecord.DeviceName});
         }
       }
       catch{}

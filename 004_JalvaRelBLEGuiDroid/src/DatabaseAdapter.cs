@@ -116,17 +116,17 @@ namespace JalvaRel.BLE.Gui.Droid
               db.CreateTable<DbValue>();
             } else {
               //Try update
-              var tsk = db.Query<DbDevice>("select * from DbDevice").Join(collection.Items, a => a.Address, b => b.Address.Address, (a, b) => new {a, b});
-              foreach ( var v in tsk ) {
+              var matched = db.Query<DbDevice>("select * from DbDevice").Join(collection.Items, a => a.Address, b => b.Address.Address, (a, b) => new {a, b});
+              foreach ( var v in matched ) {
                 v.a.Name = v.b.Name;
                 v.a.Template = v.b.TemplateName;
               }
-              if ( tsk.Any() ) {
-                db.UpdateAll(tsk.Select(q => q.a), true);
+              if ( matched.Any() ) {
+                db.UpdateAll(matched.Select(q => q.a), true);
               }
 
               //Try insert
-              foreach ( var v in collection.Items.Except(tsk.Select(i => i.b)) ) {
+              foreach ( var v in collection.Items.Except(matched.Select(i => i.b)) ) {
                 db.Insert(new DbDevice {
                   Address = v.Address.Address,
                   Name = v.Name,
@@ -145,15 +145,15 @@ namespace JalvaRel.BLE.Gui.Droid
     {
       lock ( _lock ) {
         try {
-          var tsk = new List<KeyValuePair<DateTime, double>>();
+          var result = new List<KeyValuePair<DateTime, double>>();
           if ( signal.ExternalID != null ) {
             using ( var db = new SQLiteConnection(DATAPATH) ) {
               // Both bounds are exclusive; values taken exactly at from or to are left out.
               var vals = db.Query<DbValue>("select * from DbValue where IDSignal=? and Time>? and Time<?", signal.ExternalID, from, to);
-              tsk.AddRange(vals.Select(v => new KeyValuePair<DateTime, double>(v.Time, v.Value)));
+              result.AddRange(vals.Select(v => new KeyValuePair<DateTime, double>(v.Time, v.Value)));
             }
           }
-          return tsk;
+          return result;
         }
         catch {
           return new List<KeyValuePair<DateTime, double>>();
@@ -193,8 +193,8 @@ namespace JalvaRel.BLE.Gui.Droid
                 db.Insert(find);
               }
               var findedSignals = db.Query<DbSignal>("select * from DbSignal where IDDevice=?", find.ID).Join(signals, a => a.Address, b => b.SourceSignal.Address, (a, b) => new {Signal = a, Value = b});
-              foreach ( var tsk in findedSignals ) {
-                tsk.Value.ExternalID = tsk.Signal.ID;
+              foreach ( var pair in findedSignals ) {
+                pair.Value.ExternalID = pair.Signal.ID;
               }
             }
 

@@ -170,13 +170,13 @@ namespace JalvaRel.BLE.Gui.Droid
                 throw new Exception("Service discover error!");
             }
 
-            BluetoothGattCharacteristic cWrite = service.GetCharacteristic(VPenControl.C_READING);
-            if (cWrite == null)
+            BluetoothGattCharacteristic cReading = service.GetCharacteristic(VPenControl.C_READING);
+            if (cReading == null)
             {
                 throw new Exception("Cant find characteristics!");
             }
 
-            var data = await Gatt.Read(cWrite, TimeSpan.FromSeconds(3), true);
+            var data = await Gatt.Read(cReading, TimeSpan.FromSeconds(3), true);
             return data.Deserialize<stUser_DataViPen>();
         }
         public async Task Idle(DeviceConnectionInfo connection)

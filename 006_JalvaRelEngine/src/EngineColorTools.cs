@@ -79,12 +79,12 @@ namespace JalvaRel.Engine
         public static Color[] SetOpacity(this Color[] colors, double opacity)
         {
             // Opacity 0..1 becomes an alpha byte by truncation, so 0.5 gives 127.
-            var opacity100 = (byte)(opacity * 255d);
+            var alpha = (byte)(opacity * 255d);
             var newColors = new Color[colors.Length];
             for (var i = 0; i < newColors.Length; i++)
             {
                 var c = colors[i].ToColor32();
-                newColors[i] = Color.FromArgb(opacity100, c.R, c.G, c.B);
+                newColors[i] = Color.FromArgb(alpha, c.R, c.G, c.B);
             }
             return newColors;
         }

@@ -463,9 +463,9 @@ namespace JalvaRel.BLE.Gui.ViewModels
 		{
 			// Copies the wrapper values again right before the diff, in case the change handler
 			// dropped them.
-			Settings.UpdateDouble(0xFFFF, "Ms", (double)(byte)Stops.Value);
-			Settings.UpdateDouble(0xFFFF, "Mb", (double)(byte)Baudrate.Value);
-			Settings.UpdateDouble(0xFFFF, "Mp", (double)(byte)Parity.Value);
+			Settings.UpdateDouble(0xFFFF, "Ms", (byte)Stops.Value);
+			Settings.UpdateDouble(0xFFFF, "Mb", (byte)Baudrate.Value);
+			Settings.UpdateDouble(0xFFFF, "Mp", (byte)Parity.Value);
 			base.SetSetupValuesFromModel(newAesKey);
 		}
 	}

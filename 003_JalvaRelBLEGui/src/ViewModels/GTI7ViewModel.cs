@@ -169,19 +169,19 @@ namespace JalvaRel.BLE.Gui.ViewModels
         {
             try
             {
-                var v0 = Device.Values.FirstOrDefault(v => v.SourceSignal.Address == 0);
-                var v1 = Device.Values.FirstOrDefault(v => v.SourceSignal.Address == 1);
-                var v2 = Device.Values.FirstOrDefault(v => v.SourceSignal.Address == 2);
-                var v3 = Device.Values.FirstOrDefault(v => v.SourceSignal.Address == 3);
+                var stateValue = Device.Values.FirstOrDefault(v => v.SourceSignal.Address == 0);
+                var voltageValue = Device.Values.FirstOrDefault(v => v.SourceSignal.Address == 1);
+                var freqValue = Device.Values.FirstOrDefault(v => v.SourceSignal.Address == 2);
+                var batteryValue = Device.Values.FirstOrDefault(v => v.SourceSignal.Address == 3);
 
                 // Fields are set directly so that no command or debounce timer fires. A missing
                 // address throws NullReferenceException, and every field assigned before it keeps
                 // its new value.
-                _voltage = Convert.ToInt32(v1.Value);
-                _freq = Convert.ToInt32(v2.Value);
-                _state = Convert.ToUInt16(v0.Value);
+                _voltage = Convert.ToInt32(voltageValue.Value);
+                _freq = Convert.ToInt32(freqValue.Value);
+                _state = Convert.ToUInt16(stateValue.Value);
                 // Battery is kept in 0..100, e.g. 130 becomes 100.
-                _battery = Math.Max(0, Math.Min(v3.Value, 100));
+                _battery = Math.Max(0, Math.Min(batteryValue.Value, 100));
                 // State 2 means on, matching what ResetState writes.
                 _isOn = _state == 2;
             }

@@ -91,7 +91,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
 			};
 			model.Axes.Add(yLeftAxis);
 
-			var yRightAxis = new LinearAxis
+			var xAxis = new LinearAxis
 			{
 				MajorGridlineStyle = LineStyle.Solid,
 				MinorGridlineStyle = LineStyle.Solid,
@@ -101,14 +101,14 @@ namespace JalvaRel.BLE.Gui.ViewModels
 				TitleColor = OxyColors.Transparent,
 				TickStyle = TickStyle.Inside,
 			};
-			model.Axes.Add(yRightAxis);
+			model.Axes.Add(xAxis);
 
 			// The measurement length must be even, or the copy below throws. Samples are read in
 			// host byte order.
 			ushort[] adc = new ushort[rawMasurement.Length/2];
 			Buffer.BlockCopy(rawMasurement, 0, adc, 0, rawMasurement.Length);
 
-			LineSeries lsr = new LineSeries
+			LineSeries series = new LineSeries
 			{
 				StrokeThickness = 2,
 				Color = OxyColors.Red,
@@ -131,11 +131,11 @@ namespace JalvaRel.BLE.Gui.ViewModels
 				// For example, with a coefficient of 0.5, a reading of 200 plots at 100.
 				float y = adc[i] * conf.ADCToIKoef;
 
-				lsr.Points.Add(new DataPoint(x, y));
+				series.Points.Add(new DataPoint(x, y));
 				Points.Add(new KeyValuePair<float, float>(x, y));
 			}
 
-			model.Series.Add(lsr);
+			model.Series.Add(series);
 			return model;
 		}
 

@@ -418,7 +418,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
 
                 // The value address is 5 plus the axis slot. Example: a channel mapped to slot 1
                 // is read from address 6.
-                item.ValueAddress = 5 + valueIndex;
+                item.ValueAddress = ViBlockReadingsModel.VelocityAddress + valueIndex;
                 this.CurrentItem = item;//for data callback
                 Setup.CheckFactor();
                 // The coefficient for this channel is forced to 1 for the sampling run, and it is
@@ -439,7 +439,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
                 // throw; Verify and Enough decide what was collected.
                 while (watch.Elapsed.TotalSeconds < 30)
                 {
-                    if (item.Accumulator.Count >= 8)
+                    if (item.Accumulator.Count >= ViBlockCalibrationItem.MinSamples)
                     {
                         break;
                     }
@@ -899,7 +899,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
         private async Task ReadWaveforms()
         {
             var size = Marshal.SizeOf(typeof(stSignalViBlock));
-            var buffer = await Controller.ReadBlock(Token, size, 1);
+            var buffer = await Controller.ReadBlock(Token, size, DATA_CMD_SIGNAL);
             var signal = buffer.Deserialize<stSignalViBlock>();
 
 
@@ -914,7 +914,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
 
             this.CurrentVpo = signal.vpo;
             this.SourceSignals.Clear();
-            for (byte i = 0; i < 3; i++)
+            for (byte i = 0; i < VIBLOCK_AXES; i++)
             {
                 var v = new ViBlockSignal
                 {

@@ -662,8 +662,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
         public DateTime SaveTime { get; set; }
 
         /// <summary>
-        /// The axis named x is the vertical value axis and y2 is the horizontal one. Any failure,
-        /// including an empty series for Max, returns (null, null).
+        /// Any failure, including an empty series for Max, returns (null, null).
         /// </summary>
         public async Task<(PlotModel Plot, VSpectrum Spectrum)> GetPlot(VPen2Data blocks)
         {
@@ -675,7 +674,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
                 var arr = await blocks.CheckAndConvert();
 
                 var myModel = new PlotModel();
-                var x = new LinearAxis
+                var yAxis = new LinearAxis
                 {
                     Position = AxisPosition.Left,
                     MajorGridlineStyle = LineStyle.Solid,
@@ -684,10 +683,10 @@ namespace JalvaRel.BLE.Gui.ViewModels
                     TextColor = OxyColors.Red,
                     TickStyle = TickStyle.Inside
                 };
-                myModel.Axes.Add(x);
+                myModel.Axes.Add(yAxis);
 
 
-                var y2 = new LinearAxis
+                var xAxis = new LinearAxis
                 {
                     MajorGridlineStyle = LineStyle.Solid,
                     MinorGridlineStyle = LineStyle.Solid,
@@ -697,8 +696,8 @@ namespace JalvaRel.BLE.Gui.ViewModels
                     TickStyle = TickStyle.Inside
                 };
                 GetUnits(out var dx, out var dy, out var dyn);
-                y2.Title = dx;
-                x.Title = dy;
+                xAxis.Title = dx;
+                yAxis.Title = dy;
                 YUnius = dy;
                 // LastValues always holds the curve of the latest plot, which SaveCsv exports.
                 LastValues.Clear();
@@ -716,10 +715,10 @@ namespace JalvaRel.BLE.Gui.ViewModels
                     
                     // The horizontal position is i × DataDX, so with DataDX = 0.5 the fifth point
                     // lies at 2.0. arr must hold at least DataLen values.
-                    var y = i * blocks.Header.Header.DataDX;
+                    var x = i * blocks.Header.Header.DataDX;
                     var v = arr[i];
-                    series.Points.Add(new DataPoint(y, v));
-                    LastValues.Add(new KeyValuePair<float, float>(y, v));
+                    series.Points.Add(new DataPoint(x, v));
+                    LastValues.Add(new KeyValuePair<float, float>(x, v));
                 }
                 
                 SaveTime = DateTime.Now;
@@ -739,7 +738,7 @@ namespace JalvaRel.BLE.Gui.ViewModels
                     case MEAS_TYPE.SPECTRUM_ENV:
                         {
                             if (max < d)
-                                x.Maximum = d;
+                                yAxis.Maximum = d;
                             break;
                         }
                     case MEAS_TYPE.WAVEFORM:
@@ -751,8 +750,8 @@ namespace JalvaRel.BLE.Gui.ViewModels
                             // axis from -1 to 1.
                             if (System.Math.Abs(max - min) < d)
                             {
-                                x.Maximum = d;
-                                x.Minimum = -d;
+                                yAxis.Maximum = d;
+                                yAxis.Minimum = -d;
                             }
                             break;
                         }
