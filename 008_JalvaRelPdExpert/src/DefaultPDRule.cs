@@ -141,7 +141,7 @@ namespace JalvaRel.PdExpert
 			return IsPartialDischarge(BuildMatrix(values, D_MX, D_MY), D_MX, D_MY, source);
 		}
 
-		public static uint[,] BuildMatrix(List<Pulse> values, int mx = 96, int my = 16)
+		public static uint[,] BuildMatrix(List<Pulse> values, int mx = D_MX, int my = D_MY)
 		{
 			uint[,] src = new uint[mx, my];
 			// Returns null both for empty input and for fewer than 100 pulses after filtering,
@@ -237,7 +237,7 @@ namespace JalvaRel.PdExpert
 
 		public static bool IsPartialDischarge(uint[,] matrix, int mx, int my, PDMatrix source)
 		{
-			double status;
+			double phaseDiff;
 			if (matrix is null)
 				return false;
 
@@ -250,10 +250,10 @@ namespace JalvaRel.PdExpert
 
 				for (var i = 1; i < clusters.Length; i++)
 				{
-					status = System.Math.Abs(clusters[i - 1].Phase - clusters[i].Phase);
+					phaseDiff = System.Math.Abs(clusters[i - 1].Phase - clusters[i].Phase);
 					// The two biggest clusters must lie 160..200 degrees apart, as in the two
 					// half-periods.
-					if(System.Math.Abs(180 - status) > 20)
+					if(System.Math.Abs(180 - phaseDiff) > 20)
 						return false;
 				}
 

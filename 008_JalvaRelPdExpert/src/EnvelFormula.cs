@@ -37,8 +37,7 @@ namespace JalvaRel.PdExpert
                 // A formula is chosen only when at least one envelope still needs a type.
                 if (envel.Any(f => f.Type == EnvelType.None))
                 {
-                    var table = null as Dictionary<int, EnvelType>;
-                    if (Default.TryGetValue(envel.Select(e => e.Channel).Distinct().Count(), out table))
+                    if (Default.TryGetValue(envel.Select(e => e.Channel).Distinct().Count(), out var table))
                         return new EnvelFormula() { Formula = table };
                 }
                 return null;
@@ -83,11 +82,10 @@ namespace JalvaRel.PdExpert
             {
                 return envelFormula;
             }
-            string[] array = text.Trim().ToUpperInvariant().Split(';');
-            for (int i = 0; i < array.Length; i++)
+            string[] parts = text.Trim().ToUpperInvariant().Split(';');
+            for (int i = 0; i < parts.Length; i++)
             {
-                string text2 = array[i];
-                switch (text2)
+                switch (parts[i])
                 {
                     case "F":
                         envelFormula.Formula.Add(i, EnvelType.Front);

@@ -1099,9 +1099,8 @@ namespace JalvaRel.PdExpert
                         id = ID_INT;
                         break;
                     case EnvelResultDirection.Other:
-                        // 17 is ID_INT, so the other kind is reported under the internal-discharge
-                        // identifier.
-                        id = 17;
+                        // The other kind is reported under the internal-discharge identifier.
+                        id = ID_INT;
                         break;
                 }
 

@@ -146,11 +146,11 @@ namespace JalvaRel.PdExpert
 						// a bin from 0 to 127.
 						double pwr = Scale(j, 0, sy - 1, w.Min, w.Max);
 						int index = (int)Math.Round(Scale(i, 0, sx - 1, 0, rx.Length - 1));
-						double maxHz = Math.Abs(pwr);
+						double weight = Math.Abs(pwr);
 
-						maxHz = Math.Pow(maxHz, 1.5);
+						weight = Math.Pow(weight, 1.5);
 
-						rx[index] += (float)(maxHz * amp);
+						rx[index] += (float)(weight * amp);
 					}
 				}
 			}
@@ -166,11 +166,11 @@ namespace JalvaRel.PdExpert
 						// applied next sets the overall scale of the weights.
 						double pwr = DbmsToPwr(Scale(j, 0, sy - 1, w.Min, w.Max));
 						int index = (int)Math.Round(Scale(i, 0, sx - 1, 0, rx.Length - 1));
-						double maxHz = pwr * 1e7;
+						double weight = pwr * 1e7;
 
-                        maxHz = Math.Pow(maxHz, 1.5);
+                        weight = Math.Pow(weight, 1.5);
 
-						rx[index] += (float)(maxHz * amp);
+						rx[index] += (float)(weight * amp);
 					}
 				}
 			}

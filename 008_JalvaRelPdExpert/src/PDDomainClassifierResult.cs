@@ -153,7 +153,7 @@ namespace JalvaRel.PdExpert
 
             protected virtual void OnPropertyChanged(String propertyName)
             {
-                PropertyChanged?.Invoke((object)this, new PropertyChangedEventArgs(propertyName));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
             }
         }
     }

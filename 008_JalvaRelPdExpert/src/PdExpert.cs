@@ -188,7 +188,7 @@ namespace JalvaRel.PdExpert
 				// The shift analysis below is serialized by _lock because it mutates
 				// group.Matrix.Shift. An exception in one channel is swallowed so the other
 				// channels still complete.
-				Parallel.ForEach(pulses.Where(c => c.IsEnabled), (PdChannel<IComplexPulse> channel) =>
+				Parallel.ForEach(pulses.Where(c => c.IsEnabled), channel =>
 				{
 					try
 					{
@@ -305,14 +305,14 @@ namespace JalvaRel.PdExpert
 
 		public List<DefectDiagnosticResult> Analize(PDDomain group, PdExpertSettings settings, bool useShift, ExpertUsage usage = ExpertUsage.All)
 		{
-			var newGroup = this.Analize(group, settings, null, null, useShift, settings.CurrentEquipmentType);
+			var results = this.Analize(group, settings, null, null, useShift, settings.CurrentEquipmentType);
 
-			if (newGroup.Any(dd => dd.Items.Any(d => d.IsMajorDefect)) == false)
+			if (results.Any(dd => dd.Items.Any(d => d.IsMajorDefect)) == false)
 			{
 				StartClusterMethod(group);
 			}
 
-			return newGroup;
+			return results;
 		}
 
 		static int[][] directions = new int[][]
@@ -722,12 +722,12 @@ namespace JalvaRel.PdExpert
 			return res;
 		}
 
-		private DefectDiagnosticResult AnalizeOne(PDDomain group, PdExpertSettings deffects, string deviceType, List<uint> groups, GeneralEquipmentType equipmentType)
+		private DefectDiagnosticResult AnalizeOne(PDDomain group, PdExpertSettings settings, string deviceType, List<uint> groups, GeneralEquipmentType equipmentType)
 		{
 			var res = new DefectDiagnosticResult(group);
 			try
 			{
-				foreach (var pair in FilterDefects(deffects, group.Owner.IsHF, group.Owner.ChannelPhase, equipmentType))
+				foreach (var pair in FilterDefects(settings, group.Owner.IsHF, group.Owner.ChannelPhase, equipmentType))
 				{
 					var def = pair.Calculation;
 					if (def.AllowedChannels.Count > 0)

@@ -110,7 +110,7 @@ namespace JalvaRel.PdExpert
                         pulses = Domain.Owner.UseDedviceFilters();
                     }
                     this._totalPdi = pulses.Power();
-                    double pdi = ((IEnumerable<IComplexPulse>)Domain).Power();
+                    double pdi = Domain.Power();
 
                     // The domain power is capped at the total so the share stays at or below 100%.
                     if (pdi > _totalPdi) {

@@ -92,10 +92,10 @@ namespace JalvaRel.Vibration.Data
                 /// </summary>
                 public static T FromXml<T>(string xml) where T: class, IBaseSettings
                 {
-                        var xml0 = xml.StringDeserializeAs<BaseSettings>();
+                        var parsed = xml.StringDeserializeAs<BaseSettings>();
                         var result = Activator.CreateInstance<T>() as IBaseSettings;
 
-                        result.Items.AddRange(xml0.Items);
+                        result.Items.AddRange(parsed.Items);
 
                         return result as T;
                 }

@@ -151,9 +151,9 @@ namespace JalvaRel.Vibration.Data
                 /// </summary>
                 public string GetParallelKey()
                 {
-                        if (TryGetValue("ip", out string ip0)
+                        if (TryGetValue("ip", out string ip)
                                 && TryGetValue("port", out string port))
-                                return ip0 + ":" + port;
+                                return ip + ":" + port;
 
                         else
                                 return Guid.NewGuid().ToString();
@@ -355,8 +355,8 @@ namespace JalvaRel.Vibration.Data
                         result.TimeUtc = new DateTime(BitConverter.ToInt64(buffer, 0), DateTimeKind.Utc);
                         stream.Read(buffer, 0, 2);
                         // The channel count as written by Save.
-                        var tag = BitConverter.ToUInt16(buffer, 0);
-                        for (int i = 0; i < tag; i++)
+                        var channelCount = BitConverter.ToUInt16(buffer, 0);
+                        for (int i = 0; i < channelCount; i++)
                         {
                                 stream.Read(buffer, 0, 2);
                                 var channel = BitConverter.ToUInt16(buffer, 0);

@@ -116,7 +116,7 @@ namespace JalvaRel.Vibration.Data
                 /// </summary>
                 public static VDirection GetDirectionFromTagKey(string key)
                 {
-                    if (key.Contains(VConsts.TagKeys.KeySeparator))
+                    if (key.Contains(KeySeparator))
                     {
                         if (key.EndsWith(V) || key.EndsWith(P) || key.EndsWith(O))
                         {

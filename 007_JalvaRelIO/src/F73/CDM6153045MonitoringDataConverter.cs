@@ -23,8 +23,8 @@ namespace JalvaRel.IO.F73 {
         /// </summary>
         protected override RegisterMap GetTdmRegisterMap(bool readDevider, IMonitoringDataReader reader) {
             RegisterMap map = new RegisterMap {
-                new Register(0x0070),
-                new Register(0x0097)
+                new Register(OnlineValuesCDM.RatedVoltage13),
+                new Register(OnlineValuesCDM.PhShift)
             };
 
             for (byte ch = 0; ch < 6; ch++) {
@@ -35,7 +35,7 @@ namespace JalvaRel.IO.F73 {
 
                 // The sensitivity register is chosen by the mapped device channel, not the loop
                 // index. An unmapped channel falls back to the channel 0 block.
-                map.Add(new Register((ushort)(0x00AB + 30 * MapChannel(ch, reader))));
+                map.Add(new Register((ushort)(OnlineValuesCDM.ChSensitivity + 30 * MapChannel(ch, reader))));
             }
 
             // A cached address keeps its stored value, and the register is seeded from it. A new
@@ -54,12 +54,12 @@ namespace JalvaRel.IO.F73 {
                 map.Add(new Register(i));
             }
 
-            map.Add(new Register(0x26E4));
-            map.Add(new Register(0x26E5));
-            map.Add(new Register(0x26E9));
+            map.Add(new Register(OnlineValuesCDM.Temperature));
+            map.Add(new Register(OnlineValuesCDM.Humidity));
+            map.Add(new Register(OnlineValuesCDM.Freq));
             if (readDevider) {
-                map.Add(new Register(0x26EA));
-                map.Add(new Register(0x26EB));
+                map.Add(new Register(OnlineValuesCDM.Devider));
+                map.Add(new Register(OnlineValuesCDM.NumOfPart));
             }
 
             for (ushort i = 0x7530; i < 0x753C; i++) {
@@ -164,7 +164,7 @@ namespace JalvaRel.IO.F73 {
             }
 
             // The read is conditional on status register 0x26D8 being greater than zero.
-            map = RegisterReader.ReadHoldingConditionally(slaveAddress, GetTdmRegisterMap(readDevider, reader), master, 0x26D8, v => v > 0, out state);
+            map = RegisterReader.ReadHoldingConditionally(slaveAddress, GetTdmRegisterMap(readDevider, reader), master, OnlineValuesCDM.IsReaded, v => v > 0, out state);
             if (reader.IsDisposed) {
                 return null;
             }
@@ -184,7 +184,7 @@ namespace JalvaRel.IO.F73 {
 
 
             if (_scaleBaseShift == null) {
-                ushort[] ss = master.ReadHoldingRegisters(slaveAddress, 0x26BA, 0x0006);
+                ushort[] ss = master.ReadHoldingRegisters(slaveAddress, OnlineValuesCDM.ScaleBaseShift, 0x0006);
                 if (ss.Length == 6) {
                     _scaleBaseShift = new double[ss.Length];
                     short[] sst = new short[ss.Length];
@@ -201,15 +201,15 @@ namespace JalvaRel.IO.F73 {
             var timeNow = DateTime.Now;
             MonitorDataDescriptor descriptor = new() {
                 Time = new DateTime(timeNow.Year, timeNow.Month, timeNow.Day, timeNow.Hour, timeNow.Minute, timeNow.Second, timeNow.Millisecond),
-                Freq = map.ValueOrDefault(0x26E9, 0D, v => v * 0.01),
-                Temperature = map.ValueOrDefault(0x26E4, (int)-70, v => (short)v),
-                Humidity = (int)map.ValueOrDefault(0x26E5, (ushort)0),
-                PhShift = map.ValueOrDefault(0x0097, (ushort)0)
+                Freq = map.ValueOrDefault(OnlineValuesCDM.Freq, 0D, v => v * 0.01),
+                Temperature = map.ValueOrDefault(OnlineValuesCDM.Temperature, (int)-70, v => (short)v),
+                Humidity = (int)map.ValueOrDefault(OnlineValuesCDM.Humidity, (ushort)0),
+                PhShift = map.ValueOrDefault(OnlineValuesCDM.PhShift, (ushort)0)
             };
 
             if (readDevider) {
-                descriptor.Divider = (byte)map.ValueOrDefault(0x26EA, (ushort)0);
-                descriptor.NumOfPart = (byte)map.ValueOrDefault(0x26EB, (ushort)0);
+                descriptor.Divider = (byte)map.ValueOrDefault(OnlineValuesCDM.Devider, (ushort)0);
+                descriptor.NumOfPart = (byte)map.ValueOrDefault(OnlineValuesCDM.NumOfPart, (ushort)0);
                 // A divider above 10 is taken as invalid, and both the divider and the part count
                 // are cleared together.
                 if (descriptor.Divider > 10) {
@@ -321,15 +321,15 @@ namespace JalvaRel.IO.F73 {
 
                                     // Samples are signed 16-bit values and are scaled by the
                                     // channel factor.
-                                    short[] ushortTdr = new short[serializedTdr.Length / 2];
-                                    Buffer.BlockCopy(serializedTdr, 0, ushortTdr, 0, ushortTdr.Length * 2);
+                                    short[] tdrSamples = new short[serializedTdr.Length / 2];
+                                    Buffer.BlockCopy(serializedTdr, 0, tdrSamples, 0, tdrSamples.Length * 2);
 
                                     OnlineTDR tdr = new(descriptor.Tdr) {
                                         Id = i
                                     };
-                                    tdr.TDR = new double[ushortTdr.Length];
-                                    for (int j = 0; j < ushortTdr.Length; j++) {
-                                        tdr.TDR[j] = ushortTdr[j] * channelData.ScaleFactor;
+                                    tdr.TDR = new double[tdrSamples.Length];
+                                    for (int j = 0; j < tdrSamples.Length; j++) {
+                                        tdr.TDR[j] = tdrSamples[j] * channelData.ScaleFactor;
                                     }
                                     descriptor.Tdr.Items.Add(tdr);
                                 }
@@ -353,25 +353,25 @@ namespace JalvaRel.IO.F73 {
 
             // Channels 0–2 use bit 0 and channels 3–5 use bit 1 of the same status register. The
             // ready flag below follows the same rule.
-            bool uhf = map.ValueOrDefault(0x26D9, false, v => ch < 3 ? v.GetBit(0) : v.GetBit(1));
+            bool uhf = map.ValueOrDefault(OnlineValuesCDM.Type, false, v => ch < 3 ? v.GetBit(0) : v.GetBit(1));
             // For UHF, ScaleBase is a signed value in hundredths that defaults to -75, and the
             // factor divisor is 1000. Otherwise ScaleBase is taken as-is and the divisor is
             // 100000. Bits 2 and 3 of 0x26D8 mark the two reflectogram windows as ready.
             var data = new MonitorData(ch) {
                 IsEnabled = IsChannelEnabled(ch, map, reader),
-                IsReady = map.ValueOrDefault(0x26D8, false, v => ch < 3 ? v.GetBit(0) : v.GetBit(1)),
-                FilteredPulseCount = map.ValueOrDefault((ushort)(0x26D2 + ch), (ushort)0),
-                PulseCount = map.ValueOrDefault((ushort)(0x26C0 + ch), (ushort)0),
+                IsReady = map.ValueOrDefault(OnlineValuesCDM.IsReaded, false, v => ch < 3 ? v.GetBit(0) : v.GetBit(1)),
+                FilteredPulseCount = map.ValueOrDefault((ushort)(OnlineValuesCDM.FilteredPulseCount + ch), (ushort)0),
+                PulseCount = map.ValueOrDefault((ushort)(OnlineValuesCDM.PulseCount + ch), (ushort)0),
                 PDI = GetPDI(ch, map),
                 IsUHF = uhf,
-                ScaleBase = map.ValueOrDefault(ch < 3 ? (ushort)0x26DC : (ushort)0x26DD, uhf ? -75D : 0D, v => v.ToSiggned() / (uhf ? 100D : 1D)),
-                ScaleFactor = map.ValueOrDefault(ch < 3 ? (ushort)0x26DA : (ushort)0x26DB, 1D, v => v / (uhf ? 1000D : 100000D)),
-                RatedVoltage = map.ValueOrDefault(ch < 3 ? (ushort)0x0070 : (ushort)0x0070, 110, v => v * 0.1),
-                Sens = map.ValueOrDefault((ushort)(0x00AB + 30 * MapChannel(ch, reader)), 1D, v => v / 100D),
+                ScaleBase = map.ValueOrDefault(ch < 3 ? OnlineValuesCDM.ScaleBase13 : OnlineValuesCDM.ScaleBase46, uhf ? -75D : 0D, v => v.ToSiggned() / (uhf ? 100D : 1D)),
+                ScaleFactor = map.ValueOrDefault(ch < 3 ? OnlineValuesCDM.ScaleFactor13 : OnlineValuesCDM.ScaleFactor46, 1D, v => v / (uhf ? 1000D : 100000D)),
+                RatedVoltage = map.ValueOrDefault(ch < 3 ? OnlineValuesCDM.RatedVoltage13 : OnlineValuesCDM.RatedVoltage46, 110, v => v * 0.1),
+                Sens = map.ValueOrDefault((ushort)(OnlineValuesCDM.ChSensitivity + 30 * MapChannel(ch, reader)), 1D, v => v / 100D),
                 Phase = ChannelPhase.NotDefined,
                 TdrReady = new bool[] {
-                    map.ValueOrDefault(0x26D8, false, v => v.GetBit(2)),
-                    map.ValueOrDefault(0x26D8, false, v => v.GetBit(3))
+                    map.ValueOrDefault(OnlineValuesCDM.IsReaded, false, v => v.GetBit(2)),
+                    map.ValueOrDefault(OnlineValuesCDM.IsReaded, false, v => v.GetBit(3))
                 },
                 MeasurementType = MeasurementType.None
             };
@@ -530,7 +530,7 @@ namespace JalvaRel.IO.F73 {
         protected override double GetPDI(uint ch, RegisterMap map) {
             // PDI spans two registers per channel, joined into a uint with the first register as
             // the low word on a little-endian host. It is in tenths, so 1234 becomes 123.4.
-            ushort baseAddr = (ushort)(0x26C6 + ch * 2);
+            ushort baseAddr = (ushort)(OnlineValuesCDM.PDI + ch * 2);
             var reg1 = map.GetByAddress(baseAddr);
             var reg2 = map.GetByAddress((ushort)(baseAddr + 1));
             if (reg1 == null || reg2 == null) {

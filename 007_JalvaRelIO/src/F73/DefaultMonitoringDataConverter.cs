@@ -34,7 +34,7 @@ namespace JalvaRel.IO.F73
         {
             // The read happens only when register 3944 is nonzero, that is, when some channel bank
             // has data ready.
-            map = RegisterReader.ReadHoldingConditionally(slaveAddress, this.GetTdmRegisterMap(readDevider, reader), master, 3944, p => p > 0, out state);
+            map = RegisterReader.ReadHoldingConditionally(slaveAddress, this.GetTdmRegisterMap(readDevider, reader), master, OnlineValues.IsReaded, p => p > 0, out state);
 
             if(state != RegisterReader.State.Sucess) return null;
             
@@ -49,7 +49,7 @@ namespace JalvaRel.IO.F73
             // null, and the read is retried on the next poll.
             if (_scaleBaseShift == null)
             {
-                var scaleReg = master.ReadHoldingRegisters(slaveAddress, 3914, 6);
+                var scaleReg = master.ReadHoldingRegisters(slaveAddress, OnlineValues.ScaleBaseShift, 6);
                 if (scaleReg.Length == 6)
                 {
                     _scaleBaseShift = new double[scaleReg.Length];
@@ -69,15 +69,15 @@ namespace JalvaRel.IO.F73
             var desc = new MonitorDataDescriptor()
             {
                 Time = new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second, dt.Millisecond),
-                Freq = map.ValueOrDefault<double>(3961, 0, v => v * 0.01),
-                Temperature = map.ValueOrDefault<int>(3956, -70, v => (short)v),
-                Humidity = (int)map.ValueOrDefault(3957, 0),
-                PhShift = (double) map.ValueOrDefault(133, 0)
+                Freq = map.ValueOrDefault<double>(OnlineValues.Freq, 0, v => v * 0.01),
+                Temperature = map.ValueOrDefault<int>(OnlineValues.Temperature, -70, v => (short)v),
+                Humidity = (int)map.ValueOrDefault(OnlineValues.Humidity, 0),
+                PhShift = (double) map.ValueOrDefault(OnlineValues.PhShift, 0)
             };
             if (readDevider)
             {
-                desc.Divider = (byte)map.ValueOrDefault(3962, 0);
-                desc.NumOfPart = (byte)map.ValueOrDefault(3963, 0);
+                desc.Divider = (byte)map.ValueOrDefault(OnlineValues.Devider, 0);
+                desc.NumOfPart = (byte)map.ValueOrDefault(OnlineValues.NumOfPart, 0);
                 // Divider values above 10 are rejected and both fields are reset together.
                 if (desc.Divider > 10)
                 {
@@ -108,35 +108,35 @@ namespace JalvaRel.IO.F73
         {
             // Each channel's configuration takes 45 registers starting at 160, so channel 2 is
             // enabled through register 250.
-            return map.ValueOrDefault<bool>((ushort)(160 + 45 * number), false, v => v > 0);
+            return map.ValueOrDefault<bool>((ushort)(OnlineValues.ChEnabled + 45 * number), false, v => v > 0);
         }
 
         protected virtual MonitorData GetMonitorData(IMonitoringDataReader reader, ModbusMaster master, byte slaveAddress, uint ch, RegisterMap map, int? specChannel)
         {
             // Channels 0 to 2 use bit 0 and channels 3 to 5 use bit 1, which matches the two
             // register banks.
-            var uhf = map.ValueOrDefault<bool>(3945, false, v => (ch < 3 ? (BitOperations.GetBit(v, 0)) 
+            var uhf = map.ValueOrDefault<bool>(OnlineValues.Type, false, v => (ch < 3 ? (BitOperations.GetBit(v, 0)) 
                 : (BitOperations.GetBit(v, 1))));
             var md = new MonitorData(ch)
             {
                 IsEnabled = this.IsChannelEnabled(ch, map, reader),
-                IsReady = map.ValueOrDefault<bool>(3944, false, v => (ch < 3 ? (BitOperations.GetBit(v, 0))
+                IsReady = map.ValueOrDefault<bool>(OnlineValues.IsReaded, false, v => (ch < 3 ? (BitOperations.GetBit(v, 0))
                     : (BitOperations.GetBit(v, 1)))),
-                FilteredPulseCount = map.ValueOrDefault((ushort)(3938 + ch), (ushort)0),
-                PulseCount = map.ValueOrDefault((ushort)(3920 + ch), (ushort)0),
+                FilteredPulseCount = map.ValueOrDefault((ushort)(OnlineValues.FilteredPulseCount + ch), (ushort)0),
+                PulseCount = map.ValueOrDefault((ushort)(OnlineValues.PulseCount + ch), (ushort)0),
                 PDI = this.GetPDI(ch, map),
                 IsUHF = uhf,
                 ScaleBase = map.ValueOrDefault<double>(ch < 3 
-                    ? (ushort)3948 
-                    : (ushort)3949, uhf ? -75 : 0, v => BitOperations.ToSiggned(v) / (uhf ? 100D : 1D) ),
+                    ? OnlineValues.ScaleBase13 
+                    : OnlineValues.ScaleBase46, uhf ? -75 : 0, v => BitOperations.ToSiggned(v) / (uhf ? 100D : 1D) ),
                 ScaleFactor = map.ValueOrDefault<double>(ch < 3 
-                    ? (ushort)3946 
-                    : (ushort)3947, 1D, v => (double)v /
+                    ? OnlineValues.ScaleFactor13 
+                    : OnlineValues.ScaleFactor46, 1D, v => (double)v /
                                              (uhf ? 1000D : 100000D) ),
                 RatedVoltage =
-                    map.ValueOrDefault<double>(ch < 3 ? (ushort) 123 : (ushort) 125, 110, v => (double) v * 0.1D),
-                Sens = map.ValueOrDefault<double>((ushort)(161 + 45 * ch), 1, (v) => ((double)v / 100D)),
-                Phase = map.ValueOrDefault<ChannelPhase>((ushort)(162 + 45 * ch), ChannelPhase.ABC, (v) => (ChannelPhase)v),
+                    map.ValueOrDefault<double>(ch < 3 ? OnlineValues.RatedVoltage13 : OnlineValues.RatedVoltage46, 110, v => (double) v * 0.1D),
+                Sens = map.ValueOrDefault<double>((ushort)(OnlineValues.ChSensitivity + 45 * ch), 1, (v) => ((double)v / 100D)),
+                Phase = map.ValueOrDefault<ChannelPhase>((ushort)(OnlineValues.ChPowerPhase + 45 * ch), ChannelPhase.ABC, (v) => (ChannelPhase)v),
                 MeasurementType = (uhf ? MeasurementType.UHF : MeasurementType.HFCT)
             };
 
@@ -180,7 +180,7 @@ namespace JalvaRel.IO.F73
 
         protected virtual double GetPDI(uint ch, RegisterMap map)
         {
-            var pdiAddr = (ushort) (3926 + ch * 2);
+            var pdiAddr = (ushort) (OnlineValues.PDI + ch * 2);
             var low = map.GetByAddress(pdiAddr);
             var high = map.GetByAddress((ushort) (pdiAddr + 1));
             if (low == null || high == null) 
@@ -218,9 +218,9 @@ namespace JalvaRel.IO.F73
         {
             var map = new RegisterMap()
             {
-                new Register(123), //RateVbank1
-                new Register(125), //RateVbank2
-                new Register(133)
+                new Register(OnlineValues.RatedVoltage13), //RateVbank1
+                new Register(OnlineValues.RatedVoltage46), //RateVbank2
+                new Register(OnlineValues.PhShift)
             };
 
             for (byte i = 0; i < 6; i++)
@@ -252,13 +252,13 @@ namespace JalvaRel.IO.F73
             {
                 map.Add(new Register(i));
             }
-            map.Add(new Register(3956));
-            map.Add(new Register(3957));
-            map.Add(new Register(3961));
+            map.Add(new Register(OnlineValues.Temperature));
+            map.Add(new Register(OnlineValues.Humidity));
+            map.Add(new Register(OnlineValues.Freq));
             if (readDevider)
             {
-                map.Add(new Register(3962));
-                map.Add(new Register(3963));
+                map.Add(new Register(OnlineValues.Devider));
+                map.Add(new Register(OnlineValues.NumOfPart));
             }
 
             AddAdditionalRegisters(map);

@@ -346,7 +346,7 @@ namespace JalvaRel.IO.F73
         {
             try
             {
-                var readRes = _master.ReadHoldingRegisters(_slaveAddress, 41 , 1);
+                var readRes = _master.ReadHoldingRegisters(_slaveAddress, OnlineValues.Status , 1);
                 // An empty reply or a nonzero register 41 counts as still measuring; any read
                 // failure means there is nothing to stop.
                 return readRes.Length == 0 || readRes[0] > 0;
@@ -421,7 +421,7 @@ namespace JalvaRel.IO.F73
                 // most about 2 seconds, and empty replies retry at once.
                 for (byte attempt = 0; attempt < 20; attempt++)
                 {
-                    var d41 = _master.ReadHoldingRegisters(_slaveAddress, 41, 1);
+                    var d41 = _master.ReadHoldingRegisters(_slaveAddress, OnlineValues.Status, 1);
                     if (d41 == null || d41.Length == 0) continue;
                     
                     if (d41[0] != 2)
@@ -452,7 +452,7 @@ namespace JalvaRel.IO.F73
                     if (stopRes == null) return false;
                     
                     if (!Encoding.ASCII.GetString(stopRes.CustomDataArray.ToArray()).ToLowerInvariant().Contains("stop")) return false;
-                    var stopStatus = _master.ReadHoldingRegisters(_slaveAddress, 41, 1);
+                    var stopStatus = _master.ReadHoldingRegisters(_slaveAddress, OnlineValues.Status, 1);
                     // A nonzero register 41 after STOP means the device is still measuring, so the
                     // stop is reported as failed.
                     if (stopStatus[0] > 0) return false;

@@ -37,19 +37,19 @@ namespace JalvaRel.IO.F73
         /// <returns>Состояние выполнения</returns>
         public override ExecutionState Execute(byte slaveAddress, F73ExecutionCondition condition, ModbusMaster master)
         {
-            var ret1 = new ExecutionState();
+            var result = new ExecutionState();
             CurrentMaster = master;
 
             try
             {
                 if (condition == null)
-                    return ret1;
+                    return result;
 
                 var contextData = new F73Data(condition.Command73, 0, 0, 0, condition.SendData);
                 var readData = master.ReadHoldingRegisters(slaveAddress, 32000, 4);
                 if (readData.Length != 4)
                 {
-                    return ret1;
+                    return result;
                 }
                 // Status word 0 picks the protocol: 1 uses the register-driven reader here, 2 the
                 // F73V2 handler; other values return an empty state.
@@ -58,7 +58,7 @@ namespace JalvaRel.IO.F73
                 {
                     case 1:
                         {
-                            ret1.GotResult = true;
+                            result.GotResult = true;
                             switch (contextData.Command)
                             {
                                 case 1://Настройки
@@ -74,7 +74,7 @@ namespace JalvaRel.IO.F73
                                             var config = ReadComplexConfig(slaveAddress, master, contextData, readData);
                                             if (config != null && config.Length > 0)
                                             {
-                                                ret1.IsResultNew = true;
+                                                result.IsResultNew = true;
                                                 OnResult(new Function73Result()
                                                 {
                                                     Master = master,
@@ -97,7 +97,7 @@ namespace JalvaRel.IO.F73
 
                                         try
                                         { 
-                                            ret1 = ReadComplexSignal(slaveAddress, condition.From, condition.ReadSignalCase, out var _, master, contextData, readData, condition.Tag);
+                                            result = ReadComplexSignal(slaveAddress, condition.From, condition.ReadSignalCase, out var _, master, contextData, readData, condition.Tag);
                                         }
                                         catch
                                         {
@@ -139,7 +139,7 @@ namespace JalvaRel.IO.F73
 
                                                         if (reaction == ErrorHandlerAction.Break)
                                                         {
-                                                            return ret1;
+                                                            return result;
                                                         }
                                                         else
                                                         {
@@ -148,7 +148,7 @@ namespace JalvaRel.IO.F73
                                                             if (reaction == ErrorHandlerAction.Skip)
                                                                 off = 1;
 
-                                                            ret1 = ReadComplexSignal(slaveAddress, _lastSucess.Value,
+                                                            result = ReadComplexSignal(slaveAddress, _lastSucess.Value,
                                                                                      condition.ReadSignalCase, out var _, master, contextData, readData, condition.Tag, off);
 
                                                             // A successful resumed read resets the attempt count
@@ -196,7 +196,7 @@ namespace JalvaRel.IO.F73
                                             var config = F73V2Handler.ReadConfig(slaveAddress, master);
                                             if (config != null)
                                             {
-                                                ret1.IsResultNew = true;
+                                                result.IsResultNew = true;
                                                 OnResult(new Function73Result()
                                                 {
                                                     Master = master,
@@ -210,7 +210,7 @@ namespace JalvaRel.IO.F73
                                     break;
                                 case 4://Данные
                                     {
-                                        ret1 = HandleF73V2(slaveAddress, master, condition.From,
+                                        result = HandleF73V2(slaveAddress, master, condition.From,
                                                             condition.ReadSignalCase == ReadSignalCase.ALL,
                                                             condition.Tag);
                                     }
@@ -233,7 +233,7 @@ namespace JalvaRel.IO.F73
                 this.ReconnectHandler = null;
             }
 
-            return ret1;
+            return result;
         }
 
         public ExecutionState HandleF73V2(byte slaveAddress, ModbusMaster master, DateTime from,
@@ -740,7 +740,7 @@ namespace JalvaRel.IO.F73
             }
             
             time = new DateTime();
-            var l_lTime = new DateTime();
+            var recordTime = new DateTime();
             bool ret = true;
  
             ushort counter = data[3];
@@ -883,7 +883,7 @@ namespace JalvaRel.IO.F73
                                 int dataSt1 = data[0] + (data[1] << 16);
                                 uint dataSt2 = data[2] + (uint)(data[3] << 16);
 
-                                ushort state3 = data[4];
+                                ushort blockCount = data[4];
 
                                 // The combined byte count of both parts is used only as the
                                 // progress denominator in SetTotalProgress; totalLoaded counts
@@ -891,7 +891,7 @@ namespace JalvaRel.IO.F73
                                 double totalFile = (uint)(dataSt1 + (int)dataSt2);
                                 double totalLoaded = 0;
 
-                                l_lTime = new DateTime();
+                                recordTime = new DateTime();
 
                                 uint mb = 0;
 
@@ -906,9 +906,9 @@ namespace JalvaRel.IO.F73
                                     // Word order in the reply is month, day, year, hour, minute,
                                     // second, while DateTime wants year first, hence the index
                                     // order 7, 5, 6, 8, 9, 10.
-                                    l_lTime = new DateTime(data[7], data[5], data[6], data[8], data[9], data[10]);
+                                    recordTime = new DateTime(data[7], data[5], data[6], data[8], data[9], data[10]);
 
-                                    state.Time = l_lTime;
+                                    state.Time = recordTime;
 
                                     if (state.Time > from)
                                     {
@@ -917,7 +917,7 @@ namespace JalvaRel.IO.F73
                                     }
 
                                     // Дата записи совпала с запрошенной - сдвигаем фильтр и запрашиваем заново
-                                    if (Math.Abs((l_lTime - start).TotalMilliseconds) < 1)
+                                    if (Math.Abs((recordTime - start).TotalMilliseconds) < 1)
                                     {
                                         from = from.AddMinutes(5);
                                         restart = true;
@@ -983,25 +983,25 @@ namespace JalvaRel.IO.F73
                                     }
 
                                     state.IsResultNew = true;
-                                    time = l_lTime;
+                                    time = recordTime;
 
 
-                                    dataBlocks.Time = l_lTime;
+                                    dataBlocks.Time = recordTime;
                                     dataBlocks.Blocks.Add(new F73Block(cfgData2.ToArray(), 0, false));
                                 }
 
-                                // state3 is the number of block descriptors, 10 registers each,
+                                // blockCount is the number of block descriptors, 10 registers each,
                                 // starting at 32039; at most 12 descriptors (120 registers) are
                                 // fetched per request, so for example 30 descriptors are read as
                                 // 12, 12 and 6.
-                                if (state3 > 0)
+                                if (blockCount > 0)
                                 {
-                                    if (state3 <= 12)
+                                    if (blockCount <= 12)
                                     {
                                         for (int i = 0; i < 10; i++)//Десять попыток
                                         {
                                             data = master.ReadHoldingRegisters(slaveAddress, 32039,
-                                                                               (ushort)(state3 * 10));
+                                                                               (ushort)(blockCount * 10));
                                             if (data.Length != 0)
                                             {
                                                 break;
@@ -1016,19 +1016,19 @@ namespace JalvaRel.IO.F73
                                     }
                                     else
                                     {
-                                        data = new ushort[state3 * 10];
+                                        data = new ushort[blockCount * 10];
 
                                         int tmpReadIndex = 0;
-                                        while (tmpReadIndex < state3)
+                                        while (tmpReadIndex < blockCount)
                                         {
                                             ushort[] arrayTmp = new ushort[0];
 
                                             // Takes 12 or whatever is left; tmpReadIndex counts
                                             // descriptors, so the register address and destination
                                             // index are both tmpReadIndex * 10.
-                                            ushort currentRead = (ushort)((state3 - tmpReadIndex) > 12
+                                            ushort currentRead = (ushort)((blockCount - tmpReadIndex) > 12
                                                                               ? 12
-                                                                              : (state3 - tmpReadIndex));
+                                                                              : (blockCount - tmpReadIndex));
 
                                             for (int i = 0; i < 10; i++)//10 попыток
                                             {
@@ -1059,7 +1059,7 @@ namespace JalvaRel.IO.F73
 
                                 if (ret)
                                 {
-                                    for (ushort z = 1; z <= state3; z++)
+                                    for (ushort z = 1; z <= blockCount; z++)
                                     {
                                         ushort blockNum = 0;
                                         uint blockSizeExcepted = 0;
@@ -1146,7 +1146,7 @@ namespace JalvaRel.IO.F73
 
                                         dataBlocks.Blocks.Add(new F73Block(cfgData.ToArray(), blockNum, blockArchived > 0)
                                         {
-                                            SaveTime = l_lTime
+                                            SaveTime = recordTime
                                         });
                                     }
 
@@ -1169,9 +1169,9 @@ namespace JalvaRel.IO.F73
                                 }
                             }
 
-                            // Any case other than the zero value (ALL is passed to HandleF73V2 as
-                            // the read-everything flag) reads a single record and stops.
-                            if (readCase != 0)
+                            // Any case other than ALL (passed to HandleF73V2 as the
+                            // read-everything flag) reads a single record and stops.
+                            if (readCase != ReadSignalCase.ALL)
                                 break;
 
                             if (IsAborted)
@@ -1297,7 +1297,7 @@ namespace JalvaRel.IO.F73
             uint dataSt1 = data[0] + ((uint)data[1] << 16);
             uint dataSt2 = data[2] + ((uint)data[3] << 16);
 
-            ushort state3 = data[4];
+            ushort blockCount = data[4];
 
             time = new DateTime();
 
@@ -1372,14 +1372,14 @@ namespace JalvaRel.IO.F73
                 dataBlocks.Blocks.Add(new F73Block(cfgData2.ToArray(), 0, false));
             }
 
-            if (state3 > 0)
+            if (blockCount > 0)
             {
-                if (state3 <= 12)
+                if (blockCount <= 12)
                 {
                     for (int i = 0; i < 10; i++)//10 попыток
                     {
                         data = master.ReadHoldingRegisters(slaveAddress, 32039,
-                                                           (ushort)(state3 * 10));
+                                                           (ushort)(blockCount * 10));
                         if (data.Length != 0)
                         {
                             break;
@@ -1394,16 +1394,16 @@ namespace JalvaRel.IO.F73
                 }
                 else
                 {
-                    data = new ushort[state3 * 10];
+                    data = new ushort[blockCount * 10];
 
                     int tmpReadIndex = 0;
-                    while (tmpReadIndex < state3)
+                    while (tmpReadIndex < blockCount)
                     {
                         ushort[] arrayTmp = new ushort[0];
 
-                        ushort currentRead = (ushort)((state3 - tmpReadIndex) > 12
+                        ushort currentRead = (ushort)((blockCount - tmpReadIndex) > 12
                                                           ? 12
-                                                          : (state3 - tmpReadIndex));
+                                                          : (blockCount - tmpReadIndex));
 
                         for (int i = 0; i < 10; i++)//Десять попыток
                         {
@@ -1431,7 +1431,7 @@ namespace JalvaRel.IO.F73
             }
 
 
-            for (ushort z = 1; z <= state3; z++)
+            for (ushort z = 1; z <= blockCount; z++)
             {
                 ushort blockNum = 0;
                 uint blockSizeExcepted = 0;

@@ -80,9 +80,7 @@ namespace JalvaRel.IO.F73V2
             {
                 List<Tuple<stF73BlockInfo, byte[]>> blocks = new List<Tuple<stF73BlockInfo, byte[]>>();
 
-                var commandResult = ConvertToBlockHeaderArray(ExecuteStream(slaveAddress, master, GetData(65, i), F73V2Errors.WaitingForReply));
-
-                var blockHeaderArray = commandResult;
+                var blockHeaderArray = ConvertToBlockHeaderArray(ExecuteStream(slaveAddress, master, GetData(65, i), F73V2Errors.WaitingForReply));
 
                 foreach (var bheader in blockHeaderArray)
                 {

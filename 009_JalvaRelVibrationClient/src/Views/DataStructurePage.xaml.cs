@@ -77,9 +77,7 @@ namespace JalvaRel.Vibration.Client.Views
         {
             try
             {
-                var uie = e.SelectedItem;
-
-                if (uie is DataStructureNode node)
+                if (e.SelectedItem is DataStructureNode node)
                 {
                     // Only a leaf that has data sources opens a schematic; any other node becomes
                     // the level shown.

@@ -15,8 +15,7 @@ namespace JalvaRel.Vibration.Client.Views
         public LoginPage()
         {
             InitializeComponent();
-            var clone = ApiController.Current?.UserOrDefault()?.Clone();
-            var model = clone;
+            var model = ApiController.Current?.UserOrDefault()?.Clone();
             ViewModel = model;
             BindingContext = model;
         }

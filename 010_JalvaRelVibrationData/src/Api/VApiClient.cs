@@ -102,7 +102,7 @@ namespace JalvaRel.Vibration.Data.Api
             }
             catch(ApiClientException api)
             {
-                if (api.Status == 404) return null;
+                if (api.Status == VBaseResponseJson.StatusNotFound) return null;
                 throw api;
             }
             catch 

@@ -37,7 +37,7 @@ namespace JalvaRel.Vibration.Data.Api
 
         public double? GetDouble()
         {
-            if (string.IsNullOrEmpty(Value)) return default(double?);
+            if (string.IsNullOrEmpty(Value)) return null;
             // Type is cast through short because it holds a ProviderDataType code.
             switch ((ProviderDataType)(short)Type)
             {
@@ -45,30 +45,30 @@ namespace JalvaRel.Vibration.Data.Api
                     {
                         // Bytes are read in the machine's own byte order, the same order
                         // BitConverter used when writing them.
-                        return (double?)BitConverter.ToSingle(Convert.FromBase64String(Value), 0);
+                        return BitConverter.ToSingle(Convert.FromBase64String(Value), 0);
                     }
                 case ProviderDataType.Byte:
                     {
                         // Only the first byte is read, so any extra bytes are ignored.
-                        return (double?)Convert.FromBase64String(Value)[0];
+                        return Convert.FromBase64String(Value)[0];
                     }
                 case ProviderDataType.SByte:
                     {
                         // The byte is reinterpreted as signed, e.g. 0xFF gives -1 rather than 255.
-                        return (double?)(sbyte)Convert.FromBase64String(Value)[0];
+                        return (sbyte)Convert.FromBase64String(Value)[0];
                     }
                 case ProviderDataType.Short:
                     {
-                        return (double?)BitConverter.ToInt16(Convert.FromBase64String(Value), 0);
+                        return BitConverter.ToInt16(Convert.FromBase64String(Value), 0);
                     }
                 case ProviderDataType.UShort:
                     {
-                        return (double?)BitConverter.ToUInt16(Convert.FromBase64String(Value), 0);
+                        return BitConverter.ToUInt16(Convert.FromBase64String(Value), 0);
                     }
                 // Array and spectrum types have no single number, so they return null here, as
                 // unknown codes do.
                 default:
-                    return default(double?);
+                    return null;
             }
         }
 
