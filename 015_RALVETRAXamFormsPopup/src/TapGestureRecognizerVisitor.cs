@@ -18,19 +18,19 @@ namespace RALVETRA.XamForms.Popup
             tapGestureRecognizer.CommandParameter = view;
             view.GestureRecognizers.Add(gestureRecognizer);
             // The factory is called once per view, so each view gets its own recognizer instance.
-            TapGestureRecognizerVisitor.VisitChildren(view as ILayoutController, factoryMethod);
+            VisitChildren(view as ILayoutController, factoryMethod);
         }
 
         private static void VisitChildren(ILayoutController controller, Func<GestureRecognizer> factoryMethod)
         {
             if (controller == null || controller.Children.Count == 0)
                 return;
-            foreach (Element child in (IEnumerable<Element>)controller.Children)
+            foreach (Element child in controller.Children)
             {
                 // Layout children are handled before the layout itself, so nested views get
                 // recognizers at every depth.
                 if (child is ILayoutController)
-                    TapGestureRecognizerVisitor.VisitChildren(child as ILayoutController, factoryMethod);
+                    VisitChildren(child as ILayoutController, factoryMethod);
                 View view = child as View;
                 if (view == null)
                     continue;
@@ -40,7 +40,7 @@ namespace RALVETRA.XamForms.Popup
                 GestureRecognizer gestureRecognizer = factoryMethod();
                 TapGestureRecognizer tapGestureRecognizer = gestureRecognizer as TapGestureRecognizer;
                 if (tapGestureRecognizer != null)
-                    tapGestureRecognizer.CommandParameter = (object)view;
+                    tapGestureRecognizer.CommandParameter = view;
                 view.GestureRecognizers.Add(gestureRecognizer);
             }
         }

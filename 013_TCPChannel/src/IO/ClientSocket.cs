@@ -74,9 +74,9 @@ namespace TCPChannel.IO
             {
                 tcpClient?.Client?.Send(buffer);
             }
-            catch (Exception r)
+            catch (Exception ex)
             {
-                OnError(r);
+                OnError(ex);
             }
         }
 
@@ -299,7 +299,7 @@ namespace TCPChannel.IO
                     // isServer is forced true while closing, so the zero-byte read at the end
                     // counts as a normal disconnect, not a 10054 error; the old value is restored
                     // afterwards.
-                    bool r = isServer;
+                    bool wasServer = isServer;
                     isServer = true;
                     try
                     {
@@ -317,7 +317,7 @@ namespace TCPChannel.IO
                     }
                     finally
                     {
-                        isServer = r;
+                        isServer = wasServer;
                     }
                 }
                 catch (Exception e)
@@ -348,8 +348,8 @@ namespace TCPChannel.IO
             //поток, который принимает данные
             lock (ObjReadData)
             {
-                NetworkStream r;
-                byte[] s;
+                NetworkStream stream;
+                byte[] buffer;
                 lock (ObjReadDataInit)
                 {
                     StateConnect = stateConnect.Connecting;
@@ -363,9 +363,9 @@ namespace TCPChannel.IO
 
                         // The buffer is sized once from ReceiveBufferSize; each ReadData gets a
                         // copy of just the bytes read.
-                        s = new byte[tcpClient.ReceiveBufferSize];
+                        buffer = new byte[tcpClient.ReceiveBufferSize];
 
-                        r = tcpClient.GetStream();
+                        stream = tcpClient.GetStream();
 
                         StateConnect = stateConnect.Active;
 
@@ -385,10 +385,10 @@ namespace TCPChannel.IO
                         try
                         {
                             int count = 0; // количество считанных байт
-                            if (r.CanRead)
+                            if (stream.CanRead)
                             {
                                 // проверка на возможность считать байты из потока
-                                count = r.Read(s, 0, s.Length); // считываем байты
+                                count = stream.Read(buffer, 0, buffer.Length); // считываем байты
                                 // A zero-byte read means the peer closed; for a client side this
                                 // is reported as a SocketException 10054, while a server-side
                                 // connection just ends.
@@ -413,7 +413,7 @@ namespace TCPChannel.IO
                                 if (ReadData != null)
                                 {
                                     var b = new byte[count];
-                                    Array.Copy(s, b, count);
+                                    Array.Copy(buffer, b, count);
 
                                     OnReadData(b);
                                 }
@@ -450,7 +450,7 @@ namespace TCPChannel.IO
                 finally
                 {
                     // закрываем соединение
-                    r.Close();
+                    stream.Close();
                     // The client is rebuilt here so the next Connect starts on a usable TcpClient.
                     CheckAndInitTcpClient();
 

@@ -248,12 +248,12 @@ namespace TCPChannel.IO
                 {
                     _listener.Start();
                 }
-                catch (Exception b)
+                catch (Exception ex)
                 {
                     StateConnect = ServerConnectionState.Error;
                     tConnect = null;
 
-                    OnError(b);
+                    OnError(ex);
 
                     return; // stop the thread
                 }

@@ -33,7 +33,7 @@ namespace TCPChannel.Standard
                     // No forward address is written as length 0 with port 0, whatever forwardPort
                     // was.
                     ms.Write(BitConverter.GetBytes((UInt16)0), 0, 2);
-                    ms.Write(BitConverter.GetBytes((int)0), 0, 4);
+                    ms.Write(BitConverter.GetBytes(0), 0, 4);
                 }
                 else
                 {

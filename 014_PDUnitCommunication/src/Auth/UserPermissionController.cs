@@ -77,8 +77,8 @@ namespace PDUnit.Communication.Auth
         public void ChangePassword(UserInfo user)
         {
             // A missing key yields an empty sequence, so FirstOrDefault gives null.
-            var userExists = _userIndex[user.UserID]?.FirstOrDefault();
-            if (userExists == null)
+            var existingUser = _userIndex[user.UserID]?.FirstOrDefault();
+            if (existingUser == null)
             {
                 throw new AuthException(AuthError.UserNotExists);
             }
@@ -88,11 +88,11 @@ namespace PDUnit.Communication.Auth
             }
             if (!string.IsNullOrEmpty(user.DisplayName))
             {
-                userExists.DisplayName = user.DisplayName;
+                existingUser.DisplayName = user.DisplayName;
             }
-            userExists.Password = SecurePasswordHasher.Hash(user.NewPassword);
+            existingUser.Password = SecurePasswordHasher.Hash(user.NewPassword);
             // Cleared so the plain password is not kept on the stored user that Save writes.
-            userExists.NewPassword = null;
+            existingUser.NewPassword = null;
             // Runs in the background. Save takes _lock itself.
             Task.Factory.StartNew(Save);
         }
@@ -256,7 +256,7 @@ namespace PDUnit.Communication.Auth
                 }
                 if (!editor.IsEditor)
                 {
-                    if (!editor.Roles.Any(r => r.Type == "admin") && settings.Users.Any(u => u.Id != editor.Id))
+                    if (!editor.Roles.Any(r => r.Type == UserRole.TYPE_ADMIN) && settings.Users.Any(u => u.Id != editor.Id))
                     {
                         throw new AuthException(AuthError.Forbidden);
                     }
@@ -309,7 +309,7 @@ namespace PDUnit.Communication.Auth
                     Users.Remove(cgUser);
                 }
 
-                var adminRoles = editor.Roles.Where(r => r.Type == "admin").Select(r => r.Role).Distinct().ToList();
+                var adminRoles = editor.Roles.Where(r => r.Type == UserRole.TYPE_ADMIN).Select(r => r.Role).Distinct().ToList();
                 foreach (var user in addedUsers)
                 {
                     var old = controlGroup.FirstOrDefault(u => u.Id == user.Id);
@@ -360,7 +360,7 @@ namespace PDUnit.Communication.Auth
                         {
                             foreach (var r in adminRoles)
                             {
-                                user.Roles.Add(new UserRole { Role = r, Type = "user" });
+                                user.Roles.Add(new UserRole { Role = r, Type = UserRole.TYPE_USER });
                             }
                         }
                     }

@@ -149,7 +149,7 @@ namespace PDUnit.Communication.Data
             var result = await Task.Run(() => FileListRequest(RequestSpan, fileList));
             if (result == null)
             {
-                if (_authError != 0 && _authError != AuthError.None)
+                if (_authError != AuthError.Undefined && _authError != AuthError.None)
                     throw new AuthException(_authError);
                 throw new TimeoutException();
             }
@@ -352,7 +352,7 @@ namespace PDUnit.Communication.Data
             await WaitFor(span, () => _authError != AuthError.Undefined || _isError);
             if (_authError == AuthError.None)
                 return;
-            if (_authError != 0)
+            if (_authError != AuthError.Undefined)
                 throw new AuthException(_authError);
             if (_isError)
                 throw new AuthException(_authError);
@@ -372,7 +372,7 @@ namespace PDUnit.Communication.Data
             if (ResponseData is UserInfoCollection uic)
                 return uic;
 
-            if (_authError != 0)
+            if (_authError != AuthError.Undefined)
                 throw new AuthException(_authError);
 
             if (_isError)
@@ -391,7 +391,7 @@ namespace PDUnit.Communication.Data
             if (ResponseData is bool b && b)
                 return;
 
-            if (_authError != 0)
+            if (_authError != AuthError.Undefined)
                 throw new AuthException(_authError);
 
             if (_isError)
@@ -411,7 +411,7 @@ namespace PDUnit.Communication.Data
             if (ResponseData is ServerInformation si)
                 return si;
 
-            if (_authError != 0)
+            if (_authError != AuthError.Undefined)
                 throw new AuthException(_authError);
 
             if (_isError)
@@ -621,16 +621,16 @@ namespace PDUnit.Communication.Data
                                 break;
                             case StackCommand.AuthRequest:
                                 // we receive and process auth information
-                                var info1 = AuthInfo.FromXml(DefaultEncoding.GetString(f.Payload));
-                                if (info1.User != null)
+                                var authInfo = AuthInfo.FromXml(DefaultEncoding.GetString(f.Payload));
+                                if (authInfo.User != null)
                                 {
-                                    info1.User = UserInfo.DecryptRsa(info1.User, KeyEncrypt.PrivateKey);
+                                    authInfo.User = UserInfo.DecryptRsa(authInfo.User, KeyEncrypt.PrivateKey);
                                 }
                                 // ReSharper disable once UseObjectOrCollectionInitializer
-                                _authError = DataSource.Authorize(info1);
+                                _authError = DataSource.Authorize(authInfo);
                                 if (_authError == AuthError.None)
                                 {
-                                    _communicationInterface.UserInfo = info1.AuthorizedUser == null ? info1.User : info1.AuthorizedUser;
+                                    _communicationInterface.UserInfo = authInfo.AuthorizedUser == null ? authInfo.User : authInfo.AuthorizedUser;
                                     Write(Frame.Wrap(new[] {(byte) _authError}, StackCommand.AuthResponse));
                                 }
                                 else
@@ -691,21 +691,21 @@ namespace PDUnit.Communication.Data
                                 break;
                             case StackCommand.FileReqyest:
                                 CheckResponseAuth();
-                                var request1 = FileList.FromXml(DefaultEncoding.GetString(f.Payload));
-                                byte[] data1 = null;
-                                if (request1.Items.Count > 0)
+                                var fileRequest = FileList.FromXml(DefaultEncoding.GetString(f.Payload));
+                                byte[] fileData = null;
+                                if (fileRequest.Items.Count > 0)
                                 {
                                     try
                                     {
-                                        data1 = await DataSource.GetFile(request1, _communicationInterface.UserInfo);
+                                        fileData = await DataSource.GetFile(fileRequest, _communicationInterface.UserInfo);
                                     }
                                     catch (Exception )
                                     {
                                         throw new ErrorResponseException();
                                     }
-                                    if (data1 == null)
+                                    if (fileData == null)
                                         throw new ErrorResponseException();
-                                    var frame = Frame.Wrap(data1, StackCommand.FileResponse);
+                                    var frame = Frame.Wrap(fileData, StackCommand.FileResponse);
                                     Write(frame);
                                 }
                                 break;

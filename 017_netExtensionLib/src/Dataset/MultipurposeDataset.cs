@@ -237,7 +237,7 @@ namespace netExtensionLib.Dataset
             int dictStrLenByByte = BitConverter.ToInt32(int16Buffer, 0); //Вытягиваем в 32-битное(4 байта) целочисленное
 
             //Считываем таблицу соответствия имен параметров числовым индексам
-            Dictionary<ushort, string> keyToInt = new Dictionary<ushort, string>();
+            Dictionary<ushort, string> indexToKey = new Dictionary<ushort, string>();
             // Rejected before allocation, so a corrupt length cannot allocate beyond the data.
             if (dictStrLenByByte < 0 || dictStrLenByByte > stream.Length - stream.Position)
                 throw new InvalidDataException("Dictionary length exceeds data size!");
@@ -250,7 +250,7 @@ namespace netExtensionLib.Dataset
             for (ushort i = 0; i < newArr.Length; i++)
             {
                 if (string.IsNullOrEmpty(newArr[i])) continue;
-                keyToInt.Add(i, newArr[i]);
+                indexToKey.Add(i, newArr[i]);
             }
 
             //Считываем каждый фрагмент (channelsCount раз)
@@ -277,16 +277,16 @@ namespace netExtensionLib.Dataset
 
                     // An unknown key index ends this channel's loop without reading that
                     // parameter's size or data.
-                    if (!keyToInt.ContainsKey(prmKeyIndex)) break; //Если нет записи об ключе параметра по данному индексу - останавливаем итерацию
-                    string prmKey = keyToInt[prmKeyIndex];
+                    if (!indexToKey.ContainsKey(prmKeyIndex)) break; //Если нет записи об ключе параметра по данному индексу - останавливаем итерацию
+                    string prmKey = indexToKey[prmKeyIndex];
                     //Считываем размер параметра в байтах
                     int prmSizeByte = 0;
                     //Размер байтовых полей может быть либо 1 либо 4 байта
-                    if (MultipurposeDatasetParameter.IsOneByteSize(type)) prmSizeByte = (int)stream.ReadByte();
+                    if (MultipurposeDatasetParameter.IsOneByteSize(type)) prmSizeByte = stream.ReadByte();
                     else
                     {
                         stream.Read(int16Buffer, 0, 4);
-                        prmSizeByte = (int)BitConverter.ToInt32(int16Buffer, 0);
+                        prmSizeByte = BitConverter.ToInt32(int16Buffer, 0);
                     }
                     // A one-byte size read at end of stream returns -1, and a negative 4-byte size
                     // also skips the parameter without reading data.

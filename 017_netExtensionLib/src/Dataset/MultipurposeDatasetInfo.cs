@@ -100,9 +100,9 @@ namespace netExtensionLib.Dataset
 		    foreach (var culture in result.Cultures)
 		    {
 		        culture.Index.Clear();
-		        foreach (var prtrr in culture.Parameters)
+		        foreach (var parameter in culture.Parameters)
 		        {
-		            culture.Index.TryAdd(prtrr.Name, prtrr);
+		            culture.Index.TryAdd(parameter.Name, parameter);
 		        }
 		    }
 		    return result;
@@ -150,9 +150,9 @@ namespace netExtensionLib.Dataset
 		public MultipurposeDatasetParameterInfo GetInfo(string cultureMain, string culture, string name)
 		{
 			MultipurposeDatasetCultire current = ByCulture(cultureMain, culture);
-			if (current != null && current.Index.TryGetValue(name, out var prtrr))
+			if (current != null && current.Index.TryGetValue(name, out var info))
 			{
-				return prtrr;
+				return info;
 			}
 
 			return null;

@@ -227,12 +227,12 @@ namespace netExtensionLib.Plugin
                     if (NeedToIgnore(name))
                         continue;
 
-                    foreach (Type item2 in GetLoadableTypes(item))
+                    foreach (Type candidateType in GetLoadableTypes(item))
                     {
                         // Interfaces are abstract, so only public classes and structs are
                         // returned.
-                        if (item2.IsPublic && !item2.IsAbstract && type.IsAssignableFrom(item2))
-                            types.Add(item2);
+                        if (candidateType.IsPublic && !candidateType.IsAbstract && type.IsAssignableFrom(candidateType))
+                            types.Add(candidateType);
                     }
                 }
                 catch

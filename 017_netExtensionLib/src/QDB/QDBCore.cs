@@ -104,7 +104,7 @@ namespace netExtensionLib.QDB
                 {
                     if (Index.Count > 0)
                     {
-                        key = Index.Keys.Min<long>();
+                        key = Index.Keys.Min();
                         return true;
                     }
                 }
@@ -126,17 +126,17 @@ namespace netExtensionLib.QDB
 
                 try
                 {
-                    foreach (var key in Index)
+                    foreach (var entry in Index)
                     {
-                        if (key.Key >= from && key.Key < to)
+                        if (entry.Key >= from && entry.Key < to)
                         {
                             // Read takes the same lock again; Monitor locks are reentrant, so this
                             // does not deadlock.
-                            byte[] data = Read(key.Key);
+                            byte[] data = Read(entry.Key);
                             if (data == null)
                                 continue;
 
-                            result.Add(new KeyValuePair<long, byte[]>(key.Key, data));
+                            result.Add(new KeyValuePair<long, byte[]>(entry.Key, data));
                         }
                     }
 
@@ -164,12 +164,12 @@ namespace netExtensionLib.QDB
 
                     using (var db = new QDBCore(tempPath, false))
                     {
-                        foreach (var key in Index)
+                        foreach (var entry in Index)
                         {
-                            if (key.Key >= from && key.Key < to)
+                            if (entry.Key >= from && entry.Key < to)
                             {
-                                byte[] data = Read(key.Key);
-                                db.Append(key.Key, data);
+                                byte[] data = Read(entry.Key);
+                                db.Append(entry.Key, data);
                             }
                         }
                     }
