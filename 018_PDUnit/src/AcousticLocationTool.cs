@@ -67,13 +67,13 @@ namespace PDUnit
 
 
             // sort delays and coords ascending (the more delay, the farther from sensor)
-            var reverseOrderedItems = OrderedItem<double>.CreateAsc(deltaDelays);
+            var ascendingDelays = OrderedItem<double>.CreateAsc(deltaDelays);
 
             // Coordinates must be reordered with the same permutation as the delays, or each
             // equation pairs a sensor with another sensor's delay.
-            coordArray = OrderedItem<double>.Reindex(reverseOrderedItems, coordArray);
+            coordArray = OrderedItem<double>.Reindex(ascendingDelays, coordArray);
             // Equations sees the nearest sensor first, so F1 always uses a zero delay.
-            Equations equations = new Equations(reverseOrderedItems.Select(d => d.Item).ToArray(), coordArray);
+            Equations equations = new Equations(ascendingDelays.Select(d => d.Item).ToArray(), coordArray);
 
 
             // get average position to start search

@@ -908,10 +908,10 @@ namespace PDUnit
             yield return Hf.Scale;
             yield return Location;
 
-            foreach (var obj2 in GetIEnumWrapperInternalINpc(this)) yield return obj2;
-            foreach (var obj2 in GetIEnumWrapperInternalINpc(Ac)) yield return obj2;
-            foreach (var obj2 in GetIEnumWrapperInternalINpc(Tev)) yield return obj2;
-            foreach (var obj2 in GetIEnumWrapperInternalINpc(Uhf)) yield return obj2;
+            foreach (var wrapper in GetIEnumWrapperInternalINpc(this)) yield return wrapper;
+            foreach (var wrapper in GetIEnumWrapperInternalINpc(Ac)) yield return wrapper;
+            foreach (var wrapper in GetIEnumWrapperInternalINpc(Tev)) yield return wrapper;
+            foreach (var wrapper in GetIEnumWrapperInternalINpc(Uhf)) yield return wrapper;
         }
 
         /// <summary>

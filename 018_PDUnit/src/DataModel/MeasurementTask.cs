@@ -86,22 +86,22 @@ namespace PDUnit.DataModel
                 if (Owner != null && Owner.Owner != null)
                 {
 
-                    var next = Owner.Owner.AllPoints.Where(p => p.Type != TaskType.Noise && p.Measurement == Measurement && p.Order < this.Order).OrderByDescending(i => i.Order).FirstOrDefault();
-                    if (next == null)
+                    var previous = Owner.Owner.AllPoints.Where(p => p.Type != TaskType.Noise && p.Measurement == Measurement && p.Order < this.Order).OrderByDescending(i => i.Order).FirstOrDefault();
+                    if (previous == null)
                     {
-                        next = Owner.Owner.AllPoints.Where(p => p.Type == TaskType.Noise && p.Measurement == Measurement).OrderBy(i => i.Order).FirstOrDefault();
+                        previous = Owner.Owner.AllPoints.Where(p => p.Type == TaskType.Noise && p.Measurement == Measurement).OrderBy(i => i.Order).FirstOrDefault();
                     }
-                    return next;
+                    return previous;
 
                 } 
                 else if(Owner!=null)
                 {
-                    var next = Owner.AllPoints.Where(p => p.Type != TaskType.Noise && p.Measurement == Measurement && p.Order < this.Order).OrderByDescending(i=> i.Order).FirstOrDefault();
-                    if (next == null)
+                    var previous = Owner.AllPoints.Where(p => p.Type != TaskType.Noise && p.Measurement == Measurement && p.Order < this.Order).OrderByDescending(i=> i.Order).FirstOrDefault();
+                    if (previous == null)
                     {
-                        next = Owner.AllPoints.Where(p => p.Type == TaskType.Noise && p.Measurement == Measurement).OrderBy(i => i.Order).FirstOrDefault();
+                        previous = Owner.AllPoints.Where(p => p.Type == TaskType.Noise && p.Measurement == Measurement).OrderBy(i => i.Order).FirstOrDefault();
                     }
-                    return next;
+                    return previous;
                 }
             }
             return null;

@@ -85,7 +85,7 @@ namespace PDUnit.DeviceControllers {
                     Version = (Math.Round(adv.Ver / 100d, 2)).ToString(nfi) + "/" + adv.AlteraVer.ToString(nfi) + "/" + (Math.Round(adv.BluetoothVer / 100d, 2)).ToString(nfi) + "/" + (Math.Round(adv.PfrVer / 100d, 2)).ToString(nfi),
                     Serial = adv.DeviceNumber,
                     Sensor = (DeviceSensor)adv.Sensor,
-                    Battery = (int)Math.Min(adv.BatPercent, (byte)100),
+                    Battery = Math.Min(adv.BatPercent, (byte)100),
                     SoftVersion = adv.SoftVersion,
                 };
                 return res;

@@ -13,7 +13,7 @@ namespace PDUnit.Effects
         {
         }
 
-        public static readonly BindableProperty CommandProperty = BindableProperty.CreateAttached("Command", typeof(ICommand), typeof(LongPressedEffect), (object)null);
+        public static readonly BindableProperty CommandProperty = BindableProperty.CreateAttached("Command", typeof(ICommand), typeof(LongPressedEffect), null);
 
         public static ICommand GetCommand(BindableObject view)
         {
@@ -25,7 +25,7 @@ namespace PDUnit.Effects
             view.SetValue(CommandProperty, value);
         }
 
-        public static readonly BindableProperty CommandParameterProperty = BindableProperty.CreateAttached("CommandParameter", typeof(object), typeof(LongPressedEffect), (object)null);
+        public static readonly BindableProperty CommandParameterProperty = BindableProperty.CreateAttached("CommandParameter", typeof(object), typeof(LongPressedEffect), null);
 
         public static object GetCommandParameter(BindableObject view)
         {

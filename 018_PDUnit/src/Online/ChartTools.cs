@@ -77,7 +77,7 @@ namespace PDUnit.Online
                         // top is held 7 units below h so the highest value is not drawn at the
                         // edge.
                         var valY = h - (float)ScaleValue(spectrum[i], yMin, yMax, y0, h - 7);
-                        path.LineTo((float)valX, (float)valY);
+                        path.LineTo(valX, valY);
                     }
                 }
                 path.LineTo(w, h);

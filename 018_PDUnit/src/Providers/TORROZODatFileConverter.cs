@@ -249,12 +249,12 @@ namespace PDUnit.Providers
             DatFileUtils.Fill(header.reserved, 0xFF);
             
             TEVAmplitude tev = DatFileUtils.Create<TEVAmplitude>();
-            tev.amplitudeUnit = 3;
+            tev.amplitudeUnit = (Byte)AmplitudeUnit.dBmV;
             tev.channel = 1;
             tev.testPositionCode = DatFileUtils.ToASCIIBytes(task.Id, 32);
             tev.testPositionName = DatFileUtils.ToUnicode(task.Name, 128);
-            tev.patternType = 0x41;
-            tev.dataType = 4;
+            tev.patternType = (Byte)PatternType.TEV_Amp;
+            tev.dataType = (Byte)DataType.Integer;
             tev.maxLimit = FloatMarshal.ToBytes(80f);
             tev.minLimit = FloatMarshal.ToBytes(-30f);
             tev.signalSource = (Byte)signalSource;
@@ -287,7 +287,7 @@ namespace PDUnit.Providers
                         // maxAmplitude is the largest pulse seen in the window, while amplitude
                         // holds the peak of the last record that had pulses.
                         Single tm = record.Data[0].Pulses.Max(p => p.ActualAmplitude);
-                        if (tm > max) max = (Single)tm;
+                        if (tm > max) max = tm;
                         current = tm;
                     }
                 }
@@ -372,15 +372,15 @@ namespace PDUnit.Providers
             var min = -80f;
             var max = 0f;
 
-            var tp = PatternType.PRPD_Phase;
-            var tp0 = PatternType.PRPD_Waveform;
+            var prpdPattern = PatternType.PRPD_Phase;
+            var prpsPattern = PatternType.PRPD_Waveform;
             var au = AmplitudeUnit.mV;
             // HF matrices are written as PRPS patterns in pC with range 0..MaxAmp; all others are
             // written as PRPD in mV with range -80..0.
             if (matrix != null && matrix.IsHf)
             {
-                tp = PatternType.PRPS_Phase;
-                tp0 = PatternType.PRPS_Waveform;
+                prpdPattern = PatternType.PRPS_Phase;
+                prpsPattern = PatternType.PRPS_Waveform;
                 au = AmplitudeUnit.PC;
                 min = 0;
                 max = (Single)matrix.MaxAmp;
@@ -393,8 +393,8 @@ namespace PDUnit.Providers
             prpd.testPositionCode = DatFileUtils.ToASCIIBytes(task.Id, 32);
             prpd.testPositionName = DatFileUtils.ToUnicode(task.Name, 128);
             prpd.patternGenerationTime = DatFileUtils.ToTORROZOTime(time);
-            prpd.patternType = (Byte)tp;
-            prpd.dataType = 4;
+            prpd.patternType = (Byte)prpdPattern;
+            prpd.dataType = (Byte)DataType.Integer;
             prpd.maxLimit = FloatMarshal.ToBytes(max);
             prpd.minLimit = FloatMarshal.ToBytes(min);
             prpd.signalSource = (Byte)signalSource;
@@ -438,10 +438,10 @@ namespace PDUnit.Providers
                 }
             }
 
-            Byte[] value = new Byte[prpd.m * prpd.n * 4];
+            Byte[] prpdData = new Byte[prpd.m * prpd.n * 4];
             // BlockCopy copies the int array in row-major order, so the bytes come out phase row
             // by phase row, each row holding 256 amplitude counts.
-            Buffer.BlockCopy(counts, 0, value, 0, value.Length);
+            Buffer.BlockCopy(counts, 0, prpdData, 0, prpdData.Length);
 
             using (JalvaRel.IO.RuntimePlayer player = new JalvaRel.IO.RuntimePlayer(file, true))
             {
@@ -458,8 +458,8 @@ namespace PDUnit.Providers
                 prps.testPositionCode = DatFileUtils.ToASCIIBytes(task.Id, 32);
                 prps.testPositionName = DatFileUtils.ToUnicode(task.Name, 128);
                 prps.patternGenerationTime = DatFileUtils.ToTORROZOTime(time);
-                prps.patternType = (Byte)tp0;
-                prps.dataType = 6;
+                prps.patternType = (Byte)prpsPattern;
+                prps.dataType = (Byte)DataType.Float;
                 prps.maxLimit = FloatMarshal.ToBytes(max);
                 prps.minLimit = FloatMarshal.ToBytes(min);
                 prps.signalSource = (Byte)signalSource;
@@ -527,10 +527,10 @@ namespace PDUnit.Providers
 
                 DatFileUtils.CheckPrpb(prps.PDTypeProbability);
 
-                Single[,] val = new Single[prps.p, prps.m];
+                Single[,] prpsCells = new Single[prps.p, prps.m];
                 for (Int32 i = 0; i < prps.p; i++)
                     for (Int32 j = 0; j < prps.m; j++)
-                        val[i, j] = min;
+                        prpsCells[i, j] = min;
                 foreach (var point in points)
                 {
                     var x = point.Item1;
@@ -538,11 +538,11 @@ namespace PDUnit.Providers
                     // If a later point with the same cycle and phase is present, it overwrites the
                     // earlier one, so each cell holds the last amplitude recorded.
                     if (x >= prps.p) break;
-                    val[x, p] = point.Item3;
+                    prpsCells[x, p] = point.Item3;
                 }
 
-                Byte[] value2 = new Byte[prps.m * prps.p * 4];
-                Buffer.BlockCopy(val, 0, value2, 0, value2.Length);
+                Byte[] prpsData = new Byte[prps.m * prps.p * 4];
+                Buffer.BlockCopy(prpsCells, 0, prpsData, 0, prpsData.Length);
 
                 Byte[] array = null;
                 using (MemoryStream stream = new MemoryStream())
@@ -553,11 +553,11 @@ namespace PDUnit.Providers
                     // Значение PRPD
                     array = prpd.Serialize();
                     stream.Write(array, 0, array.Length);
-                    stream.Write(value, 0, value.Length);
+                    stream.Write(prpdData, 0, prpdData.Length);
                     // Значение PRPS
                     array = prps.Serialize();
                     stream.Write(array, 0, array.Length);
-                    stream.Write(value2, 0, value2.Length);
+                    stream.Write(prpsData, 0, prpsData.Length);
                     // Конец файла
                     array = END().Serialize();
                     stream.Write(array, 0, array.Length);
@@ -709,13 +709,13 @@ namespace PDUnit.Providers
             ACFeaturePattern acfeature = DatFileUtils.Create<ACFeaturePattern>();
             var max = 5000f;
             var min = 0f;
-            Byte amplitudeUnit = 6;
+            Byte amplitudeUnit = (Byte)AmplitudeUnit.mV;
             // Non-HFCT sensors are marked as inductive (0x01) with unit 4 and range -20..100; HFCT
             // keeps unit 6, range 0..5000, and sensor type 255.
             if (source.Matrix.MeasurementType != MeasurementType.HFCT)
             {
                 inductive = 0x01;
-                amplitudeUnit = 4;
+                amplitudeUnit = (Byte)AmplitudeUnit.dBuV;
                 min = -20f;
                 max = 100f;
             }
@@ -727,8 +727,8 @@ namespace PDUnit.Providers
             acfeature.testPositionName = DatFileUtils.ToUnicode(task.Name, 128);
             acfeature.fileGenerationTime = DatFileUtils.ToTORROZOTime(time);
             acfeature.frequency = header.frequency;
-            acfeature.patternType = 0x31;
-            acfeature.dataType = 6;
+            acfeature.patternType = (Byte)PatternType.AC_Feature;
+            acfeature.dataType = (Byte)DataType.Float;
             acfeature.maxLimit = FloatMarshal.ToBytes(max);
             acfeature.minLimit = FloatMarshal.ToBytes(min);
             acfeature.signalSource = (Byte)signalSource;
@@ -755,8 +755,8 @@ namespace PDUnit.Providers
             acphase.testPositionCode = DatFileUtils.ToASCIIBytes(task.Id, 32);
             acphase.testPositionName = DatFileUtils.ToUnicode(task.Name, 128);
             acphase.fileGenerationTime = DatFileUtils.ToTORROZOTime(time);
-            acphase.patternType = 0x32;
-            acphase.dataType = 6;
+            acphase.patternType = (Byte)PatternType.AC_Phase;
+            acphase.dataType = (Byte)DataType.Float;
             acphase.maxLimit = FloatMarshal.ToBytes(max);
             acphase.minLimit = FloatMarshal.ToBytes(min);
             acphase.signalSource = (Byte)signalSource;
@@ -807,9 +807,9 @@ namespace PDUnit.Providers
                 PDUnit.Online.ACCalculator.ACResult res = null;
                 for (Int32 i = 0; i < player.IndexKeys.Length; i++)
                 {
-                    var data2 = player.File.Read(player.IndexKeys[i]);
-                    if (data2 == null) continue;
-                    var record = JalvaRel.Data.TDM.MonitorDataDescriptor.Load(data2);
+                    var recordData = player.File.Read(player.IndexKeys[i]);
+                    if (recordData == null) continue;
+                    var record = JalvaRel.Data.TDM.MonitorDataDescriptor.Load(recordData);
                     if (record != null && record.Data.Count > 0)
                     {
                         matrix.Append(record.Data[0]);
@@ -849,15 +849,15 @@ namespace PDUnit.Providers
             acfly.testPositionCode = DatFileUtils.ToASCIIBytes(task.Id, 32);
             acfly.testPositionName = DatFileUtils.ToUnicode(task.Name, 128);
             acfly.fileGenerationTime = DatFileUtils.ToTORROZOTime(time);
-            acfly.patternType = 0x33;
-            acfly.dataType = 6;
+            acfly.patternType = (Byte)PatternType.AC_Pulse;
+            acfly.dataType = (Byte)DataType.Float;
             acfly.maxLimit = FloatMarshal.ToBytes(max);
             acfly.minLimit = FloatMarshal.ToBytes(min);
             acfly.signalSource = (Byte)signalSource;
             acfly.n = acphase.n;
             acfly.sensorType = inductive;
             acfly.dataLength = Marshal.SizeOf<ACPhasePattern>() + 2 * acphase.n * 4;
-            acfly.intervalUnit = 3;
+            acfly.intervalUnit = (Byte)TORROZO.Conversion.Zaltadex.TimeUnit.uS;
             DatFileUtils.Fill(acfly.reserved, 0xFF);
             acfly.maxLimit = FloatMarshal.ToBytes((Single)maxAmp);
             if (pdexpert != null)
@@ -870,7 +870,7 @@ namespace PDUnit.Providers
 
             DatFileUtils.CheckPrpb(acfly.PDTypeProbability);
 
-            Byte[] val2 = null;
+            Byte[] flyData = null;
             Int32 count = 0;
             using (MemoryStream stream = new MemoryStream())
             {
@@ -878,10 +878,10 @@ namespace PDUnit.Providers
                 var n = matrix.Matrix.GetLength(1);
                 for (Int32 i = 0; i < m; i++)
                 {
-                    Single val1 = (Single)Scale(i, 0, m - 1.0, matrix.MinX, matrix.MaxX);
+                    Single x = (Single)Scale(i, 0, m - 1.0, matrix.MinX, matrix.MaxX);
                     for (Int32 j = 0; j < n; j++)
                     {
-                        Single vall2 = (Single)Scale(j, 0, n - 1.0, matrix.MinY, matrix.MaxY);
+                        Single y = (Single)Scale(j, 0, n - 1.0, matrix.MinY, matrix.MaxY);
                         if (matrix.Matrix[i, j] > 0)
                         {
                             // Each flight-time cell is written once per count, as an (x, y) float
@@ -889,20 +889,20 @@ namespace PDUnit.Providers
                             // of pairs.
                             for (Int32 k = 0; k < matrix.Matrix[i, j]; k++)
                             {
-                                stream.Write(BitConverter.GetBytes(val1), 0, 4);
-                                stream.Write(BitConverter.GetBytes(vall2), 0, 4);
+                                stream.Write(BitConverter.GetBytes(x), 0, 4);
+                                stream.Write(BitConverter.GetBytes(y), 0, 4);
                                 count++;
                             }
                         }
                     }
                 }
 
-                val2 = stream.ToArray();
+                flyData = stream.ToArray();
             }
 
             // The length uses the size of ACPhasePattern, not ACFlyPattern, as in the earlier
             // assignment above.
-            acfly.dataLength = Marshal.SizeOf<ACPhasePattern>() + val2.Length;
+            acfly.dataLength = Marshal.SizeOf<ACPhasePattern>() + flyData.Length;
             acfly.n = count; //飞行时间图纵坐标点数
 
             String wflFilePath = Path.ChangeExtension(file, "mswf");
@@ -924,8 +924,8 @@ namespace PDUnit.Providers
                 acWave.testPositionCode = DatFileUtils.ToASCIIBytes(task.Id, 32);
                 acWave.testPositionName = DatFileUtils.ToUnicode(task.Name, 128);
                 acWave.fileGenerationTime = DatFileUtils.ToTORROZOTime(time);
-                acWave.patternType = 0x34;
-                acWave.dataType = 6;
+                acWave.patternType = (Byte)PatternType.AC_Waveform;
+                acWave.dataType = (Byte)DataType.Float;
                 acWave.maxLimit = FloatMarshal.ToBytes(max);
                 acWave.minLimit = FloatMarshal.ToBytes(min);
                 acWave.signalSource = (Byte)signalSource;
@@ -966,7 +966,7 @@ namespace PDUnit.Providers
                 // Значение
                 array = acfly.Serialize();
                 stream.Write(array, 0, array.Length);
-                stream.Write(val2, 0, val2.Length);
+                stream.Write(flyData, 0, flyData.Length);
 
                 if (waveData != null)
                 {

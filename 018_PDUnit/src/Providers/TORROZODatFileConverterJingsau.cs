@@ -30,13 +30,13 @@ namespace PDUnit.Providers
                     DataModel.StorageEntry taskEntry = new DataModel.StorageEntry(new DataModel.StorageEntry(null, Path.GetDirectoryName(file), DataModel.StorageEntryType.Folder), file, DataModel.StorageEntryType.File);
                     // TryGetMatrix may return null. In that case, or if the collection is empty,
                     // the file is skipped and nothing is produced for it.
-                    MatrixCollection spectrum = await taskEntry.TryGetMatrix(3);
-                    if (spectrum != null)
+                    MatrixCollection matrices = await taskEntry.TryGetMatrix(3);
+                    if (matrices != null)
                     {
-                        IPdMatrix pdMatrix = spectrum.FirstOrDefault();
+                        IPdMatrix pdMatrix = matrices.FirstOrDefault();
                         if (pdMatrix != null)
                         {
-                            DataModel.PrpdSource source = new DataModel.PrpdSource { Matrix = pdMatrix, MatrixSource = spectrum };
+                            DataModel.PrpdSource source = new DataModel.PrpdSource { Matrix = pdMatrix, MatrixSource = matrices };
                             // Picks the latest noise recording taken strictly before this
                             // measurement. If none exists, the file carries no noise link.
                             DatFile noise = noiseFiles.Where(n => n.Time < taskEntry.Time).OrderByDescending(i => i.Time).FirstOrDefault();
@@ -322,14 +322,14 @@ namespace PDUnit.Providers
             float min = -80;
             float max = 0;
             PatternType pattern = PatternType.PRPDList;
-            PatternType pattern2 = PatternType.PRPBList;
+            PatternType prpsPattern = PatternType.PRPBList;
             AmplitudeUnit amplitudeUnit = AmplitudeUnit.dBm;
             // HF matrices use a linear mA scale from 0 up to the matrix's MaxAmp. All other
             // matrices keep the dBm range of -80 to 0.
             if (matrix != null && matrix.IsHf)
             {
                 pattern = PatternType.RadioPRPDList;
-                pattern2 = PatternType.RadioPRPBList;
+                prpsPattern = PatternType.RadioPRPBList;
                 amplitudeUnit = AmplitudeUnit.mA;
                 min = 0;
                 max = (float)matrix.MaxAmp;
@@ -395,10 +395,10 @@ namespace PDUnit.Providers
             }
 
 
-            byte[] dataItems1 = new byte[prpd_prps.m * prpd_prps.n * 4];
+            byte[] prpdData = new byte[prpd_prps.m * prpd_prps.n * 4];
             // BlockCopy copies the 2-D array in row-major order, so the output holds the 256
             // amplitude cells of phase 0 first, then those of phase 1, and so on.
-            Buffer.BlockCopy(items, 0, dataItems1, 0, dataItems1.Length);
+            Buffer.BlockCopy(items, 0, prpdData, 0, prpdData.Length);
 
             using (RuntimePlayer player = new RuntimePlayer(file, true))
             {
@@ -413,7 +413,7 @@ namespace PDUnit.Providers
                 prpd_prpb.testPositionCode = DatFileUtils.ToASCIIBytes(task.Id, 32);
                 prpd_prpb.testPositionName = DatFileUtils.ToUnicode(task.Name, 128);
                 prpd_prpb.patternGenerationTime = DatFileUtils.ToTORROZOTime(time);
-                prpd_prpb.patternType = (byte)pattern2;
+                prpd_prpb.patternType = (byte)prpsPattern;
                 prpd_prpb.dataType = (byte)DataType.Float;
                 prpd_prpb.maxLimit = FloatMarshal.ToBytes(max);
                 prpd_prpb.minLimit = FloatMarshal.ToBytes(min);
@@ -494,12 +494,12 @@ namespace PDUnit.Providers
 
                 DatFileUtils.CheckPrpb(prpd_prpb.PDTypeProbability);
 
-                float[,] datad = new float[prpd_prpb.p, prpd_prpb.m];
+                float[,] prpsCells = new float[prpd_prpb.p, prpd_prpb.m];
 
                 for (int sindex = 0; sindex < prpd_prpb.p; sindex++)
                 {
                     for (int amp = 0; amp < prpd_prpb.m; amp++)
-                        datad[sindex, amp] = min;
+                        prpsCells[sindex, amp] = min;
                 }
 
                 foreach (var i in dots)
@@ -512,11 +512,11 @@ namespace PDUnit.Providers
                         break;
                     // Where several pulses fall in the same cycle and phase bin, the last one
                     // written wins. Cells with no pulse keep the floor value min.
-                    datad[sindex, amp] = i.Item3;
+                    prpsCells[sindex, amp] = i.Item3;
                 }
 
-                byte[] dataItems2 = new byte[prpd_prpb.m * prpd_prpb.p * 4];
-                Buffer.BlockCopy(datad, 0, dataItems2, 0, dataItems2.Length);
+                byte[] prpsData = new byte[prpd_prpb.m * prpd_prpb.p * 4];
+                Buffer.BlockCopy(prpsCells, 0, prpsData, 0, prpsData.Length);
 
                 byte[] result = null;
                 using (MemoryStream stream = new MemoryStream())
@@ -525,10 +525,10 @@ namespace PDUnit.Providers
                     stream.Write(result, 0, result.Length);
                     result = prpd_prps.Serialize();
                     stream.Write(result, 0, result.Length);
-                    stream.Write(dataItems1, 0, dataItems1.Length);
+                    stream.Write(prpdData, 0, prpdData.Length);
                     result = prpd_prpb.Serialize();
                     stream.Write(result, 0, result.Length);
-                    stream.Write(dataItems2, 0, dataItems2.Length);
+                    stream.Write(prpsData, 0, prpsData.Length);
                     result = END().Serialize();
                     stream.Write(result, 0, result.Length);
                     result = stream.ToArray();
@@ -797,7 +797,7 @@ namespace PDUnit.Providers
             flyPattern.sensorType = type;
             // This is sized from ACPhasePattern rather than ACFlyPattern. It is overwritten below.
             flyPattern.dataLength = Marshal.SizeOf<ACPhasePattern>() + 2 * phasePattern.n * 4;
-            flyPattern.intervalUnit = 3;
+            flyPattern.intervalUnit = (byte)TimeUnit.uS;
             flyPattern.GpsCoordinates = gps;
             DatFileUtils.Fill(flyPattern.reserved, 0xFF);
             flyPattern.maxLimit = FloatMarshal.ToBytes((float)maxSignal);

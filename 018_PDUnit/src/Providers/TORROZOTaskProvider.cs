@@ -217,17 +217,17 @@ namespace PDUnit.Providers
         /// <summary>
         /// Создать xml для оборудования
         /// </summary>
-        /// <param name="s_c">Задание оборудования</param>
+        /// <param name="equipment">Задание оборудования</param>
         /// <returns>Созданная xml task</returns>
-        private TORROZO.Conversion.TaskXml GetCle(MeasurementTask s_c)
+        private TORROZO.Conversion.TaskXml GetCle(MeasurementTask equipment)
         {
             var taskXmlEq = new TORROZO.Conversion.TaskXml()
             {
                 Provider = Provider,
-                Model = s_c.Model,
-                SN = s_c.Order,
-                Name = s_c.Name,
-                Id = s_c.Id,
+                Model = equipment.Model,
+                SN = equipment.Order,
+                Name = equipment.Name,
+                Id = equipment.Id,
                 Group = TORROZO.Conversion.TaskXmlGroup.Equipment,
             };
             return taskXmlEq;
@@ -236,22 +236,22 @@ namespace PDUnit.Providers
         /// <summary>
         /// Создать xml для подстанции
         /// </summary>
-        /// <param name="s_s">Задание подстанции</param>
+        /// <param name="substation">Задание подстанции</param>
         /// <returns>Созданная xml task</returns>
-        private TORROZO.Conversion.TaskXml GetSub(MeasurementTask s_s)
+        private TORROZO.Conversion.TaskXml GetSub(MeasurementTask substation)
         {
             var taskXmlSub = new TORROZO.Conversion.TaskXml()
             {
                 Provider = Provider,
-                Name = s_s.Name,
-                Id = s_s.Id,
+                Name = substation.Name,
+                Id = substation.Id,
                 Group = TORROZO.Conversion.TaskXmlGroup.Substation,
                 Dydj = Provider == TORROZO.Conversion.TaskProviderXml.YPPD ? 
-                    s_s.Dydj : null
+                    substation.Dydj : null
             };
             if (Provider == TORROZO.Conversion.TaskProviderXml.YPPD)
             {
-                taskXmlSub.Type = (TORROZO.Conversion.TaskXmlType)(byte)s_s.Measurement;
+                taskXmlSub.Type = (TORROZO.Conversion.TaskXmlType)(byte)substation.Measurement;
             }
 
             return taskXmlSub;
@@ -260,22 +260,22 @@ namespace PDUnit.Providers
         /// <summary>
         /// Создать xml для задания верхнего уровня
         /// </summary>
-        /// <param name="s_m">Задание</param>
+        /// <param name="mainTask">Задание</param>
         /// <param name="fileCount">количество файлов результатов</param>
         /// <param name="fileType">тип файла, в котором хранится результат: 0 -  txt или 1 - html</param>
         /// <param name="type">Тип измерения</param>
         /// <returns>Созданная xml task</returns>
-        private TORROZO.Conversion.TaskXml GetMain(MeasurementTask s_m, string fileCount, string fileType,
+        private TORROZO.Conversion.TaskXml GetMain(MeasurementTask mainTask, string fileCount, string fileType,
             TORROZO.Conversion.TaskXmlType type)
         {
             return new TORROZO.Conversion.TaskXml()
             {
-                City = s_m.City,
+                City = mainTask.City,
                 Provider = Provider,
                 FileCount = fileCount,
                 FileType = fileType,
-                Name = s_m.Name,
-                Id = s_m.Id,
+                Name = mainTask.Name,
+                Id = mainTask.Id,
                 Group = TORROZO.Conversion.TaskXmlGroup.Task,
                 Type = type
             };
@@ -382,11 +382,11 @@ namespace PDUnit.Providers
                                 if (files?.Count > 0)
                                 {
                                     var uploaded = 0;
-                                    foreach (var fileb in files)
+                                    foreach (var file in files)
                                     {
                                         // Latest noise file recorded before the measurement
                                         var file_noise = noiseDatFiles
-                                            .Where(n => n.Time < fileb.Time)
+                                            .Where(n => n.Time < file.Time)
                                             .OrderByDescending(n => n.Time)
                                             .FirstOrDefault();
                                         // The noise file is sent at most once per upload pass,
@@ -403,10 +403,10 @@ namespace PDUnit.Providers
                                             }
                                         }
 
-                                        var file_task = this.ConvertTask(point, fileb,
+                                        var file_task = this.ConvertTask(point, file,
                                             file_noise == null ? new List<DatFile>() : new List<DatFile>() { file_noise });
                                         // Send or upload task
-                                        if (await UploadAttempt(false, fileb.Data, 
+                                        if (await UploadAttempt(false, file.Data, 
                                             new List<TORROZO.Conversion.TaskXml>() { file_task }, control, settings))
                                         {
                                             uploaded++;
@@ -446,7 +446,7 @@ namespace PDUnit.Providers
                                 var pointFiles = new List<DatFile>();
                                 var noiseFls = new List<DatFile>();
                                 // The file count passed here is a placeholder. It is overwritten
-                                // at 492 with the real number of converted point files, because
+                                // below with the real number of converted point files, because
                                 // one point can produce several files.
                                 var taskXmlMain = this.GetMain(group_main, pointTasks.Length.ToString(),
                                     "1", (TORROZO.Conversion.TaskXmlType)(byte)pointTasks[0].Measurement);
@@ -501,21 +501,21 @@ namespace PDUnit.Providers
                                             if (files != null)
                                             {
                                                 pointFiles.AddRange(files);
-                                                foreach (var fileb in files)
+                                                foreach (var file in files)
                                                 {
-                                                    var taskXmlPoint = GetPoint(point, fileb.Name, usedNoiseDatFiles);
+                                                    var taskXmlPoint = GetPoint(point, file.Name, usedNoiseDatFiles);
                                                     taskXmlEq.Children.Add(taskXmlPoint);
                                                 }
                                             }
 
-                                            foreach (var fileb in usedNoiseDatFiles)
+                                            foreach (var noiseFile in usedNoiseDatFiles)
                                             {
                                                 // The same noise record can be used by several
                                                 // points. It is added to the archive only once,
                                                 // matched by file name.
-                                                if (!noiseFls.Any(i => i.Name == fileb.Name))
+                                                if (!noiseFls.Any(i => i.Name == noiseFile.Name))
                                                 {
-                                                    noiseFls.Add(fileb);
+                                                    noiseFls.Add(noiseFile);
                                                 }
                                             }
                                         }
@@ -1042,9 +1042,9 @@ namespace PDUnit.Providers
                 await owner.Navigation.PushAsync(
                     new SDMPProviderSettingsPage(settings, this));
             }
-            catch(Exception exy)
+            catch(Exception ex)
             {
-                owner.OutError(exy);
+                owner.OutError(ex);
             }
         }
     }

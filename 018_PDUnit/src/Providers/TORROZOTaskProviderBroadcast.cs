@@ -85,12 +85,12 @@ namespace PDUnit.Providers
             foreach (var item in task)
             {
                 await FileService.ClearTempAsync();
-                var content = await Task.Run(() => Send(file, item));
-                if (string.IsNullOrEmpty(content))
+                var zipPath = await Task.Run(() => Send(file, item));
+                if (string.IsNullOrEmpty(zipPath))
                 {
                     throw new Exception("Save error!");
                 }
-                var path = Path.GetFullPath(content);
+                var path = Path.GetFullPath(zipPath);
                 var temp = Path.Combine(Path.GetDirectoryName(path), TASKSNAME);
                 if (File.Exists(path) && File.Exists(temp))
                 {

@@ -262,8 +262,8 @@ namespace PDUnit.Providers
         {
             try
             {
-                var broadcas = DataModel.FileService.Broadcast;
-                var zipfile = Path.Combine(broadcas, "temp.zip");
+                var broadcastFolder = DataModel.FileService.Broadcast;
+                var zipfile = Path.Combine(broadcastFolder, "temp.zip");
                 // The fixed name temp.zip is reused, so a leftover copy is removed before writing.
                 if (File.Exists(zipfile)) { File.Delete(zipfile); }
                 File.WriteAllBytes(zipfile, file);
@@ -271,15 +271,15 @@ namespace PDUnit.Providers
                 File.Delete(zipfile);
                 var xml = TORROZO.Conversion.TaskXml.Save(new[] { task }.ToList());
                 xml.Save(Path.Combine(DataModel.FileService.TempPath, "filedescrip.xml"));
-                var broadcast = Path.Combine(broadcas, task.Id + GetName(DateTime.Now) + ".zip");
-                if (!Path.GetFullPath(broadcast).StartsWith(Path.GetFullPath(broadcas).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                var zipPath = Path.Combine(broadcastFolder, task.Id + GetName(DateTime.Now) + ".zip");
+                if (!Path.GetFullPath(zipPath).StartsWith(Path.GetFullPath(broadcastFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
                 {
                     throw new InvalidOperationException("Invalid task id.");
                 }
                 // CreateFromDirectory fails if the target exists; the id plus a seconds timestamp
                 // makes that unlikely within one run.
-                System.IO.Compression.ZipFile.CreateFromDirectory(DataModel.FileService.TempPath, broadcast);
-                return broadcast;
+                System.IO.Compression.ZipFile.CreateFromDirectory(DataModel.FileService.TempPath, zipPath);
+                return zipPath;
             }
             catch
             {

@@ -139,13 +139,13 @@ namespace PDUnit.Providers
         {
             try
             {
-                ZaltadexApiClient jaCl = new ZaltadexApiClient(settings["REST"], settings["RESTU"], settings["RESTP"]);
+                ZaltadexApiClient client = new ZaltadexApiClient(settings["REST"], settings["RESTU"], settings["RESTP"]);
 
-                var resp = await jaCl.GetTasksAsyncPDU();
+                var resp = await client.GetTasksAsyncPDU();
 
                 if (resp != null)
                 {
-                    var taskl = new MeasurementTaskList();
+                    var taskList = new MeasurementTaskList();
                     // These counters run across the whole download and are never reset per parent.
                     // They only supply an order when the server sends no SN, so the order stays
                     // unique and increasing for the session.
@@ -161,17 +161,17 @@ namespace PDUnit.Providers
                             Order = mord++
                         };
 
-                        taskl.Tasks.Add(main);
+                        taskList.Tasks.Add(main);
 
-                        foreach (var maintask in task.SubTasks)
+                        foreach (var subTask in task.SubTasks)
                         {
                             var sub = new MeasurementTask(main)
                             {
                                 Order = sord++,
                                 Group = TaskGroup.SubGroup,
-                                Id = maintask.Id.ToString(),
-                                Measurement = ToLocalTaskType(maintask.Type),
-                                Name = maintask.Name
+                                Id = subTask.Id.ToString(),
+                                Measurement = ToLocalTaskType(subTask.Type),
+                                Name = subTask.Name
                             };
 
                             main.Subs.Add(sub);
@@ -186,13 +186,13 @@ namespace PDUnit.Providers
                                 Name = Translate.Get("NoiseTask"),
                                 Priority = TaskPriority.Mandatory,
                                 Type = TaskType.Noise,
-                                Measurement = ToLocalTaskType(maintask.Type)
+                                Measurement = ToLocalTaskType(subTask.Type)
                             };
                             noise.Id = noise.Name;
 
                             sub.Subs.Add(noise);
 
-                            foreach (var sband in maintask.Clearances)
+                            foreach (var sband in subTask.Clearances)
                             {
                                 var equip = new MeasurementTask(sub)
                                 {
@@ -218,7 +218,7 @@ namespace PDUnit.Providers
                                         Group = TaskGroup.PointGroup,
                                         Id = taskp.Id,
                                         Name = taskp.Name,
-                                        Measurement = ToLocalTaskType(maintask.Type)
+                                        Measurement = ToLocalTaskType(subTask.Type)
                                     };
 
                                     equip.Subs.Add(point);
@@ -227,7 +227,7 @@ namespace PDUnit.Providers
                         }
                     }
 
-                    return taskl;
+                    return taskList;
                 }
                 else
                 {
@@ -284,7 +284,7 @@ namespace PDUnit.Providers
 
         public override async Task<List<MeasurementTask>> UploadTasks(MeasurementTaskList tasks, KeyValueSettingsCollection settings, List<MeasurementTask> selected, CommCancellationToken control)
         {
-            var jaCl = new ZaltadexApiClient(settings["REST"], settings["RESTU"], settings["RESTP"]);
+            var client = new ZaltadexApiClient(settings["REST"], settings["RESTU"], settings["RESTP"]);
 
             List<MeasurementTask> ret = new List<MeasurementTask>();
             DateTime maxtime = DateTime.MinValue;
@@ -316,28 +316,28 @@ namespace PDUnit.Providers
 
                     allUpload.Add(main);
 
-                    foreach (var tt in t.Subs.Where(i => i.Group == TaskGroup.SubGroup))
+                    foreach (var subTask in t.Subs.Where(i => i.Group == TaskGroup.SubGroup))
                     {
-                        if (tt.AllPoints.Any(i => CanUse(i, selected)))
+                        if (subTask.AllPoints.Any(i => CanUse(i, selected)))
                         {
                             var sub = new TORROZO.Conversion.Zaltadex.SubTaskPDUZaltadex()
                             {
-                                Id = System.Convert.ToInt32(tt.Id),
-                                Name = tt.Name,
-                                Type = ToZaltadexTaskType(tt.Measurement)
+                                Id = System.Convert.ToInt32(subTask.Id),
+                                Name = subTask.Name,
+                                Type = ToZaltadexTaskType(subTask.Measurement)
                             };
 
                             main.SubTasks.Add(sub);
 
-                            foreach (var bb in tt.Subs.Where(i => i.Group == TaskGroup.EqGroup))
+                            foreach (var equipment in subTask.Subs.Where(i => i.Group == TaskGroup.EqGroup))
                             {
-                                if (bb.AllPoints.Any(i => CanUse(i, selected)))
+                                if (equipment.AllPoints.Any(i => CanUse(i, selected)))
                                 {
                                     var tband = new TORROZO.Conversion.Zaltadex.ClearanceTaskPDUZaltadex()
                                     {
-                                        Id = bb.Id,
-                                        Name = bb.Name,
-                                        SN = bb.Order
+                                        Id = equipment.Id,
+                                        Name = equipment.Name,
+                                        SN = equipment.Order
                                     };
                                  
                                     sub.Clearances.Add(tband);
@@ -345,7 +345,7 @@ namespace PDUnit.Providers
                                     TestPoingLocationZaltadex location = null;
 
 
-                                    foreach (var p in bb.AllPoints.Where(i => CanUse(i, selected)))
+                                    foreach (var p in equipment.AllPoints.Where(i => CanUse(i, selected)))
                                     {
                                         // The location is taken from the first selected point in
                                         // this equipment whose files carry valid coordinates, and
@@ -362,11 +362,11 @@ namespace PDUnit.Providers
 
                                         if (noise != null)
                                         {
-                                            var noifl = await Convert(noise, new List<DatFile>(), new List<DatFile>(), PdExpertManager.Provider, true);
+                                            var noiseDats = await Convert(noise, new List<DatFile>(), new List<DatFile>(), PdExpertManager.Provider, true);
 
-                                            if (noifl != null)
+                                            if (noiseDats != null)
                                             {
-                                                allNoise.AddRange(noifl);
+                                                allNoise.AddRange(noiseDats);
                                             }
                                         }
 
@@ -447,7 +447,7 @@ namespace PDUnit.Providers
 
                         if (!string.IsNullOrEmpty(zipPath))
                         {
-                            var resp = await jaCl.UploadMainTaskPDUAsync(main, zipPath);
+                            var resp = await client.UploadMainTaskPDUAsync(main, zipPath);
 
                             // The zip is only a temporary upload container, so it is deleted as
                             // soon as the server replies.
@@ -456,10 +456,10 @@ namespace PDUnit.Providers
                             // Every point sent in this main task is reset before results are
                             // applied, so diagnoses left from an earlier upload never survive next
                             // to new ones.
-                            foreach (var t1 in validTasks)
+                            foreach (var point in validTasks)
                             {
-                                t1.DiagnosticState = -1;
-                                t1.DiagnosticResults.Clear();
+                                point.DiagnosticState = -1;
+                                point.DiagnosticResults.Clear();
                             }
 
 
@@ -490,9 +490,9 @@ namespace PDUnit.Providers
                                 }
                             }
 
-                            foreach (var tt2 in tasks.Tasks)
+                            foreach (var task in tasks.Tasks)
                             {
-                                tt2.ResetMaxState();
+                                task.ResetMaxState();
                             }
                         }
                         else

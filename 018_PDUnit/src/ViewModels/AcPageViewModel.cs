@@ -15,7 +15,7 @@ namespace PDUnit.ViewModels
         /// equality check and sets the titles.
         /// </summary>
         private MeasurementType _units = (MeasurementType)255;
-        private int _isAA;
+        private int _acExtension;
 
         public string PeakRms { get; set; } = UnitText(Translate.Get("PeakRms"), string.Empty);
         public string F50F100 { get; set; } = UnitText(Translate.Get("F50F100"), string.Empty);
@@ -49,14 +49,14 @@ namespace PDUnit.ViewModels
 
         public int ACExtension
         {
-            get => _isAA;
+            get => _acExtension;
             set
             {
-                if (_isAA == value)
+                if (_acExtension == value)
                 {
                     return;
                 }
-                _isAA = value;
+                _acExtension = value;
                 // Raised only when the value changes; setting the same value again is silent.
                 OnDataTypeChanged();
             }

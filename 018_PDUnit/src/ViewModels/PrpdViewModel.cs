@@ -153,17 +153,17 @@ namespace PDUnit.ViewModels
                 // Exactly one enabled channel is added: the selected one when selection is
                 // available, otherwise channel 0; the whole matrix collection is attached either
                 // way.
-                var allButCh0 = new PdChannelCollection<IComplexPulse>();
+                var channels = new PdChannelCollection<IComplexPulse>();
 
                 if (IsChannelSelectionAvailable)
                 {
-                    allButCh0.Add(SelectedChannel, new PdChannel<IComplexPulse>(SelectedChannel, allButCh0) { IsEnabled = true });
-                    allButCh0.Matrix = source.MatrixSource;
+                    channels.Add(SelectedChannel, new PdChannel<IComplexPulse>(SelectedChannel, channels) { IsEnabled = true });
+                    channels.Matrix = source.MatrixSource;
                 }
                 else
                 {
-                    allButCh0.Add(0, new PdChannel<IComplexPulse>(0, allButCh0) { IsEnabled = true });
-                    allButCh0.Matrix = source.MatrixSource;
+                    channels.Add(0, new PdChannel<IComplexPulse>(0, channels) { IsEnabled = true });
+                    channels.Matrix = source.MatrixSource;
                 }
 
                 // Previous results are cleared before processing so a run with the assessment
@@ -174,7 +174,7 @@ namespace PDUnit.ViewModels
 
                 if (AppSettings.Default.DisplayPdExpertResult)
                 {
-                    var results = await PdExpertManager.Provider.ProcessAsync(allButCh0, Entry);
+                    var results = await PdExpertManager.Provider.ProcessAsync(channels, Entry);
 
                     // Ordering by State descending picks the most severe finding; with selection
                     // available, only findings for the selected channel qualify.

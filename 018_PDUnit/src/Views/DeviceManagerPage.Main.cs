@@ -109,7 +109,7 @@ namespace PDUnit.Views
         /// <summary>
         /// Builds the device rows for the list.
         /// </summary>
-        private class gp
+        private class DeviceTemplateLoader
         {
             public DeviceManagerPage root;
             public object[] parentValues;

@@ -54,7 +54,7 @@ namespace PDUnit.Views
             deviceList.SetBinding(ListView.ItemsSourceProperty, "VisibleDevices");
             deviceList.SetBinding(ListView.IsRefreshingProperty, "IsBusy", BindingMode.TwoWay);
             deviceList.ItemSelected += OnSelection;
-            var templateLoader = new gp { root = this };
+            var templateLoader = new DeviceTemplateLoader { root = this };
             var deviceTemplate = new DataTemplate(templateLoader.LoadDataTemplate);
             templateLoader.parentValues = new object[] { deviceTemplate, deviceList, rootGrid, this };
             deviceList.ItemTemplate = deviceTemplate;

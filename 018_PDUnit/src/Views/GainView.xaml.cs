@@ -140,14 +140,14 @@ namespace PDUnit.Views
                     }
                     mainGrid.RowDefinitions.Add(new RowDefinition());
                     mainGrid.RowDefinitions.Add(new RowDefinition());
-                    var c1 = 0;
-                    var c2 = 0;
+                    var columnCount = 0;
+                    var column = 0;
                     for (var i = 0; i < (list.Count / 2); i++)
                     {
                         var c = list[i];
                         c.HorizontalOptions = LayoutOptions.Start;
                         Grid.SetRow(c, 0);
-                        Grid.SetColumn(c, c2++);
+                        Grid.SetColumn(c, column++);
                         if (Device.Idiom == TargetIdiom.Tablet && i == 0)
                         {
                             c.Margin = new Thickness(30, 0, 0, 0);
@@ -157,14 +157,14 @@ namespace PDUnit.Views
                             c.Margin = new Thickness(0, 0, 0, 0);
                         }
                     }
-                    c1 = Math.Max(c1, c2);
-                    c2 = 0;
+                    columnCount = Math.Max(columnCount, column);
+                    column = 0;
                     for (var i = (list.Count / 2); i < list.Count; i++)
                     {
                         var c = list[i];
                         c.HorizontalOptions = LayoutOptions.Start;
                         Grid.SetRow(c, 1);
-                        Grid.SetColumn(c, c2++);
+                        Grid.SetColumn(c, column++);
 
                         if (Device.Idiom == TargetIdiom.Tablet && i == (list.Count / 2))
                         {
@@ -175,8 +175,8 @@ namespace PDUnit.Views
                             c.Margin = new Thickness(0, 0, 0, 0);
                         }
                     }
-                    c1 = Math.Max(c1, c2);
-                    for(var i = 0;i < c1; i++) mainGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
+                    columnCount = Math.Max(columnCount, column);
+                    for(var i = 0;i < columnCount; i++) mainGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
                     mainGrid.ColumnDefinitions.Add(new ColumnDefinition());
                 }
             }

@@ -31,7 +31,7 @@ namespace PDUnit.Views
                 // Example: with NcScale on, 500 mV at Sensitivity 20 gives (500 / 1000) * 20 = 10.
                 // Without settings or with NcScale off, result is the unchanged millivolts and
                 // false is returned.
-                result = (millivolts / 1000.0) * (double)AppSettings.Hf.Sensitivity;
+                result = (millivolts / 1000.0) * AppSettings.Hf.Sensitivity;
                 return true;
             }
             return false;

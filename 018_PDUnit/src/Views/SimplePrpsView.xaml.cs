@@ -148,8 +148,8 @@ namespace PDUnit.Views
                     var bipolarPrpd = new PRPDBufferOnlineItem(prpd.Matrix.GetLength(0),
                         prpd.Matrix.GetLength(1),
                         newMin, newMax);
-                    var oldvalue = 0;
-                    var oldMax = bipolarPrpd.MY - 1;
+                    var targetRow = 0;
+                    var lastRow = bipolarPrpd.MY - 1;
                     for (int x = 0; x < bipolarPrpd.MX; x++)
                     {
                         for (int y = 0; y < bipolarPrpd.MY; y++)
@@ -161,11 +161,11 @@ namespace PDUnit.Views
                                 // This keeps zero amplitude on the middle row. With 64 rows, Min 0
                                 // and Max 10, row 63 stays 63 and row 0 moves to 32 (31.5 rounds
                                 // to even).
-                                oldvalue = (int)Math.Round(ScaleF(ScaleF(y, 0, oldMax, (float)prpd.Min, (float)prpd.Max), newMin, newMax, 0, oldMax));
+                                targetRow = (int)Math.Round(ScaleF(ScaleF(y, 0, lastRow, (float)prpd.Min, (float)prpd.Max), newMin, newMax, 0, lastRow));
                                 // Several source rows can land on the same target row. The later
                                 // row overwrites the earlier one instead of adding to it.
-                                bipolarPrpd.PRPD[x, oldvalue] = (ushort)prpd.Matrix[x, y];
-                                bipolarPrpd.MaxCount = Math.Max(bipolarPrpd.MaxCount, bipolarPrpd.PRPD[x, oldvalue]);
+                                bipolarPrpd.PRPD[x, targetRow] = (ushort)prpd.Matrix[x, y];
+                                bipolarPrpd.MaxCount = Math.Max(bipolarPrpd.MaxCount, bipolarPrpd.PRPD[x, targetRow]);
                             }
                         }
                     }
@@ -174,21 +174,21 @@ namespace PDUnit.Views
                 else
                 {
                     var prpd = DataModel.DeviceController.Current.GetCurrentPrpd();
-                    var bipolarPrpd = new PRPDBufferOnlineItem(prpd.Matrix.GetLength(0), prpd.Matrix.GetLength(1),
+                    var prpdItem = new PRPDBufferOnlineItem(prpd.Matrix.GetLength(0), prpd.Matrix.GetLength(1),
                         (float)prpd.Min, (float)prpd.Max);
 
-                    for (int x = 0; x < bipolarPrpd.MX; x++)
+                    for (int x = 0; x < prpdItem.MX; x++)
                     {
-                        for (int y = 0; y < bipolarPrpd.MY; y++)
+                        for (int y = 0; y < prpdItem.MY; y++)
                         {
                             if (prpd.Matrix[x, y] > 0)
                             {
-                                bipolarPrpd.PRPD[x, y] = (ushort)prpd.Matrix[x, y];
-                                bipolarPrpd.MaxCount = Math.Max(bipolarPrpd.MaxCount, bipolarPrpd.PRPD[x, y]);
+                                prpdItem.PRPD[x, y] = (ushort)prpd.Matrix[x, y];
+                                prpdItem.MaxCount = Math.Max(prpdItem.MaxCount, prpdItem.PRPD[x, y]);
                             }
                         }
                     }
-                    return bipolarPrpd;
+                    return prpdItem;
                 }
             }
             catch
@@ -279,8 +279,8 @@ namespace PDUnit.Views
                     {
                         if (CanMove)
                         {
-                            var currnormpoint = new Vector2((float)currpoint.X / ScaleFactor, (float)StartPoint.Y / ScaleFactor);
-                            var lastnormpoint = new Vector2((float)StartPoint.X / ScaleFactor, (float)currpoint.Y / ScaleFactor);
+                            var currnormpoint = new Vector2(currpoint.X / ScaleFactor, StartPoint.Y / ScaleFactor);
+                            var lastnormpoint = new Vector2(StartPoint.X / ScaleFactor, currpoint.Y / ScaleFactor);
                             // While a rotation's redraw is still running, CanRotate is false and
                             // move events only advance StartPoint. Queued moves are dropped rather
                             // than accumulated.

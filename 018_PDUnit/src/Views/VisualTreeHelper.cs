@@ -28,23 +28,23 @@ namespace PDUnit.Views
             try
             {
                 IEnumerable<PropertyInfo> props = whereSearch.GetType().GetRuntimeProperties();
-                PropertyInfo p = props.FirstOrDefault(w => w.Name == "Content");
-                PropertyInfo p1 = props.FirstOrDefault(w => w.Name == "Children");
-                PropertyInfo p2 = props.FirstOrDefault(w => w.Name == "TemplatedItems");
+                PropertyInfo contentProperty = props.FirstOrDefault(w => w.Name == "Content");
+                PropertyInfo childrenProperty = props.FirstOrDefault(w => w.Name == "Children");
+                PropertyInfo templatedItemsProperty = props.FirstOrDefault(w => w.Name == "TemplatedItems");
 
                 // Layouts expose Children and list views expose TemplatedItems; a type that has
                 // Children is never searched through TemplatedItems.
-                if (p1 == null)
+                if (childrenProperty == null)
                 {
-                    p1 = p2;
+                    childrenProperty = templatedItemsProperty;
                 }
-                if (p1 == null)
+                if (childrenProperty == null)
                 {
                     // Elements with neither collection are followed only through a Content
                     // property that holds a VisualElement; otherwise the walk stops here.
-                    if (p != null)
+                    if (contentProperty != null)
                     {
-                        VisualElement e = p.GetValue(whereSearch) as VisualElement;
+                        VisualElement e = contentProperty.GetValue(whereSearch) as VisualElement;
                         if (e != null)
                         {
                             FindVisualChildren<T>(parentElement, e, containsStringName, result);
@@ -52,7 +52,7 @@ namespace PDUnit.Views
                     }
                     return result;
                 }
-                foreach (var elem in p1.GetValue(whereSearch) as IEnumerable)
+                foreach (var elem in childrenProperty.GetValue(whereSearch) as IEnumerable)
                 {
                     var el = elem;
                     // A ViewCell is not itself searched or matched; its View is used in its place.
@@ -71,7 +71,7 @@ namespace PDUnit.Views
                     {
                         if (parentElement != null && !string.IsNullOrEmpty(containsStringName))
                         {
-                            bool e = false;
+                            bool found = false;
                             // The name test ignores case and matches any part of a field name, and
                             // a match must be the same instance held in that field.
                             foreach (FieldInfo f in parentElement.GetType().GetRuntimeFields().Where(w => w.Name.ToLower().Contains(containsStringName.ToLower())).ToList())
@@ -79,17 +79,16 @@ namespace PDUnit.Views
                                 object v = f.GetValue(parentElement);
                                 if (v is T && v == el)
                                 {
-                                    e = true;
+                                    found = true;
                                     break;
                                 }
                             }
-                            if (!e)
+                            if (!found)
                             {
                                 continue;
                             }
                         }
-                        T item = (T)el;
-                        result.Insert(0, item);
+                        result.Insert(0, (T)el);
                     }
                 }
                 return result;

@@ -73,16 +73,16 @@ namespace UpdateInstaller
         {
             lock (locker)
             {
-                string path;
+                string xml;
 
                 using (var fs = new StringWriter())
                 {
                     var xs = new XmlSerializer(typeof(T));
                     xs.Serialize(fs, item);
-                    path = fs.ToString();
+                    xml = fs.ToString();
                     fs.Close();
                 }
-                return path;
+                return xml;
             }
         }
 

@@ -152,7 +152,7 @@ namespace PDUnit.Droid
         /// </summary>
         public static async Task StartScanFilesAsync(IEnumerable<string> paths)
         {
-            await Task.Run(new Action(() => StartScanFiles(paths)));
+            await Task.Run(() => StartScanFiles(paths));
         }
         #endregion
         #region Permissions
@@ -175,7 +175,7 @@ namespace PDUnit.Droid
             {
                 try
                 {
-                    PendingIntent pendingIntent = PendingIntent.GetBroadcast(global::Android.App.Application.Context, 4011, new Intent(ACTION_USB_PERMISSION), 0);
+                    PendingIntent pendingIntent = PendingIntent.GetBroadcast(global::Android.App.Application.Context, MainActivity.UsbPermissionRequestCode, new Intent(ACTION_USB_PERMISSION), 0);
                     UsbManager manager = (UsbManager)global::Android.App.Application.Context.GetSystemService(Context.UsbService);
                     manager.RequestPermission(dev, null);
                     var hasPermission = manager.HasPermission(dev);
@@ -185,7 +185,7 @@ namespace PDUnit.Droid
                     sw.Start();
                     while (sw.Elapsed.TotalSeconds < 40)
                     {
-                        if (Main.ResultCode == 4011) break;
+                        if (Main.ResultCode == MainActivity.UsbPermissionRequestCode) break;
                         hasPermission = manager.HasPermission(dev);
                         if (hasPermission) break;
                         Java.Lang.Thread.Sleep(200);
@@ -212,10 +212,10 @@ namespace PDUnit.Droid
                 {
                     var root = new Java.IO.File(sdCardRootPath);
                     var storageManager = (StorageManager)global::Android.App.Application.Context.GetSystemService(Context.StorageService);
-                    var sm = storageManager.GetStorageVolume(root);
+                    var volume = storageManager.GetStorageVolume(root);
                     // A null directory requests the whole volume.
-                    var intent = sm.CreateAccessIntent((string)null);
-                    Main.StartActivityForResult(intent, 4010);
+                    var intent = volume.CreateAccessIntent(null);
+                    Main.StartActivityForResult(intent, MainActivity.CardAccessRequestCode);
 
                 }
             }
@@ -247,7 +247,7 @@ namespace PDUnit.Droid
                         sw.Start();
                         while (sw.Elapsed.TotalSeconds < 40)
                         {
-                            if (Main.ResultCode == 4010) return true; 
+                            if (Main.ResultCode == MainActivity.CardAccessRequestCode) return true; 
                             Java.Lang.Thread.Sleep(200);
                         }
                         return false;

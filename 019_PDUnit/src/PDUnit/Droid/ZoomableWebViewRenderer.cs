@@ -21,11 +21,11 @@ namespace PDUnit.Droid
             {
                 if (e.NewElement != null)
                 {
-                    if (Element is CustomWebView uri)
+                    if (Element is CustomWebView webView)
                     {
                         Control.Settings.AllowUniversalAccessFromFileURLs = true;
 
-                        Control.LoadUrl(string.Format("file:///android_asset/pdfjs/web/viewer.html?file={0}", string.Format("file:///android_asset/Content/{0}", WebUtility.UrlEncode(uri.Uri))));
+                        Control.LoadUrl(string.Format("file:///android_asset/pdfjs/web/viewer.html?file={0}", string.Format("file:///android_asset/Content/{0}", WebUtility.UrlEncode(webView.Uri))));
                     }
                 }
             }
