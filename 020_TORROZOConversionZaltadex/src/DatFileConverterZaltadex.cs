@@ -185,10 +185,10 @@ namespace TORROZO.Conversion.Zaltadex
             pattern.n = 4;
             pattern.sensorType = 0xff;
             pattern.dataLength = Marshal.SizeOf<ACFeaturePattern>();
-            pattern.signalPeak = FloatMarshal.ToBytes((float)(peak * 1.0f));
-            pattern.signalRMS = FloatMarshal.ToBytes((float)(rms * 1.0f));
-            pattern.signalF1 = FloatMarshal.ToBytes((float)(f1 * 1.0f));
-            pattern.signalF2 = FloatMarshal.ToBytes((float)(f2 * 1.0f));
+            pattern.signalPeak = FloatMarshal.ToBytes(peak);
+            pattern.signalRMS = FloatMarshal.ToBytes(rms);
+            pattern.signalF1 = FloatMarshal.ToBytes(f1);
+            pattern.signalF2 = FloatMarshal.ToBytes(f2);
             DatFileUtils.Fill(pattern.reserved, 0xff);
             pattern.lowerFrequency = FloatMarshal.ToBytes(NOFREQ);
             pattern.higherFrequency = FloatMarshal.ToBytes(NOFREQ);

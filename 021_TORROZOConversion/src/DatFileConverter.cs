@@ -81,7 +81,7 @@ namespace TORROZO.Conversion
             DatFileUtils.Fill(header.reserved, 255);
 
             var acFeaturePattern = DatFileUtils.Create<ACFeaturePattern>();
-            acFeaturePattern.amplitudeUnit = 6;
+            acFeaturePattern.amplitudeUnit = (byte)AmplitudeUnit.mV;
             acFeaturePattern.bandwidth = 255;
             acFeaturePattern.channel = (short)channel.Number;
             acFeaturePattern.HVEquipmentCode = DatFileUtils.ToASCIIBytes(ln.HVEquipmentCode, acFeaturePattern.HVEquipmentCode.Length);
@@ -90,11 +90,11 @@ namespace TORROZO.Conversion
             acFeaturePattern.testPositionName = DatFileUtils.ToUnicode(ln.TestPositionName, 128);
             acFeaturePattern.fileGenerationTime = DatFileUtils.ToTORROZOTime(time);
             acFeaturePattern.frequency = FloatMarshal.ToBytes((float)(1.0 / data.Period));
-            acFeaturePattern.patternType = (byte)49;
-            acFeaturePattern.dataType = 6;
+            acFeaturePattern.patternType = (byte)PatternType.AC_Feature;
+            acFeaturePattern.dataType = (byte)DataType.FLOAT32;
             acFeaturePattern.maxLimit = FloatMarshal.ToBytes(5000.0f);
             acFeaturePattern.minLimit = FloatMarshal.ToBytes(-5000.0f);
-            acFeaturePattern.signalSource = 1;
+            acFeaturePattern.signalSource = (byte)SignalSource.equipment;
             acFeaturePattern.n = 4;
             acFeaturePattern.sensorType = 255;
             acFeaturePattern.dataLength = Marshal.SizeOf<ACFeaturePattern>();
@@ -119,18 +119,18 @@ namespace TORROZO.Conversion
             DatFileUtils.CheckPrpb(acFeaturePattern.PDTypeProbability);
 
             var acPhasePattern = DatFileUtils.Create<ACPhasePattern>();
-            acPhasePattern.amplitudeUnit = 6;
+            acPhasePattern.amplitudeUnit = (byte)AmplitudeUnit.mV;
             acPhasePattern.channel = (short)channel.Number;
             acPhasePattern.HVEquipmentCode = DatFileUtils.ToASCIIBytes(ln.HVEquipmentCode, acPhasePattern.HVEquipmentCode.Length);
             acPhasePattern.HVEquipmentName = DatFileUtils.ToUnicode(ln.HVEquipmentName, acPhasePattern.HVEquipmentName.Length);
             acPhasePattern.testPositionCode = DatFileUtils.ToASCIIBytes(ln.TestPositionCode, 32);
             acPhasePattern.testPositionName = DatFileUtils.ToUnicode(ln.TestPositionName, 128);
             acPhasePattern.fileGenerationTime = DatFileUtils.ToTORROZOTime(time);
-            acPhasePattern.patternType = (byte)50;
-            acPhasePattern.dataType = 6;
+            acPhasePattern.patternType = (byte)PatternType.AC_Phase;
+            acPhasePattern.dataType = (byte)DataType.FLOAT32;
             acPhasePattern.maxLimit = FloatMarshal.ToBytes(5000.0f);
             acPhasePattern.minLimit = FloatMarshal.ToBytes(-5000.0f);
-            acPhasePattern.signalSource = 1;
+            acPhasePattern.signalSource = (byte)SignalSource.equipment;
             acPhasePattern.n = channel.Count;
             acPhasePattern.sensorType = 255;
             acPhasePattern.dataLength = Marshal.SizeOf<ACPhasePattern>() + (2 * acPhasePattern.n * 4);
@@ -163,18 +163,18 @@ namespace TORROZO.Conversion
             flyTimeMatrix.Append(channel);
 
             var acFlyPattern = DatFileUtils.Create<ACFlyPattern>();
-            acFlyPattern.amplitudeUnit = 6;
+            acFlyPattern.amplitudeUnit = (byte)AmplitudeUnit.mV;
             acFlyPattern.channel = (short)channel.Number;
             acFlyPattern.HVEquipmentCode = DatFileUtils.ToASCIIBytes(ln.HVEquipmentCode, acFlyPattern.HVEquipmentCode.Length);
             acFlyPattern.HVEquipmentName = DatFileUtils.ToUnicode(ln.HVEquipmentName, acFlyPattern.HVEquipmentName.Length);
             acFlyPattern.testPositionCode = DatFileUtils.ToASCIIBytes(ln.TestPositionCode, 32);
             acFlyPattern.testPositionName = DatFileUtils.ToUnicode(ln.TestPositionName, 128);
             acFlyPattern.fileGenerationTime = DatFileUtils.ToTORROZOTime(time);
-            acFlyPattern.patternType = (byte)51;
-            acFlyPattern.dataType = 6;
+            acFlyPattern.patternType = (byte)PatternType.AC_Pulse;
+            acFlyPattern.dataType = (byte)DataType.FLOAT32;
             acFlyPattern.maxLimit = FloatMarshal.ToBytes(5000.0f);
             acFlyPattern.minLimit = FloatMarshal.ToBytes(-5000.0f);
-            acFlyPattern.signalSource = 1;
+            acFlyPattern.signalSource = (byte)SignalSource.equipment;
             acFlyPattern.n = channel.Count;
             acFlyPattern.sensorType = 255;
             acFlyPattern.dataLength = Marshal.SizeOf<ACPhasePattern>() + (2 * acPhasePattern.n * 4);
@@ -234,18 +234,18 @@ namespace TORROZO.Conversion
             var acChannel = acDEvice.FirstOrDefault(d => d.Number == channel.Number);
 
             var acWaveform = DatFileUtils.Create<ACWaveform>();
-            acWaveform.amplitudeUnit = 6;
+            acWaveform.amplitudeUnit = (byte)AmplitudeUnit.mV;
             acWaveform.channel = (short)channel.Number;
             acWaveform.HVEquipmentCode = DatFileUtils.ToASCIIBytes(ln.HVEquipmentCode, acWaveform.HVEquipmentCode.Length);
             acWaveform.HVEquipmentName = DatFileUtils.ToUnicode(ln.HVEquipmentName, acWaveform.HVEquipmentName.Length);
             acWaveform.testPositionCode = DatFileUtils.ToASCIIBytes(ln.TestPositionCode, 32);
             acWaveform.testPositionName = DatFileUtils.ToUnicode(ln.TestPositionName, 128);
             acWaveform.fileGenerationTime = DatFileUtils.ToTORROZOTime(time);
-            acWaveform.patternType = (byte)52;
-            acWaveform.dataType = 6;
+            acWaveform.patternType = (byte)PatternType.AC_Waveform;
+            acWaveform.dataType = (byte)DataType.FLOAT32;
             acWaveform.maxLimit = FloatMarshal.ToBytes(5000.0f);
             acWaveform.minLimit = FloatMarshal.ToBytes(-5000.0f);
-            acWaveform.signalSource = 1;
+            acWaveform.signalSource = (byte)SignalSource.equipment;
             // acChannel comes from FirstOrDefault; a device with no channel numbered like this
             // one gives a waveform with no points.
             acWaveform.n = acChannel?.Points.Count ?? 0;
@@ -277,29 +277,29 @@ namespace TORROZO.Conversion
             // above use the full point count.
             acWaveform.n = acWaveformData.Count;
             acWaveform.dataLength = Marshal.SizeOf<ACWaveform>() + (acWaveform.n * 4);
-            var data1 = acWaveformData.ToArray();
-            var acWaveformBytes = new byte[data1.Length * 4];
+            var samples = acWaveformData.ToArray();
+            var acWaveformBytes = new byte[samples.Length * 4];
             // BlockCopy writes the floats in machine byte order, the same as the BitConverter
             // writes used elsewhere in this file.
-            Buffer.BlockCopy(data1, 0, acWaveformBytes, 0, acWaveformBytes.Length);
+            Buffer.BlockCopy(samples, 0, acWaveformBytes, 0, acWaveformBytes.Length);
 
             var result = new byte[] { };
             using (var ms = new MemoryStream())
             {
-                result = header.Serialize<DatfileHeader>();
+                result = header.Serialize();
                 ms.Write(result, 0, result.Length);
-                result = acFeaturePattern.Serialize<ACFeaturePattern>();
+                result = acFeaturePattern.Serialize();
                 ms.Write(result, 0, result.Length);
-                result = acPhasePattern.Serialize<ACPhasePattern>();
+                result = acPhasePattern.Serialize();
                 ms.Write(result, 0, result.Length);
                 ms.Write(cloud, 0, cloud.Length);
-                result = acFlyPattern.Serialize<ACFlyPattern>();
+                result = acFlyPattern.Serialize();
                 ms.Write(result, 0, result.Length);
                 ms.Write(matrix, 0, matrix.Length);
-                result = acWaveform.Serialize<ACWaveform>();
+                result = acWaveform.Serialize();
                 ms.Write(result, 0, result.Length);
                 ms.Write(acWaveformBytes, 0, acWaveformBytes.Length);
-                result = END().Serialize<DatFileEnd>();
+                result = END().Serialize();
                 ms.Write(result, 0, result.Length);
                 result = ms.ToArray();
             }
@@ -403,10 +403,10 @@ namespace TORROZO.Conversion
             prpdHeader.testPositionName = DatFileUtils.ToUnicode(ln.TestPositionName, 128);
             prpdHeader.patternGenerationTime = DatFileUtils.ToTORROZOTime(time);
             prpdHeader.patternType = (byte)prpd;
-            prpdHeader.dataType = 4;
+            prpdHeader.dataType = (byte)DataType.INT32;
             prpdHeader.maxLimit = FloatMarshal.ToBytes(top);
             prpdHeader.minLimit = FloatMarshal.ToBytes(floor);
-            prpdHeader.signalSource = 1;
+            prpdHeader.signalSource = (byte)SignalSource.equipment;
             prpdHeader.m = 256;
             prpdHeader.n = 256;
 
@@ -491,10 +491,10 @@ namespace TORROZO.Conversion
             prpsHeader.testPositionName = DatFileUtils.ToUnicode(ln.TestPositionName, 128);
             prpsHeader.patternGenerationTime = DatFileUtils.ToTORROZOTime(time);
             prpsHeader.patternType = (byte)prps;
-            prpsHeader.dataType = 6;
+            prpsHeader.dataType = (byte)DataType.FLOAT32;
             prpsHeader.maxLimit = FloatMarshal.ToBytes(top);
             prpsHeader.minLimit = FloatMarshal.ToBytes(floor);
-            prpsHeader.signalSource = 1;
+            prpsHeader.signalSource = (byte)SignalSource.equipment;
             prpsHeader.m = 256;
 
             if (matrix != null && matrix.Mx < prpsHeader.m)
@@ -564,7 +564,7 @@ namespace TORROZO.Conversion
                 floatingWaveformDataHeader.dataType = 1;
                 floatingWaveformDataHeader.maxLimit = FloatMarshal.ToBytes(top);
                 floatingWaveformDataHeader.minLimit = FloatMarshal.ToBytes(floor);
-                floatingWaveformDataHeader.signalSource = 1;
+                floatingWaveformDataHeader.signalSource = (byte)SignalSource.equipment;
                 // The payload size is the compressed length, not the raw length of the waveform
                 // appendix.
                 floatingWaveformDataHeader.PayloadSize = floatingWaveformData.Length;
@@ -578,25 +578,25 @@ namespace TORROZO.Conversion
             byte[] result = null;
             using (var ms = new MemoryStream())
             {
-                result = header.Serialize<DatfileHeader>();
+                result = header.Serialize();
                 ms.Write(result, 0, result.Length);
 
-                result = prpdHeader.Serialize<PRPD_PRPS>();
+                result = prpdHeader.Serialize();
                 ms.Write(result, 0, result.Length);
                 ms.Write(prpdData, 0, prpdData.Length);
 
-                result = prpsHeader.Serialize<PRPD_PRPS>();
+                result = prpsHeader.Serialize();
                 ms.Write(result, 0, result.Length);
                 ms.Write(prpsData, 0, prpsData.Length);
 
                 if (floatingWaveformData != null)
                 {
-                    result = floatingWaveformDataHeader.Serialize<USER_DATA>();
+                    result = floatingWaveformDataHeader.Serialize();
                     ms.Write(result, 0, result.Length);
                     ms.Write(floatingWaveformData, 0, floatingWaveformData.Length);
                 }
 
-                result = END().Serialize<DatFileEnd>();
+                result = END().Serialize();
                 ms.Write(result, 0, result.Length);
                 result = ms.ToArray();
             }
@@ -635,9 +635,9 @@ namespace TORROZO.Conversion
             byte[] result = null;
             using (var ms = new MemoryStream())
             {
-                result = header.Serialize<DatfileHeader>();
+                result = header.Serialize();
                 ms.Write(result, 0, result.Length);
-                result = END().Serialize<DatFileEnd>();
+                result = END().Serialize();
                 ms.Write(result, 0, result.Length);
                 // The buffer still includes the length and checksum slots, which are filled in
                 // just below.

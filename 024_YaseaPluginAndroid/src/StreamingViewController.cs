@@ -19,10 +19,10 @@ namespace YaseaPlugin.Android
         private bool Get(object item, out StreamingView sv)
         {
             sv = null;
-            NativeViewWrapper d = item as NativeViewWrapper;
-            if(d != null)
+            NativeViewWrapper wrapper = item as NativeViewWrapper;
+            if(wrapper != null)
             {
-                sv = d.NativeView as StreamingView;
+                sv = wrapper.NativeView as StreamingView;
             }
             return sv != null;
         }

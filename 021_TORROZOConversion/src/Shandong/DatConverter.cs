@@ -290,7 +290,7 @@ namespace TORROZO.Conversion.Shandong
                                     MinAmp = dMin,
                                     Mx = mx,
                                     My = my,
-                                    Usage = acPhase.amplitudeUnit==6?ExpertUsage.Ie:ExpertUsage.Corona,
+                                    Usage = acPhase.amplitudeUnit==(byte)AmplitudeUnit.mV?ExpertUsage.Ie:ExpertUsage.Corona,
                                     Amplitude = amplitude,
                                     Q02mV = amplitude,
                                 };
