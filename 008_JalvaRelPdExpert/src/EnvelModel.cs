@@ -933,58 +933,58 @@ namespace JalvaRel.PdExpert
 
                 if (max.Length == 1)
                 {
-                    var qqq = max[0].ByChannel(max[0].Channel);
+                    var top = max[0].ByChannel(max[0].Channel);
 
-                    if (qqq.Parent.Type == EnvelType.Noise)
+                    if (top.Parent.Type == EnvelType.Noise)
                     {
                         continue;
                     }
 
-                    var qw = max[0].ByChannel(max[0].Channel); 
+                    var topPattern = max[0].ByChannel(max[0].Channel); 
                     table.Kind = EnvelResultDirection.Other;
                     table.Nearby = max[0].Channel;
                     table.Power = max[0][ID_UNK].Sum;
-                    table.Matrix = qw.Parent.Prpd;
+                    table.Matrix = topPattern.Parent.Prpd;
                     table.MaxAmp = best.Amp;
-                    table.RelatedPattern = qw;
+                    table.RelatedPattern = topPattern;
 
                     ret.Tables.Add(table);
                 }
                 else if (max.Length > 1)
                 {
-                    var qw = max[0].ByChannel(max[0].Channel);
-                    var q1 = max[1].ByChannel(max[1].Channel);
+                    var topPattern = max[0].ByChannel(max[0].Channel);
+                    var secondPattern = max[1].ByChannel(max[1].Channel);
 
-                    if (qw == null || q1 == null)
+                    if (topPattern == null || secondPattern == null)
                     {
                         continue;
                     }
 
-                    if (qw.Parent.Type == EnvelType.Noise)
+                    if (topPattern.Parent.Type == EnvelType.Noise)
                     {
                         continue;
                     }
 
-                    if (q1.Parent.Type == EnvelType.Noise)
+                    if (secondPattern.Parent.Type == EnvelType.Noise)
                     {
                         table.Kind = EnvelResultDirection.Other;
                         table.Nearby = max[0].Channel;
                         table.Power = max[0][ID_UNK].Sum;
-                        table.Matrix = qw.Parent.Prpd;
-                        table.RelatedPattern = qw;
+                        table.Matrix = topPattern.Parent.Prpd;
+                        table.RelatedPattern = topPattern;
                         table.MaxAmp = best.Amp;
                     }
                     else
                     {
                         table.Nearby = max[0].Channel;
                         table.Power = max[0][ID_UNK].Sum;
-                        table.Matrix = qw.Parent.Prpd;
-                        table.RelatedPattern = qw;
+                        table.Matrix = topPattern.Parent.Prpd;
+                        table.RelatedPattern = topPattern;
                         table.MaxAmp = best.Amp;
 
                         // The top two channels share the same envel type → surface; different
                         // types → internal. A noisy second channel makes it other.
-                        if (qw.Parent.Type == q1.Parent.Type)
+                        if (topPattern.Parent.Type == secondPattern.Parent.Type)
                             table.Kind = EnvelResultDirection.Surface;
                         else
                             table.Kind = EnvelResultDirection.Internal;
