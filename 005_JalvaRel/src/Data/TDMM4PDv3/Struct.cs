@@ -697,7 +697,7 @@ namespace JalvaRel.Data.TDMM4PDv3
         /// <summary>
         /// Настройки порта.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.BOARD_USART_CNT)]
         public sam_usart_opt_t[] usart_settings;
         /// <summary>
         /// Тип периодического запуска прибора.
@@ -924,12 +924,12 @@ namespace JalvaRel.Data.TDMM4PDv3
         /// <summary>
         /// Плюс скорость.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxSpeedLimit)]
         public UInt16[] PSpeed;
         /// <summary>
         /// Минус скорость
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Consts.MaxSpeedLimit)]
         public UInt16[] PJump;
         /// <summary>
         /// Сдвиг фазы.
