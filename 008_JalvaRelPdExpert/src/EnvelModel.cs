@@ -933,34 +933,30 @@ namespace JalvaRel.PdExpert
 
                 if (max.Length == 1)
                 {
-                    var top = max[0].ByChannel(max[0].Channel);
-
-                    if (top.Parent.Type == EnvelType.Noise)
+                    if (best.Parent.Type == EnvelType.Noise)
                     {
                         continue;
                     }
 
-                    var topPattern = max[0].ByChannel(max[0].Channel); 
                     table.Kind = EnvelResultDirection.Other;
                     table.Nearby = max[0].Channel;
                     table.Power = max[0][ID_UNK].Sum;
-                    table.Matrix = topPattern.Parent.Prpd;
+                    table.Matrix = best.Parent.Prpd;
                     table.MaxAmp = best.Amp;
-                    table.RelatedPattern = topPattern;
+                    table.RelatedPattern = best;
 
                     ret.Tables.Add(table);
                 }
                 else if (max.Length > 1)
                 {
-                    var topPattern = max[0].ByChannel(max[0].Channel);
                     var secondPattern = max[1].ByChannel(max[1].Channel);
 
-                    if (topPattern == null || secondPattern == null)
+                    if (best == null || secondPattern == null)
                     {
                         continue;
                     }
 
-                    if (topPattern.Parent.Type == EnvelType.Noise)
+                    if (best.Parent.Type == EnvelType.Noise)
                     {
                         continue;
                     }
@@ -970,21 +966,21 @@ namespace JalvaRel.PdExpert
                         table.Kind = EnvelResultDirection.Other;
                         table.Nearby = max[0].Channel;
                         table.Power = max[0][ID_UNK].Sum;
-                        table.Matrix = topPattern.Parent.Prpd;
-                        table.RelatedPattern = topPattern;
+                        table.Matrix = best.Parent.Prpd;
+                        table.RelatedPattern = best;
                         table.MaxAmp = best.Amp;
                     }
                     else
                     {
                         table.Nearby = max[0].Channel;
                         table.Power = max[0][ID_UNK].Sum;
-                        table.Matrix = topPattern.Parent.Prpd;
-                        table.RelatedPattern = topPattern;
+                        table.Matrix = best.Parent.Prpd;
+                        table.RelatedPattern = best;
                         table.MaxAmp = best.Amp;
 
                         // The top two channels share the same envel type → surface; different
                         // types → internal. A noisy second channel makes it other.
-                        if (topPattern.Parent.Type == secondPattern.Parent.Type)
+                        if (best.Parent.Type == secondPattern.Parent.Type)
                             table.Kind = EnvelResultDirection.Surface;
                         else
                             table.Kind = EnvelResultDirection.Internal;
