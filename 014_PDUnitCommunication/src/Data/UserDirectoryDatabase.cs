@@ -64,7 +64,7 @@ public class UserDirectoryDatabase : IServerDataSource {
 
 	public virtual async Task RemoveFile(FileList request, UserInfo user) {
 		foreach (var item in request.Items) {
-			var fullPath = CombineWithinRoot(UserRoot(user), item.Path);
+			var fullPath = CombineWithinRoot(UserRoot(user), item.Path, false);
 
 			if (string.IsNullOrEmpty(fullPath)) {
 				continue;
@@ -127,19 +127,19 @@ public class UserDirectoryDatabase : IServerDataSource {
 			return RelativePathCallback(absolute, root);
 		}
 
-		return absolute.Replace(root, string.Empty)
+		return Path.GetRelativePath(root, absolute)
 			.TrimStart('\\', '/')
 			.TrimEnd('/');
 	}
 
-	private static string CombineWithinRoot(string root, string path) {
+	private static string CombineWithinRoot(string root, string path, bool allowRoot = true) {
 		var combined = Path.Combine(root, path);
 		var fullRoot = Path.GetFullPath(string.IsNullOrEmpty(root) ? "." : root)
 			.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 		var fullPath = Path.GetFullPath(string.IsNullOrEmpty(combined) ? "." : combined);
 
-		if (!string.Equals(fullPath, fullRoot, StringComparison.OrdinalIgnoreCase)
-		    && !fullPath.StartsWith(fullRoot + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase)) {
+		if (!(allowRoot && string.Equals(fullPath, fullRoot, StringComparison.Ordinal))
+		    && !fullPath.StartsWith(fullRoot + Path.DirectorySeparatorChar, StringComparison.Ordinal)) {
 			throw new ErrorResponseException();
 		}
 

@@ -71,6 +71,23 @@ namespace EmbeddedRobotics.Tests.PDUnitCommunication
         }
 
         [Fact]
+        public async Task DirectoryRequestsStayInsideTheRootAndListRelativeNames()
+        {
+            var root = Path.Combine(CloudHost.TempDir(), "data");
+            Directory.CreateDirectory(root);
+            var sibling = Directory.CreateDirectory(root[..^4] + "DATA").FullName;
+            File.WriteAllText(Path.Combine(sibling, "secret.txt"), "s");
+            var source = new DirectoryDatabase(root);
+            var user = new UserInfo();
+
+            await Assert.ThrowsAsync<ErrorResponseException>(() => source.GetFile(FileList.FromPath("../DATA/secret.txt", FileType.File), user));
+            await Assert.ThrowsAsync<ErrorResponseException>(() => source.RemoveFile(FileList.FromPath(".", FileType.Directory), user));
+            Assert.True(Directory.Exists(root));
+            // The working folder as root: names keep their dots.
+            Assert.Contains("EmbeddedRobotics.Tests.dll", (await new DirectoryDatabase(".").GetFileStructure(new FileList(), user)).Items.Select(i => i.Path));
+        }
+
+        [Fact]
         public async Task HeartbeatKeepsTheSessionAliveAndTheClientReconnectsToAServerThatCameBack()
         {
             var root = CloudHost.TempDir();
