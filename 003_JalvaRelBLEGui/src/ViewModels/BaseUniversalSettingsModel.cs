@@ -87,12 +87,12 @@ namespace JalvaRel.BLE.Gui.ViewModels
 
 		public async Task<MultipurposeDataset> ReadSetup(bool connect = true, bool resetBusy = true)
 		{
+			// A second read started while one is running returns null at once and leaves the
+			// current state alone.
+			if (IsReading)
+				return null;
 			try
 			{
-				// A second read started while one is running returns null at once and leaves the
-				// current state alone.
-				if (IsReading)
-					return null;
 				IsReading = true;
 				// Clears an abort left over from an earlier operation, so it does not cancel this
 				// read.

@@ -119,6 +119,11 @@ namespace EmbeddedRobotics.Tests.BleGui
             await upage.ViewModel.WriteSetup(null);
             Assert.Equal(9, universal.Settings.GetLong(0xFFFF, "Ma"));
             Assert.Equal((long)UniversalSettingsBaudrate.B9600, universal.Settings.GetLong(0xFFFF, "Mb"));
+            // A read started while one runs is refused and leaves the running one in charge.
+            var reading = upage.ViewModel.ReadSetup();
+            Assert.Null(await upage.ViewModel.ReadSetup());
+            Assert.True(upage.ViewModel.IsReading);
+            await reading;
             var again = new UniversalSettingsPage(m10);
             await PushWithPin(nav, again, "1234");
             await Until(() => Find<Entry>(again, e => e.Text == "9") != null);
