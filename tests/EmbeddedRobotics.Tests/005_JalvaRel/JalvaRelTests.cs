@@ -226,6 +226,9 @@ namespace EmbeddedRobotics.Tests.JalvaRelData
             cdr[0] = 7;
             Assert.IsType<SetCdrStruct>(SetupExtensions.GetSetupStructure("CDR", cdr));
             Assert.Null(SetupExtensions.GetSetupStructure("unknown", cdr));
+            var tm = new byte[SetupExtensions.GetSetupSize("TDMM1TM")];
+            tm[(int)System.Runtime.InteropServices.Marshal.OffsetOf<SetTdmm1Struct>(nameof(SetTdmm1Struct.ModbusAddress))] = 5;
+            Assert.Equal(5, ((SetTdmm1Struct)SetupExtensions.GetSetupStructure("TDMM1TM", tm)).ModbusAddress);
         }
     }
 }

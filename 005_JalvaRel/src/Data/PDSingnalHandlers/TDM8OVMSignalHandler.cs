@@ -12,6 +12,6 @@ namespace JalvaRel.Data.PDSingnalHandlers
         /// <summary>
         /// Тип(название) производимого устройства, для которого предназначен данный SignalHandler
         /// </summary>
-        public override string Type => "TDMM4PDv3";
+        public override string Type => "TDMM8OVM";
     }
 }

@@ -31,7 +31,7 @@ namespace JalvaRel.Setup.Standard
         /// <summary>
         ///     Настройки Modbus
         /// </summary>
-        public object ModbusAddress { get; private set; }
+        public byte ModbusAddress;
     }
 
     /// <summary>
