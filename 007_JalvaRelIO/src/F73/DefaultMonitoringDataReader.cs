@@ -485,13 +485,11 @@ namespace JalvaRel.IO.F73
             {
                 try
                 { 
-                    // The TDR trace is resampled after the data event is queued, so subscribers to
-                    // NewDataObtained share the same descriptor and may see either trace.
+                    // The TDR trace is resampled before the data event is queued, so subscribers to
+                    // NewDataObtained and NewTdr see the same resampled trace.
                     var desc = Tools.GetTdmMonitoringDescriptor(this, this._master, this._slaveAddress, out var map, ChanelToRead, ReadDevider, out var state);
                     if (desc != null)
                     {
-                        OnNewDataAndReadBattery(map, desc);
-                        
                         if (desc.Tdr != null && UpsampleTdr == 2)
                         {
                             // The sample interval is halved for each doubling so the time axis
@@ -510,6 +508,8 @@ namespace JalvaRel.IO.F73
                                 tdrItem.TDR = JalvaRel.Data.VirtualUpSample.DoubleSample(JalvaRel.Data.VirtualUpSample.DoubleSample(tdrItem.TDR));
                             }
                         }
+
+                        OnNewDataAndReadBattery(map, desc);
 
                         if (desc.Tdr != null)
                             this.NewTdr?.Invoke(this, 
