@@ -145,19 +145,18 @@ namespace WeltaRel
 
                             if (_sendBuffer != null)
                             {
-                                try
+                                lock (_sendLock)
                                 {
-
-                                    lock (_sendLock)
+                                    try
                                     {
                                         data = new byte[_sendBuffer.Length];
                                         _sendBuffer.CopyTo(data, 0);
 
                                     }
-                                }
-                                finally
-                                {
-                                    _sendBuffer = null;
+                                    finally
+                                    {
+                                        _sendBuffer = null;
+                                    }
                                 }
 
                             }
@@ -303,8 +302,11 @@ namespace WeltaRel
         {
             try
             {
-                outputBufferReadPosition = 0;
-                outputBufferPosition = 0;
+                lock (_readLock)
+                {
+                    outputBufferReadPosition = 0;
+                    outputBufferPosition = 0;
+                }
                 _requested = 0;
             }
             catch
@@ -328,8 +330,11 @@ namespace WeltaRel
             if (_isDisposed) throw new ObjectDisposedException("DRUsbDirect");
             lock (_sendLock)
             {
-                outputBufferReadPosition = 0;
-                outputBufferPosition = 0;
+                lock (_readLock)
+                {
+                    outputBufferReadPosition = 0;
+                    outputBufferPosition = 0;
+                }
                 _sendBuffer = bytesToSend;
             }
             return count;
