@@ -200,7 +200,7 @@ namespace PDUnit.Views
         public bool IsBipolar
         {
             get { return ViewModel.Type == PrpsDX.ViewModels.PrpsType.Bipolar; }
-            set { ViewModel.Type = PrpsType.Bipolar; }
+            set { ViewModel.Type = value ? PrpsType.Bipolar : PrpsType.Unipolar; }
         }
 
         static float ScaleF(float value, float min, float max, float minScale, float maxScale)
