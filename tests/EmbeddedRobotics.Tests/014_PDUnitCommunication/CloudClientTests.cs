@@ -73,9 +73,9 @@ namespace EmbeddedRobotics.Tests.PDUnitCommunication
         [Fact]
         public async Task DirectoryRequestsStayInsideTheRootAndListRelativeNames()
         {
-            var root = Path.Combine(CloudHost.TempDir(), "data");
-            Directory.CreateDirectory(root);
-            var sibling = Directory.CreateDirectory(root[..^4] + "DATA").FullName;
+            var parent = CloudHost.TempDir();
+            var root = Directory.CreateDirectory(Path.Combine(parent, "data")).FullName;
+            var sibling = Directory.CreateDirectory(Path.Combine(parent, "DATA")).FullName;
             File.WriteAllText(Path.Combine(sibling, "secret.txt"), "s");
             var source = new DirectoryDatabase(root);
             var user = new UserInfo();
